@@ -1,0 +1,113 @@
+namespace form
+{
+using bririlin.unity.form;
+
+using main;
+
+
+
+
+public class FormManager : FormManagerBase
+{
+
+	private static FormManager instance_;
+
+
+	private int lastTopFormId_;
+	private int lastTopFormType_;
+	private int lastTopFormChara_;
+
+	public int loopCounter_;
+
+	private int selectKeyWait_ = 0;
+
+
+	internal FormManager() : base()
+	{
+		SetTargetFps(20);
+
+		lastTopFormId_ = -1;
+		lastTopFormType_ = -1;
+	}
+
+	public static FormManager GetInstance()
+	{
+		if (instance_==null) {
+			instance_ = new FormManager();
+		}
+		return instance_;
+	}
+
+	public override void Resume()
+	{
+		base.Resume();
+	}
+
+
+
+	protected override void PreUpdate()
+	{
+		base.PreUpdate();
+		AppData appData = AppData.GetInstance();
+
+		if (appData.player_ != null) {
+			appData.player_.UpdateDatas();
+		}
+
+		{
+			FormBase form = GetTopForm();
+			if (form.GetId() == 4) {
+				SubForm sForm = (SubForm)form;
+
+				//キャラ変更キャンセル
+				if (form.GetId()==lastTopFormId_
+					&& sForm.type_==0
+					&& sForm.type_==lastTopFormType_
+					&& sForm.humanCharaIndex_!=lastTopFormChara_
+					) {
+					sForm.wait_ = 5;
+				}
+
+				//詳細画面からのイベント情報画面復帰時にタッチを無効化
+				if (lastTopFormId_ == 2
+					&& sForm.type_ == 0
+					) {
+					sForm.touchInvalidTime_ = java.lang.JSystem.CurrentTimeMillis();
+				}
+
+				lastTopFormType_ = sForm.type_;
+				lastTopFormChara_ = sForm.humanCharaIndex_;
+			}
+			lastTopFormId_ = form.GetId();
+		}
+	}
+
+
+
+	protected override void Updated()
+	{
+		AppData appData = AppData.GetInstance();
+
+		ext.util.Lib.process();
+
+
+		appData.PlaySeFinal();
+
+		loopCounter_ = (loopCounter_ + 1) % int.MaxValue;
+
+		base.Updated();
+	}
+
+	protected override void PreDraw()
+	{
+		base.PreDraw();
+	}
+
+	protected override void Drawn()
+	{
+		base.Drawn();
+	}
+
+}
+
+}

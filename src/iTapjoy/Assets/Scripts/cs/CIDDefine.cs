@@ -1,0 +1,14 @@
+public enum CampType
+{
+	CAMP_RANDOM = -1,
+	ALLIED_POWERS = 1,
+	AXIS_POWSERS = 2,
+	NEUTRAL = 3,
+	UNLIMIT = 4
+}
+
+public enum CountryID
+{
+	COUNTRY_ENGLAND = 800000001,
+	COUNTRY_GERMANY = 800000002
+}

@@ -1,0 +1,5 @@
+public enum EN_PlayerGetGameEvent_Type
+{
+	EventPlayerLog = 1,
+	EventWorldLog
+}

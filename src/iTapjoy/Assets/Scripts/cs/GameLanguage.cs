@@ -1,0 +1,7 @@
+public enum GameLanguage
+{
+	LANGUAGE_CN,
+	LANGUAGE_EN,
+	LANGUAGE_JP,
+	LANGUAGE_OTHER
+}

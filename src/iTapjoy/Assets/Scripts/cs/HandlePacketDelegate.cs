@@ -1,0 +1,1 @@
+public delegate void HandlePacketDelegate(Packet p);

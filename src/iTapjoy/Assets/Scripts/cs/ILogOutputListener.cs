@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface ILogOutputListener {
+	void OnLog(string condition, string stackTrace, LogType type);
+}

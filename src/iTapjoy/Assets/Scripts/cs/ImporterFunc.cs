@@ -1,0 +1,3 @@
+internal delegate object ImporterFunc(object input);
+
+public delegate TValue ImporterFunc<TJson, TValue>(TJson input);

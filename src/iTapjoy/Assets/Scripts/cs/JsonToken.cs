@@ -1,0 +1,17 @@
+using System;
+
+public enum JsonToken
+{
+	None,
+	ObjectStart,
+	PropertyName,
+	ObjectEnd,
+	ArrayStart,
+	ArrayEnd,
+	Int,
+	Long,
+	Double,
+	String,
+	Boolean,
+	Null
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace TapjoyUnity {
+	public class TapjoyCallbacksSample : TapjoyRuntimeCallbacks
+	{
+		public override string GetFyberUserId()
+		{
+			return string.Empty;
+		}
+	}
+}
