@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using sg;
 using Assets.Scripts.data;
-using Assets.MonkeyScript;
 using System.IO;
 
 public class NetReceiver : Singleton<NetReceiver>

@@ -249,15 +249,15 @@ namespace form {
 				this.dialog_ = null;
 				if (dialogResult == 0) {
 					if (dialogId == 0) {
-						return this.Push(this.CreateWeb(Config.URL_SITE));
+						return this.Push(CreateWeb(Config.URL_SITE));
 					}
 
 					if (dialogId == 1) {
-						return this.Push(this.CreateAppliEnd());
+						return this.Push(CreateAppliEnd());
 					}
 
 					if (dialogId == 2) {
-						return this.Push(this.CreateGoTitle());
+						return this.Push(CreateGoTitle());
 					}
 				}
 			}
@@ -430,7 +430,7 @@ namespace form {
 		}
 
 		private void DrawMainMenu(Graphics g) {
-			this.isAD = false;
+			isAD = false;
 			AddTouchFullBack();
 
 			int[] sebArea = apdat_.resWindow_.seb[TYPE_MOVE_CAMERA].GetSprite(0, 0);

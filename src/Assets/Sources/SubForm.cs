@@ -2,25 +2,16 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using java.util;
-using ext.io;
 using ext.ui;
 using ext.util;
 using bririlin.unity;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;
-using game.advert;
-using game.point;
 using surface;
-using surface.mainui;
 using data;
-using game.rank;
 using game;
-using game.camp;
 using game.map;
-using game.skill;
-using game.form;
-using advert;
 
 namespace form
 {

@@ -2,28 +2,16 @@ using system;
 using system.billing;
 using system.billing.ui;
 using ext;
-using ext.io;
 using ext.util;
-using ext.zlib;
 
-using bririlin.system;
-using bririlin.system.geom;
-using bririlin.system.utility;
 using bririlin.unity;
-using bririlin.unity.data;
 using bririlin.unity.form;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 
 using game;
-using game.model;
-using game.organ;
 using game.map;
-using game.routine;
-using game.scenario;
-using game.system;
 
-using app;
 
 using data;
 namespace data

@@ -2,20 +2,14 @@ using System.Collections.Generic;
 
 using system;
 using ext;
-using ext.io;
 using ext.util;
-using ext.zlib;
 
-using bririlin.system;
 using bririlin.unity;
 using bririlin.unity.ui;
 
 using game;
-using game.model;
 using game.map;
-using game.scenario;
 
-using app;
 
 namespace data
 {

@@ -7,11 +7,9 @@ using bririlin.unity.io;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using bririlin.unity.android;
 using bririlin.common.widget;
 using main;
 using form;
-using file;
 using system.surface;
 
 namespace surface

@@ -5,7 +5,6 @@ using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;
 using form;
-using file;
 using system.billing;
 using system.billing.ui;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using cfg;
 using data;
-using err;
 using ext.util;
 using game;
 using bririlin.unity.ui;
@@ -10,12 +9,10 @@ using bririlin.unity;
 using bririlin.unity.graphics;
 using UnityEngine;
 using bririlin.unity.math;
-using bririlin.unity.geom;
 using bririlin.unity.graph;
 using game.map;
 using java.util;
 using main;
-using util;
 using Graphics = bririlin.unity.ui.Graphics;
 
 namespace form

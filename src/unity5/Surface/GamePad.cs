@@ -1,13 +1,8 @@
-using bririlin.net;
 using bririlin.common.cfg;
-using bririlin.common.io;
-using bririlin.common.util;
-using bririlin.lite.json;
 using bririlin.unity;
 using bririlin.unity.ad;
 using bririlin.unity.native;
 using bririlin.unity.ui;
-using bririlin.unity.ui.layout;
 using bririlin.unity.util;
 
 using System;
@@ -16,7 +11,6 @@ using java.lang;
 using java.util;
 using java.io;
 using bririlin.common.cfg;
-using bririlin.common.util;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using main;

@@ -5,7 +5,6 @@ using bririlin.unity.util;
 using ext.util;
 using System.Collections.Generic;
 using bririlin.unity.m3d4.util3d;
-using ui;
 using main;
 using data;
 using cfg;

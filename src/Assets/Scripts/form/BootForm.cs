@@ -13,7 +13,6 @@ using system;
 using analytics;
 using java.util;
 using bririlin.common.img;
-using bririlin.common.text;
 using bririlin.unity.media;
 using Image = bririlin.unity.ui.Image;
 

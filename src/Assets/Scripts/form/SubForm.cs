@@ -103,7 +103,7 @@ namespace form
         {
             this.DrawWindow(g, 0xe0, 0xad, 0, WINDOW_OFFSET_Y, MyFormBase.LT("収支表"), page, pageMax);
             int[] numArray = MyFormBase.apdat_.DrawBox(g, 12, 0x24, 0xc5, 0x84, false, 0, 0, 0, 0);
-            this.DrawScroll(g, (numArray[0] + numArray[2]) + 2 + 3, numArray[1], numArray[3], 2, 1, 0xe0000, 0x40000);
+            DrawScroll(g, (numArray[0] + numArray[2]) + 2 + 3, numArray[1], numArray[3], 2, 1, 0xe0000, 0x40000);
             g.PushFont(11);
             g.SetColor(20, 20, 0xff);
             if (MyFormBase.Jp())

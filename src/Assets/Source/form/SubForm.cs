@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using bririlin.unity.serial;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using ext.util;

@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using java.lang;
 using bririlin;
-using bririlin.service;
-using bririlin.ui;
-using bririlin.unity.service;
 using bririlin.unity.ui;
-using bririlin.unity.ui.layout;
 using bririlin.unity.util;
 using UnityEngine.SceneManagement;
 using System.Linq;
@@ -16,9 +12,6 @@ using ext.ui;
 using game.map;
 using data;
 using game;
-using parameter;
-using ext.ad;
-using ext.iap;
 
 
 namespace form

@@ -1,12 +1,10 @@
 using bririlin.common.cfg;
 using bririlin.unity.ui;
-using bririlin.unity.android;
 using bririlin.unity.form;
 using bririlin.unity.util;
 using main;
 using form;
 using data;
-using file;
 using system.billing.ui;
 using java.lang;
 

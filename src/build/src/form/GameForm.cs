@@ -1,24 +1,17 @@
 using System;
 using System.Collections.Generic;
 
-using bririlin.main;
 using bririlin.common;
-using bririlin.database;
 using bririlin.unity.form;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using bririlin.unity.widget;
 using bririlin.unity.graphics;
 
 using data;
 using game;
 using game.map;
-using src.data;
 
-using sta;
-using sta.main;
 
-using ext.java;
 using ext.util;
 
 namespace form {

@@ -9,24 +9,12 @@ using surface;
 using bririlin.unity;
 using float2 = System.Single;
 using doublef = System.Double;
-using kframework;
 using System.Linq;
-using iid;
-using iid.Ext;
 
 using ext;
-using bririlin.form;
 
-using Ext.EventHandler;
-using gallery;
-using data.troop;
 using game.map;
-using surface.unit;
-using gattlefilm;
 using bririlin.unity.ui;
-using telop;
-using surface.item;
-using fl.controls;
 
 namespace form
 {

@@ -277,7 +277,7 @@ namespace form
             }
             if (pageMax == 1)
             {
-                this.DrawScroll(g, 0xd9, 0x18, 0x83, 2, 1, 0x20000, 0x40000);
+                DrawScroll(g, 0xd9, 0x18, 0x83, 2, 1, 0x20000, 0x40000);
             }
             if (this.select_ == 0)
             {

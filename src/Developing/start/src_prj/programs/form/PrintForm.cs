@@ -2,7 +2,6 @@ using main;
 using bririlin.common.cfg;
 using bririlin.unity.util;
 using bririlin.unity.ui;
-using Quarolia.Unity.Framework;
 
 namespace form
 {

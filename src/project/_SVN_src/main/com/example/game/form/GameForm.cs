@@ -3,10 +3,7 @@ namespace form
 	using System;
 	using System.Collections.Generic;
 	using data;
-	using dire.touch;
-	using dire.touch.v2;
 	using game.map;
-	using game.menu;
 	using java.lang;
 	using bririlin.common;
 	using bririlin.common.cfg;
@@ -15,7 +12,6 @@ namespace form
 	using bririlin.unity.util;
 	using ext.util;
 	using main;
-	using main.tapvader;
 	
 	public partial class GameForm : MapFormBase
 	{

@@ -1,0 +1,96 @@
+using bririlin.unity.ui;
+using main;
+
+namespace form
+{
+	// The title screen BootForm hands over to: a new game, or the game of the last save slot.
+	public class TitleForm : MyFormBase
+	{
+		private const int BGM_TITLE = 0;
+		private const int MENU_NEW = 0;
+		private const int MENU_CONTINUE = 1;
+
+		private int select_;
+		private int frame_;
+
+		public TitleForm() : base(1)
+		{
+		}
+
+		public override bool Init()
+		{
+			base.Init();
+			select_ = CanContinue() ? MENU_CONTINUE : MENU_NEW;
+			frame_ = 0;
+			SetSoftLabel(0, 0);
+			PlayBGM();
+			return true;
+		}
+
+		public void PlayBGM()
+		{
+			apdat_.PlayBgm(BGM_TITLE);
+		}
+
+		private bool CanContinue()
+		{
+			return apdat_.sysSave_.ints[AppData.SYSSAVEI_NEW_GAME_COUNT] > 0;
+		}
+
+		public override bool Update()
+		{
+			base.Update();
+			frame_ = (frame_ + 1) % int.MaxValue;
+			if (CanContinue() && (canvas_.CheckKeyRepeat(Canvas.KEY_UP) || canvas_.CheckKeyRepeat(Canvas.KEY_DOWN))) {
+				select_ = 1 - select_;
+			}
+			if (canvas_.CheckKeyPulse(1048576)) {
+				return Start(select_);
+			}
+			return true;
+		}
+
+		private bool Start(int menu)
+		{
+			if (menu == MENU_CONTINUE) {
+				apdat_.LoadGame(apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE], false);
+			} else {
+				apdat_.NewGame(0, string.Empty, false, 0, false, null, 0);
+			}
+			return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
+		}
+
+		public override int GetTouchValue(int type, int index)
+		{
+			return (int)((uint)type & 0xFFFF0000) == 131072 ? select_ : base.GetTouchValue(type, index);
+		}
+
+		public override void SetTouchValue(int type, int value)
+		{
+			if ((int)((uint)type & 0xFFFF0000) != 131072) {
+				base.SetTouchValue(type, value);
+				return;
+			}
+			if (value == MENU_CONTINUE && !CanContinue()) return;
+			if (select_ == value) Start(value);
+			select_ = value;
+		}
+
+		public override void Draw(Graphics g)
+		{
+			base.Draw(g);
+			int w = view_.GetGameWidth(), h = view_.GetGameHeight();
+			g.SetColor(150, 200, 255);
+			g.FillRect(0, 0, w, h);
+			g.PushFont(20);
+			g.SetColor(255, 255, 255);
+			g.DrawString(cfg.MyConfig.APPLICATION_NAME, w / 2, h / 3, Graphics.HCENTER | Graphics.TOP);
+			g.PopFont();
+			string[] items = { LT("はじめから"), LT("つづきから") };
+			for (int i = 0; i < items.Length; i++) {
+				bool active = i == MENU_NEW || CanContinue();
+				DrawSelectBox(g, items[i], w / 2, h / 2 + 20 + i * 30, 140, Graphics.HCENTER, active, i == select_, Drug(131072 | i, active ? 1 : 0, 1));
+			}
+		}
+	}
+}

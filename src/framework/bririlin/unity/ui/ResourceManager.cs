@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using bririlin.unity.io;
+
+namespace bririlin.unity.ui
+{
+	// The images, sprites (Seb) and sounds of one resource pack. A pack (a record of the resource
+	// store, or a file the game ships) is UTF-8 text, one entry a line, '#' starting a comment:
+	//   img <name> <width> <height>                          blank image
+	//   seb <name> <width> <height> <frames> <image> [flip]  sprite: <frames> frames of one part showing img[<image>] (-1: none)
+	//   snd <name>                                           sound
+	// Entries of a kind are numbered in the order they come.
+	public class ResourceManager
+	{
+		public const int SEB_SPRITE_ID = 1;
+		public const int SEB_SPRITE_WIDTH = 4;
+		public const int SEB_SPRITE_HIGHT = 5;
+		public const int SEB_SPRITE_SX = 6;
+		public const int SEB_SPRITE_SY = 7;
+		public const int SEB_SPRITE_FLIP_X1 = 8;
+		public const int SEB_SPRITE_FLIP_Y1 = 9;
+		public const int SEB_SPRITE_ANGLE = 10;
+		public const int SEB_SPRITE_REACH_NUM = 11;
+
+		public const int LOAD_IMAGE = 1;
+		public const int LOAD_SOUND = 2;
+
+		public Image[] img = new Image[0];
+		public Seb[] seb = new Seb[0];
+		public SoundClip[] sound = new SoundClip[0];
+		int nameBits_ = -1;
+
+		public ResourceManager() { }
+
+		// Tables given here stand until a Load replaces them; the last four are the pack's other
+		// tables (texts, binaries, tables, its name), which this port's packs do not hold.
+		public ResourceManager(Image[] img, Seb[] seb, SoundClip[] sound, string[] text, byte[][] bin, int[][] table, string name)
+		{
+			if (img != null) this.img = img;
+			if (seb != null) this.seb = seb;
+			if (sound != null) this.sound = sound;
+		}
+
+		// Which kinds keep their entries' names (LOAD_IMAGE: images, LOAD_SOUND: sounds; sprites always do).
+		public ResourceManager SetRecordNameBits(int bits)
+		{
+			nameBits_ = bits;
+			return this;
+		}
+
+		// flags: LOAD_IMAGE and/or LOAD_SOUND; entries of a kind not loaded stay null.
+		public void Load(byte[] data, int flags)
+		{
+			List<Image> imgs = new List<Image>();
+			List<Seb> sebs = new List<Seb>();
+			List<SoundClip> snds = new List<SoundClip>();
+			foreach (string line in Encoding.UTF8.GetString(data).Split('\n'))
+			{
+				string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				if (w.Length == 0 || w[0].StartsWith("#")) continue;
+				switch (w[0])
+				{
+				case "img":
+					Image im = null;
+					if ((flags & LOAD_IMAGE) != 0)
+					{
+						im = Image.CreateImage(int.Parse(w[2]), int.Parse(w[3]));
+						if ((nameBits_ & LOAD_IMAGE) != 0) im.SetName(w[1]);
+					}
+					imgs.Add(im);
+					break;
+				case "seb":
+					sebs.Add(new Seb(this, w[1], int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]), int.Parse(w[5]), w.Length > 6 && w[6] == "flip"));
+					break;
+				case "snd":
+					snds.Add((flags & LOAD_SOUND) == 0 ? null : new SoundClip((nameBits_ & LOAD_SOUND) != 0 ? w[1] : null));
+					break;
+				default:
+					throw new FormatException("resource pack: " + line);
+				}
+			}
+			img = imgs.ToArray();
+			seb = sebs.ToArray();
+			sound = snds.ToArray();
+		}
+
+		// A pack the game ships, by file name.
+		public void Load(string name, int flags)
+		{
+			Load(Storage.Read(Storage.TYPE_ASSET, false, name), flags);
+		}
+
+		public void DrawSeb(Graphics g, float x, float y, int seb)
+		{
+			DrawSeb(g, x, y, seb, 0, -1);
+		}
+
+		public void DrawSeb(Graphics g, float x, float y, int seb, int frame)
+		{
+			DrawSeb(g, x, y, seb, frame, -1);
+		}
+
+		public void DrawSeb(Graphics g, float x, float y, int seb, int frame, int layer)
+		{
+			this.seb[seb].DrawFrame(g, x, y, img, frame, layer);
+		}
+
+		public void Dispose()
+		{
+			foreach (Image i in img) if (i != null) i.Dispose();
+			foreach (SoundClip s in sound) if (s != null) s.Stop();
+			img = new Image[0];
+			seb = new Seb[0];
+			sound = new SoundClip[0];
+		}
+	}
+}

@@ -1,0 +1,98 @@
+using System;
+
+namespace bririlin.unity.ui
+{
+	// A sprite: frames of layered parts. A part is
+	// { layer, image, u, v, width, height, x, y, flipX, flipY, angle, reach } (see ResourceManager.SEB_SPRITE_*);
+	// image -1 is an empty part, below -1 a marker point.
+	public class Seb
+	{
+		ResourceManager manager_;
+		string name_;
+		int[][][] frames_;
+		bool flip_;
+
+		// Blank placeholder art: every frame is one part of the whole size on image (or -1).
+		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip)
+		{
+			manager_ = manager;
+			name_ = name;
+			flip_ = flip;
+			frames_ = new int[frames][][];
+			for (int f = 0; f < frames; f++) frames_[f] = new int[][] { new int[] { 0, image, 0, 0, width, height, 0, 0, 0, 0, 0, 0 } };
+		}
+
+		public ResourceManager GetManager() { return manager_; }
+
+		public string GetName() { return name_; }
+
+		public int GetMaxFrame() { return frames_.Length; }
+
+		public int GetLayersNum()
+		{
+			int n = 0;
+			foreach (int[][] f in frames_) n = Math.Max(n, f.Length);
+			return n;
+		}
+
+		public int[][] GetSprites(int frame) { return frames_[frame]; }
+
+		public int[] GetSprite(int frame, int layer) { return frames_[frame][layer]; }
+
+		public bool IsFlipHorizontal() { return flip_; }
+
+		// { x, y, width, height } around every part of every frame.
+		public int[] GetBoundingRect()
+		{
+			int[] r = null;
+			for (int f = 0; f < frames_.Length; f++) r = Union(r, frames_[f]);
+			return r ?? new int[4];
+		}
+
+		public short[] GetBoundingRect(int frame)
+		{
+			int[] r = Union(null, frames_[frame]) ?? new int[4];
+			return new short[] { (short)r[0], (short)r[1], (short)r[2], (short)r[3] };
+		}
+
+		static int[] Union(int[] r, int[][] parts)
+		{
+			foreach (int[] p in parts)
+			{
+				int x = p[ResourceManager.SEB_SPRITE_SX], y = p[ResourceManager.SEB_SPRITE_SY];
+				int w = p[ResourceManager.SEB_SPRITE_WIDTH], h = p[ResourceManager.SEB_SPRITE_HIGHT];
+				if (r == null) { r = new int[] { x, y, w, h }; continue; }
+				int x2 = Math.Max(r[0] + r[2], x + w), y2 = Math.Max(r[1] + r[3], y + h);
+				r[0] = Math.Min(r[0], x);
+				r[1] = Math.Min(r[1], y);
+				r[2] = x2 - r[0];
+				r[3] = y2 - r[1];
+			}
+			return r;
+		}
+
+		public void Draw(Graphics g, float x, float y, Image[] imgs)
+		{
+			DrawFrame(g, x, y, imgs, 0, -1);
+		}
+
+		public void Draw(Graphics g, float x, float y, Image[] imgs, int layer)
+		{
+			DrawFrame(g, x, y, imgs, 0, layer);
+		}
+
+		// layer -1 draws every part of the frame.
+		public void DrawFrame(Graphics g, float x, float y, Image[] imgs, int frame, int layer)
+		{
+			int[][] parts = frames_[frame];
+			for (int i = 0; i < parts.Length; i++)
+			{
+				int[] p = parts[i];
+				int id = p[ResourceManager.SEB_SPRITE_ID];
+				if ((layer != -1 && layer != i) || id < 0 || id >= imgs.Length || imgs[id] == null) continue;
+				g.DrawImage(imgs[id], x + p[ResourceManager.SEB_SPRITE_SX], y + p[ResourceManager.SEB_SPRITE_SY], p[2], p[3],
+					p[ResourceManager.SEB_SPRITE_WIDTH], p[ResourceManager.SEB_SPRITE_HIGHT]);
+			}
+		}
+	}
+}

@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using bririlin.unity.ui;
+using data;
+using ext.util;
+using main;
+
+namespace game.map
+{
+	// レース用のコース（スタートから右下へ一直線、5レーン）
+	public class RaceMap : MapBase
+	{
+		public new const int CHIP_W = Map.CHIP_W;
+		public new const int CHIP_H = Map.CHIP_H;
+		public new const int STEP_X = Map.STEP_X;
+		public new const int STEP_Y = Map.STEP_Y;
+
+		public const int LANE_NUM = 5;
+		public const int COURSE_LENGTH = 48;
+		public const int GOAL_MODEL_ID = 11;
+
+		public int id_;
+		public RaceChip[][] mapchips_;
+		// [0] はコース中央レーンのチップ列
+		public List<RaceChip>[] courseList_;
+		public int startAX_;
+		public int startAY_;
+		public int goalAX_;
+		public int goalAY_;
+
+		public RaceMap(int id) : base(CHIP_W, CHIP_H, STEP_X, STEP_Y)
+		{
+			id_ = id;
+		}
+
+		public void CreateCourse(RallyData rally)
+		{
+			int w = COURSE_LENGTH + 8;
+			int h = LANE_NUM + 4;
+			mapchips_ = new RaceChip[h][];
+			for (int y = 0; y < h; y++)
+			{
+				mapchips_[y] = new RaceChip[w];
+				for (int x = 0; x < w; x++)
+				{
+					mapchips_[y][x] = new RaceChip(this, x, y);
+				}
+			}
+			startAX_ = 4;
+			startAY_ = 2;
+			goalAX_ = startAX_ + COURSE_LENGTH - 2;
+			goalAY_ = startAY_;
+
+			// 障害の種類ごとのモデル（ジャンプ台は小さい順）
+			RaceChipModel[] models = AppData.GetInstance().raceChipList_;
+			List<int> jumps = new List<int>();
+			int rough = -1;
+			for (int i = 0; i < models.Length; i++)
+			{
+				if (models[i] == null || models[i].id_ == GOAL_MODEL_ID)
+				{
+					continue;
+				}
+				if (models[i].IsJump())
+				{
+					jumps.Add(i);
+				}
+				else if (rough == -1)
+				{
+					rough = i;
+				}
+			}
+			List<int> obstacles = new List<int>();
+			for (int i = 0; i < rally.courseRough_ && rough != -1; i++)
+			{
+				obstacles.Add(rough);
+			}
+			for (int i = 0; i < rally.courseMiniJump_ && 0 < jumps.Count; i++)
+			{
+				obstacles.Add(jumps[0]);
+			}
+			for (int i = 0; i < rally.courseBigJump_ && 0 < jumps.Count; i++)
+			{
+				obstacles.Add(jumps[jumps.Count - 1]);
+			}
+			int[] order = Lib.GetRandTable(obstacles.Count);
+			int step = (COURSE_LENGTH - 8) / (obstacles.Count + 1);
+			for (int i = 0; i < order.Length; i++)
+			{
+				int ax = startAX_ + 4 + step * (i + 1);
+				for (int lane = 0; lane < LANE_NUM; lane++)
+				{
+					mapchips_[startAY_ + lane][ax].modelID_ = obstacles[order[i]];
+				}
+			}
+			for (int i = 0; i < models.Length; i++)
+			{
+				if (models[i] != null && models[i].id_ == GOAL_MODEL_ID)
+				{
+					mapchips_[goalAY_ + LANE_NUM / 2][goalAX_].modelID_ = i;
+				}
+			}
+			courseList_ = new List<RaceChip>[] { new List<RaceChip>(mapchips_[startAY_ + LANE_NUM / 2]) };
+			UpdataMapInfo();
+		}
+
+		public override ChipBase[][] GetMapChips()
+		{
+			return mapchips_;
+		}
+
+		public RaceChip GetMapChip(int x, int y)
+		{
+			if (Lib.CheckLength(mapchips_, x, y))
+			{
+				return mapchips_[y][x];
+			}
+			return null;
+		}
+
+		public override void Frame(int frameCount)
+		{
+		}
+
+		public override int CheckRoute(ChipBase chip, int angle, int c3Type)
+		{
+			return ROUTE_CHECK_OK;
+		}
+
+		public override int AddRouteCost(ChipBase chip, int angle)
+		{
+			return ((RaceChip)chip).modelID_ < 0 ? 0 : ONE_STEP_COST;
+		}
+
+		public override int AddExRouteCost(ChipBase chip, int angle)
+		{
+			return AddRouteCost(chip, angle);
+		}
+
+		public override void DrawOffScreen(Graphics g, int viewX, int viewY, int viewW, int viewH, int ofX, int ofY)
+		{
+		}
+
+		public override void RegistZSort(int ofX, int ofY)
+		{
+		}
+	}
+}

@@ -1,0 +1,63 @@
+using bririlin.unity.ui;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	public class CanvasTests
+	{
+		[Fact]
+		public void KeyPulseLastsOneFrame()
+		{
+			Canvas cv = Canvas.GetInstance();
+			Input.SetKey(KeyCode.Return, true);
+			cv.UpdateFrame();
+			Assert.True(cv.CheckKeyPulse(Canvas.KEY_S3));
+			cv.UpdateFrame();
+			Assert.False(cv.CheckKeyPulse(Canvas.KEY_S3));
+			Assert.True(cv.CheckKeyState(Canvas.KEY_S3));
+			Input.SetKey(KeyCode.Return, false);
+			cv.UpdateFrame();
+			Assert.False(cv.CheckKeyState(Canvas.KEY_S3));
+		}
+
+		[Fact]
+		public void RepeatComesAtItsInterval()
+		{
+			Canvas cv = Canvas.GetInstance();
+			cv.SetKeyRepeatInterval(3);
+			Input.SetKey(KeyCode.DownArrow, true);
+			string seen = "";
+			for (int i = 0; i < 7; i++)
+			{
+				cv.UpdateFrame();
+				seen += cv.CheckKeyRepeat(Canvas.KEY_DOWN) ? "R" : ".";
+			}
+			Input.SetKey(KeyCode.DownArrow, false);
+			cv.UpdateFrame();
+			Assert.Equal("R..R..R", seen);
+		}
+
+		[Fact]
+		public void TextOutsideTheClipIsNotDrawn()
+		{
+			Graphics g = new Graphics();
+			Frame.Begin();
+			g.PushOrigin(10, 20);
+			g.PushClip(0, 0, 100, 30);
+			g.DrawString("ab", 50, 0, Graphics.RIGHT);
+			g.DrawString("hidden", 0, 40);
+			g.PopClip();
+			Assert.Single(Frame.Texts);
+			Assert.Equal(50 - 12 + 10, Frame.Texts[0].x);
+			Assert.Equal(20, Frame.Texts[0].y);
+		}
+
+		[Fact]
+		public void FullWidthLettersAreTwiceAsWide()
+		{
+			Font f = new Font();
+			Assert.Equal(12 + 12 + 6, f.StringWidth("全角a"));
+		}
+	}
+}
