@@ -325,7 +325,7 @@ namespace game {
 				}
 				if (nextChip != null)
 				{
-					Vector3 target = map_.GetCellCenter(nextChip.ax_, nextChip.ay_);
+					int[] target = map_.GetCellCenter(nextChip.ax_, nextChip.ay_);
 					AddCommandMove(target);
 				}
 			}

@@ -21,6 +21,7 @@ public class Achieve : BaseData {
 	public int iconU_;			// アイコン位置.
 	public int iconV_;
 	public sbyte clear_;		// 0:達成済み.
+	public int[] prize_;		// 達成報酬.
 
 	public override void DataLoad(StringArrayStream sa)
 	{
@@ -32,6 +33,7 @@ public class Achieve : BaseData {
 		tips_ = sa.GetString();
 		iconU_ = sa.GetInt();
 		iconV_ = sa.GetInt();
+		prize_ = sa.GetIntArray();
 	}
 
 	public override void NewGame()

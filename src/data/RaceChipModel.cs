@@ -12,6 +12,7 @@ public class RaceChipModel : BaseData {
 	public string name_;
 	public int type_;
 	public int seb_;		// resRace_ のコマ.
+	public int jumpLevel_;	// ジャンプ台のレベル (1:小 2:中 3:大).
 
 	public override void DataLoad(StringArrayStream sa)
 	{
@@ -19,6 +20,12 @@ public class RaceChipModel : BaseData {
 		name_ = sa.GetString();
 		type_ = sa.GetInt();
 		seb_ = sa.GetInt();
+		jumpLevel_ = sa.GetInt();
+	}
+
+	public int GetJumpLevel()
+	{
+		return jumpLevel_;
 	}
 
 	public bool IsJump()

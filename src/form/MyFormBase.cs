@@ -164,6 +164,11 @@ namespace form
 			return formMan_.Pop(this);
 		}
 
+		public bool Push(string text)
+		{
+			return Push(text, string.Empty);
+		}
+
 		public bool Push(string text, string buttons)
 		{
 			dialog_ = SubForm.MakeDialog(text, buttons);
@@ -175,6 +180,11 @@ namespace form
 		public void SetSoftLabel(int left, int right)
 		{
 			SetSoftLabel(AppData.softLabels_[left], AppData.softLabels_[right], null, null);
+		}
+
+		public void SetSoftLabel(string left, string right)
+		{
+			SetSoftLabel(left, right, null, null);
 		}
 
 		public void SetSoftLabel(string left, string right, string third, string fourth)
@@ -207,6 +217,12 @@ namespace form
 		public static string LT(string text, long arg)
 		{
 			return LT(text, arg.ToString());
+		}
+
+		// The arguments, each a tab-separated run of <n> values, put one after another.
+		public static string LT(string text, object[] args)
+		{
+			return LT(text, string.Join("\t", args));
 		}
 
 		public static string LF(string format)
@@ -301,7 +317,7 @@ namespace form
 
 		// ---- windows
 
-		private static void Frame(Graphics g, int x, int y, int w, int h, int outer, int inner, int fill)
+		internal static void Frame(Graphics g, int x, int y, int w, int h, int outer, int inner, int fill)
 		{
 			g.SetColor(outer);
 			g.DrawRect(x, y, w - 1, h - 1);
@@ -311,7 +327,7 @@ namespace form
 			g.FillRect(x + 2, y + 2, w - 4, h - 4);
 		}
 
-		private void DrawTitle(Graphics g, string title, int cx, int y)
+		internal static void DrawTitle(Graphics g, string title, int cx, int y)
 		{
 			if (string.IsNullOrEmpty(title)) return;
 			int tw = g.GetFont(null).StringWidth(title) + 16;
@@ -355,6 +371,8 @@ namespace form
 					GameView.AddTouch(g, GameView.TOUCH_BOX, ret[WNDRET_RIGHT] - 12, cy - 16, 24, 32, Tv(TOUCH_PAGE, (page + 1) % pageMax));
 				}
 			}
+			// What follows is drawn in the window's coordinates.
+			g.SetOrigin(g.GetOriginX() + ret[WNDRET_LEFT], g.GetOriginY() + ret[WNDRET_TOP]);
 			return ret;
 		}
 
@@ -468,13 +486,18 @@ namespace form
 
 		public void FillCommandArea(Graphics g, bool select, int x, int y, int w, int h, bool cursor, int touchValue)
 		{
+			FillCommandArea(g, select, x, y, w, h, cursor, Click(touchValue));
+		}
+
+		public void FillCommandArea(Graphics g, bool select, int x, int y, int w, int h, bool cursor, int[] touch)
+		{
 			g.SetColor(select ? Graphics.GetColorOfRGB(255, 230, 150) : Graphics.GetColorOfRGB(245, 245, 235));
 			g.FillRect(x, y, w, h);
 			if (select && cursor) {
 				g.SetColor(255, 150, 40);
 				g.DrawRect(x, y, w - 1, h - 1);
 			}
-			AddTouch(g, x, y, w, h, Click(touchValue));
+			AddTouch(g, x, y, w, h, touch);
 		}
 
 		public void DrawSubCommandBox(Graphics g, string title, string[] items, int select, int touchType, int[] colors, string[] notes, int anchor)

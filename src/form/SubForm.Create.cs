@@ -23,30 +23,54 @@ namespace form
 			return form;
 		}
 
-		private static SubForm Make(int type, object obj, List<object> list)
+		public SubForm CreateAchieve(data.Achieve achieve)
 		{
-			SubForm form = Make(type, obj);
-			form.list_ = list;
+			SubForm form = new SubForm(TYPE_ACHIEVE);
+			form.achieve_ = achieve;
 			return form;
 		}
 
-		private static List<object> ToList<T>(IEnumerable<T> items)
+		public SubForm CreateAdvertEffect(data.Advert advert)
 		{
-			List<object> list = new List<object>();
-			if (items != null) foreach (T o in items) list.Add(o);
-			return list;
+			SubForm form = new SubForm(TYPE_ADVERT_EFFECT);
+			form.advert_ = advert;
+			return form;
 		}
 
-		public SubForm CreateAchieve(object achieve) { return Make(TYPE_ACHIEVE, achieve); }
-		public SubForm CreateAdvertEffect(object advert) { return Make(TYPE_ADVERT_EFFECT, advert); }
-		public SubForm CreateContractEnd(object sponsor) { return Make(TYPE_CONTRACT_END, sponsor); }
+		public SubForm CreateContractEnd(data.Sponsor sponsor)
+		{
+			SubForm form = new SubForm(TYPE_CONTRACT_END);
+			form.sponsor_ = sponsor;
+			return form;
+		}
+
 		public SubForm CreateEndInvention(object invention) { return Make(TYPE_INVENTION_END, invention); }
 		public SubForm CreateStartInvention(object invention) { return Make(TYPE_INVENTION, invention); }
-		public SubForm CreateStyleSelect(object rally) { return Make(TYPE_STYLE_SELECT, rally); }
+
+		public SubForm CreateStyleSelect(data.RallyData rally)
+		{
+			SubForm form = new SubForm(TYPE_STYLE_SELECT);
+			form.rally_ = rally;
+			return form;
+		}
+
 		public SubForm CreateLookFanList() { return new SubForm(TYPE_CUSTOMER_LIST); }
-		public SubForm CreateNewMenu(object model, object food) { return Make(TYPE_NEW_MENU, model, new List<object> { food }); }
-		public SubForm CreateChipUpdateEvent2<T>(object model, IEnumerable<T> list) { return Make(TYPE_CHIP_UPDATE_EVENT_2, model, ToList(list)); }
-		public SubForm CreateTuneEvent<T>(object ski, IEnumerable<T> list) { return Make(TYPE_TUNE_EVENT, ski, ToList(list)); }
+
+		public SubForm CreateNewMenu(data.ChipModel model, data.Food food)
+		{
+			SubForm form = new SubForm(TYPE_NEW_MENU);
+			form.chipModel_ = model;
+			form.food_ = food;
+			return form;
+		}
+
+		public SubForm CreateTuneEvent(data.Ski ski, List<object> list)
+		{
+			SubForm form = new SubForm(TYPE_TUNE_EVENT);
+			form.equip_ = ski;
+			form.list_ = list;
+			return form;
+		}
 
 		public SubForm CreateRanking(int select)
 		{
@@ -56,13 +80,34 @@ namespace form
 		}
 
 		public static SubForm CreateAddFan(object fan) { return Make(TYPE_FIND_CUSTOMER, fan); }
-		public static SubForm CreateLinkget<T>(IEnumerable<T> events) { return Make(TYPE_LINK_GET, null, ToList(events)); }
-		public static SubForm CreateNewTalk<T>(IEnumerable<T> talks) { return Make(TYPE_NEW_TALK, null, ToList(talks)); }
-		public static SubForm CreateRallyCeremony<T>(object rally, IEnumerable<T> ranks) { return Make(TYPE_RALLY_CEREMONY, rally, ToList(ranks)); }
 
-		public static SubForm CreateFindInvention(object invention, int disp, int jingle)
+		public static SubForm CreateLinkget(List<int[]> events)
 		{
-			SubForm form = Make(TYPE_FIND_INVENTION, invention);
+			SubForm form = new SubForm(TYPE_LINK_GET);
+			form.linkGet_ = events;
+			return form;
+		}
+
+		public static SubForm CreateNewTalk(List<data.Talk.Obj> talks)
+		{
+			SubForm form = new SubForm(TYPE_NEW_TALK);
+			form.talkList_ = talks;
+			return form;
+		}
+
+		public static SubForm CreateRallyCeremony(data.RallyData rally, List<game.race.Racer> ranks)
+		{
+			SubForm form = new SubForm(TYPE_RALLY_CEREMONY);
+			form.rally_ = rally;
+			form.racer_ = new List<game.race.Racer>(ranks);
+			return form;
+		}
+
+		// disp: the invention's finding talks are shown first; jingle: the jingle of the finding (0: the event's own).
+		public static SubForm CreateFindInvention(data.Invention invention, int disp, int jingle)
+		{
+			SubForm form = new SubForm(TYPE_FIND_INVENTION);
+			form.inv_ = invention;
 			form.value1_ = disp;
 			form.value2_ = jingle;
 			return form;

@@ -17,6 +17,12 @@ namespace game
 		public const int SCR_ROTATE = 3;
 		public const int SCR_REMOVE = 4;
 
+		// 状態 (state_)
+		public enum STATE { NORMAL = 0, PLAY_SKI = 1, DIRECT = 2 }
+
+		// 帰る前に外すもの（ロッカーでの動作ビット）
+		public enum ATTR { TOWER = 4, BAND = 8 }
+
 		public static int callGetUnderChipCount_;
 
 		public Map map_;
@@ -30,6 +36,7 @@ namespace game
 		// 寄り道移動 {x, y}
 		private int[] subMove_;
 		private int[] drawPosTmp_ = new int[2];
+		protected int[] heightTmp_ = new int[1];
 
 		public void InitBase()
 		{
@@ -68,6 +75,31 @@ namespace game
 		public bool Visible()
 		{
 			return hide_ != 0 && isViewArea_;
+		}
+
+		// 地面からの高さ {高さ}
+		public virtual int[] GetHeight()
+		{
+			heightTmp_[0] = (int)h_;
+			return heightTmp_;
+		}
+
+		public bool IsSlowWalk()
+		{
+			return slowBalloon_ != -1;
+		}
+
+		// 吹き出し（text が null なら設定中の吹き出し番号）
+		public void DrawFukidashi(Graphics g, string text, float x, float y)
+		{
+			if (text != null)
+			{
+				data.BalloonData.DrawFukidashi(g, text, x, y - 14 * FUKIDASHI_HEIGHT);
+			}
+			else if (fukidashiNo_ != -1)
+			{
+				data.BalloonData.DrawFukidashi(g, fukidashiNo_, x, y - 14 * FUKIDASHI_HEIGHT);
+			}
 		}
 
 		public virtual bool FocusLock()
@@ -117,6 +149,11 @@ namespace game
 			}
 		}
 
+		public void AddCommandMoveRoute(float x, float y)
+		{
+			AddCommandMoveRoute(new int[] { (int)x, (int)y });
+		}
+
 		public void AddCommandMoveRoute(int[] pos)
 		{
 			AddCommandMoveRoute(pos, MapBase.C3TYPE_DEFAULT);
@@ -143,6 +180,10 @@ namespace game
 		{
 			vx_ = 0;
 			vy_ = 0;
+			if (fukidashiNo_ != -1 && fukidashiTimeMax_ < ++fukidashiTime_)
+			{
+				fukidashiNo_ = -1;
+			}
 			if (subMove_ != null)
 			{
 				if (Move(subMove_[0], subMove_[1], GetMoveSpeed()))

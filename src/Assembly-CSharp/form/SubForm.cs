@@ -191,7 +191,7 @@ namespace form
             this.value1_ = 0;
             if (this.mode_ == 1)
             {
-                game.map.Map currentMap = MyFormBase.apdat_.player_.GetCurrentMap();
+                game.map.Map currentMap = (game.map.Map)MyFormBase.apdat_.player_.GetCurrentMap();
                 if (model.type_ == 6)
                 {
                     this.value1_ = currentMap.entrance_.Count;

@@ -277,7 +277,7 @@ namespace form {
 				return this.Push(new SubForm(6));
 			}
 			if (apdat_.IsPushSoftLabel(TYPE_AUTO_SAVE)) {
-				this.dialog_ = this.MakeDialog(LT("<0>カイロパークへ接続します",
+				this.dialog_ = MakeDialog(LT("<0>カイロパークへ接続します",
 					(Config.APPLI_TYPE != 0)? " ": LT("ゲームを終了して\n")), BUTTONSTR_HAI_IIE);
 				this.dialog_.dialogId_ = 0;
 				return this.Push(this.dialog_);
@@ -392,14 +392,14 @@ namespace form {
 					else
                         if (sub == -2)
                         { // ゲーム終了
-							this.dialog_ = this.MakeDialog(LT("ゲームを終了します"), BUTTONSTR_HAI_IIE, 1);
+							this.dialog_ = MakeDialog(LT("ゲームを終了します"), BUTTONSTR_HAI_IIE, 1);
 							this.dialog_.dialogId_ = 1;
 							return this.Push(this.dialog_);
 						}
 						else
                             if (sub == -3)
                             { // タイトルへ戻る
-								this.dialog_ = this.MakeDialog(LT("セーブをして<br>タイトルに戻ります"), BUTTONSTR_HAI_IIE, 1);
+								this.dialog_ = MakeDialog(LT("セーブをして<br>タイトルに戻ります"), BUTTONSTR_HAI_IIE, 1);
 								this.dialog_.dialogId_ = 2;
 								return this.Push(this.dialog_);
 							}

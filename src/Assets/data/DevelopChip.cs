@@ -9,6 +9,8 @@ public class DevelopChip : BaseData
 
 		public const int TYPE_WOOD = 0;
 		public const int TYPE_ROCK = 1;
+		public const int TYPE_LIFT = 2;
+		public const int TYPE_FISH = 3;
 
 		public int type_;
 		public int seb_;

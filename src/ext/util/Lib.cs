@@ -52,6 +52,11 @@ namespace ext.util
 			return list[Random(list.Count)];
 		}
 
+		public static T Random<T>(T[] array)
+		{
+			return array[Random(array.Length)];
+		}
+
 		public static int GetRand(int min, int max)
 		{
 			if (max < min) { int t = min; min = max; max = t; }
@@ -77,6 +82,12 @@ namespace ext.util
 		}
 
 		public static int GetRatio(long value, long max)
+		{
+			if (max <= 0) return 0;
+			return (int)(value * 100 / max);
+		}
+
+		public static int GetRatio(float value, float max)
 		{
 			if (max <= 0) return 0;
 			return (int)(value * 100 / max);
@@ -110,15 +121,27 @@ namespace ext.util
 			return (float)Math.Cos(degree * Math.PI / 180.0);
 		}
 
-		public static float Bezier(float p0, float p1, float p2, float t)
+		// The quadratic Bezier point at t, t in 4096ths (4096 = the end).
+		public static int Bezier(int p0, int p1, int p2, int t)
 		{
-			float u = 1f - t;
-			return u * u * p0 + 2f * u * t * p1 + t * t * p2;
+			return (int)Bezier((long)p0, p1, p2, t);
+		}
+
+		public static long Bezier(long p0, long p1, long p2, long t)
+		{
+			long u = 4096 - t;
+			return (u * u * p0 + 2 * u * t * p1 + t * t * p2) / (4096 * 4096);
 		}
 
 		public static long Length(int x1, int y1, int x2, int y2)
 		{
 			long dx = x2 - x1, dy = y2 - y1;
+			return dx * dx + dy * dy;
+		}
+
+		public static float Length(float x1, float y1, float x2, float y2)
+		{
+			float dx = x2 - x1, dy = y2 - y1;
 			return dx * dx + dy * dy;
 		}
 
@@ -214,6 +237,13 @@ namespace ext.util
 			Sort(large, list, (object a, object b) => judge(a).CompareTo(judge(b)));
 		}
 
+		// A comparison of the list's own type (a float result, so that (object, object) ones still take SortCompare).
+		public static List<T> Sort<T>(bool large, List<T> list, Func<T, T, float> comp)
+		{
+			Sort(large, list, new SortCompare((a, b) => Math.Sign(comp((T)a, (T)b))));
+			return list;
+		}
+
 		public static void Sort<T>(bool large, List<T> list, SortCompare comp)
 		{
 			for (int i = 1; i < list.Count; i++) {
@@ -232,6 +262,14 @@ namespace ext.util
 		public static string LT(string text)
 		{
 			return system.BririlinText.LT(text);
+		}
+
+		// Translates every text of the tables in place.
+		public static void LT(string[][] tables)
+		{
+			foreach (string[] t in tables) {
+				for (int i = 0; i < t.Length; i++) t[i] = LT(t[i]);
+			}
 		}
 
 		public static string GetEraseTagStr(string str, string replace)
@@ -429,7 +467,7 @@ namespace ext.util
 		public static void CheckFpsBoost()
 		{
 			long now = java.lang.JSystem.CurrentTimeMillis();
-			long frame = 1000 / Math.Max(1, form.FormManager.GetInstance().GetTargetFps());
+			long frame = 1000 / Math.Max(1, global::form.FormManager.GetInstance().GetTargetFps());
 			if (lastFrameTime_ != 0 && now - lastFrameTime_ > frame * 2) {
 				fpsSkip_ = (int)Math.Min(4, (now - lastFrameTime_) / frame - 1);
 			} else if (fpsSkip_ > 0) {
@@ -487,10 +525,10 @@ namespace ext.util
 			g.SetOrigin((v.GetGameWidth() - w) / 2, (v.GetGameHeight() - h) / 2);
 		}
 
-		public static int[] ClipArea(Graphics g, int x, int y, int w, int h)
+		public static int[] ClipArea(Graphics g, float fx, float fy, int w, int h)
 		{
 			GameView v = GameView.GetInstance();
-			int ox = g.GetOriginX(), oy = g.GetOriginY();
+			int x = (int)fx, y = (int)fy, ox = g.GetOriginX(), oy = g.GetOriginY();
 			int l = Math.Max(x + ox, 0), t = Math.Max(y + oy, 0);
 			int r = Math.Min(x + ox + w, v.GetGameWidth()), b = Math.Min(y + oy + h, v.GetGameHeight());
 			if (r <= l || b <= t) return null;
@@ -550,9 +588,21 @@ namespace ext.util
 		{
 			int id = s[ResourceManager.SEB_SPRITE_ID];
 			if (id < 0 || imgs == null || imgs.Length <= id) return;
+			DrawSprite(g, imgs[id], s, x, y, scale);
+		}
+
+		public static void DrawSprite(Graphics g, Image img, int[] s, float x, float y)
+		{
+			DrawSprite(g, img, s, x, y, 1f);
+		}
+
+		// The sprite part s cut from img (in place of the pack's image).
+		public static void DrawSprite(Graphics g, Image img, int[] s, float x, float y, float scale)
+		{
+			if (img == null) return;
 			int w = s[ResourceManager.SEB_SPRITE_WIDTH], h = s[ResourceManager.SEB_SPRITE_HIGHT];
-			g.DrawScaledImage(imgs[id], x + s[ResourceManager.SEB_SPRITE_SX] * scale, y + s[ResourceManager.SEB_SPRITE_SY] * scale,
-				w * scale, h * scale, s[ResourceManager.SEB_SPRITE_SX], s[ResourceManager.SEB_SPRITE_SY], w, h);
+			g.DrawScaledImage(img, x + s[ResourceManager.SEB_SPRITE_SX] * scale, y + s[ResourceManager.SEB_SPRITE_SY] * scale,
+				w * scale, h * scale, s[2], s[3], w, h);
 		}
 
 		public static void DrawAnchorSeb(Graphics g, ResourceManager res, int x, int y, int seb, int anchor)
@@ -564,7 +614,7 @@ namespace ext.util
 
 		public static void DrawCenterSeb(Graphics g, ResourceManager res, int x, int y, int w, int h, int seb, int frame)
 		{
-			int[] r = res.seb[seb].GetBoundingRect(frame);
+			short[] r = res.seb[seb].GetBoundingRect(frame);
 			res.DrawSeb(g, x + (w - r[2]) / 2 - r[0], y + (h - r[3]) / 2 - r[1], seb, frame);
 		}
 
@@ -577,20 +627,20 @@ namespace ext.util
 		}
 
 		// A bar drawn by stretching frame 1 (the body) of a seb over frame 0 (the frame) by ratio %.
-		public static void DrawMater(Graphics g, int seb, int x, int y, int ratio)
+		public static void DrawMater(Graphics g, int seb, float x, float y, int ratio)
 		{
-			DrawMater(g, AppData.GetInstance().resWindow_, seb, x, y, ratio, null);
+			DrawMater(g, AppData.GetInstance().resCom_, seb, x, y, ratio, null);
 		}
 
-		public static void DrawMater(Graphics g, int seb, int x, int y, int ratio, int[] color)
+		public static void DrawMater(Graphics g, int seb, float x, float y, int ratio, int[] color)
 		{
-			DrawMater(g, AppData.GetInstance().resWindow_, seb, x, y, ratio, color);
+			DrawMater(g, AppData.GetInstance().resCom_, seb, x, y, ratio, color);
 		}
 
-		public static void DrawMater(Graphics g, ResourceManager res, int seb, int x, int y, int ratio, int[] color)
+		public static void DrawMater(Graphics g, ResourceManager res, int seb, float x, float y, int ratio, int[] color)
 		{
 			ratio = Math.Max(0, Math.Min(100, ratio));
-			int[] r = res.seb[seb].GetBoundingRect(0);
+			short[] r = res.seb[seb].GetBoundingRect(0);
 			res.DrawSeb(g, x, y, seb, 0);
 			if (color != null) {
 				g.SetColor(color[0]);
@@ -606,8 +656,8 @@ namespace ext.util
 
 		public static void DrawHeight(Graphics g, ResourceManager res, int seb, int x, int y, int h)
 		{
-			int[] top = res.seb[seb].GetBoundingRect(0);
-			int step = Math.Max(1, top[3]);
+			short[] top = res.seb[seb].GetBoundingRect(0);
+			int step = Math.Max(1, (int)top[3]);
 			for (int yy = 0; yy < h; yy += step) {
 				res.DrawSeb(g, x, y + yy, seb, yy == 0 ? 0 : Math.Min(1, res.seb[seb].GetMaxFrame() - 1));
 			}
@@ -623,7 +673,7 @@ namespace ext.util
 		{
 			Seb s = res.seb[seb];
 			int fl = frame, fm = Math.Min(frame + 1, s.GetMaxFrame() - 1), fr = Math.Min(frame + 2, s.GetMaxFrame() - 1);
-			int lw = s.GetBoundingRect(fl)[2], rw = s.GetBoundingRect(fr)[2], mw = Math.Max(1, s.GetBoundingRect(fm)[2]);
+			int lw = s.GetBoundingRect(fl)[2], rw = s.GetBoundingRect(fr)[2], mw = Math.Max(1, (int)s.GetBoundingRect(fm)[2]);
 			res.DrawSeb(g, x, y, seb, fl);
 			g.PushClip(x + lw, y - 1000, Math.Max(0, w - lw - rw), 2000);
 			for (int xx = x + lw; xx < x + w - rw; xx += mw) res.DrawSeb(g, xx, y, seb, fm);
@@ -644,14 +694,27 @@ namespace ext.util
 			if (0f < alpha && alpha < 1f) ClearAlpha(g);
 		}
 
-		public static void DrawSebUV(Graphics g, ResourceManager res, int seb, float x, float y, int frame, int layer, int flag, int[] uv)
+		// The seb's first part is one cell of an icon sheet: draws the cell u across, v down (from image when given).
+		public static void DrawSebUV(Graphics g, ResourceManager res, int seb, float x, float y, int u, int v, int flag, Image image)
 		{
-			res.DrawSeb(g, x, y, seb, frame, layer);
+			int[] s = res.seb[seb].GetSprite(0, 0);
+			int id = s[ResourceManager.SEB_SPRITE_ID];
+			Image img = image ?? (0 <= id && id < res.img.Length ? res.img[id] : null);
+			if (img == null) return;
+			int w = s[ResourceManager.SEB_SPRITE_WIDTH], h = s[ResourceManager.SEB_SPRITE_HIGHT];
+			g.DrawImage(img, x + s[ResourceManager.SEB_SPRITE_SX], y + s[ResourceManager.SEB_SPRITE_SY], s[2] + u * w, s[3] + v * h, w, h);
 		}
 
-		public static Seb GetCopySeb(Seb seb)
+		// A copy of the seb's frames (each part's numbers), to change without touching the pack.
+		public static int[][][] GetCopySeb(Seb seb)
 		{
-			return new Seb(seb);
+			int[][][] copy = new int[seb.GetMaxFrame()][][];
+			for (int f = 0; f < copy.Length; f++) {
+				int[][] parts = seb.GetSprites(f);
+				copy[f] = new int[parts.Length][];
+				for (int p = 0; p < parts.Length; p++) copy[f][p] = (int[])parts[p].Clone();
+			}
+			return copy;
 		}
 
 		public static void DrawVerticalScroll(Graphics g, int x, int y, int h, int value, int maximum, int largeChange, bool touch)
@@ -668,17 +731,26 @@ namespace ext.util
 			}
 		}
 
-		public static int[] DrawNumAnime(Graphics g, long value, int x, int y, int anchor, int frame, int seb, int[] table, int index, int flag)
+		// A number hopping by the table's offset at frame (flag: with commas); gives {x, y, w, h} of it.
+		public static int[] DrawNumAnime(Graphics g, long value, int x, int y, int anchor, int seb, int space, int[] table, int frame, int flag)
 		{
-			int f = table == null || table.Length == 0 ? 0 : table[Math.Min(frame, table.Length - 1)];
-			return DrawNum(g, CommaMoney(value), x, y - f, anchor, seb < 0 ? DrawCommaNumSeb_ : seb);
+			int dy = table == null || table.Length == 0 ? 0 : table[Math.Max(0, Math.Min(frame, table.Length - 1))];
+			int[] rect = new int[4];
+			AppData.GetInstance().DrawNumImage(g, seb < 0 ? DrawCommaNumSeb_ : seb, flag != 0 ? CommaMoney(value) : value.ToString(), x, y + dy, space, anchor, rect);
+			return rect;
 		}
 
+		// Gives the left and right ends of the number drawn.
 		private static int[] DrawNum(Graphics g, string num, float x, float y, int anchor, int seb)
 		{
-			AppData apdat = AppData.GetInstance();
-			apdat.DrawNumImage(g, seb, num, x, y, anchor, 1);
-			return new[] { (int)x, (int)y };
+			int[] rect = new int[4];
+			AppData.GetInstance().DrawNumImage(g, seb, num, x, y, 0, anchor, rect);
+			return new[] { rect[0], rect[0] + rect[2] };
+		}
+
+		public static void DrawCommaNum(Graphics g, long value, float x, float y)
+		{
+			DrawCommaNum(g, value, x, y, Graphics.LEFT);
 		}
 
 		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor)
@@ -698,12 +770,12 @@ namespace ext.util
 			DrawNum(g, s, x, y, anchor, DrawCommaNumSeb_);
 		}
 
-		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int sign, int money, int comma)
+		public static int[] DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int sign, int money, int comma)
 		{
 			string s = comma != 0 ? CommaMoney(value) : value.ToString();
 			if (sign != 0 && value >= 0) s = "+" + s;
 			if (money != 0) s = "$" + s;
-			DrawNum(g, s, x, y, anchor, DrawCommaNumSeb_);
+			return DrawNum(g, s, x, y, anchor, DrawCommaNumSeb_);
 		}
 
 		public static void DrawMoney(Graphics g, long value, float x, float y, int anchor)

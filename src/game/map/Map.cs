@@ -815,18 +815,18 @@ namespace game.map
 
 		// ---- 標高 ----
 
-		public int GetElevation(int y)
+		public int GetElevation(float y)
 		{
-			return ELEVATION_BASE + (bboxY_ + bboxH_ - y) * 2;
+			return ELEVATION_BASE + (bboxY_ + bboxH_ - (int)y) * 2;
 		}
 
-		public int GetElevationRank(int y)
+		public int GetElevationRank(float y)
 		{
-			int r = (bboxY_ + bboxH_ - y) * ELEVATION_LIST.Length / Math.Max(1, bboxH_);
+			int r = (bboxY_ + bboxH_ - (int)y) * ELEVATION_LIST.Length / Math.Max(1, bboxH_);
 			return AppData.Clamp(r, 0, ELEVATION_LIST.Length - 1);
 		}
 
-		public string GetElevationRankText(int y)
+		public string GetElevationRankText(float y)
 		{
 			return ELEVATION_LIST[GetElevationRank(y)];
 		}

@@ -68,7 +68,7 @@ namespace game
 		}
 
 		public int GetDevChipNum() { //拡張エリアのうち、埋まったエリア数
-			Map map = apdat_.player_.GetCurrentMap ();
+			Map map = (Map)apdat_.player_.GetCurrentMap ();
 			MapChip chip = map.mapchips_ [ay_] [ax_];
 			DevelopArea area = chip.GetDevelopArea ();
 			int count = 0;
@@ -84,14 +84,14 @@ namespace game
 			return count;
 		}
 		public int GetDevChipMaxNum() {
-			Map map = apdat_.player_.GetCurrentMap ();
+			Map map = (Map)apdat_.player_.GetCurrentMap ();
 			MapChip chip = map.mapchips_ [ay_] [ax_];
 			DevelopArea area = chip.GetDevelopArea ();
 			return area.chipNum_;
 		}
 
 		private void AddWorker() {
-			Map map = apdat_.player_.GetCurrentMap ();
+			Map map = (Map)apdat_.player_.GetCurrentMap ();
 			MapChip mapChip = map.mapchips_ [ay_] [ax_];
 			DevelopArea area = mapChip.GetDevelopArea ();
 			Worker worker = null;

@@ -1482,6 +1482,12 @@ namespace game.map
 
 			public const int SHAFT_HEAD_LAYER = 2;
 
+			// 支柱どうしの最小間隔（マス）
+			public const int MARGIN = 3;
+
+			// リフトの経路点のタイミング (Lift.TIMING_*): 乗り場で歩く, 降り場へつながる
+			public enum RootType { NONE = Lift.TIMING_NONE, MOVE = Lift.TIMING_MOVE, WALK = Lift.TIMING_RIDE, GET_OFF = Lift.TIMING_GET_OFF, CONNECT = Lift.TIMING_GET_OFF_SOON }
+
 			public int type_;
 
 			public sbyte standDir_ = 1;

@@ -426,8 +426,8 @@ namespace game
 					if (model.type_ == Building.TYPE_WALL)
 					{
 						List<WallDoor> doors = WallDoor.GetList(WallDoor.TYPE_DOOR);
-						List<WallDoor> inWalls = WallDoor.GetList(WallDoor.TYPE_IN);
-						List<WallDoor> outWalls = WallDoor.GetList(WallDoor.TYPE_OUT);
+						List<WallDoor> inWalls = WallDoor.GetList(WallDoor.TYPE_IN_WALL);
+						List<WallDoor> outWalls = WallDoor.GetList(WallDoor.TYPE_OUT_WALL);
 
 						if (1 < doors.Count)
 						{

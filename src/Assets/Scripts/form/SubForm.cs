@@ -276,7 +276,7 @@ namespace form
                 }
                 if ((base.canvas_.CheckKeyPulse(0x40) && (this.object_ is MapChip)) && ((MapChip) this.object_).building_.GetModel().IsRestaurant())
                 {
-                    base.dialog_ = base.CreateGoodsList(((MapChip) this.object_).building_.GetModel());
+                    base.dialog_ = CreateGoodsList(((MapChip) this.object_).building_.GetModel());
                     return base.Push(base.dialog_);
                 }
                 if (base.canvas_.CheckKeyPulse(0x100000))
@@ -328,11 +328,11 @@ namespace form
                         }
                         if (this.object_ is MapChip)
                         {
-                            return base.Push(base.CreateChipUpdateEvent2(((MapChip) this.object_).building_.GetModel(), list));
+                            return base.Push(CreateChipUpdateEvent2(((MapChip) this.object_).building_.GetModel(), list));
                         }
                         if (this.object_ is Ski)
                         {
-                            return base.Push(base.CreateTuneEvent((Ski) this.object_, list));
+                            return base.Push(CreateTuneEvent((Ski) this.object_, list));
                         }
                     }
                 }
@@ -344,7 +344,7 @@ namespace form
             if (MyFormBase.apdat_.IsPushSoftLabel(14))
             {
                 base.Pop();
-                return base.Push(base.CreateMapChipInfo((MapChip) this.object_));
+                return base.Push(CreateMapChipInfo((MapChip) this.object_));
             }
             return true;
         }
@@ -417,7 +417,7 @@ namespace form
                             int x = numArray[0] + 4;
                             int y = 0x9b;
                             g.SetColor(0xff, 0x7e, 0);
-                            g.DrawStringBold(this.LF("10,-2"), MyFormBase.LT("効果"), (float) x, (float) y, Graphics.GetColorOfRGB(0xff, 0xff, 0xff), 0);
+                            g.DrawStringBold(LF("10,-2"), MyFormBase.LT("効果"), (float) x, (float) y, Graphics.GetColorOfRGB(0xff, 0xff, 0xff), 0);
                             x += 0x1c;
                             for (int j = 0; j < 2; j++)
                             {

@@ -27,6 +27,11 @@ namespace java.util
 			return list_[0];
 		}
 
+		public void InsertElementAt(object obj, int index)
+		{
+			list_.Insert(index, obj);
+		}
+
 		public void SetElementAt(object obj, int index)
 		{
 			list_[index] = obj;

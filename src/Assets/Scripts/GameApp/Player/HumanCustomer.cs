@@ -214,8 +214,8 @@ namespace game
 			bririlin.unity.ui.Graphics g, float x, float y, game.map.LiftSet.Lift lift)
 		{
 			// 乗下車の判断
-			sbyte rootTimg = lift.GetRootTiming();
-			sbyte nextRootTimg = lift.GetNextRootTiming();
+			sbyte rootTimg = (sbyte)lift.GetRootTiming();
+			sbyte nextRootTimg = (sbyte)lift.GetNextRootTiming();
 
 			int normal = 12;
 			int equip = -1;

@@ -148,7 +148,7 @@ namespace data
 		
 		public bool CheckTerm(int type)
 		{
-			game.map.Map map = BaseData.apdat_.player_.GetCurrentMap();
+			game.map.Map map = (game.map.Map)BaseData.apdat_.player_.GetCurrentMap();
 			if (type == 1)
 			{
 				return this.popular_ <= map.popular_;

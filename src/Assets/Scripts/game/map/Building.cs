@@ -606,6 +606,13 @@ namespace game.map
 		public const    int BAG_INDEX = 0;
 		public const    int BAG_RESERVE = 1;
 		public const    int BAG_FRAME = 2;
+		public const    int TYPE_WALL = ChipModel.TYPE_FLOOR;
+		public const    int TYPE_HOTEL = ChipModel.TYPE_HOTEL_BUILD;
+		public const    int TYPE_LAMP = ChipModel.TYPE_PISTE_BUILD;
+		public const    int HOTEL_TYPE_JAPANESE = ChipModel.HOTEL_BUILD_TYPE_LOBBY;
+		public const    int HOTEL_TYPE_BAR = ChipModel.HOTEL_BUILD_TYPE_TICKET;
+		public const    int HOTEL_TYPE_EX_BAR = ChipModel.HOTEL_BUILD_TYPE_RENTAL;
+		public const    int HOTEL_TYPE_GOLF = ChipModel.HOTEL_BUILD_TYPE_TUNEUP;
 		public static int[] LAMP_COLOR = new int[]{
 			Graphics.GetColorOfRGB(255, 230, 100),// Yellow
 			Graphics.GetColorOfRGB(255, 100, 100),// Red

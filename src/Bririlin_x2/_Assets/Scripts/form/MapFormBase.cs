@@ -12,9 +12,9 @@ namespace form
 	{
 		public int camX_;
 		public int camY_;
-		int qCamX_;
-		int qCamY_;
-		int scale_;
+		protected int qCamX_;
+		protected int qCamY_;
+		protected int scale_;
 
 		public int pinchScaleValue_;
 		public static int PINCH_SACLE_PADDING = 40;

@@ -31,7 +31,7 @@ namespace game.race
         public float x_, y_, h_;
         public float vx_, vy_; // 移動ベクトル
         public float startX_, startY_;
-        public int goalX_, goalY_;
+        public float goalX_, goalY_;
         public int dir_ = 1;
         public int modelID_;
         public data.Customer customer_;

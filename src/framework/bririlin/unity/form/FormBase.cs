@@ -20,6 +20,9 @@ namespace bririlin.unity.form
 
 		public bool IsAlive() { return manager_ != null; }
 
+		// Open and on top.
+		public bool Active() { return manager_ != null && manager_.GetTopForm() == this; }
+
 		public virtual bool Init() { return true; }
 
 		public virtual bool Update() { return true; }

@@ -88,6 +88,9 @@ namespace bririlin.unity.form
 
 		public int GetFormsNum() { return forms_.Count; }
 
+		// -1 when the form is not open.
+		public int GetFormIndex(FormBase form) { return forms_.IndexOf(form); }
+
 		public void SetTargetFps(int fps) { targetFps_ = fps; }
 
 		public int GetTargetFps() { return targetFps_; }

@@ -1,3 +1,5 @@
+using System.Numerics;
+
 namespace bririlin.unity.graph
 {
 	public static class Graph
@@ -15,6 +17,11 @@ namespace bririlin.unity.graph
 		public static float Easing(float start, float end, float max, float frame, float curve = LINEAR)
 		{
 			return start + (float)((end - start) * Rate(frame, max, curve));
+		}
+
+		public static T Easing<T>(T start, T end, int max, int frame, int curve) where T : INumber<T>
+		{
+			return start + T.CreateTruncating(double.CreateTruncating(end - start) * Rate(frame, max, curve));
 		}
 
 		static double Rate(double frame, double max, double curve)

@@ -183,7 +183,11 @@ namespace bririlin.unity.ui
 
 		public AdMobView GetAdMobView() { return adMobView_; }
 
-		public static void OpenBrowser(string url) { Application.OpenURL(url); }
+		public static bool OpenBrowser(string url)
+		{
+			Application.OpenURL(url);
+			return true;
+		}
 
 		public static void VersionUp(string url) { Application.OpenURL(url); }
 	}

@@ -264,6 +264,12 @@ namespace bririlin.unity.ui
 
 		public void DrawString(string text, float x, float y, int anchor) { DrawTextLine(text, x, y, anchor, font_, color_); }
 
+		public void DrawString(long value, float x, float y) { DrawString(value.ToString(), x, y, LEFT | TOP); }
+
+		public void DrawString(long value, float x, float y, int anchor) { DrawString(value.ToString(), x, y, anchor); }
+
+		public void DrawString(string lf, string text, float x, float y) { DrawString(lf, text, x, y, LEFT | TOP); }
+
 		public void DrawString(string lf, string text, float x, float y, int anchor)
 		{
 			int[] f = ParseLF(lf);

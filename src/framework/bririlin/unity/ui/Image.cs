@@ -77,11 +77,15 @@ namespace bririlin.unity.ui
 
 		public Result SetImageAtlasId(int atlasId)
 		{
-			ImageAtlas atlas = ImageAtlas.Get(atlasId);
+			ImageAtlas atlas = bririlin.unity.util.ImageAtlasManager.GetInstance().GetAtlas(atlasId);
 			if (atlas == null || !atlas.Add(this)) return Result.Over;
 			atlasId_ = atlasId;
 			return Result.Success;
 		}
+
+		// The trimmed rectangle of cell (u, v) of an image packed with its cells' empty edges cut away, or
+		// null when the image is not packed so (this port's images never are).
+		public int[] GetOptimize(int u, int v, int index) { return null; }
 
 		public void Dispose() { disposed_ = true; }
 	}

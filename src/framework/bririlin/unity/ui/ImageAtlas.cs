@@ -6,8 +6,6 @@ namespace bririlin.unity.ui
 	// One texture that images are packed into, row by row (shelf packing).
 	public class ImageAtlas
 	{
-		static readonly Dictionary<int, ImageAtlas> atlases_ = new Dictionary<int, ImageAtlas>();
-
 		internal readonly int id_, width_, height_;
 		internal readonly Image.Format format_;
 		internal readonly Image.Filter filter_;
@@ -15,20 +13,14 @@ namespace bririlin.unity.ui
 		int x_, y_, rowHeight_;
 		string hint_;
 
-		public ImageAtlas(int id, int width, int height, Image.Format format, Image.Filter filter)
+		// Made by ImageAtlasManager.CreateImageAtlas.
+		internal ImageAtlas(int id, int width, int height, Image.Format format, Image.Filter filter)
 		{
 			id_ = id;
 			width_ = width;
 			height_ = height;
 			format_ = format;
 			filter_ = filter;
-			atlases_[id] = this;
-		}
-
-		internal static ImageAtlas Get(int id)
-		{
-			ImageAtlas a;
-			return atlases_.TryGetValue(id, out a) ? a : null;
 		}
 
 		internal bool Add(Image img)

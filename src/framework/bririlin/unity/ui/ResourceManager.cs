@@ -10,7 +10,9 @@ namespace bririlin.unity.ui
 	//   img <name> <width> <height>                          blank image
 	//   seb <name> <width> <height> <frames> <image> [flip]  sprite: <frames> frames of one part showing img[<image>] (-1: none)
 	//   snd <name>                                           sound
-	// Entries of a kind are numbered in the order they come.
+	//   set <name>                                           the entries up to the next set line form the set <name>
+	// Entries of a kind are numbered in the order they come. A set loads only into a manager made with its
+	// name for that kind (as the image, sprite or sound info); entries outside any set always load.
 	public class ResourceManager
 	{
 		public const int SEB_SPRITE_ID = 1;
@@ -22,6 +24,8 @@ namespace bririlin.unity.ui
 		public const int SEB_SPRITE_FLIP_Y1 = 9;
 		public const int SEB_SPRITE_ANGLE = 10;
 		public const int SEB_SPRITE_REACH_NUM = 11;
+		public const int SEB_SPRITE_DEST_COLOR = 12;
+		public const int SEB_SPRITE_DEST_BLEND = 13;
 
 		public const int LOAD_IMAGE = 1;
 		public const int LOAD_SOUND = 2;
@@ -30,16 +34,17 @@ namespace bririlin.unity.ui
 		public Seb[] seb = new Seb[0];
 		public SoundClip[] sound = new SoundClip[0];
 		int nameBits_ = -1;
+		string imgInfo_, sebInfo_, sndInfo_;
 
 		public ResourceManager() { }
 
-		// Tables given here stand until a Load replaces them; the last four are the pack's other
-		// tables (texts, binaries, tables, its name), which this port's packs do not hold.
-		public ResourceManager(Image[] img, Seb[] seb, SoundClip[] sound, string[] text, byte[][] bin, int[][] table, string name)
+		// The info (set) names of the images, sprites and sounds to load; the last four are the pack's
+		// other infos (texts, binaries, tables) and its name, which this port's packs do not hold.
+		public ResourceManager(string imgInfo, string sebInfo, string sndInfo, string textInfo, string binInfo, string tableInfo, string name)
 		{
-			if (img != null) this.img = img;
-			if (seb != null) this.seb = seb;
-			if (sound != null) this.sound = sound;
+			imgInfo_ = imgInfo;
+			sebInfo_ = sebInfo;
+			sndInfo_ = sndInfo;
 		}
 
 		// Which kinds keep their entries' names (LOAD_IMAGE: images, LOAD_SOUND: sounds; sprites always do).
@@ -55,10 +60,13 @@ namespace bririlin.unity.ui
 			List<Image> imgs = new List<Image>();
 			List<Seb> sebs = new List<Seb>();
 			List<SoundClip> snds = new List<SoundClip>();
+			string set = null;
 			foreach (string line in Encoding.UTF8.GetString(data).Split('\n'))
 			{
 				string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 				if (w.Length == 0 || w[0].StartsWith("#")) continue;
+				if (w[0] == "set") { set = w.Length > 1 ? w[1] : null; continue; }
+				if (set != null && set != (w[0] == "img" ? imgInfo_ : w[0] == "seb" ? sebInfo_ : sndInfo_)) continue;
 				switch (w[0])
 				{
 				case "img":
@@ -91,9 +99,10 @@ namespace bririlin.unity.ui
 			Load(Storage.Read(Storage.TYPE_ASSET, false, name), flags);
 		}
 
+		// At the sprite's current frame.
 		public void DrawSeb(Graphics g, float x, float y, int seb)
 		{
-			DrawSeb(g, x, y, seb, 0, -1);
+			DrawSeb(g, x, y, seb, this.seb[seb].GetCurFrame(), -1);
 		}
 
 		public void DrawSeb(Graphics g, float x, float y, int seb, int frame)

@@ -3,14 +3,16 @@ using System;
 namespace bririlin.unity.ui
 {
 	// A sprite: frames of layered parts. A part is
-	// { layer, image, u, v, width, height, x, y, flipX, flipY, angle, reach } (see ResourceManager.SEB_SPRITE_*);
-	// image -1 is an empty part, below -1 a marker point.
+	// { layer, image, u, v, width, height, x, y, flipX, flipY, angle, reach, destColor, destBlend } (see ResourceManager.SEB_SPRITE_*);
+	// image -1 is an empty part, below -1 a marker point. destBlend 1 draws the part with the alpha of destColor (ARGB).
+	// The sprite keeps a current frame that Frame() steps on; drawing without a frame shows it.
 	public class Seb
 	{
 		ResourceManager manager_;
 		string name_;
 		int[][][] frames_;
 		bool flip_;
+		int curFrame_;
 
 		// Blank placeholder art: every frame is one part of the whole size on image (or -1).
 		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip)
@@ -19,7 +21,7 @@ namespace bririlin.unity.ui
 			name_ = name;
 			flip_ = flip;
 			frames_ = new int[frames][][];
-			for (int f = 0; f < frames; f++) frames_[f] = new int[][] { new int[] { 0, image, 0, 0, width, height, 0, 0, 0, 0, 0, 0 } };
+			for (int f = 0; f < frames; f++) frames_[f] = new int[][] { new int[] { 0, image, 0, 0, width, height, 0, 0, 0, 0, 0, 0, -1, 0 } };
 		}
 
 		public ResourceManager GetManager() { return manager_; }
@@ -37,7 +39,22 @@ namespace bririlin.unity.ui
 
 		public int[][] GetSprites(int frame) { return frames_[frame]; }
 
+		public int[] GetSprite() { return frames_[0][0]; }
+
 		public int[] GetSprite(int frame, int layer) { return frames_[frame][layer]; }
+
+		// Into ret when given.
+		public int[] GetSprite(int frame, int layer, int[] ret)
+		{
+			int[] p = frames_[frame][layer];
+			if (ret == null) return p;
+			Array.Copy(p, ret, Math.Min(p.Length, ret.Length));
+			return ret;
+		}
+
+		public void Frame() { curFrame_ = (curFrame_ + 1) % frames_.Length; }
+
+		public int GetCurFrame() { return curFrame_; }
 
 		public bool IsFlipHorizontal() { return flip_; }
 
@@ -73,12 +90,17 @@ namespace bririlin.unity.ui
 
 		public void Draw(Graphics g, float x, float y, Image[] imgs)
 		{
-			DrawFrame(g, x, y, imgs, 0, -1);
+			DrawFrame(g, x, y, imgs, curFrame_, -1);
 		}
 
 		public void Draw(Graphics g, float x, float y, Image[] imgs, int layer)
 		{
-			DrawFrame(g, x, y, imgs, 0, layer);
+			DrawFrame(g, x, y, imgs, curFrame_, layer);
+		}
+
+		public void DrawFrame(Graphics g, float x, float y, Image[] imgs, int frame)
+		{
+			DrawFrame(g, x, y, imgs, frame, -1);
 		}
 
 		// layer -1 draws every part of the frame.
@@ -90,8 +112,12 @@ namespace bririlin.unity.ui
 				int[] p = parts[i];
 				int id = p[ResourceManager.SEB_SPRITE_ID];
 				if ((layer != -1 && layer != i) || id < 0 || id >= imgs.Length || imgs[id] == null) continue;
+				bool blend = p[ResourceManager.SEB_SPRITE_DEST_BLEND] == 1;
+				int alpha = (p[ResourceManager.SEB_SPRITE_DEST_COLOR] >> 24) & 255;
+				if (blend) g.PushRenderMode(Graphics.RENDER_MODE_NORMAL, alpha, 255 - alpha);
 				g.DrawImage(imgs[id], x + p[ResourceManager.SEB_SPRITE_SX], y + p[ResourceManager.SEB_SPRITE_SY], p[2], p[3],
 					p[ResourceManager.SEB_SPRITE_WIDTH], p[ResourceManager.SEB_SPRITE_HIGHT]);
+				if (blend) g.PopRenderMode();
 			}
 		}
 	}

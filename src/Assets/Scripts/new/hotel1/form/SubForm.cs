@@ -724,7 +724,7 @@ namespace form
                     }
                     string message = LT("<0>を<br><1>に<br>変更しますか");
                     message = StringUtil.Replace(message, this.liftSet_.GetModel().name_ + "\t" + ((LiftModel) this.list_[this.value1_]).name_);
-                    this.dialog_ = base.MakeDialog(message, BUTTONSTR_HAI_IIE);
+                    this.dialog_ = MakeDialog(message, BUTTONSTR_HAI_IIE);
                     return this.Push(this.dialog_);
                 }
                 if (MyFormBase.apdat_.IsPushSoftLabel(3))

@@ -6,7 +6,7 @@ namespace system.tapjoy.ui {
 
 	public abstract class Tapjoy : MonoBehaviour, bririlin.unity.system.tapjoy.ui.ITapjoy {
 
-		public enum OfferState {None, Start, Failed, Disp}
+		public enum OfferState {None, Start, Failed, Disp, Finished}
 
 		const string PREFS_KEY = "_Tapjoy";
 		protected static Tapjoy instance_;
@@ -239,7 +239,7 @@ namespace system.tapjoy.ui {
 		protected virtual void HandlePlacementContentDismiss (TapjoyUnity.TJPlacement placement) { 
 			Print ("[Tapjoy] HandlePlacementContentDismiss");
 			contentIsReadyForPlacement_ = false;
-			offerState_ = OfferState.None;
+			offerState_ = OfferState.Finished;
 			if(movieOnly_) {
 				return;
 			}

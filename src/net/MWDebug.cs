@@ -1,0 +1,7 @@
+public static class MWDebug
+{
+	public static void LogError(string message)
+	{
+		UnityEngine.Debug.LogError(message);
+	}
+}

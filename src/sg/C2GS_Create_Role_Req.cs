@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace sg
+{
+	[ProtoContract]
+	public class C2GS_Create_Role_Req
+	{
+		[ProtoMember(1)]
+		public string name;
+	}
+}

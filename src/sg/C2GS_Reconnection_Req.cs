@@ -1,0 +1,13 @@
+using ProtoBuf;
+
+namespace sg
+{
+	[ProtoContract]
+	public class C2GS_Reconnection_Req
+	{
+		[ProtoMember(1)]
+		public string account;
+		[ProtoMember(2)]
+		public byte[] sessionKey;
+	}
+}

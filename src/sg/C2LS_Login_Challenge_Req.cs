@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace sg
+{
+	[ProtoContract]
+	public class C2LS_Login_Challenge_Req
+	{
+		[ProtoMember(1)]
+		public string account;
+	}
+}

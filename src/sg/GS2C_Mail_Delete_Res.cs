@@ -1,0 +1,13 @@
+using ProtoBuf;
+
+namespace sg
+{
+	[ProtoContract]
+	public class GS2C_Mail_Delete_Res
+	{
+		[ProtoMember(1)]
+		public int errorCode;
+		[ProtoMember(2)]
+		public long mailId;
+	}
+}

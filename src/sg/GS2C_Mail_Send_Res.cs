@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace sg
+{
+	[ProtoContract]
+	public class GS2C_Mail_Send_Res
+	{
+		[ProtoMember(1)]
+		public int errorCode;
+	}
+}

@@ -1,0 +1,7 @@
+namespace sg
+{
+	public class GameDataManager
+	{
+		public MonkeyPlayerData MActorData = new MonkeyPlayerData();
+	}
+}

@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace sg
+{
+	[ProtoContract]
+	public class LS2C_Account_Unbind_Res
+	{
+		[ProtoMember(1)]
+		public int errorCode;
+	}
+}

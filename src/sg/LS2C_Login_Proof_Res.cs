@@ -1,0 +1,13 @@
+using ProtoBuf;
+
+namespace sg
+{
+	[ProtoContract]
+	public class LS2C_Login_Proof_Res
+	{
+		[ProtoMember(1)]
+		public int errorCode;
+		[ProtoMember(2)]
+		public byte[] sessionKey;
+	}
+}

@@ -1,0 +1,7 @@
+namespace sg
+{
+	public static class MonkeyMC
+	{
+		public static bool B_GameUpdateWaiting = false;
+	}
+}

@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace sg
+{
+	[ProtoContract]
+	public class Send_Player_Role
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace sg
+{
+	public class ShopListInfo
+	{
+		public string game_firstPayReward;
+		public string game_firstPayDesc;
+	}
+}

@@ -1,0 +1,55 @@
+using Xunit;
+using data;
+using ext.util;
+
+namespace Program.Tests
+{
+	// Data rows need main.AppData: these run once the whole game builds.
+	public class DataTests
+	{
+		// id name explain firstFind rank cost material_[[harvest 0, 3]] time get_[[3, 7]] clientType clientID infinite openEvent findTalk_[10, 11] icon
+		const string INVENTION_ROW = "4\tSnow gun\tMakes snow\t0\t-1\t0\t1\t2\t0\t3\t3600\t1\t2\t3\t7\t1\t2\t1\t-1\t2\t10\t11\t5";
+		// Harvest 0 with 5 in stock at the start (firstGet_).
+		const string HARVEST_ROW = "0\tWood\t0\t0\t0\t0\t-\t5\t0\t0\t-\t0\t0\t0\t0\t0\t0\t0\t0\t0\t0\t0\t0\t0\t-1\t0\t0";
+
+		static T Row<T>(string row) where T : BaseData, new()
+		{
+			T d = new T();
+			d.DataLoad(new StringArrayStream(row, "\t"));
+			d.NewGame();
+			d.FindNewDelete();
+			return d;
+		}
+
+		[Fact]
+		public void InventionRowParsesNestedArrays()
+		{
+			Invention inv = Row<Invention>(INVENTION_ROW);
+			Assert.Equal(new[] { new[] { 0, 3 } }, inv.material_);
+			Assert.Equal(new[] { new[] { 3, 7 } }, inv.get_);
+			Assert.Equal(new[] { 10, 11 }, inv.findTalk_);
+			Assert.Equal(3600, inv.time_);
+			Assert.Equal(5, inv.icon_);
+			Assert.Equal(1, inv.new_);
+		}
+
+		[Fact]
+		public void ResearchUsesMaterialsAndCompletesAfterItsTime()
+		{
+			BaseData.apdat_ = main.AppData.GetInstance();
+			Harvest wood = Row<Harvest>(HARVEST_ROW);
+			BaseData.apdat_.harvestList_ = new[] { wood };
+			Invention inv = Row<Invention>(INVENTION_ROW);
+
+			inv.StartExe();
+			Assert.Equal(2, wood.GetNum());
+			Assert.True(inv.IsExe());
+			// GameForm.ProgressTime adds the elapsed game seconds to every running research.
+			inv.exeTime_ += 1800;
+			Assert.Equal(50, inv.GetExeRatio());
+			Assert.False(inv.IsComplete());
+			inv.exeTime_ += 1800;
+			Assert.True(inv.IsComplete());
+		}
+	}
+}
