@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using bririlin.unity.ui;
-using bririlin.unity.util;
 using data;
 using ext.ui;
 using ext.util;
@@ -167,6 +166,8 @@ namespace form
 
 		private void InitRankUp()
 		{
+			apdat_.player_.updateDatasFlag_ = true;
+			apdat_.player_.UpdateDatas();
 			processStep_ = 0;
 		}
 
@@ -216,7 +217,7 @@ namespace form
 				int y = 68 + i * 18;
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString(LT(rank.GetTerm(i)), 20, y);
-				g.DrawString(StringUtil.Replace(rank.GetTermFooter(i), rank.GetTermValue(i).ToString()), 150, y, Graphics.RIGHT);
+				g.DrawString(rank.GetTermValue(i) + rank.GetTermFooter(i), 150, y, Graphics.RIGHT);
 				DrawMark(g, 160, y, rank.CheckTerm(i) ? LT("OK") : LT("NG"), rank.CheckTerm(i));
 			}
 			bool money = rank.requestCost_ <= player.GetMoney();

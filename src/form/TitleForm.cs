@@ -32,9 +32,10 @@ namespace form
 			apdat_.PlayBgm(BGM_TITLE);
 		}
 
+		// A game was saved in the current slot (its save date is -1 until then).
 		private bool CanContinue()
 		{
-			return apdat_.sysSave_.ints[AppData.SYSSAVEI_NEW_GAME_COUNT] > 0;
+			return apdat_.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE]] != -1;
 		}
 
 		public override bool Update()

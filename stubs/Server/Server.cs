@@ -66,10 +66,13 @@ namespace GameServer
 			int port = args.Length > 0 ? int.Parse(args[0]) : int.Parse(Environment.GetEnvironmentVariable("PROGRAM_SERVER_PORT") ?? "8080");
 			Server server = new Server(args.Length > 1 ? args[1] : null);
 			server.Start(port);
-			Console.WriteLine("game server on http://127.0.0.1:" + port + "/ (Ctrl+C stops)");
+			PacketServer packets = new PacketServer(PacketServer.SettingPort());
+			packets.Start();
+			Console.WriteLine("game server on http://127.0.0.1:" + port + "/, packet server on 127.0.0.1:" + packets.Port + " (Ctrl+C stops)");
 			ManualResetEvent stop = new ManualResetEvent(false);
 			Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
 			stop.WaitOne();
+			packets.Stop();
 			server.Stop();
 		}
 

@@ -236,7 +236,8 @@ public abstract class NetManager : MonoBehaviour
     {
         if (m_socket != null)
         {
-            m_socket.EndConnect(ar);
+            // a failed connect throws here, on a pool thread: .NET ends the process for it where Unity only logs it
+            try { m_socket.EndConnect(ar); } catch (SocketException e) { Debug.LogWarning("m_socket.EndConnect Exception:" + e.Message); }
         }
     }
 

@@ -295,7 +295,7 @@ namespace system.friend.ui
 			{
 				throw new System.Exception();
 			}
-			string parameter = BririlinBase.MakeQuery("friendid=", friendId);
+			string parameter = BririlinBase.MakeQuery("friendid", friendId);
 			string parameter2 = BririlinBase.MakeQuery("max", JString.ValueOf(FRIEND_MAX));
 			BririlinBase.Connect("friend/friend_approve.php" + parameter + parameter2);
 		}
@@ -306,7 +306,7 @@ namespace system.friend.ui
 			{
 				throw new System.Exception();
 			}
-			string parameter = BririlinBase.MakeQuery("friendid=", friendId);
+			string parameter = BririlinBase.MakeQuery("friendid", friendId);
 			BririlinBase.Connect("friend/friend_refuse.php" + parameter);
 		}
 

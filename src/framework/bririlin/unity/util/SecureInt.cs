@@ -22,6 +22,11 @@ namespace bririlin.unity.util
 			return value_ ^ key_;
 		}
 
+		public override string ToString()
+		{
+			return Get().ToString();
+		}
+
 		public static implicit operator SecureInt(int value) { return new SecureInt(value); }
 		public static implicit operator int(SecureInt s) { return s.Get(); }
 		public static SecureInt operator ++(SecureInt s) { return new SecureInt(s.Get() + 1); }

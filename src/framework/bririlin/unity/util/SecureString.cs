@@ -31,6 +31,16 @@ namespace bririlin.unity.util
 			return new string(c);
 		}
 
+		public override bool Equals(object o)
+		{
+			return o is SecureString s && s.ToString() == ToString();
+		}
+
+		public override int GetHashCode()
+		{
+			return ToString().GetHashCode();
+		}
+
 		public int Length()
 		{
 			return value_.Length;
