@@ -19,7 +19,7 @@ namespace main
 		public enum SEB_C { BTN_UNDER = RESCOM_SEB_SHORTCUT_ICON }
 		public enum EVENT_LIFT_SCRIPT { CUSTOMER = EventData.EVENT_TYPE_FIND_CUSTOMER_GROUP }
 		// Kinds of an invention's results (Invention.get_[i][0]).
-		public enum REWARD_KIND { GET_SKI = 9, GET_ITEM = 44 }
+		public enum REWARD_KIND { GET_SKI = game.Get.TYPE_EQUIP, GET_ITEM = game.Get.TYPE_RALLY_ITEM }
 
 		private const string NUM_CHARS = "0123456789+-,×.:/";
 		private const int POPUP_LIFE = 60;
@@ -79,7 +79,7 @@ namespace main
 			for (int i = 0; i < defSaveP_.Length; i++) defSaveP_[i] = new Property(new Property[0], new int[0], new long[0], new string[0], new byte[0][]);
 			defSaveI_ = new int[SAVEI_END];
 			defSaveL_ = new long[SAVEL_END];
-			defSaveS_ = Strings(SAVES_NAME + 1);
+			defSaveS_ = Strings(SAVES_END);
 			defSaveB_ = Bins(SAVEB_END);
 
 			softLabels_ = new string[] { "", "決定", "終了", "戻る", "はい", "いいえ", "確認", "ｾｰﾌﾞ", "ﾒﾆｭｰ", "ﾏｲ", "ﾊｲｽｺｱ", "ｻｲﾄ", "補足", "解除", "詳細", "外す", "改名",
@@ -210,6 +210,7 @@ namespace main
 		public void AddMedal(int num, object item)
 		{
 			sysSave_.ints[SYSSAVEI_TAPJOY_POINT] += num;
+			system.coin.MyCoin.GetInstance().Add(num, item as system.billing.ui.BillingItem);
 			SaveSystem();
 		}
 

@@ -688,6 +688,8 @@ namespace form
                 new []{29, -1},
                 new []{30, -1},
                 new []{31, -1},
+                new []{13, -1},
+                new []{19, -1},
                 new []{2, -1},
             };
             ThreadLoadResource.Init(loadResourceNos, null, null);

@@ -45,7 +45,7 @@ namespace bririlin.unity.ui
 
 		Canvas() { Array.Fill(lastPress_, int.MinValue / 2); }
 		int repeatInterval_ = 5, doubleInterval_;
-		readonly string[] softLabels_ = new string[4], pending_ = new string[4];
+		readonly string[] softLabels_ = { "", "", "", "" }, pending_ = { "", "", "", "" };
 		int background_;
 		IApplication display_;
 		SurfaceManagerBase surfaceManager_;
