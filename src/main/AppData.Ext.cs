@@ -188,6 +188,7 @@ namespace main
 
 		public void SaveSystem()
 		{
+			sysSave_.bins[SYSSAVEB_BRIRILIN_SERVICE] = system.BririlinService.GetInstance().Write();
 			RecordStore.WriteRecord(SAVE, RSSYS_SYSSAVE, sysSave_.ToByteArray());
 		}
 

@@ -3,7 +3,7 @@ using sg;
 
 // The game's connection. Login server: channel and version, the platform session, challenge and proof (which gives
 // the session key), bulletins, then the game server's address. Game server: enter with the session key, after which
-// the headers are encrypted; heartbeats; after a lost connection, a reconnect with the same key.
+// the headers are encrypted and the inbox is listed; heartbeats; after a lost connection, a reconnect with the same key.
 public class GSNetManager : NetManager
 {
 	public static readonly float HEARTBEAT_INTERVAL = 30f;
@@ -158,6 +158,7 @@ public class GSNetManager : NetManager
 		isEncryptProtol = true;
 		inGame_ = true;
 		missedHeartbeats_ = 0;
+		NetSender.Instance.GetMailList(0, 30);
 	}
 
 	protected override void ReconnectDoneProc(ConnectionState state)

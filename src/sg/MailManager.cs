@@ -25,6 +25,7 @@ namespace sg
 		// A newly arrived mail goes first; a listed one after those already there. A mail already held is replaced.
 		public void AddInBoxMail(Mail mail, bool isNew)
 		{
+			Debug.Log("[MailManager]: mail " + mail.MailId + " \"" + mail.Name + "\": " + mail.Text);
 			int i = InBoxMailList.FindIndex(m => m.MailId == mail.MailId);
 			if (i >= 0)
 			{

@@ -1,5 +1,5 @@
 // Stand-in for the game's packet servers (login server and game server on one listener at 127.0.0.1): the framing and
-// header crypt of the client's NetManager, with players, mail, orders and cloud saves kept in memory. Orders are never paid.
+// header crypt of the client's NetManager, with players, mail (a welcome mail for each new player), orders and cloud saves kept in memory. Orders are never paid.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -221,6 +221,7 @@ namespace GameServer
 					if (res.isFirst) {
 						p = new Player { id_ = nextPlayerId_++ };
 						p.name_ = "player" + p.id_;
+						p.mails_.Add(new Mail_Proto { mailId = nextMailId_++, mailType = 2, title = "Welcome", context = "Welcome to the resort!", sendtime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
 						players_[account] = p;
 					}
 					Enter(c, p);

@@ -57,7 +57,7 @@ namespace UnityEngine
 
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
 
-	// Frames run as fast as they can; the game's clock moves by the nominal frame time (1 / targetFrameRate, 30 fps when unset).
+	// A frame lasts its nominal time (1 / targetFrameRate, 30 fps when unset): the Player waits it out and the game's clock moves by it.
 	public static class Time
 	{
 		public static float deltaTime { get; private set; } = 1f / 30;

@@ -97,7 +97,7 @@ namespace Program.Tests
 				Pump(net, () => mails.NewMailCount == 1);
 				mails.ClearBoxMail();
 				NetSender.Instance.GetMailList(0, 30);
-				Pump(net, () => mails.InBoxMailList.Count == 1);
+				Pump(net, () => mails.InBoxMailList.Count == 2);
 				Assert.Equal("see you", mails.InBoxMailList[0].Text);
 			}
 			finally

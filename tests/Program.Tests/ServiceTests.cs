@@ -16,6 +16,7 @@ namespace Program.Tests
 		class Service : BririlinBase
 		{
 			public Service() { instance_ = this; }
+			public static void Reset() { instance_ = null; }
 			protected override void OnInit() { }
 			public override void OnStart() { }
 			protected override void OnLoad(InputStream stream) { }
@@ -31,6 +32,7 @@ namespace Program.Tests
 		class Billing : BillingManager
 		{
 			public Billing() { instance_ = this; }
+			public static void Reset() { instance_ = null; }
 		}
 
 		readonly GameServer.Server server_ = new GameServer.Server();
@@ -43,6 +45,8 @@ namespace Program.Tests
 		public void Dispose()
 		{
 			server_.Stop();
+			Service.Reset();	// the game's own service and billing come back at its next boot
+			Billing.Reset();
 		}
 
 		[Fact]

@@ -18,10 +18,10 @@ namespace ext.util
 
 		public sealed class DIR3
 		{
-			public static readonly DIR3 UPPER = new DIR3(0);
-			public static readonly DIR3 RIGHT = new DIR3(1);
-			public static readonly DIR3 UNDER = new DIR3(2);
-			public static readonly DIR3 LEFT = new DIR3(3);
+			public static readonly DIR3 RIGHT = new DIR3(0);
+			public static readonly DIR3 UNDER = new DIR3(1);
+			public static readonly DIR3 LEFT = new DIR3(2);
+			public static readonly DIR3 UPPER = new DIR3(3);
 			private readonly int ordinal_;
 			private DIR3(int ordinal) { ordinal_ = ordinal; }
 			public int ordinal() { return ordinal_; }
@@ -167,7 +167,7 @@ namespace ext.util
 
 		public static bool CheckLength<T>(T[][] array, int x, int y)
 		{
-			return CheckLength(array, x) && CheckLength(array[x], y);
+			return CheckLength(array, y) && CheckLength(array[y], x);
 		}
 
 		public static bool CheckLength<T>(T[,] array, int x, int y)
@@ -392,13 +392,14 @@ namespace ext.util
 
 		public static void WriteIntList(OutputStream os, List<int> list)
 		{
-			StreamUtil.WriteInt(os, list.Count);
-			foreach (int v in list) StreamUtil.WriteInt(os, v);
+			StreamUtil.WriteInt(os, list == null ? -1 : list.Count);
+			if (list != null) foreach (int v in list) StreamUtil.WriteInt(os, v);
 		}
 
 		public static List<int> ReadIntList(InputStream ism)
 		{
 			int n = StreamUtil.ReadInt(ism);
+			if (n < 0) return null;
 			List<int> list = new List<int>(n);
 			for (int i = 0; i < n; i++) list.Add(StreamUtil.ReadInt(ism));
 			return list;
@@ -476,9 +477,10 @@ namespace ext.util
 			lastFrameTime_ = now;
 		}
 
+		// The game's updates for this frame: its own and one for each frame to catch up.
 		public static int GetFpsSkipNum()
 		{
-			return fpsSkip_;
+			return fpsSkip_ + 1;
 		}
 
 		public static void Post(Action action)

@@ -48,6 +48,7 @@ namespace main
 
             //  ゲーム画面のフォームに切り替え。
             cv.SetDisplayCurrent(this);
+            surface.SurfaceManager.Setup();
             fmg.ChangeCurrentForm(adat.frmBoot_, false);
 
             //  テキストテーブルの読み込み。

@@ -33,6 +33,7 @@ namespace bririlin.unity.system
 		int flags_;
 		int latestVersion_;
 		bool cheater_;
+		bool inited_;
 		volatile bool reserveSave_;
 		bool reserveSaveEnable_ = true;
 
@@ -44,6 +45,7 @@ namespace bririlin.unity.system
 		{
 			appliVersion_ = appliVersion;
 			OnInit();
+			inited_ = true;
 			if (data != null && data.Length > 0) {
 				ByteArrayInputStream bis = new ByteArrayInputStream(data);
 				userId_ = StreamUtil.ReadString(bis);
@@ -55,8 +57,10 @@ namespace bririlin.unity.system
 			flags_ |= flags;
 		}
 
+		// Before Init (the first boot saves before the service starts) there is no service data: Init takes empty data as a first start.
 		public byte[] Write()
 		{
+			if (!inited_) return new byte[0];
 			ByteArrayOutputStream bos = new ByteArrayOutputStream();
 			StreamUtil.WriteString(bos, userId_);
 			StreamUtil.WriteString(bos, secret_);

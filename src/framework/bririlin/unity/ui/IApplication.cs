@@ -49,6 +49,7 @@ namespace bririlin.unity.ui
 		{
 			Canvas.GetInstance().UpdateFrame();
 			OnUpdate();
+			if (bririlin.unity.system.BririlinBase.GetInstance() != null) bririlin.unity.system.BririlinBase.GetInstance().Update();
 			Offscreen.RenderAll();
 			OnDraw();
 		}

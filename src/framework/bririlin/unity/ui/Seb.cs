@@ -14,14 +14,18 @@ namespace bririlin.unity.ui
 		bool flip_;
 		int curFrame_;
 
-		// Blank placeholder art: every frame is one part of the whole size on image (or -1).
-		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip)
+		// Blank placeholder art: every frame is one part of the whole size on image (or -1), then layers - 1 empty parts of that size.
+		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip, int layers)
 		{
 			manager_ = manager;
 			name_ = name;
 			flip_ = flip;
 			frames_ = new int[frames][][];
-			for (int f = 0; f < frames; f++) frames_[f] = new int[][] { new int[] { 0, image, 0, 0, width, height, 0, 0, 0, 0, 0, 0, -1, 0 } };
+			for (int f = 0; f < frames; f++)
+			{
+				frames_[f] = new int[Math.Max(1, layers)][];
+				for (int l = 0; l < frames_[f].Length; l++) frames_[f][l] = new int[] { l, l == 0 ? image : -1, 0, 0, width, height, 0, 0, 0, 0, 0, 0, -1, 0 };
+			}
 		}
 
 		public ResourceManager GetManager() { return manager_; }

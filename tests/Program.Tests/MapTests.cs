@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Xunit;
+using bririlin.unity.ui;
+using data;
+using game;
+using game.map;
+using main;
+
+namespace Program.Tests
+{
+	// The map needs the game's data: the application boots as the player starts it, then a new game begins.
+	public class MapTests
+	{
+		static readonly Lazy<AppData> game_ = new Lazy<AppData>(() =>
+		{
+			UnityEngine.Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "maptests-" + Guid.NewGuid());
+			new UnityEngine.GameObject("Main").AddComponent(typeof(Main));
+			for (int f = 0; f < 2000 && !(IApplication.GetCurrentApp().GetFormManager().GetTopForm() is form.TitleForm); f++)
+			{
+				UnityEngine.MonoBehaviour.StartNew();
+				UnityEngine.MonoBehaviour.SendToAll("Update");
+				UnityEngine.MonoBehaviour.StepCoroutines();
+				System.Threading.Thread.Sleep(5);
+			}
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			return ap;
+		});
+
+		// w x h chips of one base type, without ground; walls = cells with base type NONE
+		static Map MakeMap(int w, int h, int baseType, params int[] walls)
+		{
+			_ = game_.Value;	// UpdataMapInfo reads the game's clock
+			StringBuilder sb = new StringBuilder(w + "\t" + h + "\n");
+			for (int y = 0; y < h; y++)
+			{
+				List<string> row = new List<string>();
+				for (int x = 0; x < w; x++)
+				{
+					bool wall = false;
+					for (int i = 0; i + 1 < walls.Length; i += 2)
+					{
+						wall |= walls[i] == x && walls[i + 1] == y;
+					}
+					row.Add((wall ? MapChip.BASE_TYPE_NONE : baseType) + "\t-1\t-1");
+				}
+				sb.Append(string.Join("\t", row)).Append('\n');
+			}
+			Map map = new Map();
+			map.UnPack(sb.ToString());
+			map.UpdataMapInfo();
+			return map;
+		}
+
+		static ChipModel Model(int type, int hotelType, int size)
+		{
+			return Array.Find(game_.Value.chipModelList_, m => m != null && m.type_ == type && m.buildHotelType_ == hotelType && m.width_ == size && m.height_ == size && m.buildCost_ > 0);
+		}
+
+		[Fact]
+		public void CustomerRoutesAroundAWallThroughItsGap()
+		{
+			// wall on column 2 except row 4
+			Map map = MakeMap(5, 5, MapChip.BASE_TYPE_SIDE_WALK, 2, 0, 2, 1, 2, 2, 2, 3);
+			int[] goal = new int[2];
+			RouteNode[][] nodes = map.GetRouteMap(MapBase.C3TYPE_DEFAULT, 0, 0, 4, 0, -1, false, goal);
+
+			Assert.NotEqual(-1, goal[0]);
+			bool viaGap = false;
+			for (RouteNode n = nodes[goal[1]][goal[0]]; n.fromX_ != -1; n = nodes[n.fromY_][n.fromX_])
+			{
+				Assert.False(n.x_ == 2 && n.y_ < 4);
+				viaGap |= n.x_ == 2 && n.y_ == 4;
+			}
+			Assert.True(viaGap);
+		}
+
+		[Fact]
+		public void BuildingOccupiesItsCells()
+		{
+			Map map = MakeMap(6, 6, MapChip.BASE_TYPE_HOTEL);
+			ChipModel model = new ChipModel();
+			model.type_ = ChipModel.TYPE_HOTEL_BUILD;
+			model.width_ = 2;
+			model.height_ = 2;
+			Assert.True(map.CheckBuild(model, 3, 3, 1));
+
+			LiftSet.Node node = new LiftSet.Node(map.mapchips_[3][3], new LiftSet());
+			node.SetArea(map, 2, 2, false);
+
+			Assert.Same(node, map.mapchips_[2][2].building_);
+			Assert.False(map.CheckBuild(model, 3, 3, 1));
+			Assert.False(map.CheckBuild(model, 2, 2, 1));
+			Assert.True(map.CheckBuild(model, 5, 5, 1));
+		}
+
+		[Fact]
+		public void CustomerWalksAroundAWallToTheShopAndTakesItsPlace()
+		{
+			AppData ap = game_.Value;
+			ChipModel shop = Model(ChipModel.TYPE_HOTEL_BUILD, ChipModel.HOTEL_BUILD_TYPE_TICKET, 1);
+			// wall on column 2 except row 4; the shop at (4, 0)
+			Map map = MakeMap(5, 5, MapChip.BASE_TYPE_HOTEL, 2, 0, 2, 1, 2, 2, 2, 3);
+			map.mapchips_[0][4].Build(shop.id_, 1, 1);
+			map.UpdataMapInfo();
+			Building building = (Building)map.mapchips_[0][4].building_;
+			HumanCustomer h = new HumanCustomer(ap.customerList_[0]);
+			h.SetMap(map);
+			h.SetPosition(map.GetCellCenter(0, 0), 2);
+			ap.humans_[0].Add(h);
+
+			h.GoBuild(map.mapchips_[0][4]);
+			for (int i = 0; i < 3000 && building.visitHuman_[0] != h; i++)
+			{
+				h.UpdateStart(0);
+				h.UpdateEnd();
+				int[] cell = map.GetCellLocation(h.x_, h.y_);
+				Assert.False(cell[0] == 2 && cell[1] < 4);
+			}
+
+			Assert.Same(h, building.visitHuman_[0]);
+			Assert.Equal(new[] { 4, 0 }, map.GetCellLocation(h.x_, h.y_));
+			Assert.Equal(HumanCustomer.SCR_VISIT_BUILD, h.GetFirstScriptID());
+		}
+
+		[Fact]
+		public void BuildingAFacilityChargesItsCostAndOccupiesItsCell()
+		{
+			AppData ap = game_.Value;
+			Map map = ap.player_.map_;
+			ChipModel model = Model(ChipModel.TYPE_HOTEL_BUILD, ChipModel.HOTEL_BUILD_TYPE_LOCKER, 1);
+			MapChip at = null;
+			foreach (MapChip[] line in map.mapchips_)
+			{
+				at = at ?? Array.Find(line, c => map.CheckBuild(model, c.ax_, c.ay_, ap.frmGame_.buildRotate_));
+			}
+			long money = ap.player_.GetMoney();
+
+			ap.frmGame_.BuildChip(at, model);
+
+			Assert.Equal(money - model.buildCost_, ap.player_.GetMoney());
+			Building b = (Building)at.building_;
+			Assert.Same(model, b.GetModel());
+			Assert.Contains(b, map.buildAll_);
+		}
+
+		[Fact]
+		public void AMonthPassingPaysTheRunningCosts()
+		{
+			AppData ap = game_.Value;
+			Map map = ap.player_.map_;
+			// every facility's monthly cost, what the lifts ran up, and the lifts' share for the month's last hour
+			int cost = map.liftRunningCost_;
+			foreach (Building b in map.buildAll_) cost += b.GetModel().GetRunningCost();
+			foreach (LiftSet l in map.liftSet_) cost += (int)(l.GetRunningCost() / 24f + 0.5f);
+			long money = ap.player_.GetMoney();
+			int month = ap.save_.ints[2];
+			ap.save_.ints[3] = 60 * 60 * 24 - 1;
+
+			ap.frmGame_.ProgressTime(1, 0);
+
+			Assert.Equal(month + 1, ap.save_.ints[2]);
+			Assert.Equal(money - cost, ap.player_.GetMoney());
+			Assert.Equal(cost, ap.player_.moneyTable_[Player.MONEY_TYPE_RUNNING][Player.MONEY_MONTH][1]);
+		}
+	}
+}

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using bririlin.common.cfg;
+using bririlin.unity.io;
+using bririlin.unity.system;
+using bririlin.unity.ui;
+using form;
+using main;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	// The start as the player makes it: the application boots against the server stand-in on Config's address.
+	public class StartTests : IClassFixture<StartTests.Boot>
+	{
+		public class Boot : IDisposable
+		{
+			public readonly string file_ = Path.Combine(Path.GetTempPath(), "start-server-" + Guid.NewGuid() + ".json");
+			public GameServer.Server server_;
+			readonly GameObject main_;
+
+			public Boot()
+			{
+				StartServer();
+				Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid());
+				if (IApplication.GetCurrentApp() == null) {
+					ForgetService();
+					main_ = new GameObject("Main");
+					main_.AddComponent(typeof(Main));
+				} else {
+					Reboot();
+				}
+				Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
+			}
+
+			public void StartServer()
+			{
+				server_ = new GameServer.Server(file_);
+				server_.Start(new Uri(Config.URL_SITE).Port);
+			}
+
+			public void Dispose()
+			{
+				server_.Stop();
+				if (main_ != null) UnityEngine.Object.Destroy(main_);
+			}
+		}
+
+		readonly Boot boot_;
+
+		public StartTests(Boot boot) { boot_ = boot; }
+
+		// Frames at 20 fps, as the game asks, until done (at most 10 seconds).
+		static bool RunUntil(Func<bool> done)
+		{
+			for (int f = 0; f < 200 && !done(); f++) {
+				MonoBehaviour.StartNew();
+				MonoBehaviour.SendToAll("Update");
+				MonoBehaviour.StepCoroutines();
+				Time.Advance();
+				Thread.Sleep(50);
+			}
+			return done();
+		}
+
+		// As in a new process: the service knows only what the saves hold (another test may also have set its own service or billing).
+		static void ForgetService()
+		{
+			foreach (Type t in new[] { typeof(BririlinBase), typeof(system.billing.ui.BillingManager) })
+				t.GetField("instance_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+
+		// A new boot form, as a new process starts with (an earlier boot may have ended in its error dialog).
+		static void Reboot()
+		{
+			ForgetService();
+			AppData.GetInstance().frmBoot_ = new BootForm();
+			FormManager.GetInstance().ChangeCurrentForm(AppData.GetInstance().frmBoot_, true);
+		}
+
+		[Fact]
+		public void ABootRegistersOnceAndTheNextLogsInAsTheSameUser()
+		{
+			Reboot();
+			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
+			Assert.Single(boot_.server_.state_.Users);
+		}
+
+		[Fact]
+		public void ABootWithoutTheServerShowsTheGamesErrorDialog()
+		{
+			boot_.server_.Stop();
+			try {
+				Reboot();
+				Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is SubForm));
+				SubForm dialog = (SubForm)FormManager.GetInstance().GetTopForm();
+				Assert.IsType<BootForm>(FormManager.GetInstance().GetCurrentForm());
+				Assert.Equal(-1, Http.GetErrorCode());
+				Assert.Equal(Http.GetErrorText(), dialog.text_);
+			} finally {
+				boot_.StartServer();
+			}
+		}
+
+		[Fact]
+		public void NewGameStartsWithItsMoneyTheFirstDateAndTheFirstMap()
+		{
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			Assert.Equal(20000, ap.player_.GetMoney());
+			Assert.Equal(new[] { 0, 0, 0 }, new[] { ap.save_.ints[AppData.SAVEI_YEAR], ap.save_.ints[AppData.SAVEI_MONTH], ap.save_.ints[AppData.SAVEI_SEC] });
+			Assert.Equal(0, ap.save_.ints[13]);
+			Assert.Equal(new[] { 12, 18 }, new[] { ap.player_.map_.GetWidthNum(), ap.player_.map_.GetHeightNum() });
+		}
+
+		[Fact]
+		public void ASavedGameContinuesAsItWasLeft()
+		{
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 1234);
+			ap.save_.ints[AppData.SAVEI_YEAR] = 2;
+			ap.save_.ints[AppData.SAVEI_MONTH] = 3;
+			ap.save_.ints[AppData.SAVEI_SEC] = 4567;
+			int buildings = ap.player_.map_.buildAll_.Count;
+			ap.SaveGame(false);
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+
+			Assert.NotEqual(-1, ap.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + ap.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE]]);
+			ap.LoadGame(0, false);
+
+			Assert.Equal(20000 + 1234, ap.player_.GetMoney());
+			Assert.Equal(new[] { 2, 3, 4567 }, new[] { ap.save_.ints[AppData.SAVEI_YEAR], ap.save_.ints[AppData.SAVEI_MONTH], ap.save_.ints[AppData.SAVEI_SEC] });
+			Assert.Equal(buildings, ap.player_.map_.buildAll_.Count);
+		}
+	}
+}
