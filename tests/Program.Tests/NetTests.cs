@@ -48,6 +48,22 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void HeaderEncryptedByOneSideIsDecryptedByTheOther()
+		{
+			byte[] key = { 1, 2, 3, 4, 5 };
+			Cryptography.PacketCrypt client = new Cryptography.PacketCrypt(key, false), server = new Cryptography.PacketCrypt(key, true);
+			byte[] header = { 6, 0, 0, 0, 42, 1 };
+			for (int round = 0; round < 2; round++)	// the ARC4 streams go on from one header to the next
+			{
+				byte[] data = (byte[])header.Clone();
+				client.Encrypt(data, 0, data.Length);
+				Assert.NotEqual(header, data);
+				server.Decrypt(data, 0, data.Length);
+				Assert.Equal(header, data);
+			}
+		}
+
+		[Fact]
 		public void PacketIsFramedAndParsedBack()
 		{
 			TcpListener peer = new TcpListener(IPAddress.Loopback, 0);
