@@ -136,9 +136,27 @@ public class Invention : BaseData {
 		exeTime_ = 0;
 	}
 
+	// The kinds of get_ (as SubForm.InitInventionComplete gives them) that game.Get shows: {kind, Get type}.
+	private static readonly int[][] GET_KINDS = {
+		new[] { 10, game.Get.TYPE_MAPCHIP }, new[] { 24, game.Get.TYPE_HARVEST }, new[] { 44, game.Get.TYPE_RALLY_ITEM },
+		new[] { 36, game.Get.TYPE_LIFT }, new[] { 9, game.Get.TYPE_EQUIP },
+	};
+
+	// A result in game.Get's form {type, id, num}; null for the kinds that are no thing (event flags, extensions).
+	public static int[] ToGet(int[] par)
+	{
+		foreach(int[] k in GET_KINDS)
+		{
+			if(k[0] == par[0])
+				return new[] { k[1], par[1], 2 < par.Length ? par[2] : 1 };
+		}
+		return null;
+	}
+
 	public string GetItemName()
 	{
-		return game.Get.DrawIcon(null, 0, 0, get_[0], false);
+		int[] get = ToGet(get_[0]);
+		return get == null ? name_ : game.Get.DrawIcon(null, 0, 0, get, false);
 	}
 
 	public string GetClientName()
@@ -197,13 +215,16 @@ public class Invention : BaseData {
 	 */
 	public void DrawThumbnail(Graphics g, int x, int y)
 	{
-		int[] get = get_[0];
-		if(get[0] == game.Get.TYPE_MAPCHIP) {
+		int[] get = ToGet(get_[0]);
+		if(get != null && get[0] == game.Get.TYPE_MAPCHIP) {
 			apdat_.chipModelList_[get[1]].DrawThumbnail(g, x, y);
 			return;
 		}
 		apdat_.resWindow_.DrawSeb(g, x, y, 22);
-		game.Get.DrawIcon(g, x + 31, y + 17, get, true);
+		if(get != null)
+			game.Get.DrawIcon(g, x + 31, y + 17, get, true);
+		else
+			DrawIcon(g, x + 31, y + 17);
 	}
 
 	public override void Save(OutputStream os)

@@ -44,8 +44,9 @@ namespace form
 			return form;
 		}
 
-		public SubForm CreateEndInvention(object invention) { return Make(TYPE_INVENTION_END, invention); }
-		public SubForm CreateStartInvention(object invention) { return Make(TYPE_INVENTION, invention); }
+		// The messages of a research begun and of one whose results were handed over.
+		public SubForm CreateEndInvention(data.Invention invention) { return MakeDialog(LT("<0>の研究が完了しました", invention.name_)); }
+		public SubForm CreateStartInvention(data.Invention invention) { return MakeDialog(LT("<0>の研究を始めました", invention.name_)); }
 
 		public SubForm CreateStyleSelect(data.RallyData rally)
 		{

@@ -18,8 +18,8 @@ namespace main
 	{
 		public enum SEB_C { BTN_UNDER = RESCOM_SEB_SHORTCUT_ICON }
 		public enum EVENT_LIFT_SCRIPT { CUSTOMER = EventData.EVENT_TYPE_FIND_CUSTOMER_GROUP }
-		// Kinds of an invention's results (Invention.get_[i][0]).
-		public enum REWARD_KIND { GET_SKI = game.Get.TYPE_EQUIP, GET_ITEM = game.Get.TYPE_RALLY_ITEM }
+		// Kinds of an invention's results (Invention.get_[i][0]), as SubForm.InitInventionComplete gives them.
+		public enum REWARD_KIND { GET_SKI = 9, GET_ITEM = 44 }
 
 		private const string NUM_CHARS = "0123456789+-,×.:/";
 		private const int POPUP_LIFE = 60;

@@ -36,6 +36,8 @@ namespace surface
 		public int lastTouchX, lastTouchY;
 		readonly List<object[]> delay_ = new List<object[]>();
 		bool downSelected_;
+		long chosenKey_ = -1;
+		int chosenValue_;
 
 		public static GameView GetInstance()
 		{
@@ -239,8 +241,15 @@ namespace surface
 				default:
 					if (!click) break;
 					Extend(form, c);
-					if (form.GetTouchValue(c.value, 0) == Value(c.value)) Canvas.GetInstance().KeyClick(Canvas.KEY_S3);
-					else form.SetTouchValue(c.value, Value(c.value));
+					// 選択中（フォームの値が同じか、前に選んだ時のまま）をもう一度押すと決定
+					int now = form.GetTouchValue(c.value, 0);
+					if (now == Value(c.value) || (c.GetKey() == chosenKey_ && now == chosenValue_)) Canvas.GetInstance().KeyClick(Canvas.KEY_S3);
+					else
+					{
+						form.SetTouchValue(c.value, Value(c.value));
+						chosenKey_ = c.GetKey();
+						chosenValue_ = form.GetTouchValue(c.value, 0);
+					}
 					break;
 			}
 		}

@@ -61,12 +61,14 @@ namespace bririlin.unity.system
 		public byte[] Write()
 		{
 			if (!inited_) return new byte[0];
+			ByteArrayOutputStream parts = new ByteArrayOutputStream();
+			OnWrite(parts);	// the parts first: their flags tell what they wrote
 			ByteArrayOutputStream bos = new ByteArrayOutputStream();
 			StreamUtil.WriteString(bos, userId_);
 			StreamUtil.WriteString(bos, secret_);
 			StreamUtil.WriteString(bos, friendId_);
 			StreamUtil.WriteInt(bos, flags_);
-			OnWrite(bos);
+			bos.Write(parts.ToByteArray());
 			return bos.ToByteArray();
 		}
 

@@ -18,8 +18,8 @@ namespace bririlin.unity.ui
 		public const int KEY_DOWN = 1 << 19;
 		public const int KEY_DN = KEY_DOWN;
 		public const int KEY_S3 = 1 << 20;	// select
-		public const int KEY_L = 1 << 21;	// left soft key
-		public const int KEY_BACK = KEY_L;
+		public const int KEY_L = KEY_S3;	// decides the chosen list item
+		public const int KEY_BACK = 1 << 21;	// left soft key
 		internal const int KEY_SOFT2 = 1 << 22;
 		public const int KEY_CCE = 1 << 23;
 

@@ -40,9 +40,10 @@ namespace bririlin.unity.util
 			return str.Replace(from, to, StringComparison.Ordinal);
 		}
 
-		// Replaces <0>, <1>, ... with the tab-separated fields of args.
+		// Replaces <0>, <1>, ... with the tab-separated fields of args; empty args replace nothing (callers fill the text in later).
 		public static string Replace(string str, string args)
 		{
+			if (args.Length == 0) return str;
 			string[] arg = Split(args, "\t");
 			for (int i = 0; i < arg.Length; i++) str = Replace(str, "<" + i + ">", arg[i]);
 			return str;

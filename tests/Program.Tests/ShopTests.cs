@@ -1,0 +1,56 @@
+using System;
+using System.Threading;
+using form;
+using main;
+using system.billing;
+using system.billing.ui;
+using system.form;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	// The shop of the booted game, against the billing and server stand-ins.
+	public class ShopTests : IClassFixture<StartTests.Boot>
+	{
+		readonly StartTests.Boot boot_;
+
+		public ShopTests(StartTests.Boot boot) { boot_ = boot; }
+
+		internal static bool RunUntil(Func<bool> done)
+		{
+			for (int f = 0; f < 200 && !done(); f++) {
+				MonoBehaviour.StartNew();
+				MonoBehaviour.SendToAll("Update");
+				MonoBehaviour.StepCoroutines();
+				Time.Advance();
+				Thread.Sleep(50);
+			}
+			return done();
+		}
+
+		// The fixture can return on the title an earlier boot left on top, before its new Main has started:
+		// wait for the boot's service to have set up the billing.
+		internal static void WaitBoot()
+		{
+			Assert.True(RunUntil(() => MyBilling.GetInstance().GetSales().Length > 0 && FormManager.GetInstance().GetTopForm() is TitleForm));
+		}
+
+		[Fact]
+		public void APurchaseFromTheShopEndsUnpaidAndTheItemStaysOnSale()
+		{
+			WaitBoot();
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			BillingItem item = Array.Find(MyBilling.GetInstance().GetSales(), i => i.GetProductId().Contains("highspeed"));
+			BillingForm purchase = new BillingForm(BillingForm.TYPE_BILLING_ITEM);
+			purchase.item_ = item;
+			FormManager.GetInstance().Push(purchase);
+
+			Assert.True(RunUntil(() => !purchase.IsAlive()));
+			Assert.Equal(BillingItem.STATE_SALE, item.GetState());
+			Assert.False(ap.IsOpenHighSpeed());
+			Assert.Empty(boot_.server_.state_.Tokens);
+		}
+	}
+}
