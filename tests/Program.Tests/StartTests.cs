@@ -30,6 +30,7 @@ namespace Program.Tests
 					ForgetService();
 					main_ = new GameObject("Main");
 					main_.AddComponent(typeof(Main));
+					MonoBehaviour.StartNew();	// its OnCreate puts its boot form on top before the first check
 				} else {
 					Reboot();
 				}

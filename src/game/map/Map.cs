@@ -601,7 +601,7 @@ namespace game.map
 			return list;
 		}
 
-		// 建てる施設の入口になる位置（周囲の通れるチップの中心）
+		// 建てる施設の入口になる位置 {ax, ay, 施設から見た向き(DIR_*)}（周囲の通れるチップ）
 		public List<int[]> GetBuildEntrancePos(ChipModel model, int ax, int ay, int rotate, MapChip replace)
 		{
 			List<int[]> list = new List<int[]>();
@@ -625,8 +625,8 @@ namespace game.map
 					{
 						continue;
 					}
-					int[] c = GetCellCenter(x, y);
-					list.Add(new int[] { c[0], c[1] });
+					int dir = y < area[1] ? DIR_UP : x >= area[0] + area[2] ? DIR_RIGHT : y >= area[1] + area[3] ? DIR_DOWN : DIR_LEFT;
+					list.Add(new int[] { x, y, dir });
 				}
 			}
 			return list;

@@ -51,6 +51,7 @@ namespace bririlin.unity.ui
 			OnUpdate();
 			if (bririlin.unity.system.BririlinBase.GetInstance() != null) bririlin.unity.system.BririlinBase.GetInstance().Update();
 			Offscreen.RenderAll();
+			UnityEngine.Frame.Begin();	// the screen is cleared to the background: what was drawn while updating is not shown
 			OnDraw();
 		}
 
