@@ -162,7 +162,8 @@ namespace form
 				customer_.SetEquip(scrollList_.GetSelectItem<Ski>());
 				return Pop();
 			}
-			if (apdat_.IsPushSoftLabel(3)) return Pop();
+			// the right soft key of this list is 決定 (SubForm.configData_)
+			if (apdat_.IsPushSoftLabel(1)) return Pop();
 			return true;
 		}
 
@@ -223,7 +224,7 @@ namespace form
 				apdat_.player_.CheckRallyItem();
 				focus_ = (focus_ + 1) % slots.Length;
 			}
-			if (apdat_.IsPushSoftLabel(3)) return Pop();
+			if (apdat_.IsPushSoftLabel(1)) return Pop();
 			return true;
 		}
 

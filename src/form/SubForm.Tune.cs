@@ -22,7 +22,7 @@ namespace form
 		{
 			List<object> list = new List<object>();
 			foreach (Ski ski in apdat_.skiList_) {
-				if (ski != null && ski.find_ == 0 && ski.noUse_ == 0) list.Add(ski);
+				if (ski != null && ski.find_ == 0 && ski.noUse_ != 0) list.Add(ski);
 			}
 			scrollList_ = new ScrollList(list, 4, 32, 1, 0);
 		}

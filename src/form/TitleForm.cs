@@ -22,7 +22,8 @@ namespace form
 			base.Init();
 			select_ = CanContinue() ? MENU_CONTINUE : MENU_NEW;
 			frame_ = 0;
-			SetSoftLabel(0, 0);
+			// ｻｲﾄ: the game pad shows it as its web button (a long press there opens the error report, SpForm)
+			SetSoftLabel(11, 0);
 			PlayBGM();
 			return true;
 		}
@@ -48,6 +49,7 @@ namespace form
 			if (canvas_.CheckKeyPulse(1048576)) {
 				return Start(select_);
 			}
+			if (apdat_.IsPushSoftLabel(11)) Canvas.OpenBrowser(bririlin.common.cfg.Config.URL_SITE);
 			return true;
 		}
 

@@ -112,6 +112,10 @@ namespace main
 			random = new JRandom();
 			BGM = new[] { 0, 1, 2, 3, 4 };
 			HISYO_SEB_LIST = new[] { 0 };
+			// The command buttons' icons (BuildCommand.TYPE_ICON_LIST), cells of the shortcut sprite's picture, 5 a row.
+			string[] icons = { "決定", "閉じる", "開拓", "予約", "戻す", "情報", "移動", "撤去", "補充", "切替", "調整", "強化", "回転", "編集", "戻る" };
+			SHORTCUT_ICON = new ShortCutIcon[icons.Length];
+			for (int i = 0; i < icons.Length; i++) SHORTCUT_ICON[i] = new ShortCutIcon(icons[i], i % 5, i / 5, ShortCutIcon.FONT_TYPE_BROWN);
 			RSFILENAMESS = new string[2][];
 			RSFILENAMESS[RS_SYSTEM] = RecordNames(RS_SYSTEM, RSSYS_AUTO2 + 1);
 			RSFILENAMESS[RS_RESOURCE] = RecordNames(RS_RESOURCE, RES_END);

@@ -241,6 +241,12 @@ namespace surface
 				default:
 					if (!click) break;
 					Extend(form, c);
+					// 値の種類が無い 1〜31 はキーのビット番号: そのキーを押す
+					if (0 < c.value && c.value < 32)
+					{
+						Canvas.GetInstance().KeyClick(1 << c.value);
+						break;
+					}
 					// 選択中（フォームの値が同じか、前に選んだ時のまま）をもう一度押すと決定
 					int now = form.GetTouchValue(c.value, 0);
 					if (now == Value(c.value) || (c.GetKey() == chosenKey_ && now == chosenValue_)) Canvas.GetInstance().KeyClick(Canvas.KEY_S3);

@@ -123,7 +123,12 @@ namespace game.map
 						}
 						break;
 					case 'L':
-						liftSet_.Add(LiftSet.UnPack(this, rest));
+						{
+							LiftSet set = LiftSet.UnPack(this, rest);
+							set.UpdateLiftRoot();
+							set.AdjustShaftHead();
+							liftSet_.Add(set);
+						}
 						break;
 					case 'A':
 						{
@@ -306,8 +311,43 @@ namespace game.map
 				}
 			}
 			enableIndexs_ = enable.ToArray();
+			UpdateLiftLink();
 			UpdateScore();
 			UpdateLightMap();
+		}
+
+		// リフトのつながり: [0]=降り場の近くに乗り場があるリフト（上り）, [1]=乗り場の近くに降り場があるリフト（下り）
+		private void UpdateLiftLink()
+		{
+			foreach (LiftSet l in liftSet_)
+			{
+				l.liftLink_ = new List<LiftSet>[] { new List<LiftSet>(), new List<LiftSet>() };
+				if (l.node_.Count <= 0) continue;
+				l.liftLink_[0] = GetLiftLinkArea(l.GetGetOffNode().parent_, false, l);
+				l.liftLink_[1] = GetLiftLinkArea(l.GetGetOnNode().parent_, true, l);
+			}
+		}
+
+		// 乗り場(降り場)の周囲5マスにある、降り場(start のとき)か乗り場のリフト
+		private List<LiftSet> GetLiftLinkArea(MapChip chip, bool start, LiftSet lift)
+		{
+			List<LiftSet> list = new List<LiftSet>();
+			ChipModel model = apdat_.chipModelList_[4];
+			int left = chip.ax_ - (model.width_ - 1);
+			int top = chip.ay_ - (model.height_ - 1);
+			for (int y = top - 5; y < top + model.height_ + 5; y++)
+			{
+				for (int x = left - 5; x < left + model.width_ + 5; x++)
+				{
+					LiftSet.Node node = GetMapChip(x, y) == null ? null : GetMapChip(x, y).building_ as LiftSet.Node;
+					if (node == null || node.liftSet_ == lift || list.Contains(node.liftSet_) || (start ? !node.IsTypeEnd() : node.type_ != LiftSet.Node.TYPE_START))
+					{
+						continue;
+					}
+					list.Add(node.liftSet_);
+				}
+			}
+			return list;
 		}
 
 		private void UpdateScore()

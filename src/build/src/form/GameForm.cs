@@ -496,7 +496,7 @@ namespace form {
                 for (int j = 0; j < chip.building_.areaChips_[i].Length; j++) {
                     int ex = chip.building_.areaChips_[i][j].x_;
                     int ey = chip.building_.areaChips_[i][j].y_;
-                    apdat_.AddEffect( 1, ex + Map.CHIP_W / 2, ey + Map.CHIP_H / 2 );
+                    apdat_.AddEffect( ex + Map.CHIP_W / 2, ey + Map.CHIP_H / 2, 1 );
                 }
             }
         }

@@ -606,7 +606,7 @@ namespace game.map
 		public const    int BAG_INDEX = 0;
 		public const    int BAG_RESERVE = 1;
 		public const    int BAG_FRAME = 2;
-		public const    int TYPE_WALL = ChipModel.TYPE_FLOOR;
+		public const    int TYPE_WALL = ChipModel.TYPE_WALL;
 		public const    int TYPE_HOTEL = ChipModel.TYPE_HOTEL_BUILD;
 		public const    int TYPE_LAMP = ChipModel.TYPE_PISTE_BUILD;
 		public const    int HOTEL_TYPE_JAPANESE = ChipModel.HOTEL_BUILD_TYPE_LOBBY;

@@ -5,7 +5,8 @@ namespace bririlin.common.cfg
 	// Build settings, as in a release build.
 	public static class Config
 	{
-		public const bool DEBUG = false;
+		// A release build: the debug build's tools (the debug form and the like) only with PROGRAM_DEBUG=1 in the environment.
+		public static readonly bool DEBUG = Environment.GetEnvironmentVariable("PROGRAM_DEBUG") == "1";
 		public const bool PRINT = false;
 		public const bool DEBUG_CMD = false;
 		public const bool DEBUG_FAST = false;

@@ -142,6 +142,14 @@ namespace bririlin.unity.surface
 			touch_ = false;
 		}
 
+		internal void Pinch(float pinch)
+		{
+			if (first_ == null) return;
+			TouchEvent e = new TouchEvent(TouchEvent.PINCH, first_, lastX_, lastY_, 0, 0);
+			e.pinch = pinch;
+			OnTouchEvent(e);
+		}
+
 		void Fire(int type, int lx, int ly, float dx, float dy)
 		{
 			if (first_ != null) OnTouchEvent(new TouchEvent(type, first_, lx, ly, dx, dy));

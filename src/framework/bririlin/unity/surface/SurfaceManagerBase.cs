@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using bririlin.unity.ui;
 
@@ -13,6 +14,7 @@ namespace bririlin.unity.surface
 		SurfaceBase target_;
 		int screenW_, screenH_;
 		bool rotating_;
+		float pinch_ = -1;
 
 		public void UpdateTouch(bool down, int x, int y)
 		{
@@ -38,6 +40,19 @@ namespace bririlin.unity.surface
 				target_ = null;
 			}
 			last_ = new Touch(down, x, y);
+		}
+
+		// Two fingers down: the surface the first went down on gets the change of their distance (its own units) as a pinch.
+		public void UpdatePinch(bool two, int x1, int y1, int x2, int y2)
+		{
+			if (!two || target_ == null)
+			{
+				pinch_ = -1;
+				return;
+			}
+			float d = (float)Math.Sqrt((double)(x2 - x1) * (x2 - x1) + (double)(y2 - y1) * (y2 - y1)) * 100 / target_.GetScaleRatio();
+			if (0 <= pinch_ && d != pinch_) target_.Pinch(d - pinch_);
+			pinch_ = d;
 		}
 
 		public virtual void AdjustSurfaceLayout() { }

@@ -8,8 +8,11 @@ namespace bririlin.unity.ui
 	// The images, sprites (Seb) and sounds of one resource pack. A pack (a record of the resource
 	// store, or a file the game ships) is UTF-8 text, one entry a line, '#' starting a comment:
 	//   img <name> <width> <height>                          blank image
-	//   seb <name> <width> <height> <frames> <image> [flip] [layers=<n>]  sprite: <frames> frames of one part showing img[<image>] (-1: none)
-	//                                                        and n - 1 empty parts (points the game reads)
+	//   seb <name> <width> <height> <frames> <image> [flip] [layers=<n>] [mark=<id>,<x>,<y>,<w>,<h>[,<flipX>[,<u>]] ...]
+	//                                                        sprite: <frames> frames of one part showing img[<image>] (-1: none),
+	//                                                        n - 1 empty parts, then a part with no image for each mark=
+	//                                                        (points the game reads: visit, locker and ride places (id below -1),
+	//                                                        lift routes (u: the timing))
 	//   snd <name>                                           sound
 	//   set <name>                                           the entries up to the next set line form the set <name>
 	// Entries of a kind are numbered in the order they come. A set loads only into a manager made with its
@@ -81,7 +84,8 @@ namespace bririlin.unity.ui
 					break;
 				case "seb":
 					string layers = Array.Find(w, x => x.StartsWith("layers="));
-					sebs.Add(new Seb(this, w[1], int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]), int.Parse(w[5]), Array.IndexOf(w, "flip") > 5, layers == null ? 1 : int.Parse(layers.Substring(7))));
+					int[][] marks = Array.ConvertAll(Array.FindAll(w, x => x.StartsWith("mark=")), x => Array.ConvertAll(x.Substring(5).Split(','), int.Parse));
+					sebs.Add(new Seb(this, w[1], int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]), int.Parse(w[5]), Array.IndexOf(w, "flip") > 5, layers == null ? 1 : int.Parse(layers.Substring(7)), marks));
 					break;
 				case "snd":
 					snds.Add((flags & LOAD_SOUND) == 0 ? null : new SoundClip((nameBits_ & LOAD_SOUND) != 0 ? w[1] : null));

@@ -14,17 +14,24 @@ namespace bririlin.unity.ui
 		bool flip_;
 		int curFrame_;
 
-		// Blank placeholder art: every frame is one part of the whole size on image (or -1), then layers - 1 empty parts of that size.
-		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip, int layers)
+		// Blank placeholder art: every frame is one part of the whole size on image (or -1), then layers - 1 empty parts of that size,
+		// then a part with no image for each of marks ({id, x, y, width, height[, flipX[, u]]}).
+		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip, int layers, int[][] marks)
 		{
 			manager_ = manager;
 			name_ = name;
 			flip_ = flip;
 			frames_ = new int[frames][][];
+			int n = Math.Max(1, layers);
 			for (int f = 0; f < frames; f++)
 			{
-				frames_[f] = new int[Math.Max(1, layers)][];
-				for (int l = 0; l < frames_[f].Length; l++) frames_[f][l] = new int[] { l, l == 0 ? image : -1, 0, 0, width, height, 0, 0, 0, 0, 0, 0, -1, 0 };
+				frames_[f] = new int[n + marks.Length][];
+				for (int l = 0; l < n; l++) frames_[f][l] = new int[] { l, l == 0 ? image : -1, 0, 0, width, height, 0, 0, 0, 0, 0, 0, -1, 0 };
+				for (int m = 0; m < marks.Length; m++)
+				{
+					int[] k = marks[m];
+					frames_[f][n + m] = new int[] { n + m, k[0], k.Length > 6 ? k[6] : 0, 0, k[3], k[4], k[1], k[2], k.Length > 5 ? k[5] : 0, 0, 0, 0, -1, 0 };
+				}
 			}
 		}
 

@@ -38,10 +38,12 @@ public abstract class BaseDataExt : data.BaseData {
 
 	//--------------------------------
 	/**
-	 * 所持数を増減（0〜最大数）.
+	 * 所持数を増減（0〜最大数）. 手に入れたものは発見済みになる.
 	 */
 	public void Add(int num)
 	{
+		if(0 < num)
+			find_ = 0;
 		num_ += num;
 		if(GetMaxNum() < num_)
 			num_ = GetMaxNum();

@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using data;
+using form;
+using game.race;
+using main;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+	// Rallies of the booted game: the entry, the race run to its end and the error report's release gate.
+	public class RaceTests : IClassFixture<StartTests.Boot>
+	{
+		// One frame with key held during it.
+		static void Frame(KeyCode key = KeyCode.None)
+		{
+			if (key != KeyCode.None) Input.SetKey(key, true);
+			MonoBehaviour.SendToAll("Update");
+			MonoBehaviour.StepCoroutines();
+			Time.Advance();
+			if (key != KeyCode.None) Input.SetKey(key, false);
+		}
+
+		static AppData NewGame()
+		{
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			Frame();
+			return ap;
+		}
+
+		[Fact]
+		public void TheRallyListEntersOnlyARallyWithinThePlayersRank()
+		{
+			AppData ap = NewGame();
+			ap.eventList_[EventData.EV_MENU_OPEN].ExeEvent();	// finds the beginners' cup (rank -1)
+			ap.rallyDataList_[1].find_ = 0;	// rank 1: the player has cleared no rank yet
+			SubForm list = new SubForm(SubForm.TYPE_RACE);
+			FormManager.GetInstance().Push(list);
+			Frame();
+			Frame();
+
+			Frame(KeyCode.RightArrow);
+			Frame(KeyCode.Return);
+			Assert.Same(list, FormManager.GetInstance().GetTopForm());
+			Frame(KeyCode.LeftArrow);
+			Frame(KeyCode.Return);
+			Assert.Equal(SubForm.TYPE_STYLE_SELECT, ((SubForm)FormManager.GetInstance().GetTopForm()).type_);
+		}
+
+		[Fact]
+		public void ARaceRunToItsEndRanksTheRacersByTimeAndPaysThePrize()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			Customer c = (Customer)rally.GetEntrant(true)[0];
+			c.SetEquip(ap.skiList_[0]);
+			long money = ap.player_.GetMoney();
+			RaceForm race = new RaceForm(rally.id_, c);
+			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			for (int f = 0; f < 2000 && !(FormManager.GetInstance().GetCurrentForm() is GameForm); f++)
+				Frame(f % 40 == 39 ? KeyCode.Alpha2 : f % 8 == 0 ? KeyCode.Return : KeyCode.None);
+
+			Racer player = race.GetPlayer();
+			List<Racer> ranks = (List<Racer>)typeof(RaceForm).GetField("ranks_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(race);
+			Assert.IsType<GameForm>(FormManager.GetInstance().GetCurrentForm());
+			Assert.Equal(5, ranks.Count);
+			for (int i = 0; i < ranks.Count; i++) {
+				Assert.True(ranks[i].goal_);
+				Assert.Equal(i, ranks[i].rank_);
+				if (i > 0) Assert.True(ranks[i - 1].time_ <= ranks[i].time_);
+			}
+			Assert.Equal(money + rally.GetResultPrize(player.rank_), ap.player_.GetMoney());
+			Assert.Equal(player.time_, rally.clearTime_);
+			Assert.Equal(player.rank_, rally.bestRank_);
+			Assert.Equal(player.rank_ == 0, rally.IsWin());
+		}
+
+		[Fact]
+		public void TheErrorReportClosesAtOnceInAReleaseBuild()
+		{
+			SpForm report = new SpForm();
+			FormManager.GetInstance().Push(report);
+			Frame();
+			Assert.False(report.IsAlive());
+		}
+	}
+}

@@ -1,0 +1,126 @@
+using System;
+using bririlin.unity.surface;
+using data;
+using game;
+using game.map;
+using main;
+using Xunit;
+
+namespace Program.Tests
+{
+	// The resort of a new game running as the map screen runs it: each frame the map, the people, then the clock.
+	public class ResortTests : IClassFixture<StartTests.Boot>, IDisposable
+	{
+		// The talks the events push go, leaving the title on top as the boot left it.
+		public void Dispose()
+		{
+			form.FormManager forms = form.FormManager.GetInstance();
+			while (1 < forms.GetFormsNum() && !(forms.GetTopForm() is form.TitleForm)) forms.Pop();
+		}
+
+		static AppData NewGame()
+		{
+			ShopTests.WaitBoot();
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			return ap;
+		}
+
+		static void Frames(AppData ap, int n, Func<bool> done)
+		{
+			for (int f = 0; f < n && !done(); f++)
+			{
+				ap.player_.MapFrame(0);
+				foreach (java.util.Vector<HumanBase> list in ap.humans_)
+				{
+					for (int i = list.Size() - 1; 0 <= i; i--) list.ElementAt(i).Control(i);
+					for (int i = list.Size() - 1; 0 <= i; i--)
+					{
+						if (!list.ElementAt(i).Update(i)) list.RemoveElementAt(i);
+					}
+				}
+				ap.frmGame_.ProgressTime(19, 0);
+			}
+		}
+
+		[Fact]
+		public void TheFirstGuestLeavesTheBagBuysATicketAndRidesTheLift()
+		{
+			AppData ap = NewGame();
+			HumanCustomer rider = null;
+
+			Frames(ap, 4000, () =>
+			{
+				for (int i = 0; i < ap.humans_[0].Size(); i++)
+				{
+					HumanCustomer h = ap.humans_[0].ElementAt(i) as HumanCustomer;
+					if (h != null && h.liftState_ == HumanCustomer.LIFT_STATE_RIDE) rider = h;
+				}
+				return rider != null;
+			});
+
+			Assert.NotNull(rider);
+			Assert.True(rider.ticket_);
+			Assert.Equal(ChipModel.HOTEL_BUILD_TYPE_LOCKER, ((Building)rider.GetBaseChip().building_).GetModel().buildHotelType_);
+			Assert.Contains(ap.player_.map_.liftSet_[0].lift_, l => l.humans_.Contains(rider));
+		}
+
+		[Fact]
+		public void WorkersSentToTheForestClearItAndTheAreaJoinsThePiste()
+		{
+			AppData ap = NewGame();
+			ap.eventList_[0].ExeEvent();	// the first event of the map opens the development
+			MapChip forest = ap.player_.map_.mapchips_[3][9];
+			long money = ap.player_.GetMoney();
+			int cost = forest.GetDevelopArea().GetCost();
+			BuildCommand command = new BuildCommand(ap.frmGame_);
+			Assert.True(command.Init(forest));
+
+			command.command_.Find(c => c.type_ == BuildCommand.TYPE_DEVELOP).func_();
+			Frames(ap, 2000, () => ap.player_.workers_.Count == 0);
+
+			Assert.Null(forest.GetDevelopArea());
+			Assert.Equal(money - cost, ap.player_.GetMoney());
+		}
+
+		[Fact]
+		public void TheEntrancesCommandChangesItsDoorToTheNextOne()
+		{
+			AppData ap = NewGame();
+			MapChip entrance = ap.player_.map_.entrance_[0].parent_;
+			int door = (int)ap.player_.state_[Player.ST_EXIT_ID];
+			BuildCommand command = new BuildCommand(ap.frmGame_);
+			Assert.True(command.Init(entrance));
+
+			command.command_.Find(c => c.type_ == BuildCommand.TYPE_MODE_CHANGE).func_();
+
+			int next = (int)ap.player_.state_[Player.ST_EXIT_ID];
+			Assert.NotEqual(door, next);
+			Assert.Equal(WallDoor.TYPE_DOOR, ap.wallDoorList_[next].type_);
+		}
+
+		// Two fingers on a surface: the one the first went down on gets the change of their distance.
+		class Pad : SurfaceBase
+		{
+			public float pinch_;
+			protected override void OnTouchEvent(TouchEvent e) { if (e.type == TouchEvent.PINCH) pinch_ += e.pinch; }
+		}
+
+		[Fact]
+		public void SpreadingTwoFingersPinchesTheSurfaceTheFirstTouched()
+		{
+			SurfaceManagerBase manager = new SurfaceManagerBase();
+			Pad pad = new Pad();
+			pad.SetSize(240, 360);
+			pad.SetScaleRatio(50);
+			pad.AddTouchComponent(17, 0, 0, 480, 720, 0, TouchOption.Drag(1, 1));
+			manager.surfaceList_.Add(pad);
+
+			manager.UpdateTouch(true, 100, 100);
+			manager.UpdatePinch(true, 100, 100, 120, 100);
+			manager.UpdatePinch(true, 90, 100, 150, 100);
+
+			Assert.Equal(80f, pad.pinch_);
+		}
+	}
+}
