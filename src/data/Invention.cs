@@ -142,7 +142,7 @@ public class Invention : BaseData {
 		new[] { 36, game.Get.TYPE_LIFT }, new[] { 9, game.Get.TYPE_EQUIP },
 	};
 
-	// A result in game.Get's form {type, id, num}; null for the kinds that are no thing (event flags, extensions).
+	// A result in game.Get's form {type, id, num}; null for the kinds that are not things (event flags, extensions).
 	public static int[] ToGet(int[] par)
 	{
 		foreach(int[] k in GET_KINDS)

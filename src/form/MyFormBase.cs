@@ -65,7 +65,7 @@ namespace form
 		public static GameView view_;
 		public static int WINDOW_OFFSET_Y;
 
-		public const int STATE_NONE = -1;
+		public const int STATE_NONE = 0;	// the map form back in its main state (GameForm.STATE_MAIN)
 		public const int RESULT_YES = 0;
 		public const int RESULT_NO = 1;
 		public const int SL_NONE = 0;

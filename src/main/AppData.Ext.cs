@@ -105,7 +105,7 @@ namespace main
 			SEASON_FLAG = new[] { 1, 2, 4, 8 };
 			SEASON_LIST = new[] { "春", "夏", "秋", "冬" };
 			SEASONNAME = SEASON_LIST;
-			MANAGE_LIST = new[] { new[] { "人気" }, new[] { "魅力" }, new[] { "ﾑｰﾄﾞ" }, new[] { "開拓" } };
+			MANAGE_LIST = new[] { new[] { "人気", "人気" }, new[] { "魅力", "魅力" }, new[] { "ﾑｰﾄﾞ", "ﾑｰﾄﾞ" }, new[] { "開拓", "開拓率" } };	// {名前, 施設情報の見出し}
 			DIRECT3 = ext.util.Lib.DIR_LIST;
 			DIRECT3_DIR = new[] { 0, 1, 2, 3 };
 			jumpTable_ = new[] { 3, 4, 5, 5, 4, 2 };

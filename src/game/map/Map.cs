@@ -282,6 +282,8 @@ namespace game.map
 					}
 					Building b = (Building)chip.building_;
 					ChipModel cm = b.GetModel();
+					// スポット（施設の組み合わせ）はスポット辞典で見つけたものだけ: まだ何も組んでいない
+					b.buildSpot_ = b.buildSpot_ ?? new List<Spot>();
 					enable.Add(new int[] { x, y });
 					buildAll_.Add(b);
 					if (b.build_ == 0)
