@@ -294,9 +294,14 @@ namespace main
 			eventList_[id].StartEvent(-99, 0, string.Empty);
 		}
 
-		public bool ExeEvent(int id)
+		// Steps the first stocked event for the game form; drops it when its script has run through.
+		public bool ExeEvent(int formId)
 		{
-			return eventList_[id].ExeEvent();
+			if (player_.delayEventStock_.Size() <= 0) return false;
+			DelayEvent ev = player_.delayEventStock_.ElementAt(0);
+			form.SubForm sf = EventData.ExeEvent(ev, true);
+			if (eventList_[ev.eventID_].moveScript_.Length <= ev.exeLine_) player_.delayEventStock_.RemoveElementAt(0);
+			return sf != null && Push(sf);
 		}
 
 		public bool IsHardMode()

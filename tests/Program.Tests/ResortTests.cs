@@ -44,12 +44,12 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void TheFirstGuestLeavesTheBagBuysATicketAndRidesTheLift()
+		public void AGuestWhoLovesSkiingLeavesTheBagBuysATicketAndRidesTheLift()
 		{
 			AppData ap = NewGame();
 			HumanCustomer rider = null;
 
-			Frames(ap, 4000, () =>
+			Frames(ap, 20000, () =>
 			{
 				for (int i = 0; i < ap.humans_[0].Size(); i++)
 				{
@@ -97,6 +97,46 @@ namespace Program.Tests
 			int next = (int)ap.player_.state_[Player.ST_EXIT_ID];
 			Assert.NotEqual(door, next);
 			Assert.Equal(WallDoor.TYPE_DOOR, ap.wallDoorList_[next].type_);
+		}
+
+		[Fact]
+		public void TheBusStopsAndItsGroupGetsOffAsHotelGuests()
+		{
+			AppData ap = NewGame();
+			for (int i = 0; i < 100 && ap.humans_[1].Size() == 0; i++) ap.player_.AddBus();
+			Vehicle bus = (Vehicle)ap.humans_[1].ElementAt(0);
+			int group = bus.passenger_[0][0];
+
+			Frames(ap, 2000, () => bus.passenger_.Count == 0 && ap.humans_[1].Size() == 0);
+
+			Assert.Empty(bus.passenger_);
+			Assert.Equal(0, ap.humans_[1].Size());
+			bool stays = false;
+			Frames(ap, 600, () =>
+			{
+				for (int i = 0; i < ap.humans_[0].Size(); i++)
+				{
+					HumanCustomer h = ap.humans_[0].ElementAt(i) as HumanCustomer;
+					stays |= h != null && h.groupID_ == group && h.lodging_;
+				}
+				return stays;
+			});
+			Assert.True(stays);
+		}
+
+		[Fact]
+		public void TheLastWinterMonthEndingTurnsTheSeasonToSpringAndClosesTheSkiSeason()
+		{
+			AppData ap = NewGame();
+			ap.save_.ints[AppData.SAVEI_MONTH] = 4;
+			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 24 - 1;
+			Assert.True(ap.IsSkiSeason());
+
+			ap.frmGame_.ProgressTime(1, 0);
+
+			Assert.Equal(0, ap.GetSeason());
+			Assert.False(ap.IsSkiSeason());
+			Assert.Equal(form.SubForm.TYPE_SEASON_END, ((form.SubForm)form.FormManager.GetInstance().GetTopForm()).type_);
 		}
 
 		// Two fingers on a surface: the one the first went down on gets the change of their distance.
