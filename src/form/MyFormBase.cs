@@ -540,12 +540,10 @@ namespace form
 			g.DrawString("NEW", x + 11, y, Graphics.HCENTER | Graphics.TOP);
 		}
 
-		public void DrawMenuFont(Graphics g, string text, int x, int y, bool focus, int size)
+		public void DrawMenuFont(Graphics g, string text, int x, int y, bool focus, int anchor)
 		{
-			g.PushFont(size);
 			g.SetColor(focus ? Graphics.GetColorOfRGB(255, 240, 80) : Graphics.GetColorOfRGB(255, 255, 255));
-			g.DrawString(text, x, y, Graphics.HCENTER | Graphics.VCENTER);
-			g.PopFont();
+			g.DrawString(text, x, y, anchor);
 		}
 
 		public void DrawMapChangeButton(Graphics g, int x, int y, int index, int type, bool active, int frame)

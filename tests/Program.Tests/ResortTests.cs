@@ -125,18 +125,19 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void TheLastWinterMonthEndingTurnsTheSeasonToSpringAndClosesTheSkiSeason()
+		public void TheLastWinterMonthEndingTurnsTheSeasonToSpringWithItsPictures()
 		{
 			AppData ap = NewGame();
 			ap.save_.ints[AppData.SAVEI_MONTH] = 4;
 			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 24 - 1;
 			Assert.True(ap.IsSkiSeason());
+			bririlin.unity.ui.ResourceManager winter = ap.resSeason_;
 
 			ap.frmGame_.ProgressTime(1, 0);
 
 			Assert.Equal(0, ap.GetSeason());
 			Assert.False(ap.IsSkiSeason());
-			Assert.Equal(form.SubForm.TYPE_SEASON_END, ((form.SubForm)form.FormManager.GetInstance().GetTopForm()).type_);
+			Assert.NotSame(winter, ap.resSeason_);
 		}
 
 		// Two fingers on a surface: the one the first went down on gets the change of their distance.
