@@ -18,6 +18,5 @@ namespace bririlin.unity.media
 			return i < 0 ? "" : name.Substring(i + 1).ToUpperInvariant();
 		}
 
-		public string GetLanguage() { return culture_.TwoLetterISOLanguageName; }
 	}
 }

@@ -6,15 +6,11 @@ namespace bririlin.unity.ui
 	// so Show prints the dialog and answers with the button that changes nothing (OK, No or Cancel).
 	public class Dialog
 	{
-		public const int DIALOG_INFO = 0;
-		public const int DIALOG_WARNING = 1;
-		public const int DIALOG_ERROR = 2;
 		public const int DIALOG_YESNO = 3;
 		public const int DIALOG_YESNOCANCEL = 4;
 
 		public const int BUTTON_OK = 1;
 		public const int BUTTON_CANCEL = 2;
-		public const int BUTTON_YES = 4;
 		public const int BUTTON_NO = 8;
 
 		readonly int type_;
