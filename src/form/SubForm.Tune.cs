@@ -166,6 +166,7 @@ namespace form
 		private void InitNewMenu()
 		{
 			food_.newDelete_ = 0;
+			food_.buildFind_ = true;
 		}
 
 		private bool ProNewMenu()

@@ -282,8 +282,6 @@ namespace game.map
 					}
 					Building b = (Building)chip.building_;
 					ChipModel cm = b.GetModel();
-					// スポット（施設の組み合わせ）はスポット辞典で見つけたものだけ: まだ何も組んでいない
-					b.buildSpot_ = b.buildSpot_ ?? new List<Spot>();
 					enable.Add(new int[] { x, y });
 					buildAll_.Add(b);
 					if (b.build_ == 0)
@@ -313,9 +311,49 @@ namespace game.map
 				}
 			}
 			enableIndexs_ = enable.ToArray();
+			UpdateBuildCombo();
 			UpdateLiftLink();
 			UpdateScore();
 			UpdateLightMap();
+		}
+
+		// 建設コンボとスポット: 施設の周り2マス（暖房は4マス、建設時の範囲表示と同じ）にある施設と組む
+		private void UpdateBuildCombo()
+		{
+			foreach (Spot s in apdat_.spotList_) s.active_ = false;
+			foreach (Building b in buildAll_)
+			{
+				List<MapChip> area = new List<MapChip>();
+				foreach (Building o in buildAll_)
+				{
+					ChipModel om = o.GetModel();
+					int r = om.type_ == TYPE_HOTEL && om.buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_HEATING ? 4 : 2;
+					int[] ba = b.GetAryArea(), oa = o.GetAryArea();
+					if (o != b && o.build_ != 0 && oa[0] - r < ba[0] + ba[2] && ba[0] < oa[0] + oa[2] + r && oa[1] - r < ba[1] + ba[3] && ba[1] < oa[1] + oa[3] + r) area.Add(o.parent_);
+				}
+				ChipModel cm = b.GetModel();
+				List<object[]> list = new List<object[]>();
+				foreach (BuildCombo c in apdat_.buildComboList_)
+				{
+					foreach (MapChip m in area)
+					{
+						if (m.building_.GetModel().GiveBuildComboChip() && c.Check(cm, m.building_.GetModel())) list.Add(new object[] { c, m.building_.GetModel() });
+					}
+					ChipModel am = Array.IndexOf(c.targetA_, cm.id_) < 0 ? null : c.CheckArea(area);
+					if (am != null) list.Add(new object[] { c, am });
+				}
+				b.SetBuildCombo(list, area);
+				b.buildSpot_ = new List<Spot>();
+				foreach (Spot s in apdat_.spotList_)
+				{
+					if (s.find_ != 0 || b.build_ == 0 || !Array.Exists(s.chips_, c => c[0] == cm.id_)) continue;
+					if (Array.TrueForAll(s.chips_, c => (c[0] == cm.id_ ? 1 : 0) + area.FindAll(m => m.building_.GetModel().id_ == c[0]).Count >= c[1]))
+					{
+						b.buildSpot_.Add(s);
+						s.active_ = true;
+					}
+				}
+			}
 		}
 
 		// リフトのつながり: [0]=降り場の近くに乗り場があるリフト（上り）, [1]=乗り場の近くに降り場があるリフト（下り）
