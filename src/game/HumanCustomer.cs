@@ -190,6 +190,7 @@ namespace game
 					apdat_.player_.count_[Player.COUNT_MONTH_GUEST]++;
 					apdat_.player_.count_[Player.COUNT_YEAR_GUEST]++;
 					apdat_.player_.count_[Player.COUNT_TOTAL_GUEST]++;
+					apdat_.player_.AddContractSponsorGuestNum();
 					GetModel().entryNum_++;
 					return Done(scr);
 				case SCR_GO_LOBBY:
@@ -461,6 +462,7 @@ namespace game
 		{
 			ChipModel m = b.GetModel();
 			int fee = 0, food = -1;
+			apdat_.player_.AddContractSponsorBuildVisit(m);
 			UseLocker(b, locker);
 			switch (m.buildHotelType_)
 			{

@@ -123,6 +123,21 @@ namespace Program.Tests
 			Assert.Same(h, building.visitHuman_[0]);
 			Assert.Equal(new[] { 4, 0 }, map.GetCellLocation(h.x_, h.y_));
 			Assert.Equal(HumanCustomer.SCR_VISIT_BUILD, h.GetFirstScriptID());
+
+			// a sponsor under contract for this shop counts the visit when the customer is done
+			Sponsor sponsor = ap.sponsorList_[0];
+			int[] builds = sponsor.builds_;
+			sponsor.builds_ = new[] { shop.id_ };
+			sponsor.contractBuildVisit_ = 0;
+			ap.player_.contractSponsor_.Add(sponsor);
+			for (int i = 0; i < 3000 && building.visitHuman_[0] == h; i++)
+			{
+				h.UpdateStart(0);
+				h.UpdateEnd();
+			}
+			ap.player_.contractSponsor_.Remove(sponsor);
+			sponsor.builds_ = builds;
+			Assert.Equal(1, sponsor.contractBuildVisit_);
 		}
 
 		[Fact]
