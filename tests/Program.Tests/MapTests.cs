@@ -141,6 +141,23 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void AFacilityWalledOffFromTheEntranceIsADeadEnd()
+		{
+			AppData ap = game_.Value;
+			ChipModel shop = Model(ChipModel.TYPE_HOTEL_BUILD, ChipModel.HOTEL_BUILD_TYPE_TICKET, 1);
+			ChipModel door = Array.Find(ap.chipModelList_, m => m != null && m.type_ == ChipModel.TYPE_ENTRANCE);
+			foreach (bool gap in new[] { true, false })
+			{
+				// wall on column 2, open at row 4 or not; the entrance (2x2) at (1, 4), the shop at (4, 0)
+				Map map = MakeMap(5, 5, MapChip.BASE_TYPE_HOTEL, 2, 0, 2, 1, 2, 2, 2, 3, 2, gap ? 9 : 4);
+				map.mapchips_[4][1].Build(door.id_, 1, 1);
+				map.mapchips_[0][4].Build(shop.id_, 1, 1);
+				map.UpdataMapInfo();
+				Assert.Equal(!gap, ((Building)map.mapchips_[0][4].building_).noWay_);
+			}
+		}
+
+		[Fact]
 		public void NeighboursFormCombosAndFoundSpots()
 		{
 			AppData ap = game_.Value;

@@ -311,10 +311,37 @@ namespace game.map
 				}
 			}
 			enableIndexs_ = enable.ToArray();
+			UpdateNoWay();
 			UpdateBuildCombo();
 			UpdateLiftLink();
 			UpdateScore();
 			UpdateLightMap();
+		}
+
+		// 行き止まり: 入口から、またはゲレンデの終わりから歩いて行けないホテルの施設と、入口から行けないリフト
+		private void UpdateNoWay()
+		{
+			if (entrance_.Count == 0) return;
+			bool[][] entrance = Reachable(entrance_[0].parent_, null);
+			bool[][] piste = Reachable(mapchips_[pisteEndY_][pisteEndX_], null);
+			foreach (Building b in hotelBuild_)
+			{
+				b.noWayEntrance_ = !ReachedAny(b, entrance);
+				b.noWayPiste_ = !ReachedAny(b, piste);
+			}
+			foreach (LiftSet l in liftSet_)
+			{
+				l.noWay_ = 0 < l.node_.Count && !ReachedAny(l.GetGetOnNode(), entrance);
+			}
+		}
+
+		private static bool ReachedAny(BuildBase b, bool[][] reached)
+		{
+			foreach (MapChip[] line in b.areaChips_)
+			{
+				if (Array.Exists(line, c => reached[c.ay_][c.ax_])) return true;
+			}
+			return false;
 		}
 
 		// 建設コンボとスポット: 施設の周り2マス（暖房は4マス、建設時の範囲表示と同じ）にある施設と組む
