@@ -13,19 +13,7 @@ namespace Program.Tests
 	// Events that run by their terms, as the map screen of a new game runs them.
 	public class EventTests : IClassFixture<StartTests.Boot>
 	{
-		// Frames with the select key pressed every few (it turns talks over) until done.
-		static void PressUntil(Func<bool> done)
-		{
-			for (int f = 0; f < 200 && !done(); f++) {
-				Input.SetKey(KeyCode.Return, f % 4 == 0);
-				MonoBehaviour.StartNew();
-				MonoBehaviour.SendToAll("Update");
-				MonoBehaviour.StepCoroutines();
-				Time.Advance();
-				Thread.Sleep(10);
-			}
-			Input.SetKey(KeyCode.Return, false);
-		}
+		static void PressUntil(Func<bool> done) { MenuTests.PressUntil(done); }
 
 		[Fact]
 		public void AnEventWhoseTermHoldsIsStockedAndShowsItsForm()

@@ -22,7 +22,7 @@ namespace Program.Tests
 		}
 
 		// Presses the select key every few frames (it also turns talks over) until done.
-		static bool PressUntil(Func<bool> done)
+		internal static bool PressUntil(Func<bool> done)
 		{
 			for (int f = 0; f < 400 && !done(); f++) {
 				Input.SetKey(KeyCode.Return, f % 4 == 0);

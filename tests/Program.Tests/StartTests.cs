@@ -54,18 +54,7 @@ namespace Program.Tests
 
 		public StartTests(Boot boot) { boot_ = boot; }
 
-		// Frames at 20 fps, as the game asks, until done (at most 10 seconds).
-		static bool RunUntil(Func<bool> done)
-		{
-			for (int f = 0; f < 200 && !done(); f++) {
-				MonoBehaviour.StartNew();
-				MonoBehaviour.SendToAll("Update");
-				MonoBehaviour.StepCoroutines();
-				Time.Advance();
-				Thread.Sleep(50);
-			}
-			return done();
-		}
+		static bool RunUntil(Func<bool> done) { return ShopTests.RunUntil(done); }
 
 		// As in a new process: the service knows only what the saves hold (another test may also have set its own service or billing).
 		static void ForgetService()

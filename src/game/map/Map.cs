@@ -356,7 +356,7 @@ namespace game.map
 					ChipModel om = o.GetModel();
 					int r = om.type_ == TYPE_HOTEL && om.buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_HEATING ? 4 : 2;
 					int[] ba = b.GetAryArea(), oa = o.GetAryArea();
-					if (o != b && o.build_ != 0 && oa[0] - r < ba[0] + ba[2] && ba[0] < oa[0] + oa[2] + r && oa[1] - r < ba[1] + ba[3] && ba[1] < oa[1] + oa[3] + r) area.Add(o.parent_);
+					if (o != b && o.build_ != 0 && bririlin.unity.math.BririlinMath.CheckHitRect(ba[0], ba[1], ba[2], ba[3], oa[0] - r, oa[1] - r, oa[2] + r * 2, oa[3] + r * 2)) area.Add(o.parent_);
 				}
 				ChipModel cm = b.GetModel();
 				List<object[]> list = new List<object[]>();
