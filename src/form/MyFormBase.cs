@@ -97,7 +97,8 @@ namespace form
 		// Touch specs made by Click (a tap) and Drug (a slide over a row of choices): {kind, value, enable, se}.
 		private const int TOUCH_CLICK = 0;
 		private const int TOUCH_DRUG = 1;
-		private const int TOUCH_PAGE = 0x1B0000;
+		// A touch value under 32 is the bit of the key it presses (GameView): the decide key and the page arrows' left and right keys.
+		private const int KEY_BIT_S3 = 20, KEY_BIT_LEFT = 16, KEY_BIT_RIGHT = 18;
 
 		public Canvas canvas_;
 		public FormManager formMan_;
@@ -242,7 +243,7 @@ namespace form
 
 		public string YEN(long value)
 		{
-			return Jp() ? ext.util.Lib.CommaMoney(value) + "円" : "\\" + ext.util.Lib.CommaMoney(value);
+			return Jp() ? main.AppData.CommaSeparate(value) + "円" : "\\" + main.AppData.CommaSeparate(value);
 		}
 
 		public bool IsHalfDay()
@@ -302,12 +303,32 @@ namespace form
 		public override int GetTouchValue(int type, int index)
 		{
 			int v;
+			int[] slot = Setting(type);
+			if (slot != null) return slot[0] == 0 ? apdat_.save_.ints[slot[1]] : apdat_.sysSave_.ints[slot[1]];
 			return touchValues_.TryGetValue((int)((uint)type & 0xFFFF0000), out v) ? v : 0;
 		}
 
 		public override void SetTouchValue(int type, int value)
 		{
-			touchValues_[(int)((uint)type & 0xFFFF0000)] = value;
+			int[] slot = Setting(type);
+			if (slot == null) touchValues_[(int)((uint)type & 0xFFFF0000)] = value;
+			else if (slot[0] == 0) apdat_.save_.ints[slot[1]] = value;
+			else apdat_.sysSave_.ints[slot[1]] = value;
+		}
+
+		// The config's settings by their touch type: {0: the game's save / 1: the system save, its slot}.
+		private static int[] Setting(int type)
+		{
+			switch ((int)((uint)type & 0xFFFF0000)) {
+			case 0x60000: return new[] { 0, AppData.SAVEI_QUALITY };
+			case 0x70000: return new[] { 0, AppData.SAVEI_GAME_SPEED };
+			case 0x80000: return new[] { 1, AppData.SYSSAVEI_BGM_LEVEL };
+			case 0x90000: return new[] { 1, AppData.SYSSAVEI_SE_LEVEL };
+			case 0xB0000: return new[] { 1, AppData.SYSSAVEI_SCREEN_ORIENTATION };
+			case 0x210000: return new[] { 1, AppData.SYSSAVEI_DISP_SPEED };
+			case 0x220000: return new[] { 1, AppData.SYSSAVEI_DISP_HEIGHT };
+			}
+			return null;
 		}
 
 		public override bool OnTouchEvent(TouchEvent e)
@@ -367,8 +388,8 @@ namespace form
 				g.DrawString((page + 1) + "/" + pageMax, ret[WNDRET_RIGHT] - 8, ret[WNDRET_TOP] - 6, Graphics.RIGHT | Graphics.TOP);
 				if (lrTouch) {
 					int cy = (ret[WNDRET_TOP] + ret[WNDRET_BOTTOM]) / 2;
-					GameView.AddTouch(g, GameView.TOUCH_BOX, ret[WNDRET_LEFT] - 12, cy - 16, 24, 32, Tv(TOUCH_PAGE, (page - 1 + pageMax) % pageMax));
-					GameView.AddTouch(g, GameView.TOUCH_BOX, ret[WNDRET_RIGHT] - 12, cy - 16, 24, 32, Tv(TOUCH_PAGE, (page + 1) % pageMax));
+					GameView.AddTouch(g, GameView.TOUCH_BOX, ret[WNDRET_LEFT] - 12, cy - 16, 24, 32, KEY_BIT_LEFT);
+					GameView.AddTouch(g, GameView.TOUCH_BOX, ret[WNDRET_RIGHT] - 12, cy - 16, 24, 32, KEY_BIT_RIGHT);
 				}
 			}
 			// What follows is drawn in the window's coordinates.
@@ -431,20 +452,19 @@ namespace form
 			DrawArrow(g, x + width, y, 1);
 		}
 
+		// Arrows either side of the width from x (the caller draws the value between them); with a touch type they choose value -1 or +1.
 		public void DrawLRPanel(Graphics g, int x, int y, int width, int value, int max, int touchType)
 		{
-			DrawLRArrow(g, x - width / 2 - 8, y, width + 16);
-			g.SetColor(30, 30, 30);
-			g.DrawString((value + 1) + "/" + max, x, y - 6, Graphics.HCENTER | Graphics.TOP);
+			DrawLRArrow(g, x - 8, y, width + 16);
 			if (touchType != 0) {
-				AddTouch(g, x - width / 2 - 20, y - 10, 20, 20, Click(Tv(touchType, (value - 1 + max) % max)));
-				AddTouch(g, x + width / 2, y - 10, 20, 20, Click(Tv(touchType, (value + 1) % max)));
+				AddTouch(g, x - 20, y - 10, 20, 20, Click(Tv(touchType, (value - 1 + max) % max)));
+				AddTouch(g, x + width, y - 10, 20, 20, Click(Tv(touchType, (value + 1) % max)));
 			}
 		}
 
 		public int[] DrawBoard(Graphics g, int x, int y, int frame, int width)
 		{
-			int h = 22;
+			int h = 44;
 			Frame(g, x, y, width, h, Graphics.GetColorOfRGB(120, 100, 70), Graphics.GetColorOfRGB(250, 240, 210), Graphics.GetColorOfRGB(235, 220, 180));
 			return new[] { x + 4, y + 4, width - 8, h - 8 };
 		}
@@ -462,12 +482,13 @@ namespace form
 
 		public int[] DrawDecideButton(Graphics g, string text, int x, int y, bool active)
 		{
-			return DrawDecideButton(g, text, x, y, active, active, true, Click(1048576));
+			return DrawDecideButton(g, text, x, y, active, active, true, Click(KEY_BIT_S3));
 		}
 
+		// Always shown: an inactive one (its text says why) is greyed.
 		public int[] DrawDecideButton(Graphics g, string text, int x, int y, bool active, bool light)
 		{
-			return DrawDecideButton(g, text, x, y, active, light, true, Click(1048576));
+			return DrawDecideButton(g, text, x, y, true, active, light, Click(KEY_BIT_S3));
 		}
 
 		// The centred decide button at (x, y); with no touch given it stands for the decide key.
@@ -475,7 +496,7 @@ namespace form
 		{
 			if (!visible) return null;
 			int w = Math.Max(80, g.GetFont(null).StringWidth(text) + 24);
-			return DrawButtonBox(g, text, x - w / 2, y, w, 22, active, cursor && active && loopCounter_ / 4 % 2 == 0, touch ?? Click(1048576));
+			return DrawButtonBox(g, text, x - w / 2, y, w, 22, active, cursor && active && loopCounter_ / 4 % 2 == 0, touch ?? Click(KEY_BIT_S3));
 		}
 
 		public int[] DrawSelectBox(Graphics g, string text, int x, int y, int w, int anchor, bool active, bool cursor, int[] touch)

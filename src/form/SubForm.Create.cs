@@ -12,8 +12,8 @@ namespace form
 		public const int TYPE_RACE_ENTRANT = 20;
 		public const int TYPE_COMMAND_HARVEST = 25;
 		public const int TYPE_LIFT_COMMUTE_ANIM = 39;
-		public const int TYPE_AUTO_DONE = 77;
-		public const int TYPE_HOTEL_GOLF_TOUR = 78;
+		public const int TYPE_AUTO_DONE = 7;	// an index of Player.state_: the developers (Player.ST_DEVELOP_LIMIT_MAX)
+		public const int TYPE_HOTEL_GOLF_TOUR = TYPE_TUNE_LIST;	// the tune command of a tune-up shop (Building.HOTEL_TYPE_GOLF)
 		public const int BUILD_MENU = TYPE_BUILD_2;
 
 		private static SubForm Make(int type, object obj)

@@ -188,6 +188,8 @@ namespace form
 				player.UpdateDatas();
 				processStep_ = 1;
 				frame_ = 0;
+			} else if (apdat_.IsPushSoftLabel(AppData.SOFT_JISSEKI)) {
+				return Push(new SubForm(TYPE_ACHIEVE));
 			} else if (apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			}
@@ -224,7 +226,7 @@ namespace form
 			g.SetColor(money ? AppData.COLOR_FONT_BLACK : AppData.COLOR_FONT_RED);
 			g.DrawString(LT("費用"), 20, 126);
 			g.DrawString(Lib.CommaMoney(rank.requestCost_), 200, 126, Graphics.RIGHT);
-			DrawDecideButton(g, LT("ランクアップ"), 112, 150, true, player.CheckRankUp(), true, Click(1048576));
+			DrawDecideButton(g, LT("ランクアップ"), 112, 150, true, player.CheckRankUp(), true, null);
 		}
 
 		// ---- the pumpkin shop: list_ of {item {type, price, id, num}, text}, focus_ the one shown

@@ -103,7 +103,7 @@ namespace form
 					}
 				}
 			}
-			DrawDecideButton(g, LT("出場する"), 112, 150, true, select_ == STYLE_START, true, Click(1048576));
+			DrawDecideButton(g, LT("出場する"), 112, 150, true, select_ == STYLE_START, true, Click(Tv(131072, STYLE_START)));
 		}
 
 		// ---- racers
@@ -234,7 +234,7 @@ namespace form
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("大会アイテム"));
 			for (int i = 0; i < slots.Length; i++) {
 				int x = 37 + i * 56;
-				FillCommandArea(g, i == focus_, x, 24, 36, 32, true, Tv(131072, i));
+				FillCommandArea(g, i == focus_, x, 24, 36, 32, true, Tv(1572864, i));
 				if (slots[i] >= 0) apdat_.rallyItemList_[slots[i]].DrawIcon(g, x + 10, 32);
 			}
 			apdat_.DrawBox(g, 10, 60, 203, 100, false);
@@ -278,6 +278,7 @@ namespace form
 			if (20 < frame_ && canvas_.CheckKeyPulse(1048576)) {
 				formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 				rally_.ExeResultEvent(value1_);
+				apdat_.StartEvent(value1_ == 0 ? EventData.EV_RALLY_VICTORY : EventData.EV_RALLY_WIN);
 				return true;
 			}
 			if (canvas_.CheckKeyPulse(1048576)) frame_ = 20;

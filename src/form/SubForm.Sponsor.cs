@@ -83,7 +83,7 @@ namespace form
 			string text = LT("契約する");
 			if (sponsor.IsContract()) text = LT("契約中 残り<0>", sponsor.GetRemainingPeriod(false));
 			else if (!CanContract(sponsor)) text = LT("契約枠がありません");
-			DrawDecideButton(g, text, 112, 152, true, CanContract(sponsor), true, Click(1048576));
+			DrawDecideButton(g, text, 112, 152, true, CanContract(sponsor), true, null);
 		}
 
 		// ---- a contract made

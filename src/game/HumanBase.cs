@@ -24,9 +24,10 @@ namespace game
 		public enum ATTR { TOWER = 4, BAND = 8 }
 
 		public static int callGetUnderChipCount_;
+		private static int idCount_;
 
 		public Map map_;
-		public int id_;
+		public int id_ = idCount_++;
 		public int depth_;
 		public int moveState_;
 		public bool isViewArea_ = true;
@@ -203,7 +204,6 @@ namespace game
 		{
 			x_ += vx_;
 			y_ += vy_;
-			RecordPosition();
 			return true;
 		}
 
@@ -262,6 +262,19 @@ namespace game
 		public abstract void RegistZSort(MapBase map, int index, int ofX, int ofY);
 		internal abstract int[] GetDrawInfo();
 		internal abstract int ConvMoveType();
+
+		internal override void SaveBase(OutputStream os)
+		{
+			base.SaveBase(os);
+			StreamUtil.WriteInt(os, id_);
+		}
+
+		internal override void LoadBase(InputStream ism)
+		{
+			base.LoadBase(ism);
+			id_ = StreamUtil.ReadInt(ism);
+			idCount_ = System.Math.Max(idCount_, id_ + 1);
+		}
 
 		public virtual void Save(OutputStream os)
 		{

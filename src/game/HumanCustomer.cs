@@ -70,13 +70,13 @@ namespace game
 			scr[type] += add;
 		}
 
-		// 滑走中に貯めた経験値 {体力, 技量, 魅力}
+		// 滑走中に貯めた経験値 {技量, 体力, 魅力}
 		public int[] GetSkiTrickExp()
 		{
 			int[] scr = GetFirstScript();
 			for (int i = 0; i < GetSkiTrickExpTmp_.Length; i++)
 			{
-				GetSkiTrickExpTmp_[i] = scr != null && scr[0] == SCR_SKI_TRICK ? scr[TRICK_EXP + i] * scr[TRICK_MUL] / 100 : 0;
+				GetSkiTrickExpTmp_[i] = scr != null && scr[0] == SCR_SKI_TRICK ? scr[TRICK_EXP + (i < 2 ? 1 - i : i)] * scr[TRICK_MUL] / 100 : 0;
 			}
 			return GetSkiTrickExpTmp_;
 		}
@@ -322,6 +322,7 @@ namespace game
 		// 宿泊は空いているベッドに荷物を置き、日帰りのスキー客はロッカーに荷物を預けに行く
 		private void CheckIn()
 		{
+			reserve_ = false;
 			if (!lodging_)
 			{
 				if (playSkiInterest_ && bag_ != -1) AddCommandGoSkiPreparationBuild(ChipModel.HOTEL_BUILD_TYPE_LOCKER, LOCKER_BAG_IN);
@@ -463,7 +464,7 @@ namespace game
 			ChipModel m = b.GetModel();
 			int fee = 0, food = -1;
 			apdat_.player_.AddContractSponsorBuildVisit(m);
-			UseLocker(b, locker);
+			if (0 < locker) UseLocker(b, locker);
 			switch (m.buildHotelType_)
 			{
 				case ChipModel.HOTEL_BUILD_TYPE_LOBBY:
@@ -643,6 +644,7 @@ namespace game
 		// トリックノードを順に滑る
 		private int SkiTrickScript(int[] scr)
 		{
+			apdat_.player_.count_[Player.COUNT_MAX_EXP_MUL] = Math.Max(apdat_.player_.count_[Player.COUNT_MAX_EXP_MUL], scr[TRICK_MUL]);
 			if (0 < scr[TRICK_FALL])
 			{
 				overwriteSeb_ = GetFallSeb(skiAngle_ < 270);
@@ -749,7 +751,7 @@ namespace game
 				}
 				return Done(scr);
 			}
-			if (++scr[2] == HIKING_TIME / 2)
+			if (++scr[2] == 1)
 			{
 				foreach (int[] h in GetHikingInfo())
 				{

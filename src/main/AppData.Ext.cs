@@ -78,6 +78,8 @@ namespace main
 			defSaveP_ = new Property[SAVEP_END];
 			for (int i = 0; i < defSaveP_.Length; i++) defSaveP_[i] = new Property(new Property[0], new int[0], new long[0], new string[0], new byte[0][]);
 			defSaveI_ = new int[SAVEI_END];
+			defSaveI_[SAVEI_YEAR] = 1;
+			defSaveI_[SAVEI_MONTH] = 1;
 			defSaveL_ = new long[SAVEL_END];
 			defSaveS_ = Strings(SAVES_END);
 			defSaveB_ = Bins(SAVEB_END);
@@ -272,7 +274,7 @@ namespace main
 		public void LoadNextGame()
 		{
 			ByteArrayInputStream ism = new ByteArrayInputStream(sysSave_.bins[SYSSAVEB_PLAYER]);
-			player_.AddMoney(Player.MONEY_TYPE_OTHER, StreamUtil.ReadLong(ism) - player_.GetMoney());
+			player_.AddMoney(Player.MONEY_TYPE_DEBUG, StreamUtil.ReadLong(ism) - player_.GetMoney());
 			foreach (object[] e in GetNextGameList()) {
 				BaseData[] list = (BaseData[])e[0];
 				ism = new ByteArrayInputStream(sysSave_.bins[(int)e[1]]);
@@ -281,7 +283,6 @@ namespace main
 					if (StreamUtil.ReadByte(ism) != 0) list[i].Load(ism);
 				}
 			}
-			sysSave_.ints[SYSSAVEI_ADD_TAKE_SAVE_DATA] = 0;
 		}
 
 		public void SaveGame()

@@ -14,10 +14,10 @@ public class LibTests
 	}
 
 	[Fact]
-	public void CommaMoneyGroupsThousands()
+	public void CommaMoneyGroupsThousandsAndWritesTheUnit()
 	{
-		Assert.Equal("-1,234,567", Lib.CommaMoney(-1234567));
-		Assert.Equal("999", Lib.CommaMoney(999));
+		Assert.Equal("-1,234,567Ｇ", Lib.CommaMoney(-1234567));
+		Assert.Equal("999Ｇ", Lib.CommaMoney(999));
 	}
 
 	[Fact]

@@ -186,6 +186,46 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void AFacilityServingFoodIsAmongThePlacesTheHungryChooseFrom()
+		{
+			ChipModel restaurant = Array.Find(game_.Value.chipModelList_, m => m != null && m.CheckHealType(ChipModel.BUILD_FOOD));
+			Map map = MakeMap(4, 4, MapChip.BASE_TYPE_HOTEL);
+			map.mapchips_[1][1].Build(restaurant.id_, 1, 1);
+			map.UpdataMapInfo();
+
+			// HumanCustomer picks from hotelHealTypes_[i] for i = {tired, hungry, thirsty}
+			Assert.Contains((Building)map.mapchips_[1][1].building_, map.hotelHealTypes_[1]);
+		}
+
+		[Fact]
+		public void WorkersFinishingAnAreaOpenItsWholeBlock()
+		{
+			_ = game_.Value;
+			Map map = Map.CreateMap("map_0.map");
+			int bx = map.developData_[0].ax_ / 3, by = map.developData_[0].ay_ / 3;
+
+			map.RemoveDevelopData(map.mapchips_[by * 3 + 1][bx * 3 + 1]);	// the chip the player chose
+
+			for (int y = by * 3; y < by * 3 + 3; y++)
+			{
+				for (int x = bx * 3; x < bx * 3 + 3; x++) Assert.Null(map.mapchips_[y][x].GetDevelopArea());
+			}
+			Assert.DoesNotContain(map.developData_, d => d.ax_ / 3 == bx && d.ay_ / 3 == by);
+		}
+
+		[Fact]
+		public void AChipsElevationStaysPutAsTheMapIsUpdated()
+		{
+			Map map = MakeMap(6, 6, MapChip.BASE_TYPE_PISTE);
+			int elevation = map.mapchips_[5][5].GetElevation();
+
+			map.UpdataMapInfo();
+			map.UpdataMapInfo();
+
+			Assert.Equal(elevation, map.mapchips_[5][5].GetElevation());
+		}
+
+		[Fact]
 		public void BuildingAFacilityChargesItsCostAndOccupiesItsCell()
 		{
 			AppData ap = game_.Value;

@@ -1,9 +1,11 @@
 using System;
 using System.Threading;
+using bririlin.unity.ui;
 using bririlin.unity.util;
 using data;
 using form;
 using main;
+using surface;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +32,27 @@ namespace Program.Tests
 			}
 			Input.SetKey(KeyCode.Return, false);
 			return done();
+		}
+
+		static void Press(KeyCode key)
+		{
+			Input.SetKey(key, true);
+			Frame();
+			Input.SetKey(key, false);
+			Frame();
+		}
+
+		// A tap at (x, y) of the game view: down a frame, up the next; the key it presses comes the frame after.
+		static void Tap(int x, int y)
+		{
+			GameView v = GameView.GetInstance();
+			float r = (float)Screen.width / Canvas.GetInstance().GetWidth(), s = v.GetScaleRatio() / 100;
+			float px = (v.GetX() + (x + 0.5f) * s) * r, py = Screen.height - (v.GetY() + (y + 0.5f) * s) * r;
+			Input.SetMouse(true, px, py);
+			Frame();
+			Input.SetMouse(false, px, py);
+			Frame();
+			Frame();
 		}
 
 		static bool TopIs(int type)
@@ -126,6 +149,89 @@ namespace Program.Tests
 			Assert.True(PressUntil(() => cocoa.GetNum() == 1));
 			Assert.Equal(crystals - 2, crystal.GetNum());
 			Assert.Equal(0, cocoa.find_);
+		}
+
+		[Fact]
+		public void AResearchThatAddsADeveloperRaisesTheDevelopLimit()
+		{
+			AppData ap = Start(null);
+			Invention inv = ap.inventionList_[0];
+			int[][] get = inv.get_;
+			int developers = (int)ap.player_.state_[game.Player.ST_DEVELOP_LIMIT_MAX];
+			inv.get_ = new[] { new[] { SubForm.TYPE_CUSTOMER_DETAIL } };	// the result "one more developer"
+			try {
+				inv.StartExe();
+				inv.exeTime_ = inv.time_;
+				Assert.True(PressUntil(() => (int)ap.player_.state_[game.Player.ST_DEVELOP_LIMIT_MAX] != developers));
+			} finally {
+				inv.get_ = get;
+			}
+			Assert.Equal(developers + 1, (int)ap.player_.state_[game.Player.ST_DEVELOP_LIMIT_MAX]);
+		}
+
+		[Fact]
+		public void TheArrowsOfAPagedWindowTurnItsPages()
+		{
+			SubForm ranking = new SubForm().CreateRanking(0);
+			Start(ranking);
+			Frame();
+			Frame();
+			GameView v = GameView.GetInstance();
+			int left = (v.GetGameWidth() - 224) / 2, top = (v.GetGameHeight() - 173) / 2 + MyFormBase.WINDOW_OFFSET_Y;
+			Tap(left + 230, top + 86);	// the right arrow, just out of the window's right edge
+			Assert.Equal(1, ranking.value1_);
+		}
+
+		[Fact]
+		public void TheDecideButtonTappedActsAsTheDecideKey()
+		{
+			AppData ap = Start(null);
+			ap.harvestList_[3].createOk_ = true;
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_HARVEST_PROCESS));
+			Assert.True(PressUntil(() => TopIs(SubForm.TYPE_HARVEST_PROCESS_EVENT)));
+			SubForm done = (SubForm)FormManager.GetInstance().GetTopForm();
+			for (int f = 0; f < 200 && done.value3_ == 0; f++) Frame();
+			Frame();
+			UnityEngine.Frame.Text button = UnityEngine.Frame.Texts.Find(t => t.text == MyFormBase.LT("加工完了!!"));
+			Assert.NotNull(button.text);
+			Tap(button.x + 2, button.y + 2);	// on its text (the frame's texts are in the view's units, its scale being 100)
+			Assert.False(done.IsAlive());
+		}
+
+		[Fact]
+		public void AButtonThatCannotBeUsedStillSaysWhy()
+		{
+			AppData ap = Start(null);
+			ap.eventList_[EventData.EV_MENU_OPEN].ExeEvent();
+			ap.rallyDataList_[1].find_ = 0;	// rank 1: the player has cleared no rank yet
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE));
+			Frame();
+			Frame();
+			Press(KeyCode.RightArrow);
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == MyFormBase.LT("ランク<0>以上", ap.rallyDataList_[1].GetShowRankNum()));
+		}
+
+		[Fact]
+		public void TheRankUpsLeftSoftKeyOpensTheAchievements()
+		{
+			Start(new SubForm(SubForm.TYPE_RANK_UP));
+			Frame();
+			Frame();
+			Press(KeyCode.Escape);
+			Assert.True(TopIs(SubForm.TYPE_ACHIEVE));
+		}
+
+		[Fact]
+		public void TheConfigsChoicesGoToTheSettingsTheGameReads()
+		{
+			AppData ap = Start(new SubForm(SubForm.TYPE_CONFIG));
+			int bgm = ap.sysSave_.ints[AppData.SYSSAVEI_BGM_LEVEL];
+			Frame();
+			Frame();
+			Press(KeyCode.DownArrow);
+			Press(KeyCode.DownArrow);	// BGM
+			Press(KeyCode.LeftArrow);
+			Assert.Equal(bgm - 1, ap.sysSave_.ints[AppData.SYSSAVEI_BGM_LEVEL]);
 		}
 
 		[Fact]

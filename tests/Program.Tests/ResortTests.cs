@@ -125,6 +125,46 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void AHotelGuestsCheckInEndsTheirReservation()
+		{
+			AppData ap = NewGame();
+			for (int i = 0; i < 100 && ap.humans_[1].Size() == 0; i++) ap.player_.AddBus();
+			int group = ((Vehicle)ap.humans_[1].ElementAt(0)).passenger_[0][0];
+			HumanCustomer guest = null;
+
+			Frames(ap, 4000, () =>
+			{
+				for (int i = 0; i < ap.humans_[0].Size(); i++)
+				{
+					HumanCustomer h = ap.humans_[0].ElementAt(i) as HumanCustomer;
+					if (h != null && h.groupID_ == group && !h.lodging_) guest = h;	// no bedroom: the check-in turns them into day guests
+				}
+				return guest != null;
+			});
+
+			Assert.NotNull(guest);
+			Assert.False(guest.reserve_);
+		}
+
+		[Fact]
+		public void EveryGuestShortOfMoneyWithNoCashMachineIsCounted()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			for (int n = 0; n < 2; n++)
+			{
+				HumanCustomer h = new HumanCustomer(ap.customerList_[0], HumanCustomer.TYPE_CUSTOMER);
+				h.SetMap(map);
+				h.SetPosition(map.entrance_[0].parent_.GetCellCenter(), 2);
+				h.money_ = 0;
+				h.playSkiInterest_ = true;
+				h.Control(0);
+			}
+
+			Assert.Equal(2, ap.player_.fewMoneyCustomer_.Count);
+		}
+
+		[Fact]
 		public void TheLastWinterMonthEndingTurnsTheSeasonToSpringWithItsPictures()
 		{
 			AppData ap = NewGame();

@@ -101,7 +101,7 @@ namespace Program.Tests
 			AppData ap = AppData.GetInstance();
 			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
 			Assert.Equal(20000, ap.player_.GetMoney());
-			Assert.Equal(new[] { 0, 0, 0 }, new[] { ap.save_.ints[AppData.SAVEI_YEAR], ap.save_.ints[AppData.SAVEI_MONTH], ap.save_.ints[AppData.SAVEI_SEC] });
+			Assert.Equal(new[] { 1, 1, 0 }, new[] { ap.save_.ints[AppData.SAVEI_YEAR], ap.save_.ints[AppData.SAVEI_MONTH], ap.save_.ints[AppData.SAVEI_SEC] });
 			Assert.Equal(0, ap.save_.ints[13]);
 			Assert.Equal(new[] { 12, 18 }, new[] { ap.player_.map_.GetWidthNum(), ap.player_.map_.GetHeightNum() });
 		}

@@ -194,40 +194,41 @@ namespace ext.util
 			return min + (int)((long)(max - min) * (Math.Min(lv, maxLv) - 1) / (maxLv - 1));
 		}
 
+		// Money as the game writes it ("20,000Ｇ"); the bare grouped number is AppData.CommaSeparate.
 		public static string CommaMoney(long value)
 		{
-			string s = Math.Abs(value).ToString();
-			StringBuilder sb = new StringBuilder();
-			for (int i = 0; i < s.Length; i++) {
-				if (i > 0 && (s.Length - i) % 3 == 0) sb.Append(',');
-				sb.Append(s[i]);
-			}
-			return (value < 0 ? "-" : "") + sb;
+			return Language.LT("<0>Ｇ", AppData.CommaSeparate(value));
 		}
 
+		// The units the player chose (the config's speed and height display; 0: km/h and m).
 		public static bool IsMile()
 		{
-			return !Language.Japanese();
+			return AppData.GetInstance().sysSave_.ints[AppData.SYSSAVEI_DISP_SPEED] != 0;
+		}
+
+		private static bool IsFt()
+		{
+			return AppData.GetInstance().sysSave_.ints[AppData.SYSSAVEI_DISP_HEIGHT] != 0;
 		}
 
 		public static double ChangeFt(double meter)
 		{
-			return meter * 3.2808;
+			return IsFt() ? meter * 3.2808 : meter;
 		}
 
 		public static double ChangeMile(double kmh)
 		{
-			return kmh * 0.62137;
+			return IsMile() ? kmh * 0.62137 : kmh;
 		}
 
 		public static string GetFtUnit()
 		{
-			return IsMile() ? "ft" : "m";
+			return IsFt() ? "ft" : "m";
 		}
 
 		public static string GetFt(int meter)
 		{
-			return (IsMile() ? (int)ChangeFt(meter) : meter) + GetFtUnit();
+			return (int)ChangeFt(meter) + GetFtUnit();
 		}
 
 		// --- sorting -----------------------------------------------------
@@ -738,7 +739,7 @@ namespace ext.util
 		{
 			int dy = table == null || table.Length == 0 ? 0 : table[Math.Max(0, Math.Min(frame, table.Length - 1))];
 			int[] rect = new int[4];
-			AppData.GetInstance().DrawNumImage(g, seb < 0 ? DrawCommaNumSeb_ : seb, flag != 0 ? CommaMoney(value) : value.ToString(), x, y + dy, space, anchor, rect);
+			AppData.GetInstance().DrawNumImage(g, seb < 0 ? DrawCommaNumSeb_ : seb, flag != 0 ? AppData.CommaSeparate(value) : value.ToString(), x, y + dy, space, anchor, rect);
 			return rect;
 		}
 
@@ -757,24 +758,24 @@ namespace ext.util
 
 		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor)
 		{
-			DrawNum(g, CommaMoney(value), x, y, anchor, DrawCommaNumSeb_);
+			DrawNum(g, AppData.CommaSeparate(value), x, y, anchor, DrawCommaNumSeb_);
 		}
 
 		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int seb)
 		{
-			DrawNum(g, CommaMoney(value), x, y, anchor, seb < 2 ? DrawCommaNumSeb_ : seb);
+			DrawNum(g, AppData.CommaSeparate(value), x, y, anchor, seb < 2 ? DrawCommaNumSeb_ : seb);
 		}
 
 		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int sign, int comma)
 		{
-			string s = comma != 0 ? CommaMoney(value) : value.ToString();
+			string s = comma != 0 ? AppData.CommaSeparate(value) : value.ToString();
 			if (sign != 0 && value >= 0) s = "+" + s;
 			DrawNum(g, s, x, y, anchor, DrawCommaNumSeb_);
 		}
 
 		public static int[] DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int sign, int money, int comma)
 		{
-			string s = comma != 0 ? CommaMoney(value) : value.ToString();
+			string s = comma != 0 ? AppData.CommaSeparate(value) : value.ToString();
 			if (sign != 0 && value >= 0) s = "+" + s;
 			if (money != 0) s = "$" + s;
 			return DrawNum(g, s, x, y, anchor, DrawCommaNumSeb_);
@@ -790,14 +791,16 @@ namespace ext.util
 			DrawCommaNum(g, value, x, y, anchor, sign, 1, 1);
 		}
 
-		public static void DrawSignNum(Graphics g, long value, float x, float y, int anchor, int plusSeb, int minusSeb)
+		// The number in the seb led by its frame head (a sign or "×" the caller picks).
+		public static void DrawSignNum(Graphics g, long value, float x, float y, int anchor, int seb, int head)
 		{
-			DrawNum(g, (value < 0 ? "-" : "+") + Math.Abs(value), x, y, anchor, value < 0 ? minusSeb : plusSeb);
+			int[] r = DrawNum(g, " " + Math.Abs(value), x, y, anchor, seb);
+			AppData.GetInstance().resCom_.DrawSeb(g, r[0], y, seb, head);
 		}
 
 		public static void DrawMiniNum(Graphics g, long value, float x, float y, int anchor, bool sign)
 		{
-			DrawNum(g, (sign && value >= 0 ? "+" : "") + value, x, y, anchor, DrawCommaNumSeb_);
+			DrawNum(g, (sign && value >= 0 ? "+" : "") + value, x, y, anchor, AppData.RESCOM_SEB_NUM_MINI);
 		}
 	}
 }

@@ -125,8 +125,8 @@ namespace game.map
 					case 'L':
 						{
 							LiftSet set = LiftSet.UnPack(this, rest);
-							set.UpdateLiftRoot();
 							set.AdjustShaftHead();
+							set.UpdateLiftRoot();
 							liftSet_.Add(set);
 						}
 						break;
@@ -145,7 +145,7 @@ namespace game.map
 						break;
 					case 'D':
 						mapchips_[v[1]][v[0]].develop_ = new int[] { v[2], v[3] };
-						developData_.Add(new DevelopData(v[0], v[1]));
+						if (!developData_.Exists(d => d.ax_ / 3 == v[0] / 3 && d.ay_ / 3 == v[1] / 3)) developData_.Add(new DevelopData(v[0], v[1]));
 						break;
 					case 'H':
 						mapchips_[v[1]][v[0]].hideID_ = v[2];
@@ -183,7 +183,6 @@ namespace game.map
 			{
 				liftSet_[i].Update();
 			}
-			ProScoreEffect();
 		}
 
 		// 車は車道のみ、人は車道以外を優先
@@ -233,13 +232,13 @@ namespace game.map
 			RegistZSort(ofX, ofY, null, null, null);
 		}
 
-		// 表示範囲の建物を Z ソートに登録する（カーソル位置のチップは建築中表示のため除く）
+		// 表示範囲の建物を Z ソートに登録する
 		public void RegistZSort(int ofX, int ofY, MapChip cursor, object command, object option)
 		{
 			for (int i = 0; i < drawChipCount_; i++)
 			{
 				MapChip chip = mapchips_[drawChips_[i][1]][drawChips_[i][0]];
-				if (!chip.IsBuildParent() || chip == cursor)
+				if (!chip.IsBuildParent())
 				{
 					continue;
 				}
@@ -298,7 +297,7 @@ namespace game.map
 						hotelBuildTypes_[cm.buildHotelType_].Add(b);
 						for (int i = 0; i < hotelHealTypes_.Length; i++)
 						{
-							if (cm.CheckHealType(i))
+							if (cm.CheckHealType(ChipModel.HEAL_TYPES[i]))
 							{
 								hotelHealTypes_[i].Add(b);
 							}
@@ -547,16 +546,18 @@ namespace game.map
 			return developRatio_;
 		}
 
+		// 区画(3x3)ごと開発済みにする
 		public void RemoveDevelopData(MapChip chip)
 		{
-			chip.develop_ = null;
-			for (int i = developData_.Count - 1; 0 <= i; i--)
+			int bx = chip.ax_ / 3, by = chip.ay_ / 3;
+			for (int y = by * 3; y < by * 3 + 3; y++)
 			{
-				if (developData_[i].ax_ == chip.ax_ && developData_[i].ay_ == chip.ay_)
+				for (int x = bx * 3; x < bx * 3 + 3; x++)
 				{
-					developData_.RemoveAt(i);
+					if (GetMapChip(x, y) != null) GetMapChip(x, y).develop_ = null;
 				}
 			}
+			developData_.RemoveAll(d => d.ax_ / 3 == bx && d.ay_ / 3 == by);
 		}
 
 		// 隣の区画(3x3)が開発済みなら開発できる
@@ -626,7 +627,7 @@ namespace game.map
 			return true;
 		}
 
-		// 建築で撤去されるチップ（建物は親チップ）
+		// 建築で撤去される建物の親チップ
 		public List<MapChip> BuildArea(ChipModel model, int ax, int ay, int rotate)
 		{
 			List<MapChip> list = new List<MapChip>();
@@ -640,7 +641,7 @@ namespace game.map
 					{
 						continue;
 					}
-					MapChip target = chip.building_ != null ? chip.building_.parent_ : (chip.GetCarpetID() != -1 ? chip : null);
+					MapChip target = chip.building_ != null ? chip.building_.parent_ : null;
 					if (target != null && !list.Contains(target))
 					{
 						list.Add(target);
@@ -1055,6 +1056,7 @@ namespace game.map
 			{
 				LiftSet set = new LiftSet();
 				set.Load(ism, this);
+				set.AdjustShaftHead();
 				liftSet_.Add(set);
 			}
 			n = StreamUtil.ReadInt(ism);
