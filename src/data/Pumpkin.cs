@@ -7,7 +7,7 @@ namespace data {
  */
 public class Pumpkin : BaseData {
 	public sbyte firstFind_;
-	public int[][] item_;		// 品物[種類, 価格, ...].
+	public int[][] item_;		// 品物[種類, 価格, ID, 個数].
 
 	public override void DataLoad(StringArrayStream sa)
 	{

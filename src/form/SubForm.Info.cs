@@ -62,10 +62,10 @@ namespace form
 
 		private void DrawSpotDictionary(Graphics g)
 		{
+			GameView.AddTouch(4);
 			DrawWindowLRTouch_ = true;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("スポット辞典"), page_, System.Math.Max(1, list_.Count));
 			apdat_.DrawBox(g, 10, 24, 203, 143, false);
-			GameView.AddTouch(4);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			if (list_.Count == 0) {
 				g.DrawString(LT("スポットがありません"), 112, 40, Graphics.HCENTER);

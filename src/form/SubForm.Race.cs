@@ -43,6 +43,7 @@ namespace form
 			List<object> entrant = rally_.GetEntrant(true);
 			customer_ = entrant.Count > 0 ? (Customer)entrant[0] : null;
 			select_ = STYLE_START;
+			apdat_.player_.CheckRallyItem();
 		}
 
 		private bool ProStyleSelect()
@@ -58,9 +59,9 @@ namespace form
 					dialog_ = CreateRaceEntrant(rally_, customer_);
 					return Push(dialog_);
 				}
-				if (select_ == STYLE_EQUIP) return Push(CreateEquipList(customer_));
+				if (select_ == STYLE_EQUIP) return Push(CreateEquipList(customer_, rally_));
 				if (select_ == STYLE_ITEM) return Push(new SubForm(TYPE_RALLY_ITEM_SELECT));
-				if (customer_.GetStyle() == null) return Push(MakeDialog(LT("装備がありません")));
+				if (customer_.GetStyle() == null || (rally_.genre_ != -1 && customer_.style_ != rally_.genre_)) return Push(MakeDialog(LT("装備がありません")));
 				apdat_.PlaySe(TYPE_RALLY_CEREMONY);
 				return formMan_.ChangeCurrentForm(new RaceForm(rally_.id_, customer_), false);
 			}
@@ -135,19 +136,20 @@ namespace form
 
 		// ---- equipment
 
-		private static SubForm CreateEquipList(Customer customer)
+		private static SubForm CreateEquipList(Customer customer, RallyData rally)
 		{
 			SubForm form = new SubForm(TYPE_EQUIP_LIST);
 			form.customer_ = customer;
+			form.rally_ = rally;
 			return form;
 		}
 
-		// The foot parts the racer can wear.
+		// The foot parts the racer can wear, of the rally's genre if it has one.
 		private void InitEquiList()
 		{
 			List<object> list = new List<object>();
 			foreach (Ski ski in apdat_.skiList_) {
-				if (ski == null || ski.find_ != 0 || !ski.IsFootParts() || !ski.UseCheck(customer_, true)) continue;
+				if (ski == null || ski.find_ != 0 || !ski.IsFootParts() || !ski.UseCheck(customer_, true) || (rally_.genre_ != -1 && ski.type_ != rally_.genre_)) continue;
 				list.Add(ski);
 			}
 			scrollList_ = new ScrollList(list, 4, 32, 1, 0);

@@ -75,7 +75,6 @@ namespace form
 				return;
 			}
 			if (value == MENU_CONTINUE && !CanContinue()) return;
-			if (select_ == value) Start(value);
 			select_ = value;
 		}
 

@@ -113,12 +113,12 @@ namespace surface
 		// 全フォームの後に描く
 		public void AddDelayPaintBuffer(Graphics g, ResourceManager res, float x, float y, int seb)
 		{
-			AddDelayPaintBuffer(g, res, x, y, seb, 0, -1);
+			AddDelayPaintBuffer(g, res, x, y, seb, -1, -1);
 		}
 
 		public void AddDelayPaintBuffer(Graphics g, ResourceManager res, float x, float y, int seb, int frame, int layer)
 		{
-			AddDelayPaintBuffer(g, (r, px, py) => res.DrawSeb(r, px, py, seb, Math.Max(0, frame), layer), x, y);
+			AddDelayPaintBuffer(g, (r, px, py) => res.DrawSeb(r, px, py, seb, frame < 0 ? res.seb[seb].GetCurFrame() : frame, layer), x, y);
 		}
 
 		public void AddDelayPaintBuffer(Graphics g, DelayPaint paint, float x, float y)
@@ -278,17 +278,16 @@ namespace surface
 			return c.option != null && c.option.values_ != null && 3 <= c.option.values_.Length;
 		}
 
-		// 押した高さの所を表示し、選択を表示範囲に入れる
+		// 押した高さの所を表示する。選択の種類があれば、フォームは選択が見える所へスクロールするので（ScrollList）、選択を新しい表示範囲の端へ動かす
 		static void Scroll(FormBase form, TouchComponent c, int y)
 		{
 			int[] values = c.option.values_;
 			int max = Math.Max(0, values[0] - values[1]);
 			int scroll = Math.Max(0, Math.Min(max, (y - c.y) * values[0] / Math.Max(1, c.height) - values[1] / 2));
-			form.SetTouchValue(c.value, scroll);
-			if (values[2] == 0) return;
-			int select = form.GetTouchValue(values[2], 0);
-			if (select < scroll) form.SetTouchValue(values[2], scroll);
-			else if (scroll + values[1] <= select) form.SetTouchValue(values[2], scroll + values[1] - 1);
+			int now = form.GetTouchValue(c.value, 0);
+			if (values[2] == 0) form.SetTouchValue(c.value, scroll);
+			else if (scroll < now) form.SetTouchValue(values[2], scroll);
+			else if (now < scroll) form.SetTouchValue(values[2], scroll + values[1] - 1);
 		}
 	}
 }

@@ -5,7 +5,7 @@ using ext.util;
 namespace Program.Tests
 {
 	// Data rows need main.AppData: these run once the whole game builds.
-	public class DataTests
+	public class DataTests : IClassFixture<StartTests.Boot>
 	{
 		// id name explain firstFind rank cost material_[[harvest 0, 3]] time get_[[3, 7]] clientType clientID infinite openEvent findTalk_[10, 11] icon
 		const string INVENTION_ROW = "4\tSnow gun\tMakes snow\t0\t-1\t0\t1\t2\t0\t3\t3600\t1\t2\t3\t7\t1\t2\t1\t-1\t2\t10\t11\t5";
@@ -50,6 +50,24 @@ namespace Program.Tests
 			Assert.False(inv.IsComplete());
 			inv.exeTime_ += 1800;
 			Assert.True(inv.IsComplete());
+		}
+
+		[Fact]
+		public void ThePumpkinShopSellsItsItemForItsPrice()
+		{
+			ShopTests.WaitBoot();
+			main.AppData ap = main.AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			form.FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			ap.pumpkinList_[0].find_ = 0;
+			int[] item = ap.pumpkinList_[0].item_[0];	// {type (0: a harvest), price, id, num}, as SubForm.DrawPumpkin reads it
+			Harvest h = ap.harvestList_[item[2]];
+			int num = h.GetNum();
+			long money = ap.player_.GetMoney();
+			form.FormManager.GetInstance().Push(new form.SubForm(form.SubForm.TYPE_PUMPKIN));
+
+			Assert.True(MenuTests.PressUntil(() => h.GetNum() == num + item[3]));
+			Assert.Equal(money - (new form.SubForm().IsHalfDay() ? item[1] / 2 : item[1]), ap.player_.GetMoney());
 		}
 	}
 }

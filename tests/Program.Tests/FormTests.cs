@@ -3,6 +3,11 @@ using System.IO;
 using bririlin.unity.form;
 using bririlin.unity.io;
 using bririlin.unity.surface;
+using bririlin.unity.ui;
+using ext.ui;
+using form;
+using main;
+using surface;
 using Xunit;
 
 public class FormTests
@@ -86,5 +91,100 @@ public class FormTests
 		RecordStore again = RecordStore.OpenRecordStore(0);
 		Assert.Equal(2, again.GetNumRecords());
 		Assert.Equal(new byte[] { 1, 2, 3 }, again.ReadRecord(1));
+	}
+}
+
+// Touches on the game's own forms, in the booted application.
+public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
+{
+	static bool booted_;
+
+	static void Frame()
+	{
+		UnityEngine.MonoBehaviour.StartNew();
+		UnityEngine.MonoBehaviour.SendToAll("Update");
+		UnityEngine.MonoBehaviour.StepCoroutines();
+		UnityEngine.Time.Advance();
+		System.Threading.Thread.Sleep(10);
+	}
+
+	// The pointer at (x, y) of the game view for a frame.
+	static void Mouse(bool down, int x, int y)
+	{
+		GameView v = GameView.GetInstance();
+		float r = (float)UnityEngine.Screen.width / Canvas.GetInstance().GetWidth(), s = v.GetScaleRatio() / 100;
+		UnityEngine.Input.SetMouse(down, (v.GetX() + (x + 0.5f) * s) * r, UnityEngine.Screen.height - (v.GetY() + (y + 0.5f) * s) * r);
+		Frame();
+	}
+
+	static AppData Boot()
+	{
+		if (!booted_) Program.Tests.ShopTests.WaitBoot();
+		booted_ = true;
+		return AppData.GetInstance();
+	}
+
+	[Fact]
+	public void ATapOnTheChosenTitleItemStartsTheGameAndItsDecideKeyStopsThere()
+	{
+		AppData ap = Boot();
+		FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
+		Frame();
+		Frame();
+		string item = MyFormBase.LT(ap.frmTitle_.GetTouchValue(0x20000, 0) == 0 ? "はじめから" : "つづきから");
+		UnityEngine.Frame.Text t = UnityEngine.Frame.Texts.Find(x => x.text == item);
+		Mouse(true, t.x + 2, t.y + 2);
+		Mouse(false, t.x + 2, t.y + 2);
+		bool passedOn = false;
+		for (int f = 0; f < 3; f++) {
+			bool game = FormManager.GetInstance().GetTopForm() == ap.frmGame_;
+			Frame();
+			passedOn |= game && Canvas.GetInstance().CheckKeyPulse(Canvas.KEY_S3);
+		}
+		Assert.Same(ap.frmGame_, FormManager.GetInstance().GetCurrentForm());
+		Assert.False(passedOn);
+	}
+
+	[Fact]
+	public void DraggingAListsScrollBarToItsEndShowsTheLastRows()
+	{
+		AppData ap = Boot();
+		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+		FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+		SubForm form = new SubForm(SubForm.TYPE_HARVEST_LIST);
+		FormManager.GetInstance().Push(form);
+		Frame();
+		List<object> items = new List<object>();
+		for (int i = 0; i < 20; i++) items.Add(ap.harvestList_[i % 4]);
+		form.scrollList_ = new ScrollList(items, 6, 22, 1, 0);
+		Frame();
+		GameView v = GameView.GetInstance();
+		int x = (v.GetGameWidth() - 224) / 2 + 216, top = (v.GetGameHeight() - 173) / 2 + MyFormBase.WINDOW_OFFSET_Y;
+		Mouse(true, x, top + 40);	// the bar runs from 37 to 167 of the window
+		Mouse(true, x, top + 165);
+		Mouse(false, x, top + 165);
+		Assert.Equal(14, form.scrollList_.scrollValue_);
+		Assert.InRange(form.scrollList_.select_, 14, 19);
+	}
+
+	[Fact]
+	public void SlidingAListUpShowsItsLaterRows()
+	{
+		AppData ap = Boot();
+		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+		FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+		SubForm form = new SubForm(SubForm.TYPE_HARVEST_LIST);
+		FormManager.GetInstance().Push(form);
+		Frame();
+		List<object> items = new List<object>();
+		for (int i = 0; i < 20; i++) items.Add(ap.harvestList_[i % 4]);
+		form.scrollList_ = new ScrollList(items, 6, 22, 1, 0);
+		Frame();
+		GameView v = GameView.GetInstance();
+		int x = (v.GetGameWidth() - 224) / 2 + 100, top = (v.GetGameHeight() - 173) / 2 + MyFormBase.WINDOW_OFFSET_Y;
+		for (int y = 150; y >= 50; y -= 20) Mouse(true, x, top + y);
+		Mouse(false, x, top + 50);
+		for (int f = 0; f < 10; f++) Frame();
+		Assert.True(0 < form.scrollList_.scrollValue_);
 	}
 }

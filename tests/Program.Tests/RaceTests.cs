@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using data;
 using form;
+using game.map;
 using game.race;
 using main;
 using UnityEngine;
@@ -77,6 +78,45 @@ namespace Program.Tests
 			Assert.Equal(player.time_, rally.clearTime_);
 			Assert.Equal(player.rank_, rally.bestRank_);
 			Assert.Equal(player.rank_ == 0, rally.IsWin());
+		}
+
+		[Fact]
+		public void ALongerRallyRunsALongerCourse()
+		{
+			AppData ap = NewGame();
+			RaceMap shortCourse = new RaceMap(0), longCourse = new RaceMap(1);
+			shortCourse.CreateCourse(ap.rallyDataList_[0]);
+			longCourse.CreateCourse(ap.rallyDataList_[1]);
+			Assert.True(ap.rallyDataList_[0].length_ < ap.rallyDataList_[1].length_);
+			Assert.True(shortCourse.goalAX_ - shortCourse.startAX_ < longCourse.goalAX_ - longCourse.startAX_);
+		}
+
+		[Fact]
+		public void TheEntryDropsARaceItemNoLongerHeld()
+		{
+			AppData ap = NewGame();
+			RallyItem wax = ap.rallyItemList_[1];
+			wax.Add(1);
+			ap.player_.rallyItem_[0] = wax.id_;
+			wax.Add(-1);	// used up in an earlier race
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE).CreateStyleSelect(ap.rallyDataList_[0]));
+			Frame();
+			Assert.Equal(-1, ap.player_.rallyItem_[0]);
+		}
+
+		[Fact]
+		public void ASkiOnlyCupTakesNoRacerOnABoard()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			Assert.Equal(RallyData.GENRE_SKI, rally.genre_);
+			((Customer)rally.GetEntrant(true)[0]).SetEquip(ap.skiList_[2]);	// a snowboard
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE).CreateStyleSelect(rally));
+			Frame();
+			Frame();
+			Frame(KeyCode.Return);	// the entry opens on its start button
+			Frame();
+			Assert.IsNotType<RaceForm>(FormManager.GetInstance().GetCurrentForm());
 		}
 
 		[Fact]

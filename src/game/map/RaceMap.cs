@@ -15,7 +15,6 @@ namespace game.map
 		public new const int STEP_Y = Map.STEP_Y;
 
 		public const int LANE_NUM = 5;
-		public const int COURSE_LENGTH = 48;
 		public const int GOAL_MODEL_ID = 11;
 
 		public int id_;
@@ -34,7 +33,9 @@ namespace game.map
 
 		public void CreateCourse(RallyData rally)
 		{
-			int w = COURSE_LENGTH + 8;
+			// コースの長さはチップ数 (RallyData.GetMeterLength)
+			int len = rally.length_;
+			int w = len + 8;
 			int h = LANE_NUM + 4;
 			mapchips_ = new RaceChip[h][];
 			for (int y = 0; y < h; y++)
@@ -47,7 +48,7 @@ namespace game.map
 			}
 			startAX_ = 4;
 			startAY_ = 2;
-			goalAX_ = startAX_ + COURSE_LENGTH - 2;
+			goalAX_ = startAX_ + len - 2;
 			goalAY_ = startAY_;
 
 			// 障害の種類ごとのモデル（ジャンプ台は小さい順）
@@ -83,7 +84,7 @@ namespace game.map
 				obstacles.Add(jumps[jumps.Count - 1]);
 			}
 			int[] order = Lib.GetRandTable(obstacles.Count);
-			int step = (COURSE_LENGTH - 8) / (obstacles.Count + 1);
+			int step = (len - 8) / (obstacles.Count + 1);
 			for (int i = 0; i < order.Length; i++)
 			{
 				int ax = startAX_ + 4 + step * (i + 1);

@@ -13,7 +13,7 @@ namespace bririlin.unity.surface
 		int x_, y_, width_, height_;
 		float scaleRatio_ = 100;
 		internal List<TouchComponent> components_ = new List<TouchComponent>();
-		TouchComponent first_;
+		TouchComponent first_, under_;
 		bool touch_, out_, moved_;
 		int startX_, startY_, lastX_, lastY_;
 
@@ -106,7 +106,14 @@ namespace bririlin.unity.surface
 			out_ = moved_ = false;
 			startX_ = lastX_ = lx;
 			startY_ = lastY_ = ly;
+			// A list's item (flag 1) lets the list's slide area under it follow the same touch.
+			under_ = null;
+			for (int i = components_.IndexOf(c) - 1; c.option != null && (c.option.flag & 1) != 0 && i >= 0 && under_ == null; i--)
+			{
+				if (components_[i].IsDrag() && components_[i].Contains(lx, ly)) under_ = components_[i];
+			}
 			Fire(TouchEvent.DOWN, lx, ly, 0, 0);
+			FireUnder(TouchEvent.DOWN, lx, ly, 0, 0);
 		}
 
 		internal void Move(int lx, int ly)
@@ -115,6 +122,11 @@ namespace bririlin.unity.surface
 			float dx = lx - lastX_, dy = ly - lastY_;
 			lastX_ = lx;
 			lastY_ = ly;
+			if (under_ != null)
+			{
+				if (Math.Abs(lx - startX_) > DRAG_SLOP || Math.Abs(ly - startY_) > DRAG_SLOP) moved_ = true;
+				if (dx != 0 || dy != 0) FireUnder(TouchEvent.DRAG, lx, ly, dx, dy);
+			}
 			if (first_.IsDrag())
 			{
 				if (Math.Abs(lx - startX_) > DRAG_SLOP || Math.Abs(ly - startY_) > DRAG_SLOP) moved_ = true;
@@ -137,8 +149,10 @@ namespace bririlin.unity.surface
 				if (!out_ && !moved_ && first_.Contains(lx, ly)) Fire(TouchEvent.CLICK, lx, ly, 0, 0);
 				if (drag) Fire(TouchEvent.DRAG_END, lx, ly, dx, dy);
 				Fire(TouchEvent.UP, lx, ly, 0, 0);
+				FireUnder(TouchEvent.DRAG_END, lx, ly, dx, dy);
+				FireUnder(TouchEvent.UP, lx, ly, 0, 0);
 			}
-			first_ = null;
+			first_ = under_ = null;
 			touch_ = false;
 		}
 
@@ -153,6 +167,11 @@ namespace bririlin.unity.surface
 		void Fire(int type, int lx, int ly, float dx, float dy)
 		{
 			if (first_ != null) OnTouchEvent(new TouchEvent(type, first_, lx, ly, dx, dy));
+		}
+
+		void FireUnder(int type, int lx, int ly, float dx, float dy)
+		{
+			if (under_ != null) OnTouchEvent(new TouchEvent(type, under_, lx, ly, dx, dy));
 		}
 	}
 }
