@@ -59,5 +59,15 @@ namespace Program.Tests
 			Font f = new Font();
 			Assert.Equal(12 + 12 + 6, f.StringWidth("全角a"));
 		}
+
+		[Fact]
+		public void ColourMarkupTakesNoRoom()
+		{
+			Graphics g = new Graphics();
+			Frame.Begin();
+			g.DrawString("<co=255,0,0>ab</co>", 50, 0, Graphics.RIGHT);
+			Assert.Equal("ab", Frame.Texts[0].text);
+			Assert.Equal(50 - 12, Frame.Texts[0].x);
+		}
 	}
 }

@@ -37,12 +37,18 @@ namespace bririlin.unity.ui
 		{
 			if (text == null) return 0;
 			float max = 0, w = 0;
-			foreach (char ch in text)
+			foreach (char ch in Plain(text))
 			{
 				if (ch == '\n') { max = Math.Max(max, w); w = 0; continue; }
 				w += IsHalfWidth(ch) ? size_ / 2f : size_;
 			}
 			return Math.Max(max, w);
+		}
+
+		// The text without its colour markup ("<co=r,g,b>" ... "</co>"), which takes no room.
+		internal static string Plain(string text)
+		{
+			return System.Text.RegularExpressions.Regex.Replace(text, "<co=[^>]*>|</co>", "");
 		}
 
 		internal static bool IsHalfWidth(char ch)

@@ -320,7 +320,7 @@ namespace bririlin.unity.ui
 			float w = font.StringWidthF(text), h = font.GetHeight();
 			int[] p = GetAnchorPosition(x, y, w, h, anchor);
 			if (Clipped(ScreenRect(p[0], p[1], w, h), false) == null) return;
-			UnityEngine.Frame.DrawString(text, (int)Math.Round(ScreenX(p[0], p[1])), (int)Math.Round(ScreenY(p[0], p[1])));
+			UnityEngine.Frame.DrawString(Font.Plain(text), (int)Math.Round(ScreenX(p[0], p[1])), (int)Math.Round(ScreenY(p[0], p[1])));
 		}
 
 		// ---- shapes
