@@ -55,7 +55,7 @@ namespace Program.Tests
 			Service service = new Service();
 			service.Init(100, "dev", "api", null, 0, false);
 			service.Start();
-			string name = "ス キー&=?%+";
+			string name = "ス キー&=?%+~";
 			BririlinBase.Connect("friend/regist_friend.php" + BririlinBase.MakeQuery("name", name) + BririlinBase.MakeQuery("m", "42"));
 			GameServer.User user = server_.FindFriend(service.GetFriendId());
 			Assert.Equal(name, user.Name);

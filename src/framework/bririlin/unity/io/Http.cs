@@ -21,7 +21,8 @@ namespace bririlin.unity.io
 		// GET, or POST of send; split sends the body in chunks.
 		public static byte[] Connect(string url, byte[] send, bool split)
 		{
-			HttpRequestMessage req = new HttpRequestMessage(send == null ? HttpMethod.Get : HttpMethod.Post, url);
+			// The query goes out as it was signed (Uri would turn %7E back into ~).
+			HttpRequestMessage req = new HttpRequestMessage(send == null ? HttpMethod.Get : HttpMethod.Post, new Uri(url, new UriCreationOptions { DangerousDisablePathAndQueryCanonicalization = true }));
 			if (send != null) {
 				req.Content = new ByteArrayContent(send);
 				req.Headers.TransferEncodingChunked = split;
