@@ -21,7 +21,7 @@ namespace main
 		// Kinds of an invention's results (Invention.get_[i][0]), as SubForm.InitInventionComplete gives them.
 		public enum REWARD_KIND { GET_SKI = 9, GET_ITEM = 44 }
 
-		private const string NUM_CHARS = "0123456789+-,×.:/";
+		private const string NUM_CHARS = "0123456789-+,×.:/";
 		private const int POPUP_LIFE = 60;
 
 		private static int[] drawSeb_tmp = new int[4];
@@ -653,7 +653,7 @@ namespace main
 			p[GOBJP_Y] = y;
 			p[GOBJP_FLAG] = flag;
 			p[GOBJP_LAYER] = layer;
-			p[GOBJP_ALPHA] = alpha;
+			p[GOBJP_ALPHA] = alpha == 0 ? 255 : alpha;	// callers give 0 (Vehicle, money, food) or 255 for an opaque object
 			p[GOBJP_INDEX] = n;
 			p[GOBJP_LIGHT] = light;
 			o.obj = obj;
@@ -710,8 +710,11 @@ namespace main
 			} else if (obj is Food) {
 				((Food)obj).DrawIcon(g, x, y);
 			} else if (obj is HumanCustomer.FootPrints) {
-				HumanCustomer.FootPrints fp = (HumanCustomer.FootPrints)obj;
+				HumanCustomer.FootPrints fp = (HumanCustomer.FootPrints)obj;	// fading with its life; seb -1: the ski track to the next one
+				ext.util.Lib.SetAlpha(g, 255 * fp.life_ / fp.lifeMax_);
 				if (fp.seb_ >= 0) resGame_.DrawSeb(g, x, y, fp.seb_, fp.frame_);
+				else { int[] c = GetSeasonShadowColor(); g.SetColor(c[0], c[1], c[2]); g.DrawLine(x, y, fp.nextX_, fp.nextY_, 2); }
+				ext.util.Lib.ClearAlpha(g);
 			} else if (type == GOBJTYPE_EFFECT) {
 				if (seb >= 0) DrawEffect(g, x, y, seb, frame, false, false, -1);
 			} else if (type == GOBJTYPE_MONEY) {

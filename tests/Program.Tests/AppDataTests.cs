@@ -1,7 +1,10 @@
+using bririlin.unity.ui;
+using data;
 using form;
 using game;
 using main;
 using Program.Tests;
+using UnityEngine;
 using Xunit;
 
 public class AppDataTests : IClassFixture<StartTests.Boot>
@@ -30,5 +33,28 @@ public class AppDataTests : IClassFixture<StartTests.Boot>
 		} finally {
 			ap.sysSave_.ints[AppData.SYSSAVEI_ADD_TAKE_SAVE_DATA] = 0;
 		}
+	}
+
+	[Fact]
+	public void AZSortedObjectGivenAlphaZeroLikeVehiclesAndMoneyIsDrawn()
+	{
+		ShopTests.WaitBoot();
+		AppData ap = AppData.GetInstance();
+		Graphics g = new Graphics();
+		Frame.Begin();
+		ap.InsertGameObject(AppData.ZLIST_TMP, AppData.GOBJTYPE_COM, 0, 0, AppData.RESCOM_SEB_CURSOR, 0, 50, 50, 0, 0, 0, null, 1, null);
+		ap.Zsort(AppData.ZLIST_TMP);
+		ap.DrawZSortObjects(g, AppData.ZLIST_TMP, AppData.GOBJTYPEBITS_ALL, true, 0, 0);
+		Assert.NotEqual(0, Frame.Images);
+	}
+
+	[Fact]
+	public void AnEventTermGivesTheValueThenTheComparison()
+	{
+		ShopTests.WaitBoot();
+		AppData ap = AppData.GetInstance();
+		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+		Assert.True(EventData.Term(new[] { new[] { EventData.TERM_TERM_PIONEER_RATIO, 0 } }));	// the ratio >= 0
+		Assert.False(EventData.Term(new[] { new[] { EventData.TERM_TERM_PIONEER_RATIO, 101 } }));
 	}
 }

@@ -117,6 +117,14 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		Frame();
 	}
 
+	static void Press(UnityEngine.KeyCode key)
+	{
+		UnityEngine.Input.SetKey(key, true);
+		Frame();
+		UnityEngine.Input.SetKey(key, false);
+		Frame();
+	}
+
 	static AppData Boot()
 	{
 		if (!booted_) Program.Tests.ShopTests.WaitBoot();
@@ -143,6 +151,33 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		}
 		Assert.Same(ap.frmGame_, FormManager.GetInstance().GetCurrentForm());
 		Assert.False(passedOn);
+	}
+
+	[Fact]
+	public void AfterAGameStartedTurningFreelyTheConfigCanFixTheScreen()
+	{
+		AppData ap = Boot();
+		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+		ap.sysSave_.ints[AppData.SYSSAVEI_SCREEN_ORIENTATION] = -1;	// 画面回転: 自動
+		FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, true);	// its Init sets the screen as the setting says
+		Frame();
+		FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_CONFIG));
+		Frame();
+		Frame();
+		for (int i = 0; i < 4; i++) Press(UnityEngine.KeyCode.DownArrow);
+		Press(UnityEngine.KeyCode.RightArrow);	// 固定
+		Assert.NotEqual(-1, ap.sysSave_.ints[AppData.SYSSAVEI_SCREEN_ORIENTATION]);
+	}
+
+	[Fact]
+	public void ClosingTheLastFormEndsTheApplication()
+	{
+		AppData ap = Boot();
+		FormManager.GetInstance().RemoveAllForms();
+		Frame();
+		Assert.True(UnityEngine.Application.quitRequested);
+		FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
+		Frame();
 	}
 
 	[Fact]

@@ -175,8 +175,8 @@ namespace ext.util
 			return array != null && 0 <= x && x < array.GetLength(0) && 0 <= y && y < array.GetLength(1);
 		}
 
-		// op: 0 "=", 1 ">=", 2 "<=", 3 ">", 4 "<", 5 "!="
-		public static bool Comp(int op, long value, long target)
+		// op: 0 "=", 1 ">=", 2 "<=", 3 ">", 4 "<", 5 "!=" (EventData's terms give the value, then the op)
+		public static bool Comp(long value, int op, long target)
 		{
 			switch (op) {
 			case 0: return target == value;
@@ -773,7 +773,7 @@ namespace ext.util
 			DrawNum(g, s, x, y, anchor, DrawCommaNumSeb_);
 		}
 
-		public static int[] DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int sign, int money, int comma)
+		public static int[] DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int money, int sign, int comma)
 		{
 			string s = comma != 0 ? AppData.CommaSeparate(value) : value.ToString();
 			if (sign != 0 && value >= 0) s = "+" + s;
@@ -788,7 +788,7 @@ namespace ext.util
 
 		public static void DrawMoney(Graphics g, long value, float x, float y, int anchor, int sign)
 		{
-			DrawCommaNum(g, value, x, y, anchor, sign, 1, 1);
+			DrawCommaNum(g, value, x, y, anchor, 1, sign, 1);
 		}
 
 		// The number in the seb led by its frame head (a sign or "×" the caller picks).

@@ -49,6 +49,7 @@ namespace bririlin.unity.ui
 		{
 			Canvas.GetInstance().UpdateFrame();
 			OnUpdate();
+			if (GetFormManager().GetFormsNum() == 0) UnityEngine.Application.Quit();	// the last form closed: the application ends
 			if (bririlin.unity.system.BririlinBase.GetInstance() != null) bririlin.unity.system.BririlinBase.GetInstance().Update();
 			Offscreen.RenderAll();
 			UnityEngine.Frame.Begin();	// the screen is cleared to the background: what was drawn while updating is not shown
@@ -80,7 +81,7 @@ namespace bririlin.unity.ui
 
 		public bool IsSide() { return UnityEngine.Screen.width > UnityEngine.Screen.height; }
 
-		public int GetOrientation() { return orientation_; }
+		public int GetOrientation() { return Math.Max(orientation_, 0); }	// turning freely (-1): the upright screen's 0
 
 		public void SetOrientation(int orientation) { orientation_ = orientation; }
 

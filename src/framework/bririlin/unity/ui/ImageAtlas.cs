@@ -25,6 +25,7 @@ namespace bririlin.unity.ui
 			filter_ = filter;
 		}
 
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]	// the loader packs from several threads
 		internal bool Add(Image img)
 		{
 			int w = img.GetWidth(), h = img.GetHeight();

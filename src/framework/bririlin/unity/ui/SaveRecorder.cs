@@ -11,9 +11,9 @@ namespace bririlin.unity.ui
 		// Records of the resource store.
 		public const int REC_SYSTEM = 0;
 		public const int REC_COM_RES = 1;
-		public const int REC_GAME_RES = 2;
-		public const int REC_WINDOW_RES = 4;
-		public const int REC_EFFECT_RES = 6;
+		public const int REC_GAME_RES = 4;
+		public const int REC_WINDOW_RES = 6;
+		public const int REC_EFFECT_RES = 7;
 
 		public void SaveGame(bool auto)
 		{
