@@ -180,8 +180,8 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		Frame();
 	}
 
-	[Fact]
-	public void DraggingAListsScrollBarToItsEndShowsTheLastRows()
+	// A list window of a new game showing 6 of its 20 rows.
+	static SubForm ListOfTwentyRows()
 	{
 		AppData ap = Boot();
 		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
@@ -193,6 +193,13 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		for (int i = 0; i < 20; i++) items.Add(ap.harvestList_[i % 4]);
 		form.scrollList_ = new ScrollList(items, 6, 22, 1, 0);
 		Frame();
+		return form;
+	}
+
+	[Fact]
+	public void DraggingAListsScrollBarToItsEndShowsTheLastRows()
+	{
+		SubForm form = ListOfTwentyRows();
 		GameView v = GameView.GetInstance();
 		int x = (v.GetGameWidth() - 224) / 2 + 216, top = (v.GetGameHeight() - 173) / 2 + MyFormBase.WINDOW_OFFSET_Y;
 		Mouse(true, x, top + 40);	// the bar runs from 37 to 167 of the window
@@ -205,16 +212,7 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 	[Fact]
 	public void SlidingAListUpShowsItsLaterRows()
 	{
-		AppData ap = Boot();
-		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
-		FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
-		SubForm form = new SubForm(SubForm.TYPE_HARVEST_LIST);
-		FormManager.GetInstance().Push(form);
-		Frame();
-		List<object> items = new List<object>();
-		for (int i = 0; i < 20; i++) items.Add(ap.harvestList_[i % 4]);
-		form.scrollList_ = new ScrollList(items, 6, 22, 1, 0);
-		Frame();
+		SubForm form = ListOfTwentyRows();
 		GameView v = GameView.GetInstance();
 		int x = (v.GetGameWidth() - 224) / 2 + 100, top = (v.GetGameHeight() - 173) / 2 + MyFormBase.WINDOW_OFFSET_Y;
 		for (int y = 150; y >= 50; y -= 20) Mouse(true, x, top + y);
