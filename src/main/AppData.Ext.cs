@@ -690,7 +690,14 @@ namespace main
 		{
 			int x = p[GOBJP_X], y = p[GOBJP_Y], seb = p[GOBJP_SEB], frame = p[GOBJP_FRAME], layer = p[GOBJP_LAYER];
 			if (obj is BuildBase) {
-				((BuildBase)obj).Draw(g, x, y);
+				BuildBase b = (BuildBase)obj;
+				b.Draw(g, x, y);
+				// Its picture, every layer but the door that MapChip.DrawUnder laid under the people.
+				Seb s = b.GetSeb();
+				int[][] spr = s.GetSprites(b.GetFrame());
+				for (int i = 0; i < spr.Length; i++) {
+					if (i + 1 >= spr.Length || spr[i + 1][1] != -99) b.parent_.DrawMapChip(g, x + (s.IsFlipHorizontal() ? 60 : 0), y, s, b.GetFrame(), i);
+				}
 			} else if (obj is HumanBase) {
 				((HumanBase)obj).Draw(g, x, y);
 			} else if (obj is game.race.Racer) {

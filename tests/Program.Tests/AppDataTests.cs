@@ -49,6 +49,20 @@ public class AppDataTests : IClassFixture<StartTests.Boot>
 	}
 
 	[Fact]
+	public void AFacilityIsDrawnInTheZSortedPass()
+	{
+		ShopTests.WaitBoot();
+		AppData ap = AppData.GetInstance();
+		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+		game.map.Building b = ((game.map.Map)ap.player_.GetCurrentMap()).buildAll_[0];
+		Frame.Begin();
+		ap.InsertGameObject(AppData.ZLIST_TMP, 0, 0, 50, 50, b, b.parent_);
+		ap.Zsort(AppData.ZLIST_TMP);
+		ap.DrawZSortObjects(new Graphics(), AppData.ZLIST_TMP, AppData.GOBJTYPEBITS_ALL, true, 0, 0);
+		Assert.NotEqual(0, Frame.Images);
+	}
+
+	[Fact]
 	public void AnEventTermGivesTheValueThenTheComparison()
 	{
 		ShopTests.WaitBoot();
