@@ -26,7 +26,7 @@ public class Invention : BaseData {
 	public int rank_;				// 必要ランク（-1:なし）.
 	public int cost_;				// 費用.
 	public int[][] material_;		// 材料[harvestID, num].
-	public int time_;				// 研究に掛かる時間(s).
+	public int time_;				// 研究に掛かる時間(ゲーム内の秒: 1時間 3600).
 	public int[][] get_;			// 成果（game.Get 形式）.
 	public int clientType_;
 	public int clientID_;
