@@ -184,14 +184,7 @@ namespace form
 
 		private int[] DrawEquipBox(Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
 		{
-			Ski ski = (Ski)obj;
-			if (select) {
-				g.SetColor(AppData.COLOR_COMMAND_BG);
-				g.FillRect(x, y, 199, 30);
-			}
-			ski.DrawIcon(g, x + 4, y + 3);
-			g.SetColor(AppData.COLOR_FONT_BLACK);
-			g.DrawString(ski.name_, x + 32, y + 2);
+			Ski ski = DrawSkiRow(g, x, y, obj, select);
 			g.DrawString(LT("Lv<0>", ski.lvo_.lv_), x + 195, y + 2, Graphics.RIGHT);
 			for (int p = 0; p < Ski.PARAM_LIST.Length; p++) {
 				Customer.DrawParamIcon(g, p, x + 32 + p * 40, y + 15);

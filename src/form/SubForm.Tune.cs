@@ -50,7 +50,8 @@ namespace form
 			scrollList_.DrawList(g, 12, 37, 1, 37, 211, 129, DrawTuneBox, false, false, true);
 		}
 
-		private int[] DrawTuneBox(Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
+		// A row of equipment: the cursor's band, its icon and name; gives the equipment.
+		private Ski DrawSkiRow(Graphics g, int x, int y, object obj, bool select)
 		{
 			Ski ski = (Ski)obj;
 			if (select) {
@@ -60,6 +61,12 @@ namespace form
 			ski.DrawIcon(g, x + 4, y + 3);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString(ski.name_, x + 32, y + 2);
+			return ski;
+		}
+
+		private int[] DrawTuneBox(Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
+		{
+			Ski ski = DrawSkiRow(g, x, y, obj, select);
 			g.DrawString(ski.lvo_.IsLvMax() ? LT("Lv MAX") : LT("Lv<0>", ski.lvo_.lv_), x + 195, y + 2, Graphics.RIGHT);
 			Lib.DrawMater(g, 44, x + 32, y + 18, ski.lvo_.GetNextExpRatio());
 			g.SetColor(62, 67, 75);
