@@ -235,6 +235,21 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void TheMenusRewardButtonGivesMoneyAndAResourceFromTheRanksPool()
+		{
+			AppData ap = Start(null);
+			ap.save_.ints[1] = 5;	// from rank 5 the reward is drawn from every pool
+			long money = ap.player_.GetMoney();
+			for (int i = 0; i < 20; i++) {
+				SubForm menu = new SubForm(SubForm.TYPE_MAIN_MENU);
+				FormManager.GetInstance().Push(menu);
+				Frame();
+				menu.SetTouchValue(0x240000, 1);	// its button's touch
+			}
+			Assert.Equal(money + 20 * 3000, ap.player_.GetMoney());
+		}
+
+		[Fact]
 		public void EmptyArgumentsLeaveThePlaceholdersForTheCallerToFill()
 		{
 			string footer = StringUtil.Replace("<0>以上", string.Empty);
