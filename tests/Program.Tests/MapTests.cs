@@ -265,5 +265,14 @@ namespace Program.Tests
 			Assert.Equal(money - cost, ap.player_.GetMoney());
 			Assert.Equal(cost, ap.player_.moneyTable_[Player.MONEY_TYPE_RUNNING][Player.MONEY_MONTH][1]);
 		}
+
+		[Fact]
+		public void ALiftStationNeedsRoomForItsPillarBesideIt()
+		{
+			Map map = MakeMap(12, 12, MapChip.BASE_TYPE_PISTE);
+			int w = game_.Value.chipModelList_[4].width_;	// the station; its first pillar stands MARGIN chips to its left
+			Assert.Empty(form.GameForm.GetLiftSetPos(map, map.mapchips_[5][w - 1], new LiftSet(map), false, false));
+			Assert.Single(form.GameForm.GetLiftSetPos(map, map.mapchips_[5][w + LiftSet.Node.MARGIN], new LiftSet(map), false, false));
+		}
 	}
 }
