@@ -117,14 +117,6 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		Frame();
 	}
 
-	static void Press(UnityEngine.KeyCode key)
-	{
-		UnityEngine.Input.SetKey(key, true);
-		Frame();
-		UnityEngine.Input.SetKey(key, false);
-		Frame();
-	}
-
 	static AppData Boot()
 	{
 		if (!booted_) Program.Tests.ShopTests.WaitBoot();
@@ -164,8 +156,8 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_CONFIG));
 		Frame();
 		Frame();
-		for (int i = 0; i < 4; i++) Press(UnityEngine.KeyCode.DownArrow);
-		Press(UnityEngine.KeyCode.RightArrow);	// 固定
+		for (int i = 0; i < 4; i++) Program.Tests.MenuTests.Press(UnityEngine.KeyCode.DownArrow);
+		Program.Tests.MenuTests.Press(UnityEngine.KeyCode.RightArrow);	// 固定
 		Assert.NotEqual(-1, ap.sysSave_.ints[AppData.SYSSAVEI_SCREEN_ORIENTATION]);
 	}
 

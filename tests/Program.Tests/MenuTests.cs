@@ -34,7 +34,7 @@ namespace Program.Tests
 			return done();
 		}
 
-		static void Press(KeyCode key)
+		internal static void Press(KeyCode key)
 		{
 			Input.SetKey(key, true);
 			Frame();
