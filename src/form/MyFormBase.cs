@@ -446,20 +446,20 @@ namespace form
 			for (int i = 0; i < 6; i++) g.FillRect(x + shift + dir * i, y - 6 + i, 1, 12 - i * 2);
 		}
 
+		// Arrows at x and x + width that press the left and right keys, which the caller's Update reads.
 		public void DrawLRArrow(Graphics g, int x, int y, int width)
 		{
-			DrawArrow(g, x, y, -1);
-			DrawArrow(g, x + width, y, 1);
+			DrawLRPanel(g, x + 8, y, width - 16, KEY_BIT_LEFT, KEY_BIT_RIGHT, 1);
 		}
 
-		// Arrows either side of the width from x (the caller draws the value between them); with a touch type they choose value -1 or +1.
-		public void DrawLRPanel(Graphics g, int x, int y, int width, int value, int max, int touchType)
+		// Arrows either side of the width from x (the caller draws the value between them); a tap on one presses the key
+		// of bit leftKey or rightKey, which the caller's Update reads (se goes to the touch as Click takes it).
+		public void DrawLRPanel(Graphics g, int x, int y, int width, int leftKey, int rightKey, int se)
 		{
-			DrawLRArrow(g, x - 8, y, width + 16);
-			if (touchType != 0) {
-				AddTouch(g, x - 20, y - 10, 20, 20, Click(Tv(touchType, (value - 1 + max) % max)));
-				AddTouch(g, x + width, y - 10, 20, 20, Click(Tv(touchType, (value + 1) % max)));
-			}
+			DrawArrow(g, x - 8, y, -1);
+			DrawArrow(g, x + width + 8, y, 1);
+			AddTouch(g, x - 20, y - 10, 20, 20, Click(leftKey, 1, se));
+			AddTouch(g, x + width, y - 10, 20, 20, Click(rightKey, 1, se));
 		}
 
 		public int[] DrawBoard(Graphics g, int x, int y, int frame, int width)

@@ -84,7 +84,7 @@ namespace form
 			if (select) {
 				g.SetColor(AppData.COLOR_COMMAND_BG);
 				g.FillRect(x, y, w, h - 1);
-				DrawLRArrow(g, x + w - 66, y + h / 2, 36);
+				DrawLRPanel(g, x + w - 58, y + h / 2, 20, 2, 3, 0);	// the keys ProChipAddResource reads
 			}
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			string suit = "-";

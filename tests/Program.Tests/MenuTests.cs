@@ -4,6 +4,7 @@ using bririlin.unity.ui;
 using bririlin.unity.util;
 using data;
 using form;
+using game.map;
 using main;
 using surface;
 using UnityEngine;
@@ -149,6 +150,56 @@ namespace Program.Tests
 			Assert.True(PressUntil(() => cocoa.GetNum() == 1));
 			Assert.Equal(crystals - 2, crystal.GetNum());
 			Assert.Equal(0, cocoa.find_);
+		}
+
+		// The arrows drawn beside a number press the keys the screen's Update reads: the processing count (keys 2 and 3),
+		// the count of a resource row in the tuning list (the row's arrows, not the row, take the tap) and a lift's speed
+		// (left and right).
+		[Fact]
+		public void TheArrowsBesideANumberTappedChangeIt()
+		{
+			AppData ap = Start(null);
+			Harvest crystal = ap.harvestList_[0];
+			ap.harvestList_[3].createOk_ = true;	// cocoa: 2 crystals each
+			crystal.Add(4 - crystal.GetNum());
+			SubForm form = new SubForm(SubForm.TYPE_HARVEST_PROCESS);
+			FormManager.GetInstance().Push(form);
+			Assert.True(PressUntil(() => form.value1_ == 1));
+			Frame();
+			GameView v = GameView.GetInstance();
+			int left = (v.GetGameWidth() - 224) / 2, top = (v.GetGameHeight() - 137) / 2 + MyFormBase.WINDOW_OFFSET_Y;
+			Tap(left + 147, top + 96);
+			Assert.Equal(2, form.value1_);
+			Tap(left + 77, top + 96);
+			Assert.Equal(1, form.value1_);
+
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_TUNE_LIST));
+			Assert.True(PressUntil(() => TopIs(0x26)));	// the resources to put into the equipment
+			SubForm tune = (SubForm)FormManager.GetInstance().GetTopForm();
+			Frame();
+			int[] count = (int[])tune.scrollList_.GetSelectItem<object[]>()[1];
+			UnityEngine.Frame.Text n = UnityEngine.Frame.Texts.Find(t => t.text == "0");	// the selected row's count
+			Tap(n.x + 22, n.y + 4);
+			Assert.Equal(1, count[0]);
+			Tap(n.x - 18, n.y + 4);
+			Assert.Equal(0, count[0]);
+
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			Map map = (Map)ap.player_.GetCurrentMap();
+			LiftSet lift = new LiftSet(map);
+			for (int i = 0; i < 2; i++) {
+				LiftSet.Node node = new LiftSet.Node(map.mapchips_[2][2 + 3 * i], lift);
+				node.SetArea(map, 2 + 3 * i, 2, false);
+				lift.node_.Add(node);
+			}
+			FormManager.GetInstance().Push(SubForm.CreateLiftInfo(map.mapchips_[2][2]));
+			Frame();
+			Frame();
+			n = UnityEngine.Frame.Texts.Find(t => t.text == lift.GetSpeedStr());
+			int speed = lift.speedLevel_;
+			Tap(n.x + 64, n.y + 4);	// the right arrow, 40 right of the speed's centre
+			Assert.Equal(speed + 1, lift.speedLevel_);
 		}
 
 		[Fact]

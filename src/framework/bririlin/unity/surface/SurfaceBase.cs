@@ -89,14 +89,26 @@ namespace bririlin.unity.surface
 
 		internal int LocalY(int sy) { return (int)Math.Floor((sy - y_) * 100 / scaleRatio_); }
 
-		// The component drawn last (on top) under the point, in own units.
+		// The component drawn last (on top) under the point, in own units; a list's item (flag 1) leaves the touch to
+		// the buttons its row drew inside it just before it (the row's draw gets the item's touch type and value for them).
 		internal TouchComponent HitTest(int lx, int ly)
 		{
 			for (int i = components_.Count - 1; i >= 0; i--)
 			{
-				if (components_[i].Contains(lx, ly)) return components_[i];
+				TouchComponent c = components_[i];
+				if (!c.Contains(lx, ly)) continue;
+				for (int j = i - 1; c.option != null && (c.option.flag & 1) != 0 && j >= 0 && Inside(components_[j], c); j--)
+				{
+					if (components_[j].Contains(lx, ly)) return components_[j];
+				}
+				return c;
 			}
 			return null;
+		}
+
+		static bool Inside(TouchComponent a, TouchComponent b)
+		{
+			return a.x >= b.x && a.y >= b.y && a.x + a.width <= b.x + b.width && a.y + a.height <= b.y + b.height;
 		}
 
 		internal void Press(TouchComponent c, int lx, int ly)
