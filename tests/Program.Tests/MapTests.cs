@@ -273,6 +273,12 @@ namespace Program.Tests
 			int w = game_.Value.chipModelList_[4].width_;	// the station; its first pillar stands MARGIN chips to its left
 			Assert.Empty(form.GameForm.GetLiftSetPos(map, map.mapchips_[5][w - 1], new LiftSet(map), false, false));
 			Assert.Single(form.GameForm.GetLiftSetPos(map, map.mapchips_[5][w + LiftSet.Node.MARGIN], new LiftSet(map), false, false));
+
+			// Off the map (no chip) there is no place for the first station; with it placed, the next place comes from it.
+			Assert.Empty(form.GameForm.GetLiftSetPos(map, null, new LiftSet(map), false, false));
+			LiftSet lift = new LiftSet(map);
+			lift.node_.Add(new LiftSet.Node(map.mapchips_[5][w + LiftSet.Node.MARGIN], lift));
+			Assert.Single(form.GameForm.GetLiftSetPos(map, null, lift, false, false, false));
 		}
 	}
 }
