@@ -457,6 +457,7 @@ namespace main
 				int frame = NUM_CHARS.IndexOf(text[i]);
 				if (0 <= frame && frame < s.GetMaxFrame()) res.DrawSeb(g, x + i * cw, y, seb, frame);
 			}
+			g.RecordPicture(text, x, y, text.Length * cw - space, ch);
 			if (scale != 1f) g.PopMatrix();
 			if (rect != null) {
 				rect[0] = (int)x;

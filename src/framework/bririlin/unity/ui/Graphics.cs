@@ -323,6 +323,13 @@ namespace bririlin.unity.ui
 			UnityEngine.Frame.DrawString(Font.Plain(text), (int)Math.Round(ScreenX(p[0], p[1])), (int)Math.Round(ScreenY(p[0], p[1])));
 		}
 
+		// Characters drawn as pictures at (x, y), w x h: the renderer records what they show.
+		public void RecordPicture(string text, float x, float y, float w, float h)
+		{
+			if (!Visible() || Clipped(ScreenRect(x, y, w, h), true) == null) return;
+			UnityEngine.Frame.DrawPicture(text, (int)Math.Round(ScreenX(x, y)), (int)Math.Round(ScreenY(x, y)));
+		}
+
 		// ---- shapes
 		public void FillRect(float x, float y, float w, float h) { Shape(x, y, w, h); }
 
