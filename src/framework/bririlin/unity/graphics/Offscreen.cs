@@ -38,7 +38,12 @@ namespace bririlin.unity.graphics
 		internal static void RenderAll()
 		{
 			foreach (Offscreen o in live_.ToArray())
-				if (o.render_ != null) o.render_(new Graphics(o.Image), o);
+				if (o.render_ != null)
+				{
+					o.Image.texts_.Clear();
+					o.Image.pictures_.Clear();
+					o.render_(new Graphics(o.Image), o);
+				}
 		}
 
 		public void SetStaticsTransform(float x, float y, float angle, float scaleX, float scaleY)

@@ -320,14 +320,35 @@ namespace bririlin.unity.ui
 			float w = font.StringWidthF(text), h = font.GetHeight();
 			int[] p = GetAnchorPosition(x, y, w, h, anchor);
 			if (Clipped(ScreenRect(p[0], p[1], w, h), false) == null) return;
-			UnityEngine.Frame.DrawString(Font.Plain(text), (int)Math.Round(ScreenX(p[0], p[1])), (int)Math.Round(ScreenY(p[0], p[1])));
+			Record(Font.Plain(text), p[0], p[1], false);
+		}
+
+		// The renderer's record of a text or picture at (x, y): on the screen, or with the image drawn on.
+		void Record(string text, float x, float y, bool picture)
+		{
+			UnityEngine.Frame.Text t = new UnityEngine.Frame.Text { text = text, x = (int)Math.Round(ScreenX(x, y)), y = (int)Math.Round(ScreenY(x, y)) };
+			if (target_ != null) (picture ? target_.pictures_ : target_.texts_).Add(t);
+			else if (picture) UnityEngine.Frame.DrawPicture(t.text, t.x, t.y);
+			else UnityEngine.Frame.DrawString(t.text, t.x, t.y);
+		}
+
+		// What was written on an image shows where the part of it that holds it is drawn.
+		void RecordImageMarks(Image img, float dx, float dy, float dw, float dh, float sx, float sy, float sw, float sh)
+		{
+			for (int i = 0; i < 2; i++)
+				foreach (UnityEngine.Frame.Text t in (i == 0 ? img.texts_ : img.pictures_).ToArray())
+				{
+					if (t.x < sx || t.y < sy || sx + sw <= t.x || sy + sh <= t.y) continue;
+					float x = dx + (t.x - sx) * dw / sw, y = dy + (t.y - sy) * dh / sh;
+					if (Clipped(ScreenRect(x, y, 1, 1), true) != null) Record(t.text, x, y, i == 1);
+				}
 		}
 
 		// Characters drawn as pictures at (x, y), w x h: the renderer records what they show.
 		public void RecordPicture(string text, float x, float y, float w, float h)
 		{
 			if (!Visible() || Clipped(ScreenRect(x, y, w, h), true) == null) return;
-			UnityEngine.Frame.DrawPicture(text, (int)Math.Round(ScreenX(x, y)), (int)Math.Round(ScreenY(x, y)));
+			Record(text, x, y, true);
 		}
 
 		// ---- shapes
@@ -365,6 +386,7 @@ namespace bririlin.unity.ui
 			if (!Visible()) return;
 			if (Clipped(ScreenRect(Math.Min(dx, dx + dw), Math.Min(dy, dy + dh), Math.Abs(dw), Math.Abs(dh)), true) == null) return;
 			UnityEngine.Frame.DrawImage();
+			RecordImageMarks(img, dx, dy, dw, dh, sx, sy, sw, sh);
 		}
 
 		// vertices: x, y, z for each vertex; indices: triangles.

@@ -15,6 +15,8 @@ namespace bririlin.unity.ui
 		internal Filter filter_;
 		internal int atlasId_ = -1;
 		internal bool disposed_;
+		// Text and number pictures drawn on the image (as an offscreen target) this frame, in its pixels.
+		internal readonly System.Collections.Generic.List<UnityEngine.Frame.Text> texts_ = new System.Collections.Generic.List<UnityEngine.Frame.Text>(), pictures_ = new System.Collections.Generic.List<UnityEngine.Frame.Text>();
 
 		Image(int width, int height, string name, Format format, Filter filter)
 		{
