@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace bririlin.unity.ui
 {
@@ -16,7 +17,7 @@ namespace bririlin.unity.ui
 		internal int atlasId_ = -1;
 		internal bool disposed_;
 		// Text and number pictures drawn on the image (as an offscreen target) this frame, in its pixels.
-		internal readonly System.Collections.Generic.List<UnityEngine.Frame.Text> texts_ = new System.Collections.Generic.List<UnityEngine.Frame.Text>(), pictures_ = new System.Collections.Generic.List<UnityEngine.Frame.Text>();
+		internal readonly List<UnityEngine.Frame.Text> texts_ = new List<UnityEngine.Frame.Text>(), pictures_ = new List<UnityEngine.Frame.Text>();
 
 		Image(int width, int height, string name, Format format, Filter filter)
 		{
