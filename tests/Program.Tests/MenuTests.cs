@@ -203,6 +203,20 @@ namespace Program.Tests
 		}
 
 		[Fact]
+		public void ARowPastTheFootOfItsListTakesNoTap()
+		{
+			AppData ap = Start(new SubForm(SubForm.TYPE_ALL_INFO));
+			SubForm form = (SubForm)FormManager.GetInstance().GetTopForm();
+			Frame();
+			GameView v = GameView.GetInstance();
+			int left = (v.GetGameWidth() - 224) / 2, top = (v.GetGameHeight() - 173) / 2 + MyFormBase.WINDOW_OFFSET_Y;
+			Tap(left + 100, top + 40 + 2 * 15 + 7);	// the third row
+			Assert.Equal(2, form.scrollList_.select_);
+			Tap(left + 100, top + 40 + 8 * 15 + 8);	// under the list (its box ends at 163), where the ninth row goes on
+			Assert.Equal(2, form.scrollList_.select_);
+		}
+
+		[Fact]
 		public void AResearchThatAddsADeveloperRaisesTheDevelopLimit()
 		{
 			AppData ap = Start(null);

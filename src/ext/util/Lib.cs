@@ -534,6 +534,12 @@ namespace ext.util
 			int x = (int)fx, y = (int)fy, ox = g.GetOriginX(), oy = g.GetOriginY();
 			int l = Math.Max(x + ox, 0), t = Math.Max(y + oy, 0);
 			int r = Math.Min(x + ox + w, v.GetGameWidth()), b = Math.Min(y + oy + h, v.GetGameHeight());
+			float[] c = g.GetClip();	// and to the clip its caller set (a list's area)
+			if (c != null)
+			{
+				l = Math.Max(l, (int)Math.Ceiling(c[0])); t = Math.Max(t, (int)Math.Ceiling(c[1]));
+				r = Math.Min(r, (int)(c[0] + c[2])); b = Math.Min(b, (int)(c[1] + c[3]));
+			}
 			if (r <= l || b <= t) return null;
 			return new[] { l - ox, t - oy, r - l, b - t };
 		}

@@ -204,6 +204,14 @@ namespace bririlin.unity.ui
 		// ---- clipping (kept in screen coordinates)
 		public void SetClip(float x, float y, float w, float h) { clip_ = ScreenRect(x, y, w, h); }
 
+		// The clip back in the coordinates the origin moves (x, y, w, h); null when there is none.
+		public float[] GetClip()
+		{
+			if (clip_ == null) return null;
+			float rx = renderRect_ == null ? 0 : renderRect_[0], ry = renderRect_ == null ? 0 : renderRect_[1];
+			return new float[] { (clip_[0] - rx) / scale_, (clip_[1] - ry) / scale_, clip_[2] / scale_, clip_[3] / scale_ };
+		}
+
 		public void ClipRect(float x, float y, float w, float h, bool intersect)
 		{
 			float[] r = ScreenRect(x, y, w, h);
