@@ -205,7 +205,7 @@ namespace Program.Tests
 		[Fact]
 		public void ARowPastTheFootOfItsListTakesNoTap()
 		{
-			AppData ap = Start(new SubForm(SubForm.TYPE_ALL_INFO));
+			Start(new SubForm(SubForm.TYPE_ALL_INFO));
 			SubForm form = (SubForm)FormManager.GetInstance().GetTopForm();
 			Frame();
 			GameView v = GameView.GetInstance();
