@@ -53,18 +53,18 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void ThePumpkinShopSellsItsItemForItsPrice()
+		public void ThePumpkinVisitsAtTenFromTheSecondMonthAndSellsItsItemForItsPrice()
 		{
 			ShopTests.WaitBoot();
 			main.AppData ap = main.AppData.GetInstance();
 			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
 			form.FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
-			ap.pumpkinList_[0].find_ = 0;
+			ap.save_.ints[main.AppData.SAVEI_MONTH] = 2;
+			ap.save_.ints[main.AppData.SAVEI_SEC] = 60 * 60 * 10 - 1;
 			int[] item = ap.pumpkinList_[0].item_[0];	// {type (0: a harvest), price, id, num}, as SubForm.DrawPumpkin reads it
 			Harvest h = ap.harvestList_[item[2]];
 			int num = h.GetNum();
 			long money = ap.player_.GetMoney();
-			form.FormManager.GetInstance().Push(new form.SubForm(form.SubForm.TYPE_PUMPKIN));
 
 			Assert.True(MenuTests.PressUntil(() => h.GetNum() == num + item[3]));
 			Assert.Equal(money - (new form.SubForm().IsHalfDay() ? item[1] / 2 : item[1]), ap.player_.GetMoney());

@@ -180,6 +180,18 @@ namespace Program.Tests
 			Assert.NotSame(winter, ap.resSeason_);
 		}
 
+		[Fact]
+		public void TheFirstNightHourWithALiftStandingOpensNightSkiing()
+		{
+			AppData ap = NewGame();
+			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 19 - 1;
+			Assert.False(ap.player_.CheckEventFlag(Player.FLAG_OPEN_NIGHT));
+
+			ap.frmGame_.ProgressTime(1, 0);
+
+			Assert.True(ap.player_.CheckEventFlag(Player.FLAG_OPEN_NIGHT));
+		}
+
 		// Two fingers on a surface: the one the first went down on gets the change of their distance.
 		class Pad : SurfaceBase
 		{
