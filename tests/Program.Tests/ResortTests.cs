@@ -180,6 +180,22 @@ namespace Program.Tests
 			Assert.NotSame(winter, ap.resSeason_);
 		}
 
+		// Out of the ski season a month's end calls a volunteer through the rental shop's clerk, then closes the month.
+		[Fact]
+		public void ASummerMonthEndingCallsTheRentalClerkAndClosesTheMonth()
+		{
+			AppData ap = NewGame();
+			Building rental = ap.player_.map_.hotelBuildTypes_[ChipModel.HOTEL_BUILD_TYPE_RENTAL][0];
+			Assert.Equal(3, Assert.Single(rental.clerks_).modelID_);	// レンタル係
+			ap.save_.ints[AppData.SAVEI_MONTH] = 7;
+			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 24 - 1;
+			ap.player_.count_[1] = 5;	// the month's guests
+
+			ap.frmGame_.ProgressTime(1, 0);
+
+			Assert.Equal(new[] { 0, 5 }, new[] { ap.player_.count_[1], ap.player_.count_[5] });
+		}
+
 		[Fact]
 		public void TheFirstNightHourWithALiftStandingOpensNightSkiing()
 		{
