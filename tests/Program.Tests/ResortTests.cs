@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-	// The resort of a new game running as the map screen runs it: each frame the map, the people, then the clock.
+	// The resort of a new game running as the map screen runs it: each frame the data, the map, the people, then the clock.
 	public class ResortTests : IClassFixture<StartTests.Boot>, IDisposable
 	{
 		// The talks the events push go, leaving the title on top as the boot left it.
@@ -30,6 +30,8 @@ namespace Program.Tests
 		{
 			for (int f = 0; f < n && !done(); f++)
 			{
+				ap.player_.updateDatasFlag_ = true;	// set by the map screen, read by the form manager before each frame
+				ap.player_.UpdateDatas();
 				ap.player_.MapFrame(0);
 				foreach (java.util.Vector<HumanBase> list in ap.humans_)
 				{
@@ -144,6 +146,26 @@ namespace Program.Tests
 
 			Assert.NotNull(guest);
 			Assert.False(guest.reserve_);
+		}
+
+		[Fact]
+		public void AHotelGuestTakesTheFreeBedOfABuiltRoom()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			ChipModel model = Array.Find(ap.chipModelList_, m => m != null && m.type_ == ChipModel.TYPE_HOTEL_BUILD && m.buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_BEDROOM);
+			MapChip at = null;
+			foreach (MapChip[] line in map.mapchips_) at = at ?? Array.Find(line, c => map.CheckBuild(model, c.ax_, c.ay_, ap.frmGame_.buildRotate_));
+			ap.frmGame_.BuildChip(at, model, 1);
+			Building room = (Building)at.building_;
+			for (int i = 0; i < 100 && ap.humans_[1].Size() == 0; i++) ap.player_.AddBus();
+			int group = ((Vehicle)ap.humans_[1].ElementAt(0)).passenger_[0][0];
+
+			Frames(ap, 4000, () => room.visitHuman_[0] != null);
+
+			HumanCustomer guest = room.visitHuman_[0];
+			Assert.True(guest.groupID_ == group && guest.lodging_);
+			Assert.Equal(0, guest.roomBedIndex_);
 		}
 
 		[Fact]
