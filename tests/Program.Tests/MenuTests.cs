@@ -286,6 +286,31 @@ namespace Program.Tests
 			Assert.True(TopIs(SubForm.TYPE_ACHIEVE));
 		}
 
+		// The map's build modes show 戻る (developing) or 閉じる (lift building) on the right soft key, which leaves them.
+		[Fact]
+		public void TheRightSoftKeyLeavesDevelopingAndLiftBuilding()
+		{
+			AppData ap = Start(null);
+			GameForm game = ap.frmGame_;
+			for (int i = 0; i < 3; i++) {	// the opening talks
+				Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == game));
+				for (int f = 0; f < 30; f++) Frame();
+			}
+			game.DevelopMode();	// as the build list's 開拓 does
+			Frame();
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == game));	// the camera and the talk on developing
+			Assert.Equal(GameForm.STATE_DEVELOP, game.state_);
+			for (int f = 0; f < 12; f++) Frame();
+			Press(KeyCode.Menu);
+			Assert.Equal(GameForm.STATE_NONE, game.state_);
+
+			game.BuildLiftMode(ap.liftModelList_[0]);
+			for (int f = 0; f < 12; f++) Frame();
+			Press(KeyCode.Menu);
+			Assert.Equal(GameForm.STATE_NONE, game.state_);
+			Assert.Same(game, FormManager.GetInstance().GetTopForm());
+		}
+
 		[Fact]
 		public void TheConfigsChoicesGoToTheSettingsTheGameReads()
 		{
