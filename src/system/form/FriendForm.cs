@@ -26,6 +26,13 @@ namespace system.form
 			return new FriendForm(TYPE_NAME_BACK_INPUT);
 		}
 
+		public override bool Init()
+		{
+			base.Init();
+			SetSoftLabel(SL_NONE, SL_RIGHT);
+			return true;
+		}
+
 		public override bool Update()
 		{
 			base.Update();
