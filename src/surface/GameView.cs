@@ -177,6 +177,8 @@ namespace surface
 			lastTouchX = e.x;
 			lastTouchY = e.y;
 			FormBase form = FormManager.GetInstance().GetTopForm();
+			// A touch held on what is drawn no more (the screen has changed under it) acts no more; letting go still ends it.
+			if (e.type != TouchEvent.UP && e.type != TouchEvent.OUT && !components_.Exists(t => t.id == e.component.id && t.value == e.component.value)) return;
 			if (form == null || !form.OnTouchEvent(e)) return;
 			try
 			{

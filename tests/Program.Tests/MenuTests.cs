@@ -286,6 +286,33 @@ namespace Program.Tests
 			Assert.True(TopIs(SubForm.TYPE_ACHIEVE));
 		}
 
+		// A finger held on the entry's 装備 row while 戻る closes the entry chooses nothing in the rally list under it
+		// (it chose row 1 of a one-rally list, which then threw at each frame).
+		[Fact]
+		public void ATouchHeldWhileItsScreenClosesActsNoMore()
+		{
+			AppData ap = Start(null);
+			ap.eventList_[EventData.EV_MENU_OPEN].ExeEvent();	// finds the beginners' cup
+			ap.rallyDataList_[1].find_ = 1;	// and it alone
+			SubForm list = new SubForm(SubForm.TYPE_RACE);
+			FormManager.GetInstance().Push(list);
+			Assert.True(PressUntil(() => TopIs(SubForm.TYPE_STYLE_SELECT)));
+			Frame();
+			UnityEngine.Frame.Text equip = UnityEngine.Frame.Texts.Find(t => t.text == MyFormBase.LT("装備"));
+			GameView v = GameView.GetInstance();
+			float r = (float)Screen.width / Canvas.GetInstance().GetWidth(), s = v.GetScaleRatio() / 100;
+			float px = (v.GetX() + (equip.x + 40.5f) * s) * r, py = Screen.height - (v.GetY() + (equip.y + 4.5f) * s) * r;
+			Input.SetMouse(true, px, py);
+			Frame();
+			Press(KeyCode.Menu);
+			Assert.Same(list, FormManager.GetInstance().GetTopForm());
+			Input.SetMouse(false, px, py);
+			Frame();
+			UnityEngine.Frame.Begin();
+			Frame();
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ap.rallyDataList_[0].name_);
+		}
+
 		// The map's build modes show 戻る (developing) or 閉じる (lift building) on the right soft key, which leaves them.
 		[Fact]
 		public void TheRightSoftKeyLeavesDevelopingAndLiftBuilding()
