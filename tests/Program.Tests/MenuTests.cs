@@ -46,14 +46,19 @@ namespace Program.Tests
 		// A tap at (x, y) of the game view: down a frame, up the next; the key it presses comes the frame after.
 		static void Tap(int x, int y)
 		{
+			Touch(true, x, y);
+			Frame();
+			Touch(false, x, y);
+			Frame();
+			Frame();
+		}
+
+		// The finger down or up at (x, y) of the game view.
+		static void Touch(bool down, int x, int y)
+		{
 			GameView v = GameView.GetInstance();
 			float r = (float)Screen.width / Canvas.GetInstance().GetWidth(), s = v.GetScaleRatio() / 100;
-			float px = (v.GetX() + (x + 0.5f) * s) * r, py = Screen.height - (v.GetY() + (y + 0.5f) * s) * r;
-			Input.SetMouse(true, px, py);
-			Frame();
-			Input.SetMouse(false, px, py);
-			Frame();
-			Frame();
+			Input.SetMouse(down, (v.GetX() + (x + 0.5f) * s) * r, Screen.height - (v.GetY() + (y + 0.5f) * s) * r);
 		}
 
 		static bool TopIs(int type)
@@ -299,14 +304,11 @@ namespace Program.Tests
 			Assert.True(PressUntil(() => TopIs(SubForm.TYPE_STYLE_SELECT)));
 			Frame();
 			UnityEngine.Frame.Text equip = UnityEngine.Frame.Texts.Find(t => t.text == MyFormBase.LT("装備"));
-			GameView v = GameView.GetInstance();
-			float r = (float)Screen.width / Canvas.GetInstance().GetWidth(), s = v.GetScaleRatio() / 100;
-			float px = (v.GetX() + (equip.x + 40.5f) * s) * r, py = Screen.height - (v.GetY() + (equip.y + 4.5f) * s) * r;
-			Input.SetMouse(true, px, py);
+			Touch(true, equip.x + 40, equip.y + 4);
 			Frame();
 			Press(KeyCode.Menu);
 			Assert.Same(list, FormManager.GetInstance().GetTopForm());
-			Input.SetMouse(false, px, py);
+			Touch(false, equip.x + 40, equip.y + 4);
 			Frame();
 			UnityEngine.Frame.Begin();
 			Frame();
