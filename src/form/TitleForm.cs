@@ -3,7 +3,7 @@ using main;
 
 namespace form
 {
-	// The title screen BootForm hands over to: a new game, or the game of the last save slot.
+	// The title screen BootForm hands over to: a new game, or the later save of the last save slot.
 	public class TitleForm : MyFormBase
 	{
 		private const int BGM_TITLE = 0;
@@ -33,10 +33,16 @@ namespace form
 			apdat_.PlayBgm(BGM_TITLE);
 		}
 
-		// A game was saved in the current slot (its save date is -1 until then).
+		// A game was saved in the current slot, by the player or on leaving it (ゲーム終了 saves to the auto save).
 		private bool CanContinue()
 		{
-			return apdat_.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE]] != -1;
+			return SaveDate(false) != -1 || SaveDate(true) != -1;
+		}
+
+		// The date of the current slot's save (-1 until there is one).
+		private int SaveDate(bool auto)
+		{
+			return apdat_.sysSave_.ints[(auto ? AppData.SYSSAVEI_AUTO1_DATE : AppData.SYSSAVEI_SAVE1_DATE) + apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE]];
 		}
 
 		public override bool Update()
@@ -56,7 +62,7 @@ namespace form
 		private bool Start(int menu)
 		{
 			if (menu == MENU_CONTINUE) {
-				apdat_.LoadGame(apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE], false);
+				apdat_.LoadGame(apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE], SaveDate(false) <= SaveDate(true));
 			} else {
 				apdat_.NewGame(0, string.Empty, false, 0, false, null, 0);
 			}

@@ -198,10 +198,10 @@ namespace main
 			RecordStore.WriteRecord(SAVE, RSSYS_SYSSAVE, sysSave_.ToByteArray());
 		}
 
-		// A save's date as the slot list shows it.
+		// When the save was put in its slot, in seconds since 2020: the title continues from the later of a slot's two saves.
 		public static int GetSaveTime(Property p)
 		{
-			return p.ints[SAVEI_YEAR] * 100 * 100 + p.ints[SAVEI_MONTH] * 100 + p.ints[SAVEI_SEC];
+			return (int)(java.lang.JSystem.CurrentTimeMillis() / 1000 - 1577836800L);
 		}
 
 		public void AddErrorLog(string text)

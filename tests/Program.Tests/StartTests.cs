@@ -126,5 +126,34 @@ namespace Program.Tests
 			Assert.Equal(new[] { 2, 3, 4567 }, new[] { ap.save_.ints[AppData.SAVEI_YEAR], ap.save_.ints[AppData.SAVEI_MONTH], ap.save_.ints[AppData.SAVEI_SEC] });
 			Assert.Equal(buildings, ap.player_.map_.buildAll_.Count);
 		}
+
+		// ゲーム終了 saves to the slot's auto save: the title's つづきから takes whichever of the two saves was made last.
+		[Fact]
+		public void TheTitleContinuesFromTheLaterOfTheSaveAndTheSaveOnLeaving()
+		{
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			ap.SaveGame(false);
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 1000);
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_AUTO_SAVE));
+			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is GameForm));
+			Assert.Equal(21000, Continue(ap));
+
+			Thread.Sleep(1100);
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 500);
+			ap.SaveGame(false);
+			Assert.Equal(21500, Continue(ap));
+		}
+
+		static long Continue(AppData ap)
+		{
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
+			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
+			MenuTests.Press(KeyCode.Return);
+			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is GameForm));
+			return ap.player_.GetMoney();
+		}
 	}
 }
