@@ -186,20 +186,25 @@ namespace Program.Tests
 			Assert.Equal(2, ap.player_.fewMoneyCustomer_.Count);
 		}
 
+		// The season's result then ranks the resort's popularity and mood as the winter left them.
 		[Fact]
 		public void TheLastWinterMonthEndingTurnsTheSeasonToSpringWithItsPictures()
 		{
 			AppData ap = NewGame();
 			ap.save_.ints[AppData.SAVEI_MONTH] = 4;
-			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 24 - 1;
+			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 24 - 2;
+			ap.frmGame_.ProgressTime(1, 0);
 			Assert.True(ap.IsSkiSeason());
 			bririlin.unity.ui.ResourceManager winter = ap.resSeason_;
+			long[] score = { ap.player_.map_.popular_, ap.player_.map_.mood_ };
+			Assert.True(0 < score[0] && 0 < score[1]);
 
 			ap.frmGame_.ProgressTime(1, 0);
 
 			Assert.Equal(0, ap.GetSeason());
 			Assert.False(ap.IsSkiSeason());
 			Assert.NotSame(winter, ap.resSeason_);
+			Assert.Equal(score, new[] { ap.player_.seasonInfo.GetValue(Ranking.TYPE_POPULAR), ap.player_.seasonInfo.GetValue(Ranking.TYPE_MOOD) });
 		}
 
 		// Out of the ski season a month's end calls a volunteer through the rental shop's clerk, then closes the month.

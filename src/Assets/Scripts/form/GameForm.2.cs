@@ -259,6 +259,12 @@ namespace form
 				}
 			}
 
+			if (ad.IsSkiSeason())
+			{
+				ad.player_.seasonInfo.popular_ = nowMap.popular_;
+				ad.player_.seasonInfo.mood_ = nowMap.mood_;
+			}
+
 			if (beforeYear != ad.save_.ints[1])
 			{
 				ad.player_.count_[2] = 0;
