@@ -63,6 +63,7 @@ namespace form
 				if (select_ == STYLE_ITEM) return Push(new SubForm(TYPE_RALLY_ITEM_SELECT));
 				if (customer_.GetStyle() == null || (rally_.genre_ != -1 && customer_.style_ != rally_.genre_)) return Push(MakeDialog(LT("装備がありません")));
 				apdat_.PlaySe(TYPE_RALLY_CEREMONY);
+				rally_.entrantWait_ = 0;	// entered: off the list until the month's end
 				return formMan_.ChangeCurrentForm(new RaceForm(rally_.id_, customer_), false);
 			}
 			if (apdat_.IsPushSoftLabel(3)) return Pop();

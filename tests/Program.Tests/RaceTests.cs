@@ -33,8 +33,9 @@ namespace Program.Tests
 			return ap;
 		}
 
+		// An entered rally then leaves the list until the month's end.
 		[Fact]
-		public void TheRallyListEntersOnlyARallyWithinThePlayersRank()
+		public void TheRallyListEntersOnlyARallyWithinThePlayersRankOnceAMonth()
 		{
 			AppData ap = NewGame();
 			ap.eventList_[EventData.EV_MENU_OPEN].ExeEvent();	// finds the beginners' cup (rank -1)
@@ -50,6 +51,16 @@ namespace Program.Tests
 			Frame(KeyCode.LeftArrow);
 			Frame(KeyCode.Return);
 			Assert.Equal(SubForm.TYPE_STYLE_SELECT, ((SubForm)FormManager.GetInstance().GetTopForm()).type_);
+
+			((Customer)ap.rallyDataList_[0].GetEntrant(true)[0]).SetEquip(ap.skiList_[0]);
+			Frame();
+			Frame();
+			Frame(KeyCode.Return);
+			Assert.IsType<RaceForm>(FormManager.GetInstance().GetCurrentForm());
+			Assert.False(ap.rallyDataList_[0].IsLineup());
+			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 24 - 1;
+			ap.frmGame_.ProgressTime(1, 0);
+			Assert.True(ap.rallyDataList_[0].IsLineup());
 		}
 
 		[Fact]
