@@ -11,10 +11,10 @@ namespace UnityEngine
 	{
 		static string dataPath_;
 
-		// The save folder; the Player's --data option sets it.
+		// The save folder, as Android has it (<storage>/Android/data/<package>/files); the Player's --data option sets it.
 		public static string persistentDataPath
 		{
-			get { if (dataPath_ == null) persistentDataPath = Path.Combine(Path.GetTempPath(), "UnityPlayer"); return dataPath_; }
+			get { if (dataPath_ == null) persistentDataPath = Path.Combine(Path.GetTempPath(), "UnityPlayer", "Android", "data", "Program", "files"); return dataPath_; }
 			set { Directory.CreateDirectory(value); dataPath_ = value; }
 		}
 

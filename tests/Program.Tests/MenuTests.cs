@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using bririlin.unity.ui;
 using bririlin.unity.util;
+using com.welmelia.pocketyb_thai;
 using data;
 using form;
 using game.map;
@@ -338,6 +339,25 @@ namespace Program.Tests
 			Press(KeyCode.Menu);
 			Assert.Equal(GameForm.STATE_NONE, game.state_);
 			Assert.Same(game, FormManager.GetInstance().GetTopForm());
+		}
+
+		// 撮影モード (the system menu's photo button) takes the map on the decide key and shares its picture.
+		[Fact]
+		public void ThePhotoModesDecideKeySharesThePictureOfTheMap()
+		{
+			AppData ap = Start(null);
+			GameForm game = ap.frmGame_;
+			for (int i = 0; i < 3; i++) {	// the opening talks
+				Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == game));
+				for (int f = 0; f < 30; f++) Frame();
+			}
+			game.CaptureMode();	// as 撮影モード does
+			Frame();
+			SocialConnector.lastShare_ = null;
+			Press(KeyCode.Return);
+			for (int f = 0; f < 5 && SocialConnector.lastShare_ == null; f++) Frame();
+			Assert.True(System.IO.File.Exists(SocialConnector.lastShare_[2]));
+			Assert.Equal(GameForm.STATE_NONE, game.state_);
 		}
 
 		[Fact]

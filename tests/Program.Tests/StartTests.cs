@@ -25,7 +25,7 @@ namespace Program.Tests
 			public Boot()
 			{
 				StartServer();
-				Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid());
+				Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid(), "Android", "data", "Program", "files");	// as on the device
 				if (IApplication.GetCurrentApp() == null) {
 					ForgetService();
 					main_ = new GameObject("Main");

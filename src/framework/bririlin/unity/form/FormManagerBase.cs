@@ -184,7 +184,7 @@ namespace bririlin.unity.form
 			else DrawAllForms();
 		}
 
-		// Captures the next frame: one file per table entry ("width:height,name") under the data path.
+		// Captures the next frame: one file per table entry ("width:height,name"), named as in the capture root (BririlinPlugin).
 		public void Capture(SurfaceBase surface, string[] tables, CaptureCompleted done, bool album, bool hideDebug)
 		{
 			captureTables_ = tables ?? new string[] { surface.GetWidth() + ":" + surface.GetHeight() + ",capture" };
@@ -196,8 +196,8 @@ namespace bririlin.unity.form
 
 		void FinishCapture()
 		{
-			string dir = Path.Combine(UnityEngine.Application.persistentDataPath, "capture");
-			Directory.CreateDirectory(dir);
+			string root = bririlin.unity.native.BririlinPlugin.GetCaptureRoot();
+			Directory.CreateDirectory(Path.Combine(root, "capture"));
 			string[] files = new string[captureTables_.Length];
 			for (int i = 0; i < files.Length; i++)
 			{
@@ -205,7 +205,7 @@ namespace bririlin.unity.form
 				files[i] = "capture/" + t.Substring(t.IndexOf(',') + 1) + ".txt";
 				List<string> lines = new List<string> { t.Substring(0, t.IndexOf(',')) };
 				foreach (UnityEngine.Frame.Text s in UnityEngine.Frame.Texts) lines.Add(s.x + "," + s.y + " " + s.text);
-				File.WriteAllLines(Path.Combine(UnityEngine.Application.persistentDataPath, files[i]), lines);
+				File.WriteAllLines(Path.Combine(root, files[i]), lines);
 			}
 			CaptureCompleted done = captureDone_;
 			captureTables_ = null;

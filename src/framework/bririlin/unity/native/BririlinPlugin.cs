@@ -1,5 +1,5 @@
 // Stand-in behaviour for the maker's native device plugin: this device has no native plugin,
-// so it answers as a device without one (no Tapjoy restriction, release number of the OS, toasts to the console, captures kept under the data path).
+// so it answers as a device without one (no Tapjoy restriction, release number of the OS, toasts to the console, captures kept in the maker's folder on the device's storage).
 using System;
 
 namespace bririlin.unity.native
@@ -10,10 +10,18 @@ namespace bririlin.unity.native
 
 		public static bool IsTapjoyRestriction() { return false; }
 
-		// Removes the frames FormManagerBase.Capture wrote under the data path.
+		// The storage's welmelia folder, where SNSShareUtil reads the captures: the storage is what precedes /Android in the data path.
+		public static string GetCaptureRoot()
+		{
+			string data = UnityEngine.Application.persistentDataPath;
+			int android = data.IndexOf("/Android");
+			return System.IO.Path.Combine(android < 0 ? data : data.Substring(0, android), "welmelia");
+		}
+
+		// Removes the frames FormManagerBase.Capture wrote.
 		public static void DeleteTmpCaptureDirectory()
 		{
-			string dir = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "capture");
+			string dir = System.IO.Path.Combine(GetCaptureRoot(), "capture");
 			if (System.IO.Directory.Exists(dir)) System.IO.Directory.Delete(dir, true);
 		}
 
