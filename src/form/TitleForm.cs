@@ -3,7 +3,7 @@ using main;
 
 namespace form
 {
-	// The title screen BootForm hands over to: a new game, or the later save of the last save slot.
+	// The title screen BootForm hands over to: a new game as the start-game form sets it, or the later save of the last save slot.
 	public class TitleForm : MyFormBase
 	{
 		private const int BGM_TITLE = 0;
@@ -12,6 +12,7 @@ namespace form
 
 		private int select_;
 		private int frame_;
+		private SubForm start_;	// the start-game form: the resort's name, and after a cleared game its map and mode
 
 		public TitleForm() : base(1)
 		{
@@ -49,6 +50,13 @@ namespace form
 		{
 			base.Update();
 			frame_ = (frame_ + 1) % int.MaxValue;
+			if (start_ != null && formMan_.GetTopForm() == this) {	// it has closed
+				SubForm start = start_;
+				start_ = null;
+				if (start.result_ != RESULT_YES) return true;
+				apdat_.NewGame(0, start.text_, true, start.startMode_, start.value1_ != 0, null, start.value2_);
+				return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
+			}
 			if (CanContinue() && (canvas_.CheckKeyRepeat(Canvas.KEY_UP) || canvas_.CheckKeyRepeat(Canvas.KEY_DOWN))) {
 				select_ = 1 - select_;
 			}
@@ -61,11 +69,11 @@ namespace form
 
 		private bool Start(int menu)
 		{
-			if (menu == MENU_CONTINUE) {
-				apdat_.LoadGame(apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE], SaveDate(false) <= SaveDate(true));
-			} else {
-				apdat_.NewGame(0, string.Empty, false, 0, false, null, 0);
+			if (menu == MENU_NEW) {
+				start_ = new SubForm(SubForm.TYPE_START_GAME);
+				return Push(start_);
 			}
+			apdat_.LoadGame(apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE], SaveDate(false) <= SaveDate(true));
 			return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 		}
 

@@ -146,6 +146,38 @@ namespace Program.Tests
 			Assert.Equal(21500, Continue(ap));
 		}
 
+		// Ten years on, the ending (event 66) scores the game; its 次へ keeps the score and hands the money and what was found
+		// to the next game, whose start form (the title's はじめから) then offers the wide map and the hard mode.
+		[Fact]
+		public void TheEndingAfterTenYearsHandsTheGameToTheNextOne()
+		{
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 1000);
+			ap.save_.ints[AppData.SAVEI_YEAR] = 11;
+			SubForm score = null;
+			Assert.True(MenuTests.PressUntil(() => (score = FormManager.GetInstance().GetTopForm() as SubForm) != null && score.type_ == SubForm.TYPE_CLEAR_POINT));
+			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("次へ"))));	// its points all shown
+			long money = ap.player_.GetMoney();
+			for (int i = 0; i < 5 && !ap.IsTakeData(); i++) MenuTests.Press(KeyCode.Alpha1);	// 次へ
+			Assert.True(ap.IsTakeData());
+			Assert.True(0 < ap.sysSave_.lngs[0]);
+
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
+			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
+			ap.frmTitle_.SetTouchValue(131072, 0);	// はじめから
+			foreach (KeyCode key in new[] { KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.DownArrow, KeyCode.Return }) {
+				int frames = 0;
+				RunUntil(() => ++frames > 3);	// a form's keys wait two frames after it opens or changes its step
+				MenuTests.Press(key);
+			}
+			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is GameForm));
+			Assert.Equal(18, ap.player_.map_.GetWidthNum());
+			Assert.True(ap.IsHardMode());
+			Assert.Equal(money, ap.player_.GetMoney());
+		}
+
 		static long Continue(AppData ap)
 		{
 			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
