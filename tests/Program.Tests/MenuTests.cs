@@ -222,21 +222,20 @@ namespace Program.Tests
 			Assert.Equal(2, form.scrollList_.select_);
 		}
 
+		// The develop researches: the chainsaw and the rock drill make the workers clearing trees and rocks faster
+		// (event flags 0 and 1), and one more developer raises the develop limit.
 		[Fact]
-		public void AResearchThatAddsADeveloperRaisesTheDevelopLimit()
+		public void TheDevelopResearchesSpeedUpClearingAndAddADeveloper()
 		{
 			AppData ap = Start(null);
-			Invention inv = ap.inventionList_[0];
-			int[][] get = inv.get_;
 			int developers = (int)ap.player_.state_[game.Player.ST_DEVELOP_LIMIT_MAX];
-			inv.get_ = new[] { new[] { SubForm.TYPE_CUSTOMER_DETAIL } };	// the result "one more developer"
-			try {
+			for (int i = 3; i <= 5; i++) {
+				Invention inv = ap.inventionList_[i];
 				inv.StartExe();
 				inv.exeTime_ = inv.time_;
-				Assert.True(PressUntil(() => (int)ap.player_.state_[game.Player.ST_DEVELOP_LIMIT_MAX] != developers));
-			} finally {
-				inv.get_ = get;
+				Assert.True(PressUntil(() => !inv.IsExe() && FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// its result handed over
 			}
+			Assert.True(ap.player_.CheckEventFlag(0) && ap.player_.CheckEventFlag(1));
 			Assert.Equal(developers + 1, (int)ap.player_.state_[game.Player.ST_DEVELOP_LIMIT_MAX]);
 		}
 
