@@ -14,8 +14,7 @@ namespace bririlin.unity.native
 		public static string GetCaptureRoot()
 		{
 			string data = UnityEngine.Application.persistentDataPath;
-			int android = data.IndexOf("/Android");
-			return System.IO.Path.Combine(android < 0 ? data : data.Substring(0, android), "welmelia");
+			return System.IO.Path.Combine(data.Substring(0, data.IndexOf("/Android")), "welmelia");
 		}
 
 		// Removes the frames FormManagerBase.Capture wrote.
