@@ -83,6 +83,17 @@ namespace Program.Tests
 			return ap;
 		}
 
+		// A new game with its opening talks turned over, the map on top.
+		static AppData StartOnTheMap()
+		{
+			AppData ap = Start(null);
+			for (int i = 0; i < 3; i++) {
+				Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
+				for (int f = 0; f < 30; f++) Frame();
+			}
+			return ap;
+		}
+
 		static int Fans(AppData ap)
 		{
 			int sum = 0;
@@ -319,12 +330,8 @@ namespace Program.Tests
 		[Fact]
 		public void TheRightSoftKeyLeavesDevelopingAndLiftBuilding()
 		{
-			AppData ap = Start(null);
+			AppData ap = StartOnTheMap();
 			GameForm game = ap.frmGame_;
-			for (int i = 0; i < 3; i++) {	// the opening talks
-				Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == game));
-				for (int f = 0; f < 30; f++) Frame();
-			}
 			game.DevelopMode();	// as the build list's 開拓 does
 			Frame();
 			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == game));	// the camera and the talk on developing
@@ -344,12 +351,8 @@ namespace Program.Tests
 		[Fact]
 		public void ThePhotoModesDecideKeySharesThePictureOfTheMap()
 		{
-			AppData ap = Start(null);
+			AppData ap = StartOnTheMap();
 			GameForm game = ap.frmGame_;
-			for (int i = 0; i < 3; i++) {	// the opening talks
-				Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == game));
-				for (int f = 0; f < 30; f++) Frame();
-			}
 			game.CaptureMode();	// as 撮影モード does
 			Frame();
 			SocialConnector.lastShare_ = null;
