@@ -3,12 +3,13 @@ using main;
 
 namespace form
 {
-	// The title screen BootForm hands over to: a new game as the start-game form sets it, or the later save of the last save slot.
+	// The title screen BootForm hands over to: a new game as the start-game form sets it, the later save of the last save slot, or the high score.
 	public class TitleForm : MyFormBase
 	{
 		private const int BGM_TITLE = 0;
 		private const int MENU_NEW = 0;
 		private const int MENU_CONTINUE = 1;
+		private const int MENU_HI_SCORE = 2;	// the best clear points and money of every game played here (SubForm 70)
 
 		private int select_;
 		private int frame_;
@@ -57,8 +58,9 @@ namespace form
 				apdat_.NewGame(0, start.text_, true, start.startMode_, start.value1_ != 0, null, start.value2_);
 				return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 			}
-			if (CanContinue() && (canvas_.CheckKeyRepeat(Canvas.KEY_UP) || canvas_.CheckKeyRepeat(Canvas.KEY_DOWN))) {
-				select_ = 1 - select_;
+			int step = canvas_.CheckKeyRepeat(Canvas.KEY_UP) ? 2 : canvas_.CheckKeyRepeat(Canvas.KEY_DOWN) ? 1 : 0;
+			if (step != 0) {
+				do select_ = (select_ + step) % 3; while (select_ == MENU_CONTINUE && !CanContinue());
 			}
 			if (canvas_.CheckKeyPulse(1048576)) {
 				return Start(select_);
@@ -73,6 +75,7 @@ namespace form
 				start_ = new SubForm(SubForm.TYPE_START_GAME);
 				return Push(start_);
 			}
+			if (menu == MENU_HI_SCORE) return Push(new SubForm(SubForm.TYPE_HI_SCORE));
 			apdat_.LoadGame(apdat_.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE], SaveDate(false) <= SaveDate(true));
 			return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 		}
@@ -102,9 +105,9 @@ namespace form
 			g.SetColor(255, 255, 255);
 			g.DrawString(cfg.MyConfig.APPLICATION_NAME, w / 2, h / 3, Graphics.HCENTER | Graphics.TOP);
 			g.PopFont();
-			string[] items = { LT("はじめから"), LT("つづきから") };
+			string[] items = { LT("はじめから"), LT("つづきから"), LT("ハイスコア") };
 			for (int i = 0; i < items.Length; i++) {
-				bool active = i == MENU_NEW || CanContinue();
+				bool active = i != MENU_CONTINUE || CanContinue();
 				DrawSelectBox(g, items[i], w / 2, h / 2 + 20 + i * 30, 140, Graphics.HCENTER, active, i == select_, Drug(131072 | i, active ? 1 : 0, 1));
 			}
 		}

@@ -79,6 +79,22 @@ namespace Program.Tests
 			Assert.Single(boot_.server_.state_.Users);
 		}
 
+		// The boot screen's key 1 (BootForm) turns on the debug information (PrintForm), drawn over every form from then on.
+		[Fact]
+		public void KeyOneOnTheBootScreenShowsTheDebugInformation()
+		{
+			Reboot();
+			try {
+				int frames = 0;
+				RunUntil(() => ++frames > 3);	// the boot form's keys wait two frames after it opens
+				MenuTests.Press(KeyCode.Alpha1);
+				Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == "FPS")));
+			} finally {
+				Config.SHOW_DEBUG = false;
+			}
+			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
+		}
+
 		[Fact]
 		public void ABootWithoutTheServerShowsTheGamesErrorDialog()
 		{
@@ -165,7 +181,12 @@ namespace Program.Tests
 			Assert.True(0 < ap.sysSave_.lngs[0]);
 
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
-			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
+			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("ハイスコア"))));
+			ap.frmTitle_.SetTouchValue(131072, 2);	// ハイスコア: the points kept
+			MenuTests.Press(KeyCode.Return);
+			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == AppData.CommaSeparate(ap.sysSave_.lngs[0]) + "P")));
+			for (int i = 0; i < 5 && !(FormManager.GetInstance().GetTopForm() is TitleForm); i++) MenuTests.Press(KeyCode.Menu);	// 戻る
+			Assert.True(FormManager.GetInstance().GetTopForm() is TitleForm);
 			ap.frmTitle_.SetTouchValue(131072, 0);	// はじめから
 			foreach (KeyCode key in new[] { KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.DownArrow, KeyCode.Return }) {
 				int frames = 0;

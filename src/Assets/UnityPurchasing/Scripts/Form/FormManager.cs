@@ -21,6 +21,10 @@ public class FormManager : FormManagerBase
 
 	private int selectKeyWait_ = 0;
 
+	private PrintForm print_;	// the debug information (BootForm's key 1 turns it on and off)
+	private long updateFrom_;
+	private long drawFrom_;
+
 
 	internal FormManager() : base()
 	{
@@ -48,6 +52,7 @@ public class FormManager : FormManagerBase
 	protected override void PreUpdate()
 	{
 		base.PreUpdate();
+		updateFrom_ = java.lang.JSystem.CurrentTimeMillis();
 		AppData appData = AppData.GetInstance();
 
 		if (appData.player_ != null) {
@@ -94,6 +99,7 @@ public class FormManager : FormManagerBase
 		appData.PlaySeFinal();
 
 		loopCounter_ = (loopCounter_ + 1) % int.MaxValue;
+		PrintForm.updateMSec_ = java.lang.JSystem.CurrentTimeMillis() - updateFrom_;
 
 		base.Updated();
 	}
@@ -101,11 +107,26 @@ public class FormManager : FormManagerBase
 	protected override void PreDraw()
 	{
 		base.PreDraw();
+		drawFrom_ = java.lang.JSystem.CurrentTimeMillis();
 	}
 
 	protected override void Drawn()
 	{
 		base.Drawn();
+		PrintForm.drawMSec_ = java.lang.JSystem.CurrentTimeMillis() - drawFrom_;
+		if (bririlin.common.cfg.Config.SHOW_DEBUG) {
+			if (print_ == null) {
+				print_ = new PrintForm();
+				print_.Init();
+			}
+			bririlin.unity.ui.Graphics g = bririlin.unity.ui.Canvas.GetInstance().GetGraphics();
+			surface.GameView view = surface.GameView.GetInstance();
+			g.SetRenderRect(view.GetX(), view.GetY(), view.GetWidth(), view.GetHeight());
+			g.Scale(view.GetScaleRatio());
+			g.ClearClip();
+			g.SetOrigin(0, 0);
+			print_.Draw(g);
+		}
 	}
 
 }
