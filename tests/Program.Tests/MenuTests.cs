@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using bririlin.unity.ui;
 using bririlin.unity.util;
@@ -248,6 +249,23 @@ namespace Program.Tests
 			}
 			Assert.True(ap.player_.CheckEventFlag(0) && ap.player_.CheckEventFlag(1));
 			Assert.Equal(developers + 1, (int)ap.player_.state_[game.Player.ST_DEVELOP_LIMIT_MAX]);
+		}
+
+		// ホテル増築 (a research's result kind 7) opens the first hidden area, the hotel's annex: its chips become floor to build on.
+		[Fact]
+		public void TheHotelExtensionResearchOpensTheHiddenAnnexAsFloor()
+		{
+			AppData ap = Start(null);
+			List<MapChip> annex = new List<MapChip>();
+			foreach (MapChip[] row in ap.player_.map_.mapchips_) annex.AddRange(Array.FindAll(row, c => c.hideID_ == 0));
+			Assert.NotEmpty(annex);
+			Assert.DoesNotContain(annex, c => c.CheckBuildFloor());
+			Invention inv = ap.inventionList_[6];
+			inv.StartExe();
+			inv.exeTime_ = inv.time_;
+			Assert.True(PressUntil(() => !inv.IsExe() && FormManager.GetInstance().GetTopForm() == ap.frmGame_));
+			Assert.All(annex, c => Assert.True(c.CheckBuildFloor() && c.groundID_ == ChipModel.EMPTY_FLOOR_ID));
+			Assert.Equal(0, ap.hideArea_[0].open_);
 		}
 
 		[Fact]
