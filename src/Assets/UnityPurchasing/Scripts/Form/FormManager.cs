@@ -114,7 +114,7 @@ public class FormManager : FormManagerBase
 	{
 		base.Drawn();
 		PrintForm.drawMSec_ = java.lang.JSystem.CurrentTimeMillis() - drawFrom_;
-		if (bririlin.common.cfg.Config.SHOW_DEBUG) {
+		if (bririlin.common.cfg.Config.SHOW_DEBUG && !IsCapturing()) {	// a capture may hide it
 			if (print_ == null) {
 				print_ = new PrintForm();
 				print_.Init();
