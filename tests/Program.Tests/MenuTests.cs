@@ -266,6 +266,7 @@ namespace Program.Tests
 			Assert.True(PressUntil(() => !inv.IsExe() && FormManager.GetInstance().GetTopForm() == ap.frmGame_));
 			Assert.All(annex, c => Assert.True(c.CheckBuildFloor() && c.groundID_ == ChipModel.EMPTY_FLOOR_ID));
 			Assert.Equal(0, ap.hideArea_[0].open_);
+			Assert.False(inv.IsListup());	// done once: a second run would open the next hidden area, the summit
 		}
 
 		[Fact]
