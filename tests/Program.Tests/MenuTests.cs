@@ -248,6 +248,7 @@ namespace Program.Tests
 				Assert.True(PressUntil(() => !inv.IsExe() && FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// its result handed over
 			}
 			Assert.True(ap.player_.CheckEventFlag(0) && ap.player_.CheckEventFlag(1));
+			Assert.False(ap.inventionList_[3].IsListup() || ap.inventionList_[4].IsListup());	// the two tools are had once
 			Assert.Equal(developers + 1, (int)ap.player_.state_[game.Player.ST_DEVELOP_LIMIT_MAX]);
 		}
 
