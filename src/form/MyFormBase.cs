@@ -114,7 +114,7 @@ namespace form
 		protected ScrollList.SetList vf;
 		protected ScrollList.SetList vg;
 
-		private readonly string[] softLabels_ = new string[4];
+		private readonly string[] softLabels_ = { "", "", null, null };	// none until the form sets them
 		private readonly Dictionary<int, int> touchValues_ = new Dictionary<int, int>();
 
 		public MyFormBase(int id) : base(id)

@@ -172,6 +172,29 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		Frame();
 	}
 
+	// The map sets its soft keys only once its fade-in is over; a form opened over it before (DebugForm on key 0) gives it
+	// back its own keys when it closes, which must read as none, not stop the map's menu key.
+	[Fact]
+	public void AFormClosedDuringTheMapsFadeInLeavesTheMenuKeyWorking()
+	{
+		AppData ap = Boot();
+		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+		GameForm map = new GameForm();	// as on its first time on screen
+		FormManager.GetInstance().ChangeCurrentForm(map, false);
+		Frame();
+		FormManager.GetInstance().Push(SubForm.MakeDialog("x"));
+		for (int f = 0; f < 5; f++) Frame();
+		Program.Tests.MenuTests.Press(UnityEngine.KeyCode.Menu);	// 戻る
+		for (int i = 0; i < 3; i++) {	// the opening talks
+			Assert.True(Program.Tests.MenuTests.PressUntil(() => FormManager.GetInstance().GetTopForm() == map));
+			for (int f = 0; f < 30; f++) Frame();
+		}
+		Program.Tests.MenuTests.Press(UnityEngine.KeyCode.Menu);
+		Assert.True(FormManager.GetInstance().GetTopForm() is SubForm menu && menu.type_ == 2);
+		FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+		Frame();
+	}
+
 	// A list window of a new game showing 6 of its 20 rows.
 	static SubForm ListOfTwentyRows()
 	{
