@@ -323,13 +323,9 @@ namespace game
 		private void CheckIn()
 		{
 			reserve_ = false;
-			if (!lodging_)
-			{
-				if (playSkiInterest_ && bag_ != -1) AddCommandGoSkiPreparationBuild(ChipModel.HOTEL_BUILD_TYPE_LOCKER, LOCKER_BAG_IN);
-				return;
-			}
 			foreach (Building b in map_.hotelBuildTypes_[ChipModel.HOTEL_BUILD_TYPE_BEDROOM])
 			{
+				if (!lodging_) break;
 				if (b.IsBuild()) continue;
 				for (int i = 0; i < b.bedRoomBag_.Count && i < b.visitHuman_.Length; i++)
 				{
@@ -342,7 +338,8 @@ namespace game
 					return;
 				}
 			}
-			lodging_ = false;
+			lodging_ = false;	// no free bed: a day guest
+			if (playSkiInterest_ && bag_ != -1) AddCommandGoSkiPreparationBuild(ChipModel.HOTEL_BUILD_TYPE_LOCKER, LOCKER_BAG_IN);
 		}
 
 		private int GoBuildScript(int[] scr)

@@ -88,7 +88,7 @@ namespace main
 				"回転", "開始", "切替", "ｽｷｯﾌﾟ", "ﾏｯﾌﾟ", "ｽﾃｰﾀｽ", "ﾍﾙﾌﾟ", "ｵｰﾄ", "解除", "設定", "下へ", "上へ", "生産", "合成", "仲間", "追跡", "最大", "褒美",
 				"船へ", "牢屋", "職業", "名前", "ﾊﾟｽﾜｰﾄﾞ", "入手", "ｵｽｽﾒ", "閉じる", "行動", "倉庫", "効果", "同意", "規約", "ｼｬｯﾌﾙ", "停止", "履歴", "投入",
 				"初期化", "ｽﾄｯﾌﾟ", "完了", "解雇", "ｽｷﾙ", "完了", "ﾊﾟﾝﾌﾟｷﾝ", "撤去", "購入", "売却", "Lv", "ｽﾞｰﾑ", "情報", "全て", "相性", "実績", "ﾗﾝｷﾝｸﾞ",
-				"ｽﾎﾟｯﾄ", "危険", "加工", "復元" };
+				"ｽﾎﾟｯﾄ", "棄権", "加工", "復元" };
 			COLOR_COMMAND_BG = Graphics.GetColorOfRGB(255, 226, 140);
 			COLOR_COMMAND_TEXT = Graphics.GetColorOfRGB(60, 40, 20);
 			COLOR_SELECT_BG = Graphics.GetColorOfRGB(255, 226, 140);
@@ -239,7 +239,7 @@ namespace main
 				new object[] { rankingList_, SAVEB_RANKING }, new object[] { billingList_, SAVEB_BILLING }, new object[] { hisyoList_, -1 }, new object[] { wairoTicket_, -1 } };
 		}
 
-		// What a finished game hands to the next one: its money and the tables of things found and grown.
+		// What a finished game hands to the next one: what each table keeps of its things found and grown (SaveTakeData).
 		private object[][] GetNextGameList()
 		{
 			return new object[][] { new object[] { customerList_, SYSSAVEB_CUSTOMER }, new object[] { chipModelList_, SYSSAVEB_CHIPMODEL },
@@ -255,7 +255,7 @@ namespace main
 		public void SaveNextGame()
 		{
 			ByteArrayOutputStream os = new ByteArrayOutputStream();
-			StreamUtil.WriteLong(os, player_.GetMoney());
+			player_.SaveTakeData(os);
 			sysSave_.bins[SYSSAVEB_PLAYER] = os.ToByteArray();
 			foreach (object[] e in GetNextGameList()) {
 				BaseData[] list = (BaseData[])e[0];
@@ -263,7 +263,8 @@ namespace main
 				StreamUtil.WriteInt(os, list.Length);
 				foreach (BaseData d in list) {
 					StreamUtil.WriteByte(os, (sbyte)(d == null ? 0 : 1));
-					if (d != null) d.Save(os);
+					if (d is ChipModel) ((ChipModel)d).SaveTakeData(os, player_.map_.buildAll_.FindAll(b => b.GetModel() == d).Count);	// those built are kept too
+					else if (d != null) d.SaveTakeData(os);
 				}
 				sysSave_.bins[(int)e[1]] = os.ToByteArray();
 			}
@@ -274,13 +275,13 @@ namespace main
 		public void LoadNextGame()
 		{
 			ByteArrayInputStream ism = new ByteArrayInputStream(sysSave_.bins[SYSSAVEB_PLAYER]);
-			player_.AddMoney(Player.MONEY_TYPE_DEBUG, StreamUtil.ReadLong(ism) - player_.GetMoney());
+			player_.LoadTakeData(ism);
 			foreach (object[] e in GetNextGameList()) {
 				BaseData[] list = (BaseData[])e[0];
 				ism = new ByteArrayInputStream(sysSave_.bins[(int)e[1]]);
 				int n = StreamUtil.ReadInt(ism);
 				for (int i = 0; i < n && i < list.Length; i++) {
-					if (StreamUtil.ReadByte(ism) != 0) list[i].Load(ism);
+					if (StreamUtil.ReadByte(ism) != 0) list[i].LoadTakeData(ism);
 				}
 			}
 		}

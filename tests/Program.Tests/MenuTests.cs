@@ -270,6 +270,21 @@ namespace Program.Tests
 			Assert.False(inv.IsListup());	// done once: a second run would open the next hidden area, the summit
 		}
 
+		// A facility's info, its interest page scrolled down: the guest table draws in the window, under its heading.
+		[Fact]
+		public void AFacilitysGuestTableStandsUnderItsHeading()
+		{
+			AppData ap = Start(null);
+			Building shop = ap.player_.map_.buildAll_.Find(b => b.GetModel().type_ == ChipModel.TYPE_HOTEL_BUILD && b.GetModel().IsInterestChip(false));
+			FormManager.GetInstance().Push(SubForm.CreateMapChipInfo(shop.parent_));
+			for (int f = 0; f < 3; f++) Frame();
+			Press(KeyCode.RightArrow);
+			Press(KeyCode.DownArrow);
+			UnityEngine.Frame.Text heading = UnityEngine.Frame.Texts.Find(t => t.text == MyFormBase.LT("利用客詳細"));
+			UnityEngine.Frame.Text men = UnityEngine.Frame.Texts.Find(t => t.text == Customer.GENDER_LIST[0]);
+			Assert.Equal(47 - 28, men.y - heading.y);
+		}
+
 		[Fact]
 		public void TheArrowsOfAPagedWindowTurnItsPages()
 		{

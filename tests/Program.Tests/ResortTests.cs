@@ -139,13 +139,15 @@ namespace Program.Tests
 				for (int i = 0; i < ap.humans_[0].Size(); i++)
 				{
 					HumanCustomer h = ap.humans_[0].ElementAt(i) as HumanCustomer;
-					if (h != null && h.groupID_ == group && !h.lodging_) guest = h;	// no bedroom: the check-in turns them into day guests
+					if (h != null && h.groupID_ == group && !h.lodging_ && h.playSkiInterest_) guest = h;	// no bedroom: the check-in turns them into day guests
 				}
 				return guest != null;
 			});
 
 			Assert.NotNull(guest);
 			Assert.False(guest.reserve_);
+			Frames(ap, 2000, () => guest.GetBaseChip() != null);
+			Assert.Equal(-1, guest.bag_);	// a skier's bag goes in a locker, as a day guest's does
 		}
 
 		[Fact]
@@ -233,6 +235,19 @@ namespace Program.Tests
 			ap.frmGame_.ProgressTime(1, 0);
 
 			Assert.True(ap.player_.CheckEventFlag(Player.FLAG_OPEN_NIGHT));
+		}
+
+		// はじめの一歩 asks for 1,000,000Ｇ saved: each hour's check meets it only then.
+		[Fact]
+		public void TheFirstAchievementIsMetWhenAMillionIsSaved()
+		{
+			AppData ap = NewGame();
+			ap.frmGame_.ProgressTime(1, 0);
+			Assert.Equal(1, ap.achieveList_[0].clear_);
+
+			ap.player_.AddMoney(Player.MONEY_TYPE_OTHER, 1000000 - ap.player_.GetMoney());
+			ap.frmGame_.ProgressTime(1, 0);
+			Assert.Equal(0, ap.achieveList_[0].clear_);
 		}
 
 		// Two fingers on a surface: the one the first went down on gets the change of their distance.

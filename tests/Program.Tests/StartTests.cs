@@ -162,8 +162,8 @@ namespace Program.Tests
 			Assert.Equal(21500, Continue(ap));
 		}
 
-		// Ten years on, the ending (event 66) scores the game; its 次へ keeps the score and hands the money and what was found
-		// to the next game, whose start form (the title's はじめから) then offers the wide map and the hard mode.
+		// Ten years on, the ending (event 66) scores the game; its 次へ keeps the score and hands what each table takes over
+		// (not the money) to the next game, whose start form (the title's はじめから) then offers the wide map and the hard mode.
 		[Fact]
 		public void TheEndingAfterTenYearsHandsTheGameToTheNextOne()
 		{
@@ -175,7 +175,7 @@ namespace Program.Tests
 			SubForm score = null;
 			Assert.True(MenuTests.PressUntil(() => (score = FormManager.GetInstance().GetTopForm() as SubForm) != null && score.type_ == SubForm.TYPE_CLEAR_POINT));
 			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("次へ"))));	// its points all shown
-			long money = ap.player_.GetMoney();
+			int crystals = ap.harvestList_[0].GetNum();
 			for (int i = 0; i < 5 && !ap.IsTakeData(); i++) MenuTests.Press(KeyCode.Alpha1);	// 次へ
 			Assert.True(ap.IsTakeData());
 			Assert.True(0 < ap.sysSave_.lngs[0]);
@@ -196,7 +196,8 @@ namespace Program.Tests
 			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is GameForm));
 			Assert.Equal(18, ap.player_.map_.GetWidthNum());
 			Assert.True(ap.IsHardMode());
-			Assert.Equal(money, ap.player_.GetMoney());
+			Assert.Equal(20000, ap.player_.GetMoney());
+			Assert.Equal(ap.harvestList_[0].firstGet_ + crystals, ap.harvestList_[0].GetNum());	// 雪の結晶 is taken over: added
 		}
 
 		static long Continue(AppData ap)

@@ -150,7 +150,7 @@ namespace bririlin.unity.ui
 		// ---- origin, matrix, scale
 		public void SetOrigin(float x, float y) { ox_ = x; oy_ = y; }
 
-		public void PushOrigin(float x, float y) { PushOrigin(x, y, true); }
+		public void PushOrigin(float x, float y) { PushOrigin(x, y, false); }
 
 		public void PushOrigin(float x, float y, bool relative)
 		{
