@@ -104,13 +104,13 @@ namespace form
 			return form;
 		}
 
-		// disp: the invention's finding talks are shown first; jingle: the jingle of the finding (0: the event's own).
-		public static SubForm CreateFindInvention(data.Invention invention, int disp, int jingle)
+		// disp: the invention's finding talks are shown first; message: the event message told (EvMessage.ID_INVENTION or _2).
+		public static SubForm CreateFindInvention(data.Invention invention, int disp, int message)
 		{
 			SubForm form = new SubForm(TYPE_FIND_INVENTION);
 			form.inv_ = invention;
 			form.value1_ = disp;
-			form.value2_ = jingle;
+			form.value2_ = message;
 			return form;
 		}
 

@@ -37,8 +37,7 @@ namespace form
 				}
 				return true;
 			}
-			if (value2_ != 0) apdat_.PlaySe(value2_);
-			Push(MakeEvent(apdat_.evMessageList_[0], inv_.name_));
+			Push(MakeEvent(apdat_.evMessageList_[value2_], inv_.name_));
 			return Pop();
 		}
 

@@ -154,7 +154,7 @@ namespace form
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			for (int i = 0; i < rows.Length; i++) {
 				g.DrawString((string)rows[i][0], 20, 60 + i * 20);
-				g.DrawString(Lib.CommaMoney((int)rows[i][1]), 200, 60 + i * 20, Graphics.RIGHT);
+				g.DrawString(AppData.CommaSeparate((int)rows[i][1]), 200, 60 + i * 20, Graphics.RIGHT);
 			}
 			g.DrawString(LT("友好度"), 20, 124);
 			sponsor_.DrawMater(g, 80, 126);

@@ -93,7 +93,7 @@ namespace form
 				hv.DrawIcon(g, x + 2, y + 2, 1f, false);
 				g.DrawString(hv.name_ + " (" + hv.GetNum() + ")", x + 24, y + 5);
 				int compati = object_ is Ski ? ((Ski)object_).GetUseHarvestCompati(hv) : ((MapChip)object_).building_.GetModel().GetUseHarvestCompati(hv);
-				suit = compati == 1 ? "◎" : compati == 2 ? "△" : "○";
+				suit = compati == 1 ? "◎" : compati == 2 ? "×" : "○";
 			} else {
 				apdat_.player_.DrawResearchIcon(g, x + 2, y + 2);
 				g.DrawString(LT("開発ポイント") + " (" + apdat_.player_.GetResearchPoint() + ")", x + 24, y + 5);

@@ -249,9 +249,9 @@ namespace surface
 						Canvas.GetInstance().KeyClick(1 << c.value);
 						break;
 					}
-					// 選択中（フォームの値が同じか、前に選んだ時のまま）をもう一度押すと決定
+					// 選択中（フォームの値が同じか、前に選んだ時のまま）をもう一度押すと決定。リストの項目の値はフォームが行で返すので、前に選んだ時のままの時だけ
 					int now = form.GetTouchValue(c.value, 0);
-					if (now == Value(c.value) || (c.GetKey() == chosenKey_ && now == chosenValue_)) Canvas.GetInstance().KeyClick(Canvas.KEY_S3);
+					if ((now == Value(c.value) && (c.value & 0xFFFF0000) != 1966080) || (c.GetKey() == chosenKey_ && now == chosenValue_)) Canvas.GetInstance().KeyClick(Canvas.KEY_S3);
 					else
 					{
 						form.SetTouchValue(c.value, Value(c.value));
@@ -288,8 +288,15 @@ namespace surface
 			int scroll = Math.Max(0, Math.Min(max, (y - c.y) * values[0] / Math.Max(1, c.height) - values[1] / 2));
 			int now = form.GetTouchValue(c.value, 0);
 			if (values[2] == 0) form.SetTouchValue(c.value, scroll);
-			else if (scroll < now) form.SetTouchValue(values[2], scroll);
-			else if (now < scroll) form.SetTouchValue(values[2], scroll + values[1] - 1);
+			else if (scroll < now) ChooseRow(form, values[2], scroll);
+			else if (now < scroll) ChooseRow(form, values[2], scroll + values[1] - 1);
+		}
+
+		// 選択の値をフォームは行で返す（一行に複数の項目があるリスト）: その行の最初の項目を選ぶ
+		static void ChooseRow(FormBase form, int type, int row)
+		{
+			int i = row;
+			do form.SetTouchValue(type, i++); while (form.GetTouchValue(type, 0) < row);
 		}
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
+using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using com.welmelia.pocketyb_thai;
@@ -136,8 +138,10 @@ namespace Program.Tests
 			// An hour before the end, the game's clock goes on an hour.
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
 			sponsor.startMonth_ = 1;
+			sponsor.contractGuestNum_ = 1234;
 			ap.frmGame_.ProgressTime(3600, 0);
 			Assert.True(TopIs(SubForm.TYPE_CONTRACT_END_SORT) || PressUntil(() => TopIs(SubForm.TYPE_CONTRACT_END_SORT)));
+			Assert.True(PressUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == "1,234")));	// the guests it served: a count
 			Assert.True(PressUntil(() => !ap.player_.contractSponsor_.Contains(sponsor)));
 			Assert.False(sponsor.IsContract());
 		}
@@ -268,6 +272,47 @@ namespace Program.Tests
 			Assert.All(annex, c => Assert.True(c.CheckBuildFloor() && c.groundID_ == ChipModel.EMPTY_FLOOR_ID));
 			Assert.Equal(0, ap.hideArea_[0].open_);
 			Assert.False(inv.IsListup());	// done once: a second run would open the next hidden area, the summit
+		}
+
+		// The build list has two items a row: with the lobby (item 2, row 1) chosen, a tap on item 1 chooses it, and only a
+		// second tap builds it.
+		[Fact]
+		public void ATapOnAnItemOfATwoColumnListChoosesThatItem()
+		{
+			AppData ap = Start(new SubForm(SubForm.TYPE_BUILD_2));
+			SubForm form = (SubForm)FormManager.GetInstance().GetTopForm();
+			Frame();
+			form.scrollList_.select_ = 2;
+			Frame();
+			List<TouchComponent> touches = (List<TouchComponent>)typeof(SurfaceBase).GetField("components_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameView.GetInstance());
+			TouchComponent item = touches.Find(c => c.value == (1966080 | 1));
+			ChipModel one = (ChipModel)form.scrollList_.GetSelectItem(1);
+			Tap(item.x + item.width / 2, item.y + item.height / 2);
+			Assert.Same(form, FormManager.GetInstance().GetTopForm());
+			Assert.Equal(1, form.scrollList_.select_);
+			Tap(item.x + item.width / 2, item.y + item.height / 2);
+			Assert.Equal(new[] { GameForm.STATE_BUILD, one.id_ }, new[] { ap.frmGame_.state_, ap.frmGame_.buildNo_ });
+		}
+
+		// Its scroll bar, dragged to the foot, shows the last row.
+		[Fact]
+		public void TheScrollBarOfATwoColumnListDraggedToItsFootShowsTheLastRow()
+		{
+			AppData ap = Start(null);
+			foreach (ChipModel m in ap.chipModelList_) if (m != null) m.find_ = 0;
+			SubForm form = new SubForm(SubForm.TYPE_BUILD_2);
+			FormManager.GetInstance().Push(form);
+			for (int f = 0; f < 3; f++) Frame();
+			List<TouchComponent> touches = (List<TouchComponent>)typeof(SurfaceBase).GetField("components_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameView.GetInstance());
+			TouchComponent bar = touches.Find(c => c.id == 14);
+			Touch(true, bar.x + 1, bar.y + 2);
+			Frame();
+			Touch(true, bar.x + 1, bar.y + bar.height - 1);
+			Frame();
+			Touch(false, bar.x + 1, bar.y + bar.height - 1);
+			for (int f = 0; f < 5; f++) Frame();
+			int rows = (form.scrollList_.list_.Count + 1) / 2;
+			Assert.Equal(rows - form.scrollList_.showMax_ / 2, form.scrollList_.scrollValue_ / 2);
 		}
 
 		// A facility's info, its interest page scrolled down: the guest table draws in the window, under its heading.
