@@ -106,7 +106,7 @@ namespace form
 			Harvest h = (Harvest)object_;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, h.name_);
 			apdat_.DrawBox(g, 10, 24, 203, 143, false);
-			g.PushMatrix(Matrix.Scale(2f, 2f, 16, 30));
+			g.PushMatrix(Matrix.Scale(2f, 2f));
 			h.DrawIcon(g, 16, 30, 1f, false);
 			g.PopMatrix();
 			g.SetColor(AppData.COLOR_FONT_BLACK);

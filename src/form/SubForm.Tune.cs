@@ -188,7 +188,7 @@ namespace form
 		{
 			DrawWindow(g, 224, 137, 0, WINDOW_OFFSET_Y, LT("新メニュー"));
 			apdat_.DrawBox(g, 7, 22, 209, 100, false);
-			g.PushMatrix(Matrix.Scale(2f, 2f, 20, 30));
+			g.PushMatrix(Matrix.Scale(2f, 2f));
 			food_.DrawIcon(g, 20, 30);
 			g.PopMatrix();
 			g.SetColor(AppData.COLOR_FONT_BLUE);

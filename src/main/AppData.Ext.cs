@@ -453,13 +453,11 @@ namespace main
 			if ((anchor & Graphics.HCENTER) != 0) x -= w / 2;
 			if ((anchor & Graphics.RIGHT) != 0) x -= w;
 			if ((anchor & Graphics.VCENTER) != 0) y -= h / 2;
-			if (scale != 1f) g.PushMatrix(Matrix.Scale(scale, scale, x, y));
-			for (int i = 0; i < text.Length; i++) {
+			for (int i = 0; i < text.Length; i++) {	// scale: the caller's matrix scales the characters, not where each goes
 				int frame = NUM_CHARS.IndexOf(text[i]);
-				if (0 <= frame && frame < s.GetMaxFrame()) res.DrawSeb(g, x + i * cw, y, seb, frame);
+				if (0 <= frame && frame < s.GetMaxFrame()) res.DrawSeb(g, x + i * cw * scale, y, seb, frame);
 			}
 			g.RecordPicture(text, x, y, text.Length * cw - space, ch);
-			if (scale != 1f) g.PopMatrix();
 			if (rect != null) {
 				rect[0] = (int)x;
 				rect[1] = (int)y;
@@ -542,7 +540,7 @@ namespace main
 		{
 			int[] r = seb.GetBoundingRect();
 			float sx = w < 0 || r[2] == 0 ? 1f : w / r[2], sy = h < 0 || r[3] == 0 ? 1f : h / r[3];
-			g.PushMatrix(Matrix.Scale(sx, sy, x, y));
+			g.PushMatrix(Matrix.Scale(sx, sy));
 			seb.DrawFrame(g, x, y, seb.GetManager().img, frame, -1);
 			g.PopMatrix();
 		}

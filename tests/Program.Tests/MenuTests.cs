@@ -315,6 +315,17 @@ namespace Program.Tests
 			Assert.Equal(rows - form.scrollList_.showMax_ / 2, form.scrollList_.scrollValue_ / 2);
 		}
 
+		// A resource got: its box shows the count beside the picture, both drawn twice as large about where they stand.
+		[Fact]
+		public void AGotResourcesBoxShowsItsCount()
+		{
+			Start(SubForm.CreateGetEvent(new[] { 1, 0, 37 }));
+			for (int f = 0; f < 40; f++) Frame();
+			UnityEngine.Frame.Text count = UnityEngine.Frame.Pictures.Find(t => t.text == "37");
+			Assert.Equal("37", count.text);
+			Assert.InRange(count.x, 0, GameView.GetInstance().GetGameWidth() - 16);
+		}
+
 		// A facility's info, its interest page scrolled down: the guest table draws in the window, under its heading.
 		[Fact]
 		public void AFacilitysGuestTableStandsUnderItsHeading()

@@ -184,9 +184,11 @@ namespace bririlin.unity.ui
 
 		public void ClearRenderRect() { renderRect_ = null; }
 
-		float ScreenX(float x, float y) { return (renderRect_ == null ? 0 : renderRect_[0]) + scale_ * (matrix_.X(x, y) + ox_); }
+		// A pushed matrix moves what is drawn by its translation and scales or turns it about the point it is drawn at (x, y):
+		// (dx, dy) is a point of the drawing from there.
+		float ScreenX(float x, float y, float dx = 0, float dy = 0) { return (renderRect_ == null ? 0 : renderRect_[0]) + scale_ * (x + matrix_.X(dx, dy) + ox_); }
 
-		float ScreenY(float x, float y) { return (renderRect_ == null ? 0 : renderRect_[1]) + scale_ * (matrix_.Y(x, y) + oy_); }
+		float ScreenY(float x, float y, float dx = 0, float dy = 0) { return (renderRect_ == null ? 0 : renderRect_[1]) + scale_ * (y + matrix_.Y(dx, dy) + oy_); }
 
 		// Bounding box on the screen of a rectangle in drawing coordinates.
 		float[] ScreenRect(float x, float y, float w, float h)
@@ -194,8 +196,7 @@ namespace bririlin.unity.ui
 			float x0 = float.MaxValue, y0 = float.MaxValue, x1 = float.MinValue, y1 = float.MinValue;
 			for (int i = 0; i < 4; i++)
 			{
-				float px = x + (i & 1) * w, py = y + (i >> 1) * h;
-				float sx = ScreenX(px, py), sy = ScreenY(px, py);
+				float sx = ScreenX(x, y, (i & 1) * w, (i >> 1) * h), sy = ScreenY(x, y, (i & 1) * w, (i >> 1) * h);
 				x0 = Math.Min(x0, sx); y0 = Math.Min(y0, sy); x1 = Math.Max(x1, sx); y1 = Math.Max(y1, sy);
 			}
 			return new float[] { x0, y0, x1 - x0, y1 - y0 };
