@@ -38,7 +38,6 @@ namespace GameServer
 		public List<User> Users = new List<User>();
 		public List<Relation> Relations = new List<Relation>();
 		public Dictionary<string, List<string>> Gifts = new Dictionary<string, List<string>>();	// code: tasks without their id
-		public Dictionary<string, string> Tokens = new Dictionary<string, string>();			// purchase token: user id
 		public List<long> Scores = new List<long>();
 		public List<string> Lineup = new List<string>();
 	}
@@ -207,7 +206,7 @@ namespace GameServer
 			case "gift.php":
 				return Gift(u, Get(p, "code"));
 			case "billing/purchase.php":
-				return Purchase(u, Get(p, "product"), Get(p, "token"));
+				return Purchase();
 			case "billing/apply.php":
 				string tasks = string.Join("\n", u.Pending);
 				u.Pending.Clear();
@@ -257,17 +256,10 @@ namespace GameServer
 			return string.Join("\n", tasks.Select(t => (++state_.NextTask) + "\t" + t));
 		}
 
-		// A product id is "<type>_<value>_case<n>"; the value is 0 when it is not a number ("ad_off").
-		string Purchase(User u, string product, string token)
+		// A purchase is registered only with the store's signature checked, and no stand-in holds the store's key: none is paid.
+		string Purchase()
 		{
-			string owner;
-			if (token.Length == 0 || (state_.Tokens.TryGetValue(token, out owner) && owner != u.Id)) throw new Ng(202, "購入の登録に失敗しました");
-			state_.Tokens[token] = u.Id;
-			string[] part = product.Split('_');
-			long value;
-			if (part.Length < 2 || !long.TryParse(part[1], out value)) value = 0;
-			u.Pending.Add((++state_.NextTask) + "\t0\t0\t" + product + "\t" + part[0] + "\t" + value + "\t1\t0\t\t");
-			return "";
+			throw new Ng(202, "購入の登録に失敗しました");
 		}
 
 		// The state of the relation as `viewer` sees it: 1 applied to, 2 applying, 3 friends, 0 none.

@@ -50,7 +50,7 @@ namespace Program.Tests
 			Assert.True(RunUntil(() => !purchase.IsAlive()));
 			Assert.Equal(BillingItem.STATE_SALE, item.GetState());
 			Assert.False(ap.IsOpenHighSpeed());
-			Assert.Empty(boot_.server_.state_.Tokens);
+			Assert.All(boot_.server_.state_.Users, u => Assert.Empty(u.Pending));
 		}
 	}
 }
