@@ -156,6 +156,7 @@ namespace Program.Tests
 			AppData ap = NewGame();
 			Map map = ap.player_.map_;
 			ChipModel model = Array.Find(ap.chipModelList_, m => m != null && m.type_ == ChipModel.TYPE_HOTEL_BUILD && m.buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_BEDROOM);
+			Assert.Equal(0, model.find_);	// in the build list from the start
 			MapChip at = null;
 			foreach (MapChip[] line in map.mapchips_) at = at ?? Array.Find(line, c => map.CheckBuild(model, c.ax_, c.ay_, ap.frmGame_.buildRotate_));
 			ap.frmGame_.BuildChip(at, model, 1);
@@ -237,13 +238,13 @@ namespace Program.Tests
 			Assert.True(ap.player_.CheckEventFlag(Player.FLAG_OPEN_NIGHT));
 		}
 
-		// はじめの一歩 asks for 1,000,000Ｇ saved: each hour's check meets it only then.
+		// はじめの一歩 asks for 1,000,000Ｇ saved, にぎわうホテル for a guest room: each hour's check meets neither in a new game.
 		[Fact]
-		public void TheFirstAchievementIsMetWhenAMillionIsSaved()
+		public void AchievementsAreMetOnlyWhenTheirTermsHold()
 		{
 			AppData ap = NewGame();
 			ap.frmGame_.ProgressTime(1, 0);
-			Assert.Equal(1, ap.achieveList_[0].clear_);
+			Assert.Equal(new sbyte[] { 1, 1 }, new[] { ap.achieveList_[0].clear_, ap.achieveList_[1].clear_ });
 
 			ap.player_.AddMoney(Player.MONEY_TYPE_OTHER, 1000000 - ap.player_.GetMoney());
 			ap.frmGame_.ProgressTime(1, 0);
