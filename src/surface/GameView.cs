@@ -292,11 +292,12 @@ namespace surface
 			else if (now < scroll) ChooseRow(form, values[2], scroll + values[1] - 1);
 		}
 
-		// 選択の値をフォームは行で返す（一行に複数の項目があるリスト）: その行の最初の項目を選ぶ
+		// 選択の値をフォームは行で返す（一行に複数の項目があるリスト）: 大きな値を入れて読み返すと一行の項目数が分かる。その行の最初の項目を選ぶ
 		static void ChooseRow(FormBase form, int type, int row)
 		{
-			int i = row;
-			do form.SetTouchValue(type, i++); while (form.GetTouchValue(type, 0) < row);
+			const int PROBE = 1 << 20;
+			form.SetTouchValue(type, PROBE);
+			form.SetTouchValue(type, row * (PROBE / Math.Max(1, form.GetTouchValue(type, 0))));
 		}
 	}
 }
