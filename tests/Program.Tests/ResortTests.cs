@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using bririlin.unity.surface;
 using data;
 using game;
@@ -236,6 +237,49 @@ namespace Program.Tests
 			ap.frmGame_.ProgressTime(1, 0);
 
 			Assert.True(ap.player_.CheckEventFlag(Player.FLAG_OPEN_NIGHT));
+		}
+
+		// A lift leads up only to lifts whose tops stand higher: a second lift built with its station by the first lift's top
+		// and its top by the first's does not make the two each other's way up, and a beginner's search for a lift ends.
+		[Fact]
+		public void LiftsLeadUpOnlyToHigherTops()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			LiftSet second = LiftSet.UnPack(map, "3\t3\t11\t8\t1\t3\t6\t7\t1\t3\t3\t7\t1");	// station (11,8), pillar (6,7), top (3,7)
+			second.AdjustShaftHead();
+			second.UpdateLiftRoot();
+			map.liftSet_.Add(second);
+			map.UpdataMapInfo();
+
+			foreach (LiftSet lift in map.liftSet_) foreach (LiftSet up in lift.riseLink_) Assert.DoesNotContain(lift, up.riseLink_);
+			foreach (LiftSet lift in map.liftSet_) lift.CheckRank(0);
+		}
+
+		// Removing a lift sends home everyone riding it, two to a chair as well.
+		[Fact]
+		public void RemovingALiftSendsHomeEveryoneRidingIt()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			LiftSet lift = map.liftSet_[0];
+			for (int i = 0; i < 8; i++)
+			{
+				HumanCustomer skier = new HumanCustomer(ap.customerList_[0]) { ticket_ = true, wearEquip_ = 0 };
+				skier.SetMap(map);
+				skier.SetPosition(map.GetCellCenter(7, 11), 2);
+				skier.equip_[0] = Array.Find(ap.skiList_, s => s != null && s.type_ == 0).id_;
+				ap.humans_[0].Add(skier);
+				skier.GoLifts();
+			}
+			Frames(ap, 3000, () => lift.lift_.Exists(chair => 2 <= chair.humans_.Count));
+			List<HumanCustomer> riders = new List<HumanCustomer>();
+			foreach (LiftSet.Lift chair in lift.lift_) riders.AddRange(chair.humans_);
+			Assert.True(2 <= riders.Count);
+
+			ap.frmGame_.DestructChip(lift.parent_, false);
+
+			Assert.All(riders, h => Assert.Equal(HumanCustomer.LIFT_STATE_NONE, h.liftState_));
 		}
 
 		// はじめの一歩 asks for 1,000,000Ｇ saved, にぎわうホテル for a guest room: each hour's check meets neither in a new game.

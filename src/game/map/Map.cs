@@ -410,6 +410,12 @@ namespace game.map
 					{
 						continue;
 					}
+					// 上りは降り場がこのリフトより高いもの、下りは低いものだけ（LiftSet はつながりを戻らずにたどる）
+					int mine = lift.GetGetOffNode().parent_.GetElevation(), other = node.liftSet_.GetGetOffNode().parent_.GetElevation();
+					if (start ? mine <= other : other <= mine)
+					{
+						continue;
+					}
 					list.Add(node.liftSet_);
 				}
 			}

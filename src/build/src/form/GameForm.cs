@@ -402,7 +402,7 @@ namespace form {
                 LiftSet.Node liftNode = (LiftSet.Node)chip.building_;
                 LiftSet liftLine = liftNode.liftSet_;
                 for (int i = 0 ; i < liftLine.lift_.Count ; i++) {
-                    for (int j = 0; j < liftLine.lift_[i].humans_.Count; j++) {
+                    for (int j = liftLine.lift_[i].humans_.Count - 1; 0 <= j; j--) { // ForceGoHome takes the rider off the chair
                         liftLine.lift_[i].humans_[j].ForceGoHome();
                     }
                 }
