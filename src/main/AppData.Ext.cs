@@ -194,8 +194,38 @@ namespace main
 
 		public void SaveSystem()
 		{
+			if (billingSave_) SaveBilling();
 			sysSave_.bins[SYSSAVEB_BRIRILIN_SERVICE] = system.BririlinService.GetInstance().Write();
 			RecordStore.WriteRecord(SAVE, RSSYS_SYSSAVE, sysSave_.ToByteArray());
+		}
+
+		// The shop's items, the secretaries and the wairo tickets, as LoadBilling reads them back (once it has read them).
+		private void SaveBilling()
+		{
+			ByteArrayOutputStream os = new ByteArrayOutputStream();
+			Billing[] items = Array.FindAll(billingList_, b => b != null);
+			StreamUtil.WriteInt(os, items.Length);
+			foreach (Billing b in items) {
+				StreamUtil.WriteInt(os, b.id_);
+				StreamUtil.WriteByte(os, b.new_);
+				StreamUtil.WriteInt(os, b.purchased_);
+				StreamUtil.WriteInt(os, b.consumNum_);
+			}
+			sysSave_.bins[SYSSAVEB_BI_BILLING] = os.ToByteArray();
+			os = new ByteArrayOutputStream();
+			StreamUtil.WriteInt(os, hisyoList_.Length);
+			foreach (Hisyo h in hisyoList_) {
+				StreamUtil.WriteByte(os, h.new_);
+				StreamUtil.WriteInt(os, h.purchased_);
+			}
+			sysSave_.bins[SYSSAVEB_BI_HISYO] = os.ToByteArray();
+			os = new ByteArrayOutputStream();
+			StreamUtil.WriteInt(os, wairoTicket_.Length);
+			foreach (WairoTicket t in wairoTicket_) {
+				StreamUtil.WriteInt(os, t.getFlag_);
+				StreamUtil.WriteInt(os, t.useFlag_);
+			}
+			sysSave_.bins[SYSSAVEB_BI_WAIRO_TICKET] = os.ToByteArray();
 		}
 
 		// When the save was put in its slot, in seconds since 2020: the title continues from the later of a slot's two saves.

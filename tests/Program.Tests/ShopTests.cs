@@ -36,6 +36,27 @@ namespace Program.Tests
 			Assert.True(RunUntil(() => MyBilling.GetInstance().GetSales().Length > 0 && FormManager.GetInstance().GetTopForm() is TitleForm));
 		}
 
+		// A secretary had and a wairo ticket used stay so after the game is started again.
+		[Fact]
+		public void WhatTheShopGaveIsKeptInTheSystemSave()
+		{
+			WaitBoot();
+			AppData ap = AppData.GetInstance();
+			AppData.billingSave_ = true;	// as the map's first start sets it, after LoadBilling
+			ap.hisyoList_[1].purchased_ = 1;
+			ap.wairoTicket_[0].getFlag_ = 1;
+			ap.wairoTicket_[0].useFlag_ = 1;
+			ap.SaveSystem();
+			ap.hisyoList_[1].purchased_ = 0;
+			ap.wairoTicket_[0].useFlag_ = 0;
+
+			Assert.True(ap.LoadSystem());
+			ap.LoadBilling();
+
+			Assert.True(ap.hisyoList_[1].IsPurchased());
+			Assert.True(ap.wairoTicket_[0].IsUse());
+		}
+
 		[Fact]
 		public void APurchaseFromTheShopEndsUnpaidAndTheItemStaysOnSale()
 		{
