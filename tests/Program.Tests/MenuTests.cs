@@ -326,6 +326,18 @@ namespace Program.Tests
 			Assert.InRange(count.x, 0, GameView.GetInstance().GetGameWidth() - 16);
 		}
 
+		// The first touch on a facility with a clerk: the clerk welcomes the player to it by its name.
+		[Fact]
+		public void TouchingAFacilityFirstLetsItsClerkWelcomeThePlayer()
+		{
+			AppData ap = StartOnTheMap();
+			Building restaurant = ap.player_.map_.buildAll_.Find(b => b.GetModel().buildHotelType_ == 12);
+			Assert.True(new game.BuildCommand(ap.frmGame_).Init(restaurant.parent_));
+			string clerk = ap.clerkList_[restaurant.clerks_[0].modelID_].name_;
+			Assert.True(PressUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text.StartsWith(restaurant.GetModel().name_ + "へようこそ"))
+				&& UnityEngine.Frame.Texts.Exists(t => t.text == clerk)));
+		}
+
 		// A facility's info, its interest page scrolled down: the guest table draws in the window, under its heading.
 		[Fact]
 		public void AFacilitysGuestTableStandsUnderItsHeading()

@@ -82,7 +82,7 @@ namespace data
         public const int EV_GET_WAIRO_TICKET = 62;
         public const int EV_HISYO_CHANGE_CLOTH = 63;
         public const int EV_WAIRO_EXP_HOTEL_CHIP = 64;
-        public const int TYPE_CHAINSAW = 0, TYPE_JACKHAMMER = 1, TYPE_HATENO_GEAR = 67, TYPE_LIFT_BELT = 68, TYPE_LIFT_BELT_EDIT = 69, TYPE_DEVELOP = 7;
+        public const int TYPE_CHAINSAW = 0, TYPE_JACKHAMMER = 1, TYPE_HATENO_GEAR = 9, TYPE_LIFT_BELT = 68, TYPE_LIFT_BELT_EDIT = 69, TYPE_DEVELOP = 7;
                 
         # region 移動タイプ
         public const int EVENT_TYPE_TALK = 0;
