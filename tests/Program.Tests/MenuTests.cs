@@ -65,6 +65,12 @@ namespace Program.Tests
 			Input.SetMouse(down, (v.GetX() + (x + 0.5f) * s) * r, Screen.height - (v.GetY() + (y + 0.5f) * s) * r);
 		}
 
+		// The touch areas the game view holds for the frame drawn last.
+		static List<TouchComponent> Touches()
+		{
+			return (List<TouchComponent>)typeof(SurfaceBase).GetField("components_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameView.GetInstance());
+		}
+
 		static bool TopIs(int type)
 		{
 			SubForm top = FormManager.GetInstance().GetTopForm() as SubForm;
@@ -284,7 +290,7 @@ namespace Program.Tests
 			Frame();
 			form.scrollList_.select_ = 2;
 			Frame();
-			List<TouchComponent> touches = (List<TouchComponent>)typeof(SurfaceBase).GetField("components_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameView.GetInstance());
+			List<TouchComponent> touches = Touches();
 			TouchComponent item = touches.Find(c => c.value == (1966080 | 1));
 			ChipModel one = (ChipModel)form.scrollList_.GetSelectItem(1);
 			Tap(item.x + item.width / 2, item.y + item.height / 2);
@@ -303,7 +309,7 @@ namespace Program.Tests
 			SubForm form = new SubForm(SubForm.TYPE_BUILD_2);
 			FormManager.GetInstance().Push(form);
 			for (int f = 0; f < 3; f++) Frame();
-			List<TouchComponent> touches = (List<TouchComponent>)typeof(SurfaceBase).GetField("components_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameView.GetInstance());
+			List<TouchComponent> touches = Touches();
 			TouchComponent bar = touches.Find(c => c.id == 14);
 			Touch(true, bar.x + 1, bar.y + 2);
 			Frame();
