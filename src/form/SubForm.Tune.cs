@@ -210,7 +210,7 @@ namespace form
 			for (int i = 0; i < fan.Length; i++) {
 				qlist1_[i] = new int[fan[i].Length];
 				for (int j = 0; j < fan[i].Length; j++) {
-					int gain = advert_.fan_ * Lib.GetRand(0, 200) / 100 / System.Math.Max(1, advert_.exeNum_);
+					int gain = advert_.fan_ * Lib.GetRand(0, 200) / 100;
 					if (advert_.IsWeatherUp()) gain = gain * Advert.WEATHER_UP / 100;
 					qlist1_[i][j] = System.Math.Min(gain, 9999 - fan[i][j]);
 					sum += qlist1_[i][j];

@@ -465,12 +465,15 @@ namespace game
 			switch (m.buildHotelType_)
 			{
 				case ChipModel.HOTEL_BUILD_TYPE_LOBBY:
+					break;
 				case ChipModel.HOTEL_BUILD_TYPE_LOCKER:
+					if ((locker & LOCKER_BAG_IN) != 0) fee = b.GetVisitFee();
 					break;
 				case ChipModel.HOTEL_BUILD_TYPE_BEDROOM:
 					if (bedRoom == BED_ROOM_SLEEP)
 					{
 						Heal(new int[] { 100, 0, 0 });
+						fee = b.GetVisitFee();
 						if (2 <= ++sleepCount_) GoHome();
 					}
 					else if (bedRoom == BED_ROOM_GO_HOME) ClearBedRoom();
@@ -480,8 +483,7 @@ namespace game
 					fee = b.GetVisitFee();
 					break;
 				case ChipModel.HOTEL_BUILD_TYPE_RENTAL:
-					Rental();
-					fee = b.GetVisitFee();
+					fee = Rental() + b.GetVisitFeeBonus();
 					break;
 				case ChipModel.HOTEL_BUILD_TYPE_ATM:
 					money_ = GetMoneyMax();
@@ -501,8 +503,8 @@ namespace game
 			}
 			if (0 < fee)
 			{
-				UseMoney(Math.Min(fee, money_));
-				b.SetSaleInfo(food);
+				UseMoney(fee);
+				b.SetSaleInfo(food, food == -1 ? fee : 0);
 				data.Customer c = GetModel();
 				if (b.guestNum_ != null) b.guestNum_[c.age_][c.gender_]++;
 			}
@@ -547,7 +549,7 @@ namespace game
 		}
 
 		// 使える道具を借りる（足回りはひとつ）
-		private void Rental()
+		private int Rental()
 		{
 			List<Ski> foot = new List<Ski>();
 			foreach (Ski s in apdat_.skiList_)
@@ -561,10 +563,12 @@ namespace game
 				Ski s = Lib.Random(foot);
 				equip_[s.type_] = s.id_;
 			}
+			int price = 0;
 			foreach (int id in equip_)
 			{
-				if (id != -1) apdat_.skiList_[id].rentCount_++;
+				if (id != -1) { apdat_.skiList_[id].rentCount_++; price += apdat_.skiList_[id].GetRentalPrice(); }
 			}
+			return price;
 		}
 
 		private void AddInterest(bool interest, int add)

@@ -116,11 +116,12 @@ namespace Program.Tests
 			SubForm list = new SubForm(SubForm.TYPE_ADVERT);
 			AppData ap = Start(list);
 			Advert advert = ap.advertList_[0];
+			advert.exeNum_ = 20;	// a leaflet run many times still brings fans
 			long money = ap.player_.GetMoney();
 			int fans = Fans(ap);
 			long fever = ap.player_.feverExp_.exp_;
 
-			Assert.True(PressUntil(() => advert.exeNum_ == 1));
+			Assert.True(PressUntil(() => advert.exeNum_ == 21));
 			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == list));
 			Assert.Equal(money - advert.cost_, ap.player_.GetMoney());
 			Assert.True(fans < Fans(ap));

@@ -64,8 +64,30 @@ namespace Program.Tests
 
 			Assert.NotNull(rider);
 			Assert.True(rider.ticket_);
-			Assert.Equal(ChipModel.HOTEL_BUILD_TYPE_LOCKER, ((Building)rider.GetBaseChip().building_).GetModel().buildHotelType_);
+			Building locker = (Building)rider.GetBaseChip().building_;
+			Assert.Equal(ChipModel.HOTEL_BUILD_TYPE_LOCKER, locker.GetModel().buildHotelType_);
+			Assert.True(0 < locker.monthlyProfit_);	// the bag's place is paid for
 			Assert.Contains(ap.player_.map_.liftSet_[0].lift_, l => l.humans_.Contains(rider));
+		}
+
+		// The rental shop charges the rental prices of what the customer takes, and books that as its sales.
+		[Fact]
+		public void ARentalShopChargesThePricesOfWhatIsRented()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			Building shop = map.buildAll_.Find(b => b.GetModel().type_ == 7 && b.GetModel().buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_RENTAL);
+			HumanCustomer h = new HumanCustomer(ap.customerList_[0], HumanCustomer.TYPE_CUSTOMER);
+			h.SetMap(map);
+			h.SetPosition(map.entrance_[0].parent_.GetCellCenter(), 2);
+			ap.humans_[0].Add(h);
+			h.GoBuild(shop.parent_, -1, 0);
+
+			Frames(ap, 3000, () => 0 < h.visitBuildHistory_.Count);
+
+			int price = shop.GetVisitFeeBonus();
+			foreach (int id in h.equip_) if (id != -1) price += ap.skiList_[id].GetRentalPrice();
+			Assert.Equal(price, shop.monthlyProfit_);
 		}
 
 		[Fact]
@@ -170,6 +192,38 @@ namespace Program.Tests
 			HumanCustomer guest = room.visitHuman_[0];
 			Assert.True(guest.groupID_ == group && guest.lodging_);
 			Assert.Equal(0, guest.roomBedIndex_);
+		}
+
+		// Each place's chance is its rate over the best one's (ChoiceBuild), so the liked shop is chosen most.
+		[Fact]
+		public void ACustomerChoosesTheShopTheyLikeMoreOftenThanOneTheyDoNot()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			List<MapChip> free = new List<MapChip>();
+			foreach (MapChip[] line in map.mapchips_) free.AddRange(Array.FindAll(line, c => map.CheckBuild(ap.chipModelList_[16], c.ax_, c.ay_, ap.frmGame_.buildRotate_)));
+			List<Building> shops = new List<Building>();
+			foreach (MapChip at in new MapChip[] { free[0], free[free.Count - 1] })
+			{
+				ap.frmGame_.BuildChip(at, ap.chipModelList_[16], 1);
+				shops.Add((Building)at.building_);
+			}
+			Frames(ap, 2, () => false);	// the shops open
+			HumanCustomer h = new HumanCustomer(ap.customerList_[0], HumanCustomer.TYPE_CUSTOMER);
+			h.SetMap(map);
+			shops[0].interest_[h.GetModel().age_][h.GetModel().gender_] = 100;
+			shops[1].interest_[h.GetModel().age_][h.GetModel().gender_] = 1;
+			System.Reflection.MethodInfo choice = typeof(HumanCustomer).GetMethod("ChoiceBuild", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			int[] chosen = new int[2];
+			for (int n = 0; n < 1000; n++)
+			{
+				h.ClearScript();
+				if (!(bool)choice.Invoke(h, new object[] { new List<Building>(shops) })) continue;
+				int[] go = h.GetFirstScript();
+				chosen[go[1] == shops[0].parent_.ax_ && go[2] == shops[0].parent_.ay_ ? 0 : 1]++;
+			}
+
+			Assert.True(chosen[1] * 3 < chosen[0], chosen[0] + " : " + chosen[1]);
 		}
 
 		[Fact]

@@ -238,10 +238,11 @@ namespace ext.util
 			Sort(large, list, (object a, object b) => judge(a).CompareTo(judge(b)));
 		}
 
-		// A comparison of the list's own type (a float result, so that (object, object) ones still take SortCompare).
+		// A comparison of the list's own type (a float result, so that (object, object) ones still take SortCompare),
+		// whose own order stands: HumanCustomer.ChoiceBuild passes large with a comparison that puts larger first.
 		public static List<T> Sort<T>(bool large, List<T> list, Func<T, T, float> comp)
 		{
-			Sort(large, list, new SortCompare((a, b) => Math.Sign(comp((T)a, (T)b))));
+			Sort(false, list, new SortCompare((a, b) => Math.Sign(comp((T)a, (T)b))));
 			return list;
 		}
 

@@ -40,9 +40,11 @@ namespace bririlin.unity.util
 			return str.Replace(from, to, StringComparison.Ordinal);
 		}
 
-		// Replaces <0>, <1>, ... with the tab-separated fields of args; empty args replace nothing (callers fill the text in later).
+		// Replaces <0>, <1>, ... with the tab-separated fields of args; empty args replace nothing (callers fill the text in later),
+		// and an empty text is its args as they are (the game's LT("", name) shows the name).
 		public static string Replace(string str, string args)
 		{
+			if (str.Length == 0) return args;
 			if (args.Length == 0) return str;
 			string[] arg = Split(args, "\t");
 			for (int i = 0; i < arg.Length; i++) str = Replace(str, "<" + i + ">", arg[i]);
