@@ -290,9 +290,11 @@ namespace form
 			GameView.AddTouch(g, touch[0] == TOUCH_CLICK ? GameView.TOUCH_BOX : GameView.TOUCH_AREA, x, y, w, h, touch[1]);
 		}
 
+		// The whole screen presses the right soft key, where the menus put 戻る.
 		public void AddTouchFullBack()
 		{
-			GameView.AddTouch(4);
+			GameView v = GameView.GetInstance();
+			v.AddTouchComponent(GameView.TOUCH_BOX, 0, 0, v.GetGameWidth(), v.GetGameHeight(), 22, null);
 		}
 
 		public int GetTouchValue(int type)

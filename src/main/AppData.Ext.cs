@@ -734,6 +734,8 @@ namespace main
 				((game.race.Racer)obj).Draw(g, x, y);
 			} else if (obj is game.WorkerManager.Worker) {
 				((game.WorkerManager.Worker)obj).Draw(g, x, y);
+			} else if (obj is Building.Clerk) {
+				clerkList_[((Building.Clerk)obj).modelID_].Draw(g, x, y, seb, frame, layer, (Building.Clerk)obj);	// each clerk's own body
 			} else if (obj is Building.Chair) {
 				((Building.Chair)obj).Draw(g, x, y);
 			} else if (obj is Building.Animal) {

@@ -312,6 +312,7 @@ namespace Program.Tests
 			for (int f = 0; f < 3; f++) Frame();
 			List<TouchComponent> touches = Touches();
 			TouchComponent bar = touches.Find(c => c.id == 14);
+			Assert.DoesNotContain(touches, c => (c.value & ~0xFFFF) == 1966080 && bar.y + bar.height < c.y + c.height);	// no row below its foot takes a tap
 			Touch(true, bar.x + 1, bar.y + 2);
 			Frame();
 			Touch(true, bar.x + 1, bar.y + bar.height - 1);
@@ -483,6 +484,33 @@ namespace Program.Tests
 			Press(KeyCode.DownArrow);	// BGM
 			Press(KeyCode.LeftArrow);
 			Assert.Equal(bgm - 1, ap.sysSave_.ints[AppData.SYSSAVEI_BGM_LEVEL]);
+		}
+
+		// A tap beside the main menu's entries goes back, as its 戻る key does.
+		[Fact]
+		public void ATapBesideTheMainMenuClosesIt()
+		{
+			StartOnTheMap();
+			SubForm menu = new SubForm(SubForm.TYPE_MAIN_MENU);
+			FormManager.GetInstance().Push(menu);
+			for (int f = 0; f < 10; f++) Frame();
+
+			Tap(120, 150);
+
+			Assert.False(menu.IsAlive() || TopIs(SubForm.TYPE_BUILD_2));	// closed, not deciding its first entry (建築)
+		}
+
+		// 遊び方: each topic shows its own text; the list's last entry is the page about the game.
+		[Fact]
+		public void AHelpTopicShowsItsOwnText()
+		{
+			AppData ap = Start(null);
+			SubForm help = new SubForm(SubForm.TYPE_HELP_2);
+			FormManager.GetInstance().Push(help);
+			Frame();
+			help.scrollList_.select_ = Array.FindIndex(ap.helpList_, h => h.headLine_ == "開拓");
+
+			Assert.True(PressUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text.StartsWith("森や岩"))));
 		}
 
 		[Fact]

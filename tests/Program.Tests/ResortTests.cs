@@ -90,6 +90,18 @@ namespace Program.Tests
 			Assert.Equal(price, shop.monthlyProfit_);
 		}
 
+		// The slope's cold tires skiers in winter, but a run from the lift's top ends with its experience (a fall loses it).
+		[Fact]
+		public void AWinterRunDownTheSlopeEndsWithItsExperience()
+		{
+			AppData ap = NewGame();
+			Assert.True(ap.IsWinter());
+
+			Frames(ap, 9000, () => Array.Exists(ap.customerList_, c => c != null && 0 < c.lvo_[0].exp_));
+
+			Assert.Contains(ap.customerList_, c => c != null && 0 < c.lvo_[0].exp_);
+		}
+
 		[Fact]
 		public void WorkersSentToTheForestClearItAndTheAreaJoinsThePiste()
 		{
@@ -101,11 +113,14 @@ namespace Program.Tests
 			BuildCommand command = new BuildCommand(ap.frmGame_);
 			Assert.True(command.Init(forest));
 
+			ap.player_.EventFlagOn(Player.FLAG_CHAIN_SAW);
 			command.command_.Find(c => c.type_ == BuildCommand.TYPE_DEVELOP).func_();
-			Frames(ap, 2000, () => ap.player_.workers_.Count == 0);
-
-			Assert.Null(forest.GetDevelopArea());
 			Assert.Equal(money - cost, ap.player_.GetMoney());
+			bool sawing = false;	// the researched チェーンソー cuts the trees
+			Frames(ap, 2000, () => (sawing |= ap.player_.workers_.Exists(m => m.workers_.Exists(w => w.workLv_ == 1))) && ap.player_.workers_.Count == 0);
+
+			Assert.True(sawing);
+			Assert.Null(forest.GetDevelopArea());
 		}
 
 		[Fact]

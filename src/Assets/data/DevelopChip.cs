@@ -9,8 +9,8 @@ public class DevelopChip : BaseData
 
 		public const int TYPE_WOOD = 0;
 		public const int TYPE_ROCK = 1;
-		public const int TYPE_LIFT = 2;
-		public const int TYPE_FISH = 3;
+		public const int TYPE_LIFT = TYPE_WOOD;	// WorkerManager's names: a tree falls (チェーンソー), a rock fades (削岩機)
+		public const int TYPE_FISH = TYPE_ROCK;
 
 		public int type_;
 		public int seb_;

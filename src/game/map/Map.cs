@@ -24,7 +24,6 @@ namespace game.map
 
 		public const int TYPE_HOTEL = ChipModel.TYPE_HOTEL_BUILD;
 		public const int STAT_ENTRANCE = 5;
-		public const int ELEVATION_BASE = 3000;
 		public static string[] ELEVATION_LIST = { "初心者", "初級", "中級", "上級" };
 
 		private const int SCORE_EFFECT_TIME = 60;
@@ -931,7 +930,7 @@ namespace game.map
 
 		public int GetElevation(float y)
 		{
-			return ELEVATION_BASE + (bboxY_ + bboxH_ - (int)y) * 2;
+			return bboxY_ + bboxH_ - (int)y;	// the foot at 0 (GameForm shows 標高 above it)
 		}
 
 		public int GetElevationRank(float y)

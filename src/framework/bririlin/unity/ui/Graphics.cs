@@ -213,8 +213,10 @@ namespace bririlin.unity.ui
 			return new float[] { (clip_[0] - rx) / scale_, (clip_[1] - ry) / scale_, clip_[2] / scale_, clip_[3] / scale_ };
 		}
 
+		// Pushes, as PushClip: the game pairs it with PopClip.
 		public void ClipRect(float x, float y, float w, float h, bool intersect)
 		{
+			clips_.Add(clip_);
 			float[] r = ScreenRect(x, y, w, h);
 			clip_ = intersect && clip_ != null ? Intersect(clip_, r) : r;
 		}
@@ -223,7 +225,6 @@ namespace bririlin.unity.ui
 
 		public void PushClip(float x, float y, float w, float h, bool intersect)
 		{
-			clips_.Add(clip_);
 			ClipRect(x, y, w, h, intersect);
 		}
 
