@@ -102,6 +102,20 @@ namespace Program.Tests
 			Assert.Contains(ap.customerList_, c => c != null && 0 < c.lvo_[0].exp_);
 		}
 
+		// Touching the lobby shows the month's information: the guests of this month and the month's profit.
+		[Fact]
+		public void TheLobbysTouchShowsTheMonthsGuests()
+		{
+			AppData ap = NewGame();
+			Building lobby = ap.player_.map_.buildAll_.Find(b => b.GetModel().type_ == 7 && b.GetModel().buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_LOBBY);
+			ap.player_.count_[Player.COUNT_MONTH_GUEST] = 12;
+			ap.player_.count_[Player.COUNT_TOTAL_GUEST] = 345;
+			BuildCommand command = new BuildCommand(ap.frmGame_);
+
+			Assert.True(command.Init(lobby.parent_));
+			Assert.Equal(12, ((int[])command.buildInfo_[0][1])[1]);
+		}
+
 		[Fact]
 		public void WorkersSentToTheForestClearItAndTheAreaJoinsThePiste()
 		{
