@@ -263,7 +263,8 @@ namespace form
 			return Click(value, 1, 1);
 		}
 
-		public static int[] Click(int value, int enable, int se)
+		// The sound comes before the switch here (the photo button's and the point box's Click(value, 0, 1) are live).
+		public static int[] Click(int value, int se, int enable)
 		{
 			return new[] { TOUCH_CLICK, value, enable, se };
 		}
@@ -460,8 +461,8 @@ namespace form
 		{
 			DrawArrow(g, x - 8, y, -1);
 			DrawArrow(g, x + width + 8, y, 1);
-			AddTouch(g, x - 20, y - 10, 20, 20, Click(leftKey, 1, se));
-			AddTouch(g, x + width, y - 10, 20, 20, Click(rightKey, 1, se));
+			AddTouch(g, x - 20, y - 10, 20, 20, Click(leftKey, se, 1));
+			AddTouch(g, x + width, y - 10, 20, 20, Click(rightKey, se, 1));
 		}
 
 		public int[] DrawBoard(Graphics g, int x, int y, int frame, int width)

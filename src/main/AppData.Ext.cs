@@ -531,8 +531,11 @@ namespace main
 			return new[] { left, top, left + width, top + height };
 		}
 
+		// A w x h box standing above (x, y), the point it tells of (BuildCommand keeps it from going above the view).
 		public int[] DrawBalloon(Graphics g, int x, int y, int w, int h)
 		{
+			x -= w / 2;
+			y -= h + 5;
 			g.SetColor(255, 255, 255);
 			g.FillRect(x, y, w, h);
 			g.SetColor(COLOR_RULED_LINE);
@@ -658,7 +661,7 @@ namespace main
 			Popup p = getPopups_[0];
 			int[] get = p.gets[0];
 			int dy = Math.Min(0, p.frame * 4 - 24);
-			DrawBalloon(g, width / 2 - 70, y + 4 + dy, 140, 24);
+			DrawBalloon(g, width / 2, y + 4 + dy + 24 + 5, 140, 24);
 			harvestList_[get[0]].DrawIcon(g, width / 2 - 64, y + 8 + dy);
 			g.SetColor(COLOR_FONT_BLACK);
 			g.DrawString(p.text + " ×" + get[1], width / 2 - 44, y + 10 + dy);

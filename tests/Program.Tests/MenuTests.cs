@@ -332,6 +332,9 @@ namespace Program.Tests
 			UnityEngine.Frame.Text count = UnityEngine.Frame.Pictures.Find(t => t.text == "37");
 			Assert.Equal("37", count.text);
 			Assert.InRange(count.x, 0, GameView.GetInstance().GetGameWidth() - 16);
+
+			FormManager.GetInstance().Push(SubForm.CreateGetEvent(new[] { game.Get.TYPE_MONEY, 1500 }));
+			Assert.True(PressUntil(() => UnityEngine.Frame.Pictures.Exists(t => t.text == "$1,500")));	// money got: no sign
 		}
 
 		// The first touch on a facility with a clerk: the clerk welcomes the player to it by its name.
@@ -458,16 +461,17 @@ namespace Program.Tests
 			Assert.Same(game, FormManager.GetInstance().GetTopForm());
 		}
 
-		// 撮影モード (the system menu's photo button) takes the map on the decide key and shares its picture.
+		// 撮影モード (the system menu's photo button) takes the map on its 撮影 button and shares its picture.
 		[Fact]
-		public void ThePhotoModesDecideKeySharesThePictureOfTheMap()
+		public void ThePhotoModesButtonSharesThePictureOfTheMap()
 		{
 			AppData ap = StartOnTheMap();
 			GameForm game = ap.frmGame_;
 			game.CaptureMode();	// as 撮影モード does
 			Frame();
 			SocialConnector.lastShare_ = null;
-			Press(KeyCode.Return);
+			UnityEngine.Frame.Text button = UnityEngine.Frame.Texts.Find(t => t.text == "撮影");
+			Tap(button.x, button.y);
 			for (int f = 0; f < 5 && SocialConnector.lastShare_ == null; f++) Frame();
 			Assert.True(System.IO.File.Exists(SocialConnector.lastShare_[2]));
 			Assert.Equal(GameForm.STATE_NONE, game.state_);
@@ -484,6 +488,17 @@ namespace Program.Tests
 			Press(KeyCode.DownArrow);	// BGM
 			Press(KeyCode.LeftArrow);
 			Assert.Equal(bgm - 1, ap.sysSave_.ints[AppData.SYSSAVEI_BGM_LEVEL]);
+		}
+
+		// The lobby touched: its balloon of the month's information stands above it, whole on the screen.
+		[Fact]
+		public void TheLobbysBalloonStandsAboveItOnTheScreen()
+		{
+			StartOnTheMap();
+			Tap(135, 165);	// the lobby
+
+			UnityEngine.Frame.Text title = UnityEngine.Frame.Texts.Find(t => t.text == "月間情報");
+			Assert.True(title.y < 165 && title.x + 60 <= GameView.GetInstance().GetGameWidth(), title.x + "," + title.y);	// the title at the middle of a box 120 wide
 		}
 
 		// A tap beside the main menu's entries goes back, as its 戻る key does.

@@ -102,6 +102,24 @@ namespace Program.Tests
 			Assert.Contains(ap.customerList_, c => c != null && 0 < c.lvo_[0].exp_);
 		}
 
+		// A bench built: the score panel counts the resort's popularity and mood from the old values to the new.
+		[Fact]
+		public void BuildingABenchShowsTheScoresChangeOnThePanel()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			MapChip at = null;
+			foreach (MapChip[] line in map.mapchips_) at = at ?? Array.Find(line, c => map.CheckBuild(ap.chipModelList_[20], c.ax_, c.ay_, ap.frmGame_.buildRotate_));
+			map.SaveOldScore();
+			int popular = map.popular_, mood = map.mood_;
+
+			ap.frmGame_.BuildChip(at, ap.chipModelList_[20], 1);
+			map.CreateScoreEffect();	// as the build mode does
+
+			Assert.True(popular != map.popular_ || mood != map.mood_);
+			Assert.Equal(new[] { 0, 0, popular, map.popular_ - popular, mood, map.mood_ - mood }, ap.frmGame_.pisteScoreEffect_);
+		}
+
 		// Touching the lobby shows the month's information: the guests of this month and the month's profit.
 		[Fact]
 		public void TheLobbysTouchShowsTheMonthsGuests()

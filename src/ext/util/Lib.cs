@@ -790,12 +790,13 @@ namespace ext.util
 
 		public static void DrawMoney(Graphics g, long value, float x, float y, int anchor)
 		{
-			DrawMoney(g, value, x, y, anchor, 0);
+			DrawMoney(g, value, x, y, anchor, 1);
 		}
 
-		public static void DrawMoney(Graphics g, long value, float x, float y, int anchor, int sign)
+		// The last of DrawCommaNum's flags (the game's purses, prices and running costs pass 1: no sign is drawn).
+		public static void DrawMoney(Graphics g, long value, float x, float y, int anchor, int comma)
 		{
-			DrawCommaNum(g, value, x, y, anchor, 1, sign, 1);
+			DrawCommaNum(g, value, x, y, anchor, 1, 0, comma);
 		}
 
 		// The number in the seb led by its frame head (a sign or "×" the caller picks).

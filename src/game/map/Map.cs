@@ -500,6 +500,10 @@ namespace game.map
 			{
 				scoreEffect_.Add(new int[] { 1, mood_ - oldMood_, SCORE_EFFECT_TIME });
 			}
+			if (popular_ != oldPopular_ || mood_ != oldMood_)	// the score panel's count-up (GameForm.DrawPisteScore)
+			{
+				apdat_.frmGame_.pisteScoreEffect_ = new int[] { 0, 0, oldPopular_, popular_ - oldPopular_, oldMood_, mood_ - oldMood_ };
+			}
 		}
 
 		public void ProScoreEffect()
