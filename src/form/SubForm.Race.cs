@@ -114,7 +114,6 @@ namespace form
 		{
 			if (canvas_.CheckKeyRepeat(65536) || canvas_.CheckKeyRepeat(262144)) {
 				customerPage_ = (customerPage_ + (canvas_.CheckKeyRepeat(65536) ? 2 : 1)) % CUSTOMER_PAGE_LIST.Length;
-				customer_ = scrollList_.GetSelectItem<Customer>();
 				ChangeRallyEntrant(customerPage_);
 			}
 			scrollList_.Update();

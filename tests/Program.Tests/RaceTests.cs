@@ -73,6 +73,8 @@ namespace Program.Tests
 			long money = ap.player_.GetMoney();
 			RaceForm race = new RaceForm(rally.id_, c);
 			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			Frame();
+			Assert.Contains(UnityEngine.Frame.Pictures, t => t.text.TrimStart('+') == AppData.CommaSeparate(rally.GetMeterLength()));	// ゴールまで: the whole course at the start
 			for (int f = 0; f < 2000 && !(FormManager.GetInstance().GetCurrentForm() is GameForm); f++)
 				Frame(f % 40 == 39 ? KeyCode.Alpha2 : f % 8 == 0 ? KeyCode.Return : KeyCode.None);
 
@@ -89,6 +91,24 @@ namespace Program.Tests
 			Assert.Equal(player.time_, rally.clearTime_);
 			Assert.Equal(player.rank_, rally.bestRank_);
 			Assert.Equal(player.rank_ == 0, rally.IsWin());
+		}
+
+		// The racer list's pages (スキル順 ...): turning one leaves the chosen racer chosen, wherever the cursor stood.
+		[Fact]
+		public void TurningTheRacerListsPageKeepsTheChosenRacer()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			Customer chosen = (Customer)rally.GetEntrant(true)[0];
+			SubForm list = (SubForm)typeof(SubForm).GetMethod("CreateRaceEntrant", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { rally, chosen });
+			FormManager.GetInstance().Push(list);
+			Frame();
+			Frame();
+
+			Frame(KeyCode.DownArrow);
+			Frame(KeyCode.RightArrow);
+
+			Assert.Same(chosen, typeof(SubForm).GetField("customer_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list));
 		}
 
 		[Fact]

@@ -1089,7 +1089,7 @@ namespace form
 			{
 				num2 = 1f;
 			}
-			int num3 = (int)((float)num - (float)num * player.ProgressRatio2());
+			int num3 = (int)((float)num - (float)num * num2);
 			if (num3 < 0)
 			{
 				num3 = 0;
