@@ -22,7 +22,9 @@ namespace Program.Tests
 			AppData ap = AppData.GetInstance();
 			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
-			EventData guide = ap.eventList_[EventData.EV_RALLY_ENTRY_GUIDE];	// its term: the first talk has run
+			EventData guide = ap.eventList_[EventData.EV_RALLY_ENTRY_GUIDE];	// its term: the menu's first opening (which finds the first cup) has run
+			ap.eventList_[EventData.EV_FIRST_TALK].exeNum_ = 1;
+			ap.eventList_[EventData.EV_MENU_OPEN].ExeEvent();
 
 			PressUntil(guide.CheckEvent);
 			Assert.Equal(guide.id_, ap.player_.delayEventStock_.ElementAt(0).eventID_);

@@ -286,8 +286,10 @@ namespace Program.Tests
 		[Fact]
 		public void ATapOnAnItemOfATwoColumnListChoosesThatItem()
 		{
-			AppData ap = Start(new SubForm(SubForm.TYPE_BUILD_2));
-			SubForm form = (SubForm)FormManager.GetInstance().GetTopForm();
+			AppData ap = Start(null);
+			ap.eventList_[EventData.EV_FIRST_OPEN_BUILD].exeNum_ = 1;	// its first talk seen
+			SubForm form = new SubForm(SubForm.TYPE_BUILD_2);
+			FormManager.GetInstance().Push(form);
 			Frame();
 			form.scrollList_.select_ = 2;
 			Frame();
@@ -307,6 +309,7 @@ namespace Program.Tests
 		{
 			AppData ap = Start(null);
 			foreach (ChipModel m in ap.chipModelList_) if (m != null) m.find_ = 0;
+			ap.eventList_[EventData.EV_FIRST_OPEN_BUILD].exeNum_ = 1;	// its first talk seen
 			SubForm form = new SubForm(SubForm.TYPE_BUILD_2);
 			FormManager.GetInstance().Push(form);
 			for (int f = 0; f < 3; f++) Frame();
@@ -398,6 +401,7 @@ namespace Program.Tests
 		{
 			AppData ap = Start(null);
 			ap.eventList_[EventData.EV_MENU_OPEN].ExeEvent();
+			ap.eventList_[EventData.EV_RALLY_ENTRY_GUIDE].exeNum_ = 1;	// its guide seen
 			ap.rallyDataList_[1].find_ = 0;	// rank 1: the player has cleared no rank yet
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE));
 			Frame();
@@ -505,7 +509,7 @@ namespace Program.Tests
 		[Fact]
 		public void ATapBesideTheMainMenuClosesIt()
 		{
-			StartOnTheMap();
+			StartOnTheMap().eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talks seen
 			SubForm menu = new SubForm(SubForm.TYPE_MAIN_MENU);
 			FormManager.GetInstance().Push(menu);
 			for (int f = 0; f < 10; f++) Frame();

@@ -39,6 +39,7 @@ namespace Program.Tests
 		{
 			AppData ap = NewGame();
 			ap.eventList_[EventData.EV_MENU_OPEN].ExeEvent();	// finds the beginners' cup (rank -1)
+			ap.eventList_[EventData.EV_RALLY_ENTRY_GUIDE].exeNum_ = 1;	// its guide seen
 			ap.rallyDataList_[1].find_ = 0;	// rank 1: the player has cleared no rank yet
 			SubForm list = new SubForm(SubForm.TYPE_RACE);
 			FormManager.GetInstance().Push(list);
@@ -61,6 +62,22 @@ namespace Program.Tests
 			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 24 - 1;
 			ap.frmGame_.ProgressTime(1, 0);
 			Assert.True(ap.rallyDataList_[0].IsLineup());
+		}
+
+		// The race list's first opening: its guide talks over the list (what a screen opens as it runs comes right above it).
+		[Fact]
+		public void TheRaceListsGuideTalksOverIt()
+		{
+			AppData ap = NewGame();
+			ap.rallyDataList_[0].find_ = 0;
+			SubForm list = new SubForm(SubForm.TYPE_RACE);
+			FormManager.GetInstance().Push(list);
+
+			Frame();
+			Frame();
+
+			FormManager forms = FormManager.GetInstance();
+			Assert.Same(list, forms.GetForm(forms.GetFormsNum() - 2));
 		}
 
 		[Fact]

@@ -174,7 +174,7 @@ namespace Program.Tests
 			ap.save_.ints[AppData.SAVEI_YEAR] = 11;
 			SubForm score = null;
 			Assert.True(MenuTests.PressUntil(() => (score = FormManager.GetInstance().GetTopForm() as SubForm) != null && score.type_ == SubForm.TYPE_CLEAR_POINT));
-			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("次へ"))));	// its points all shown
+			Assert.True(MenuTests.PressUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("次へ"))));	// its talk over it turned, its points all shown
 			int crystals = ap.harvestList_[0].GetNum();
 			for (int i = 0; i < 5 && !ap.IsTakeData(); i++) MenuTests.Press(KeyCode.Alpha1);	// 次へ
 			Assert.True(ap.IsTakeData());

@@ -14,7 +14,7 @@ namespace bririlin.unity.form
 		internal static FormManagerBase current_;
 
 		List<FormBase> forms_ = new List<FormBase>();
-		FormBase shown_;
+		FormBase shown_, updating_;
 		int targetFps_ = 30;
 		float fps_;
 		int frames_;
@@ -82,7 +82,8 @@ namespace bririlin.unity.form
 
 		public FormBase GetTopForm() { return forms_.Count == 0 ? null : forms_[forms_.Count - 1]; }
 
-		public FormBase GetCurrentForm() { return forms_.Count == 0 ? null : forms_[0]; }
+		// The form updating now (AppData.Push puts what it opens right above it, in order), else the bottom one.
+		public FormBase GetCurrentForm() { return updating_ ?? (forms_.Count == 0 ? null : forms_[0]); }
 
 		public FormBase GetForm(int index) { return index < 0 || index >= forms_.Count ? null : forms_[index]; }
 
@@ -140,7 +141,9 @@ namespace bririlin.unity.form
 					if (!top.Init()) Pop(top);
 				}
 			}
-			if (top != null) top.Update();
+			updating_ = top;
+			try { if (top != null) top.Update(); }
+			finally { updating_ = null; }
 			Updated();
 		}
 
