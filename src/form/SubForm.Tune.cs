@@ -96,7 +96,7 @@ namespace form
 				suit = compati == 1 ? "◎" : compati == 2 ? "×" : "○";
 			} else {
 				apdat_.player_.DrawResearchIcon(g, x + 2, y + 2);
-				g.DrawString(LT("開発ポイント") + " (" + apdat_.player_.GetResearchPoint() + ")", x + 24, y + 5);
+				g.DrawString(Player.GetPointName() + " (" + apdat_.player_.GetResearchPoint() + ")", x + 24, y + 5);
 			}
 			g.SetColor(num > 0 ? AppData.COLOR_FONT_BLUE : AppData.COLOR_FONT_BLACK);
 			g.DrawString(num.ToString(), x + w - 48, y + 5, Graphics.HCENTER);

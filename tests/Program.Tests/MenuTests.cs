@@ -380,6 +380,20 @@ namespace Program.Tests
 			Assert.Equal(1, ranking.value1_);
 		}
 
+		// A processing method found: once its text is all shown, a tap closes it.
+		[Fact]
+		public void AFoundProcessingMethodClosesOnATap()
+		{
+			Start(null);
+			SubForm found = SubForm.CreateFindProcessSkill(1);
+			FormManager.GetInstance().Push(found);
+			for (int f = 0; f < 40; f++) Frame();
+
+			Tap(120, 200);
+
+			Assert.False(found.IsAlive());
+		}
+
 		[Fact]
 		public void TheDecideButtonTappedActsAsTheDecideKey()
 		{
