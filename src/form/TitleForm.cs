@@ -108,7 +108,7 @@ namespace form
 			string[] items = { LT("はじめから"), LT("つづきから"), LT("ハイスコア") };
 			for (int i = 0; i < items.Length; i++) {
 				bool active = i != MENU_CONTINUE || CanContinue();
-				DrawSelectBox(g, items[i], w / 2, h / 2 + 20 + i * 30, 140, Graphics.HCENTER, active, i == select_, Drug(131072 | i, active ? 1 : 0, 1));
+				DrawSelectBox(g, items[i], w / 2, h / 2 + 20 + i * 30, 140, Graphics.HCENTER, active, i == select_, Drug(131072 | i, active && apdat_.IsTopForm(this) ? 1 : 0, 1));
 			}
 		}
 	}

@@ -519,6 +519,20 @@ namespace Program.Tests
 			Assert.True(title.y < 165 && title.x + 60 <= GameView.GetInstance().GetGameWidth(), title.x + "," + title.y);	// the title at the middle of a box 120 wide
 		}
 
+		// The title under a window: its entries take no tap (the window on top would take it as its own choice).
+		[Fact]
+		public void TheTitlesEntriesTakeNoTapUnderAWindow()
+		{
+			AppData ap = Start(null);
+			ap.SaveNextGame();	// a cleared game: the start form asks for the map
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
+			Frame();
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_START_GAME));
+			for (int f = 0; f < 5; f++) Frame();
+
+			Assert.DoesNotContain(Touches(), c => (c.value & ~0xFFFF) == 131072 && c.width == 140);	// the title's entry boxes
+		}
+
 		// A tap beside the main menu's entries goes back, as its 戻る key does.
 		[Fact]
 		public void ATapBesideTheMainMenuClosesIt()
