@@ -165,6 +165,7 @@ namespace form
 
 		private void InitRankUp()
 		{
+			apdat_.player_.EventFlagOn(Player.FLAG_RANK_PAGE_OPEN);
 			apdat_.player_.updateDatasFlag_ = true;
 			apdat_.player_.UpdateDatas();
 			processStep_ = 0;
@@ -198,13 +199,14 @@ namespace form
 		private void DrawRankUp(Graphics g)
 		{
 			Player player = apdat_.player_;
+			int rankNo = System.Math.Min(player.rankNum_, apdat_.rankList_.Length) + 1;	// as 全体情報 counts it
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("ランクアップ"));
 			apdat_.DrawBox(g, 10, 24, 203, 122, false);
 			g.SetColor(AppData.COLOR_FONT_BLUE);
-			g.DrawString(LT("現在のランク <0>", player.rankNum_ + 1), 112, 30, Graphics.HCENTER);
+			g.DrawString(LT("現在のランク <0>", rankNo), 112, 30, Graphics.HCENTER);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			if (processStep_ == 1) {
-				g.DrawString(LT("ランク<0>になりました!!", player.rankNum_ + 1), 112, 70, Graphics.HCENTER);
+				g.DrawString(LT("ランク<0>になりました!!", rankNo), 112, 70, Graphics.HCENTER);
 				GameView.AddTouch(4);
 				return;
 			}
@@ -232,6 +234,7 @@ namespace form
 
 		private void InitPumpkin()
 		{
+			DrawWindowLRTouch_ = true;
 			list_ = new List<object>();
 			foreach (Pumpkin p in apdat_.pumpkinList_) {
 				if (!p.IsLineup()) continue;

@@ -427,9 +427,10 @@ namespace Program.Tests
 		[Fact]
 		public void TheRankUpsLeftSoftKeyOpensTheAchievements()
 		{
-			Start(new SubForm(SubForm.TYPE_RANK_UP));
+			AppData ap = Start(new SubForm(SubForm.TYPE_RANK_UP));
 			Frame();
 			Frame();
+			Assert.True(ap.player_.CheckEventFlag(game.Player.FLAG_RANK_PAGE_OPEN));	// seen: the menu's NEW on it goes
 			Press(KeyCode.Escape);
 			Assert.True(TopIs(SubForm.TYPE_ACHIEVE));
 		}
