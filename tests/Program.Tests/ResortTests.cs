@@ -120,6 +120,18 @@ namespace Program.Tests
 			Assert.Equal(new[] { 0, 0, popular, map.popular_ - popular, mood, map.mood_ - mood }, ap.frmGame_.pisteScoreEffect_);
 		}
 
+		// 移動: the facility over its own place is in nobody's way (no 置き換え, which would remove it and lose its figures).
+		[Fact]
+		public void AFacilityBeingMovedIsNotInItsOwnWay()
+		{
+			AppData ap = NewGame();
+			MapChip restaurant = ap.player_.map_.buildAll_.Find(b => b.GetModel().buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_RESTAURANT).parent_;
+
+			ap.frmGame_.ReplaceMode(restaurant);
+
+			Assert.Empty(ap.player_.map_.BuildArea(restaurant.building_.GetModel(), restaurant.ax_, restaurant.ay_, ap.frmGame_.buildRotate_));	// what GameForm's 置き換え removes
+		}
+
 		// Touching the lobby shows the month's information: the guests of this month and the month's profit.
 		[Fact]
 		public void TheLobbysTouchShowsTheMonthsGuests()

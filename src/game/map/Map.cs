@@ -640,6 +640,8 @@ namespace game.map
 		public List<MapChip> BuildArea(ChipModel model, int ax, int ay, int rotate)
 		{
 			List<MapChip> list = new List<MapChip>();
+			form.GameForm game = apdat_.frmGame_;	// a facility being moved is not in its own way (GameForm.ProReplace keeps it)
+			MapChip moving = game != null && game.state_ == form.GameForm.STATE_REPLACE ? GetMapChip(game.replaceX_, game.replaceY_) : null;
 			int[] area = GetArea(model, ax, ay, rotate);
 			for (int y = area[1]; y < area[1] + area[3]; y++)
 			{
@@ -651,7 +653,7 @@ namespace game.map
 						continue;
 					}
 					MapChip target = chip.building_ != null ? chip.building_.parent_ : null;
-					if (target != null && !list.Contains(target))
+					if (target != null && target != moving && !list.Contains(target))
 					{
 						list.Add(target);
 					}
