@@ -120,6 +120,21 @@ namespace Program.Tests
 			Assert.Equal(new[] { 0, 0, popular, map.popular_ - popular, mood, map.mood_ - mood }, ap.frmGame_.pisteScoreEffect_);
 		}
 
+		// 編集 of the start lift: its top can go back where it stood (the lift being edited is hidden, not in its own way),
+		// as the first commit's placement rule lays it.
+		[Fact]
+		public void AnEditedLiftsTopCanGoBackWhereItStood()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			LiftSet lift = map.liftSet_[0];
+			MapChip top = lift.node_[lift.node_.Count - 1].parent_;
+
+			ap.frmGame_.EditLiftMode((LiftSet.Node)lift.node_[0]);
+
+			Assert.Contains(top, form.GameForm.GetLiftSetPos(map, null, ap.frmGame_.editLift_, true, true, true));
+		}
+
 		// 移動: the facility over its own place is in nobody's way (no 置き換え, which would remove it and lose its figures).
 		[Fact]
 		public void AFacilityBeingMovedIsNotInItsOwnWay()

@@ -666,12 +666,14 @@ namespace game.map
 		{
 			int w = reverse ? model.height_ : model.width_;
 			int h = reverse ? model.width_ : model.height_;
+			form.GameForm game = apdat_.frmGame_;	// the lift being edited is not in its own way (hidden while edited, removed when it is done)
+			LiftSet edit = game != null && game.state_ == form.GameForm.STATE_BUILD_LIFT ? game.liftEdit_ : null;
 			for (int y = ay - (h - 1); y <= ay; y++)
 			{
 				for (int x = ax - (w - 1); x <= ax; x++)
 				{
 					MapChip chip = GetMapChip(x, y);
-					if (chip == null || chip.baseType_ != MapChip.BASE_TYPE_PISTE || chip.building_ != null || chip.develop_ != null || chip.hideID_ != -1)
+					if (chip == null || chip.baseType_ != MapChip.BASE_TYPE_PISTE || (chip.building_ != null && !(chip.building_ is LiftSet.Node n && n.liftSet_ == edit)) || chip.develop_ != null || chip.hideID_ != -1)
 					{
 						return false;
 					}
