@@ -135,6 +135,23 @@ namespace Program.Tests
 			Assert.Contains(top, form.GameForm.GetLiftSetPos(map, null, ap.frmGame_.editLift_, true, true, true));
 		}
 
+		// At night the map is tinted dark blue, and round a lamp its light is added to that blue (DebugForm's light page).
+		[Fact]
+		public void AtNightALampAddsItsLightToTheNightsBlue()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			Building lamp = map.buildAll_.Find(b => b.GetModel().IsLighting());
+			int[] light = lamp.GetModel().GetLightColor();
+			ap.save_.ints[AppData.SAVEI_SEC] = 20 * 3600;
+
+			ap.player_.UpdataMapInfo();
+
+			UnityEngine.Color dark = map.lightMap_[0][map.lightMap_[0].Length - 1], lit = map.lightMap_[lamp.parent_.ay_][lamp.parent_.ax_];
+			Assert.Equal(new[] { 0, 17, 126 }, new[] { (int)Math.Round(dark.r * 255), (int)Math.Round(dark.g * 255), (int)Math.Round(dark.b * 255) });
+			Assert.Equal(new[] { Math.Min(255, light[0]), Math.Min(255, 17 + light[1]), Math.Min(255, 126 + light[2]) }, new[] { (int)Math.Round(lit.r * 255), (int)Math.Round(lit.g * 255), (int)Math.Round(lit.b * 255) });
+		}
+
 		// 移動: the facility over its own place is in nobody's way (no 置き換え, which would remove it and lose its figures).
 		[Fact]
 		public void AFacilityBeingMovedIsNotInItsOwnWay()

@@ -432,18 +432,20 @@ namespace game.map
 			}
 		}
 
-		// 夜は暗く、照明の周りは照明の色で照らす
+		// 夜は暗い青（DebugForm の照明ページの R0 G17 B126）、照明の周りはそれに照明の色を足す
+		private static readonly int[] NIGHT_COLOR = { 0, 17, 126 };
+
 		private void UpdateLightMap()
 		{
 			bool night = apdat_.GetTimeZone() == 3;
-			float def = night ? 0.5f : 1f;
+			UnityEngine.Color def = night ? new UnityEngine.Color(NIGHT_COLOR[0] / 255f, NIGHT_COLOR[1] / 255f, NIGHT_COLOR[2] / 255f, 1f) : new UnityEngine.Color(1f, 1f, 1f, 1f);
 			lightMap_ = new UnityEngine.Color[mapchips_.Length][];
 			for (int y = 0; y < mapchips_.Length; y++)
 			{
 				lightMap_[y] = new UnityEngine.Color[mapchips_[y].Length];
 				for (int x = 0; x < lightMap_[y].Length; x++)
 				{
-					lightMap_[y][x] = new UnityEngine.Color(def, def, def, 1f);
+					lightMap_[y][x] = def;
 				}
 			}
 			if (!night)
@@ -465,7 +467,7 @@ namespace game.map
 					{
 						if (Lib.CheckLength(lightMap_, x, y))
 						{
-							lightMap_[y][x] = new UnityEngine.Color(rgb[0] / 255f, rgb[1] / 255f, rgb[2] / 255f, 1f);
+							lightMap_[y][x] = new UnityEngine.Color(AppData.Clamp(NIGHT_COLOR[0] + rgb[0], 0, 255) / 255f, AppData.Clamp(NIGHT_COLOR[1] + rgb[1], 0, 255) / 255f, AppData.Clamp(NIGHT_COLOR[2] + rgb[2], 0, 255) / 255f, 1f);
 						}
 					}
 				}
