@@ -179,7 +179,7 @@ namespace surface
 			FormBase form = FormManager.GetInstance().GetTopForm();
 			// A touch held on what is drawn no more (the screen has changed under it) acts no more; letting go still ends it.
 			if (e.type != TouchEvent.UP && e.type != TouchEvent.OUT && !components_.Exists(t => t.id == e.component.id && t.value == e.component.value)) return;
-			if (form == null || !form.OnTouchEvent(e)) return;
+			if (form == null || !form.inited_ || !form.OnTouchEvent(e)) return;	// a form opened since the frame was drawn has not started
 			try
 			{
 				Dispatch(form, e);

@@ -576,6 +576,23 @@ namespace Program.Tests
 			Assert.Equal(money + 20 * 3000, ap.player_.GetMoney());
 		}
 
+		// A tap on the menu's reward button let go in the frame a window opens over the menu reaches no window not yet
+		// started (the new window took it before its Init and threw).
+		[Fact]
+		public void ATapLetGoAsAWindowOpensOverTheMenuReachesNoWindowNotStarted()
+		{
+			StartOnTheMap().eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talks seen
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
+			for (int f = 0; f < 10; f++) Frame();
+			TouchComponent reward = Touches().Find(t => t.value >> 16 == 0x24);
+			SubForm dialog = SubForm.MakeDialog("!");
+			FormManager.GetInstance().Push(dialog);	// as the menu's update opens a window
+
+			Tap(reward.x + 50, reward.y + 30);
+
+			Assert.Same(dialog, FormManager.GetInstance().GetTopForm());
+		}
+
 		[Fact]
 		public void EmptyArgumentsLeaveThePlaceholdersForTheCallerToFill()
 		{
