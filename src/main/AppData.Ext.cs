@@ -731,6 +731,8 @@ namespace main
 				for (int i = 0; i < spr.Length; i++) {
 					if (i + 1 >= spr.Length || spr[i + 1][1] != -99) b.parent_.DrawMapChip(g, x + (s.IsFlipHorizontal() ? 60 : 0), y, s, b.GetFrame(), i);
 				}
+			} else if (obj is LiftSet.Lift) {
+				((LiftSet.Lift)obj).Draw(g, x, y);	// x, y: the map's offset
 			} else if (obj is HumanBase) {
 				((HumanBase)obj).Draw(g, x, y);
 			} else if (obj is game.race.Racer) {

@@ -27,6 +27,17 @@ namespace Program.Tests
 			return ap;
 		}
 
+		// A customer riding a lift, or null.
+		static HumanCustomer Rider(AppData ap)
+		{
+			for (int i = 0; i < ap.humans_[0].Size(); i++)
+			{
+				HumanCustomer h = ap.humans_[0].ElementAt(i) as HumanCustomer;
+				if (h != null && h.liftState_ == HumanCustomer.LIFT_STATE_RIDE) return h;
+			}
+			return null;
+		}
+
 		static void Frames(AppData ap, int n, Func<bool> done)
 		{
 			for (int f = 0; f < n && !done(); f++)
@@ -52,15 +63,7 @@ namespace Program.Tests
 			AppData ap = NewGame();
 			HumanCustomer rider = null;
 
-			Frames(ap, 20000, () =>
-			{
-				for (int i = 0; i < ap.humans_[0].Size(); i++)
-				{
-					HumanCustomer h = ap.humans_[0].ElementAt(i) as HumanCustomer;
-					if (h != null && h.liftState_ == HumanCustomer.LIFT_STATE_RIDE) rider = h;
-				}
-				return rider != null;
-			});
+			Frames(ap, 20000, () => (rider = Rider(ap)) != null);
 
 			Assert.NotNull(rider);
 			Assert.True(rider.ticket_);
@@ -68,6 +71,31 @@ namespace Program.Tests
 			Assert.Equal(ChipModel.HOTEL_BUILD_TYPE_LOCKER, locker.GetModel().buildHotelType_);
 			Assert.True(0 < locker.monthlyProfit_);	// the bag's place is paid for
 			Assert.Contains(ap.player_.map_.liftSet_[0].lift_, l => l.humans_.Contains(rider));
+		}
+
+		// The map draws each lift's chairs, and a chair its riders (who are hidden from their own drawing while they ride).
+		[Fact]
+		public void AChairOfTheLiftIsDrawnWithItsRider()
+		{
+			AppData ap = NewGame();
+			HumanCustomer rider = null;
+			Frames(ap, 20000, () => (rider = Rider(ap)) != null);
+			LiftSet.Lift chair = ap.player_.map_.liftSet_[0].lift_.Find(l => l.humans_.Contains(rider));
+
+			int withRider = Pictures(ap), withoutRider;
+			chair.humans_.Clear();
+			withoutRider = Pictures(ap);
+
+			Assert.True(withoutRider < withRider, withRider + " pictures with the rider, " + withoutRider + " without");
+		}
+
+		// The pictures of the map drawn once.
+		static int Pictures(AppData ap)
+		{
+			UnityEngine.Frame.Begin();
+			ap.ClearZSortObjects();	// as the map screen does before it
+			ap.frmGame_.DrawMainMap(bririlin.unity.ui.Canvas.GetInstance().GetGraphics(), ap.player_.map_, null, 0, 0);
+			return UnityEngine.Frame.Images;
 		}
 
 		// The rental shop charges the rental prices of what the customer takes, and books that as its sales.

@@ -248,6 +248,13 @@ namespace game.map
 					((Building)chip.building_).RegistZSortObject(this, chip.x_, chip.y_, chip.x_ + ofX, chip.y_ + ofY, depth);
 				}
 			}
+			// リフトの搬器（乗っている客は搬器が描く）。編集中のリフトは隠れている
+			form.GameForm game = apdat_.frmGame_;
+			foreach (LiftSet set in liftSet_)
+			{
+				if (game != null && game.state_ == form.GameForm.STATE_BUILD_LIFT && set == game.liftEdit_) continue;
+				foreach (LiftSet.Lift lift in set.lift_) apdat_.InsertGameObject(0, AppData.GOBJTYPE_LIFT, GetDepth(lift.x_, lift.GetDepthY(false)), ofX, ofY, lift, null);
+			}
 		}
 
 		public override void UpdataMapInfo()
