@@ -266,6 +266,18 @@ namespace Program.Tests
 			Assert.Equal(cost, ap.player_.moneyTable_[Player.MONEY_TYPE_RUNNING][Player.MONEY_MONTH][1]);
 		}
 
+		// The hotel's entrance is laid under the people with the resort's door design (MapChip.DrawUnder finds its door part).
+		[Fact]
+		public void TheEntranceIsLaidWithTheResortsDoor()
+		{
+			MapChip entrance = game_.Value.player_.map_.entrance_[0].parent_;
+			UnityEngine.Frame.Begin();
+
+			entrance.DrawUnder(Canvas.GetInstance().GetGraphics(), 0, 0);
+
+			Assert.Equal(1, UnityEngine.Frame.Images);
+		}
+
 		[Fact]
 		public void ALiftStationNeedsRoomForItsPillarBesideIt()
 		{
