@@ -15,10 +15,19 @@ namespace Program.Tests
 	{
 		static void PressUntil(Func<bool> done) { MenuTests.PressUntil(done); }
 
+		static bool booted_;
+
+		// The boot done once (a test here leaves the map on top, where the boot left the title).
+		static void Boot()
+		{
+			if (!booted_) ShopTests.WaitBoot();
+			booted_ = true;
+		}
+
 		[Fact]
 		public void AnEventWhoseTermHoldsIsStockedAndShowsItsForm()
 		{
-			ShopTests.WaitBoot();
+			Boot();
 			AppData ap = AppData.GetInstance();
 			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
@@ -34,6 +43,34 @@ namespace Program.Tests
 			Assert.Equal(SubForm.TYPE_NEW_TALK, top.type_);
 			List<Talk.Obj> talks = (List<Talk.Obj>)typeof(SubForm).GetField("talkList_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(top);
 			Assert.Same(ap.talkList_[guide.moveScript_[0][1]], talks[0].parent_);
+		}
+
+		// The idea event (a research becomes possible) shows the secretary the player has chosen in its picture.
+		[Fact]
+		public void TheIdeaEventShowsTheChosenSecretary()
+		{
+			Boot();
+			AppData ap = AppData.GetInstance();
+			SubForm idea = SubForm.MakeEvent(Array.Find(ap.evMessageList_, m => m != null && m.type_ == EvMessage.TYPE_IDEA), "");
+			FormManager.GetInstance().Push(idea);
+			MenuTests.Frame();
+			int slot = Hisyo.GetHisyo().eventIdea_;
+			bririlin.unity.ui.Image own = ap.resHisyo_.img[slot], none = bririlin.unity.ui.Image.CreateImage(1, 1);
+			none.Dispose();
+
+			int with = Images(), without;
+			ap.resHisyo_.img[slot] = none;	// the secretary's picture draws nothing
+			without = Images();
+			ap.resHisyo_.img[slot] = own;
+			FormManager.GetInstance().Pop(idea);
+
+			Assert.Equal(with - 1, without);
+		}
+
+		static int Images()
+		{
+			MenuTests.Frame();
+			return UnityEngine.Frame.Images;
 		}
 	}
 }

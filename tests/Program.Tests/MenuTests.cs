@@ -19,7 +19,7 @@ namespace Program.Tests
 	// The screens of the main menu, driven by keys in a new game of the booted application.
 	public class MenuTests : IClassFixture<StartTests.Boot>
 	{
-		static void Frame()
+		internal static void Frame()
 		{
 			MonoBehaviour.StartNew();
 			MonoBehaviour.SendToAll("Update");
