@@ -7,6 +7,8 @@ using game.map;
 using game.race;
 using main;
 using UnityEngine;
+using bririlin.unity.graphics;
+using bririlin.unity.ui;
 using Xunit;
 
 namespace Program.Tests
@@ -108,6 +110,33 @@ namespace Program.Tests
 			Assert.Equal(player.time_, rally.clearTime_);
 			Assert.Equal(player.rank_, rally.bestRank_);
 			Assert.Equal(player.rank_ == 0, rally.IsWin());
+		}
+
+		// The race lays its course (the ground and what stands on it) in its offscreen's statics, which the first frame draws
+		// once by itself: the race never asks for them.
+		[Fact]
+		public void TheRacesFirstFrameLaysItsCourse()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			RaceForm race = new RaceForm(rally.id_, (Customer)rally.GetEntrant(true)[0]);
+			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			Frame();
+			int laid = 0, images = 0;
+			Offscreen screen = Offscreen.CreateOffscreen(race.RenderScreen, (g, o) =>
+			{
+				UnityEngine.Frame.Begin();
+				race.StaticRender(g, o);
+				images = UnityEngine.Frame.Images;
+				return 0 < ++laid;
+			}, (out int w, out int h, out Image.Format format, out Image.Filter filter) => { w = 2000; h = 2000; format = Image.Format.ARGB32; filter = Image.Filter.Point; }, 0);
+
+			Frame();
+			Frame();
+			screen.Dispose();
+
+			Assert.Equal(1, laid);
+			Assert.True(0 < images);	// its chips
 		}
 
 		// The racer list's pages (スキル順 ...): turning one leaves the chosen racer chosen, wherever the cursor stood.

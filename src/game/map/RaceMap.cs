@@ -137,8 +137,17 @@ namespace game.map
 			return AddRouteCost(chip, angle);
 		}
 
+		// コースの地面と障害（モデルの無いマスはコース）
 		public override void DrawOffScreen(Graphics g, int viewX, int viewY, int viewW, int viewH, int ofX, int ofY)
 		{
+			AppData ap = AppData.GetInstance();
+			foreach (RaceChip[] line in mapchips_)
+			{
+				foreach (RaceChip chip in line)
+				{
+					ap.resRace_.DrawSeb(g, chip.x_ + ofX, chip.y_ + ofY, (chip.GetModel() ?? ap.raceChipList_[0]).seb_, 0);
+				}
+			}
 		}
 
 		public override void RegistZSort(int ofX, int ofY)

@@ -12,6 +12,7 @@ namespace bririlin.unity.graphics
 		static readonly List<Offscreen> live_ = new List<Offscreen>();
 
 		RenderCallback render_, staticRender_;
+		bool staticsDrawn_;	// a new offscreen draws its statics once by itself (the callers' reset flags ask only for redraws)
 		int depth_;
 		Matrix statics_ = new Matrix();
 
@@ -43,6 +44,7 @@ namespace bririlin.unity.graphics
 					o.Image.texts_.Clear();
 					o.Image.pictures_.Clear();
 					o.render_(new Graphics(o.Image), o);
+					if (!o.staticsDrawn_) o.RenderStatics();	// after the render, which sets where they go
 				}
 		}
 
@@ -56,7 +58,7 @@ namespace bririlin.unity.graphics
 			if (staticRender_ == null) return;
 			Graphics g = new Graphics(Image);
 			g.PushMatrix(statics_);
-			staticRender_(g, this);
+			staticsDrawn_ = staticRender_(g, this);	// false: not drawn yet (its screen is not up), tried again next frame
 		}
 
 		public void Dispose()
