@@ -227,6 +227,30 @@ namespace Program.Tests
 			Assert.Null(forest.GetDevelopArea());
 		}
 
+		// A develop area with an uncleared one beside it can be reserved (予約); 開拓 on that one then pays for both and sends
+		// the workers, who clear both.
+		[Fact]
+		public void AReservedDevelopAreaIsClearedWithTheNextOne()
+		{
+			AppData ap = NewGame();
+			ap.eventList_[0].ExeEvent();	// the first event of the map opens the development
+			MapChip first = ap.player_.map_.mapchips_[3][9], next = ap.frmGame_.GetDevelopReserveArea(first)[0];
+			long money = ap.player_.GetMoney();
+			int cost = first.GetDevelopArea().GetCost() + next.GetDevelopArea().GetCost();
+			BuildCommand command = new BuildCommand(ap.frmGame_);
+			Assert.True(command.Init(first));
+			command.command_.Find(c => c.type_ == BuildCommand.TYPE_RESERVE).func_();
+			command = ap.frmGame_.buildCommand_ = new BuildCommand(ap.frmGame_);	// as the map's reserving opens it
+			Assert.True(command.Init(next));
+
+			command.command_.Find(c => c.type_ == BuildCommand.TYPE_DEVELOP).func_();
+
+			Assert.Equal(money - cost, ap.player_.GetMoney());
+			Frames(ap, 8000, () => first.GetDevelopArea() == null && next.GetDevelopArea() == null);
+			Assert.Null(first.GetDevelopArea());
+			Assert.Null(next.GetDevelopArea());
+		}
+
 		[Fact]
 		public void TheEntrancesCommandChangesItsDoorToTheNextOne()
 		{
