@@ -67,6 +67,28 @@ namespace Program.Tests
 			Assert.Equal(with - 1, without);
 		}
 
+		// The event of guests found shows each of them (a head and a body).
+		[Fact]
+		public void TheEventOfGuestsFoundShowsEachOfThem()
+		{
+			Boot();
+			AppData ap = AppData.GetInstance();
+
+			int one = EventImages(new List<Customer> { ap.customerList_[0] }), two = EventImages(new List<Customer> { ap.customerList_[0], ap.customerList_[1] });
+
+			Assert.Equal(one + 2, two);
+		}
+
+		static int EventImages(List<Customer> found)
+		{
+			SubForm ev = SubForm.CreateFindCustoemr(found, "");
+			FormManager.GetInstance().Push(ev);
+			MenuTests.Frame();
+			int images = Images();
+			FormManager.GetInstance().Pop(ev);
+			return images;
+		}
+
 		static int Images()
 		{
 			MenuTests.Frame();
