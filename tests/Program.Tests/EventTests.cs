@@ -79,6 +79,20 @@ namespace Program.Tests
 			Assert.Equal(one + 2, two);
 		}
 
+		// A news item shows its headline in a balloon over its picture.
+		[Fact]
+		public void ANewsItemShowsItsHeadline()
+		{
+			Boot();
+			SubForm news = SubForm.MakeNews(0, "");
+			FormManager.GetInstance().Push(news);
+			MenuTests.Frame();
+			MenuTests.Frame();
+			FormManager.GetInstance().Pop(news);
+
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == AppData.GetInstance().newsList_[0].headLine_);
+		}
+
 		static int EventImages(List<Customer> found)
 		{
 			SubForm ev = SubForm.CreateFindCustoemr(found, "");
