@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 using Xunit;
 using bririlin.unity.ui;
@@ -276,6 +277,35 @@ namespace Program.Tests
 			entrance.DrawUnder(Canvas.GetInstance().GetGraphics(), 0, 0);
 
 			Assert.Equal(1, UnityEngine.Frame.Images);
+		}
+
+		// The frame around chosen chips (a facility, a develop area, a placing) has a corner at each of its four corners.
+		[Fact]
+		public void TheFrameAroundChosenChipsHasFourCorners()
+		{
+			MethodInfo frame = typeof(form.GameForm).GetMethod("DrawChipFrame", BindingFlags.NonPublic | BindingFlags.Instance, null,
+				new[] { typeof(Graphics), typeof(int), typeof(int), typeof(int), typeof(int), typeof(int), typeof(int), typeof(bool), typeof(bool), typeof(bool) }, null);
+			UnityEngine.Frame.Begin();
+
+			frame.Invoke(game_.Value.frmGame_, new object[] { Canvas.GetInstance().GetGraphics(), 10, 10, 2, 2, 0, 0, true, false, false });
+
+			Assert.Equal(4, UnityEngine.Frame.Images);
+		}
+
+		// Pictures drawn by their parts' kinds: a guest with their face on, a night light with its glow.
+		[Fact]
+		public void AGuestIsDrawnWithTheirFaceAndANightLightWithItsGlow()
+		{
+			AppData ap = game_.Value;
+			Graphics g = Canvas.GetInstance().GetGraphics();
+			UnityEngine.Frame.Begin();
+			ap.customerList_[0].DrawBody(g, 60, 60, 2, 0);
+			Assert.Equal(2, UnityEngine.Frame.Images);	// the body, the head
+
+			ChipModel lamp = Array.Find(ap.chipModelList_, m => m != null && m.type_ == ChipModel.TYPE_PISTE_BUILD && m.pisteLight_ == 0);
+			UnityEngine.Frame.Begin();
+			lamp.DrawSample(g, 50, 50, 1, 2);
+			Assert.Equal(2, UnityEngine.Frame.Images);	// the lamp, its glow
 		}
 
 		[Fact]

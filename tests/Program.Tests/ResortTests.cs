@@ -98,6 +98,25 @@ namespace Program.Tests
 			return UnityEngine.Frame.Images;
 		}
 
+		// Guests walking in everyday clothes leave footprints in the winter's snow.
+		[Fact]
+		public void GuestsWalkingLeaveFootprintsInTheSnow()
+		{
+			AppData ap = NewGame();
+			Assert.True(ap.IsWinter());
+
+			Frames(ap, 6000, () => Walkers(ap).Exists(h => h.footprints_.Exists(f => 0 <= f.seb_)));
+
+			Assert.Contains(Walkers(ap), h => h.footprints_.Exists(f => 0 <= f.seb_));
+		}
+
+		static List<HumanCustomer> Walkers(AppData ap)
+		{
+			List<HumanCustomer> list = new List<HumanCustomer>();
+			for (int i = 0; i < ap.humans_[0].Size(); i++) if (ap.humans_[0].ElementAt(i) is HumanCustomer h) list.Add(h);
+			return list;
+		}
+
 		// The rental shop charges the rental prices of what the customer takes, and books that as its sales.
 		[Fact]
 		public void ARentalShopChargesThePricesOfWhatIsRented()

@@ -8,11 +8,11 @@ namespace bririlin.unity.ui
 	// The images, sprites (Seb) and sounds of one resource pack. A pack (a record of the resource
 	// store, or a file the game ships) is UTF-8 text, one entry a line, '#' starting a comment:
 	//   img <name> <width> <height>                          blank image
-	//   seb <name> <width> <height> <frames> <image> [flip] [layers=<n>] [mark=<id>,<x>,<y>,<w>,<h>[,<flipX>[,<u>]] ...]
+	//   seb <name> <width> <height> <frames> <image> [flip] [layers=<n>] [mark=<id>,<x>,<y>,<w>,<h>[,<flipX>[,<u>[,<angle>]]] ...]
 	//                                                        sprite: <frames> frames of one part showing img[<image>] (-1: none),
-	//                                                        n - 1 empty parts, then a part with no image for each mark=
-	//                                                        (points the game reads: visit, locker and ride places (id below -1),
-	//                                                        lift routes (u: the timing))
+	//                                                        n - 1 empty parts, then a part for each mark=: its image or kind
+	//                                                        (a head, a corner) or, below -1, a point the game reads (visit,
+	//                                                        locker and ride places, lift routes (u: the timing))
 	//   snd <name>                                           sound
 	//   set <name>                                           the entries up to the next set line form the set <name>
 	// Entries of a kind are numbered in the order they come. A set loads only into a manager made with its

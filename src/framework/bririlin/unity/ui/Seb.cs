@@ -15,7 +15,7 @@ namespace bririlin.unity.ui
 		int curFrame_;
 
 		// Blank placeholder art: every frame is one part of the whole size on image (or -1), then layers - 1 empty parts of that size,
-		// then a part with no image for each of marks ({id, x, y, width, height[, flipX[, u]]}).
+		// then a part for each of marks ({id, x, y, width, height[, flipX[, u[, angle]]]}; id is its image or kind, below -1 a marker).
 		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip, int layers, int[][] marks)
 		{
 			manager_ = manager;
@@ -30,7 +30,7 @@ namespace bririlin.unity.ui
 				for (int m = 0; m < marks.Length; m++)
 				{
 					int[] k = marks[m];
-					frames_[f][n + m] = new int[] { n + m, k[0], k.Length > 6 ? k[6] : 0, 0, k[3], k[4], k[1], k[2], k.Length > 5 ? k[5] : 0, 0, 0, 0, -1, 0 };
+					frames_[f][n + m] = new int[] { n + m, k[0], k.Length > 6 ? k[6] : 0, 0, k[3], k[4], k[1], k[2], k.Length > 5 ? k[5] : 0, 0, k.Length > 7 ? k[7] : 0, 0, -1, 0 };
 				}
 			}
 		}
