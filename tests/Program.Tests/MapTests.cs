@@ -292,15 +292,20 @@ namespace Program.Tests
 			Assert.Equal(4, UnityEngine.Frame.Images);
 		}
 
-		// Pictures drawn by their parts' kinds: a guest with their face on, a night light with its glow.
+		// Pictures drawn by their parts' kinds: a guest with their face on, a skier with their skis, a night light with its glow.
 		[Fact]
-		public void AGuestIsDrawnWithTheirFaceAndANightLightWithItsGlow()
+		public void AGuestIsDrawnWithTheirFaceASkierWithTheirSkisAndANightLightWithItsGlow()
 		{
 			AppData ap = game_.Value;
 			Graphics g = Canvas.GetInstance().GetGraphics();
 			UnityEngine.Frame.Begin();
 			ap.customerList_[0].DrawBody(g, 60, 60, 2, 0);
 			Assert.Equal(2, UnityEngine.Frame.Images);	// the body, the head
+
+			int[] equip = { Array.FindIndex(ap.skiList_, s => s != null && s.type_ == Ski.TYPE_SKI), -1, -1, -1, Array.FindIndex(ap.skiList_, s => s != null && s.type_ == Ski.TYPE_WEAR), -1, -1, -1 };
+			UnityEngine.Frame.Begin();
+			ap.customerList_[0].DrawWear(g, 60, 60, 2, 0, equip);
+			Assert.Equal(3, UnityEngine.Frame.Images);	// the wear, the head, the skis
 
 			ChipModel lamp = Array.Find(ap.chipModelList_, m => m != null && m.type_ == ChipModel.TYPE_PISTE_BUILD && m.pisteLight_ == 0);
 			UnityEngine.Frame.Begin();
