@@ -292,15 +292,19 @@ namespace Program.Tests
 			Assert.Equal(4, UnityEngine.Frame.Images);
 		}
 
-		// Pictures drawn by their parts' kinds: a guest with their face on, a skier with their skis, a night light with its glow.
+		// Pictures drawn by their parts' kinds: a guest with their face on and what they carry, a skier with their skis,
+		// a night light with its glow.
 		[Fact]
-		public void AGuestIsDrawnWithTheirFaceASkierWithTheirSkisAndANightLightWithItsGlow()
+		public void PartsOfAPictureAreDrawnByTheirKinds()
 		{
 			AppData ap = game_.Value;
 			Graphics g = Canvas.GetInstance().GetGraphics();
 			UnityEngine.Frame.Begin();
 			ap.customerList_[0].DrawBody(g, 60, 60, 2, 0);
 			Assert.Equal(2, UnityEngine.Frame.Images);	// the body, the head
+			UnityEngine.Frame.Begin();
+			ap.customerList_[0].DrawBody(g, 60, 60, 2, 0, 1, -1, ap.foodList_[0], null, -1, 0, new List<int> { 0 });
+			Assert.Equal(4, UnityEngine.Frame.Images);	// and the food bought, the harvest picked
 
 			int[] equip = { Array.FindIndex(ap.skiList_, s => s != null && s.type_ == Ski.TYPE_SKI), -1, -1, -1, Array.FindIndex(ap.skiList_, s => s != null && s.type_ == Ski.TYPE_WEAR), -1, -1, -1 };
 			UnityEngine.Frame.Begin();
