@@ -79,18 +79,27 @@ namespace Program.Tests
 			Assert.Equal(one + 2, two);
 		}
 
-		// A news item shows its headline in a balloon over its picture.
+		// A news item shows its headline in a balloon over its picture, and the chosen secretary (a news picture names pen6.png).
 		[Fact]
-		public void ANewsItemShowsItsHeadline()
+		public void ANewsItemShowsItsHeadlineAndTheSecretary()
 		{
 			Boot();
+			AppData ap = AppData.GetInstance();
 			SubForm news = SubForm.MakeNews(0, "");
 			FormManager.GetInstance().Push(news);
 			MenuTests.Frame();
-			MenuTests.Frame();
+			int slot = Hisyo.GetHisyo().eventPen6_;
+			bririlin.unity.ui.Image own = ap.resHisyo_.img[slot], none = bririlin.unity.ui.Image.CreateImage(1, 1);
+			none.Dispose();
+
+			int with = Images(), without;
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ap.newsList_[0].headLine_);
+			ap.resHisyo_.img[slot] = none;	// the secretary's picture draws nothing
+			without = Images();
+			ap.resHisyo_.img[slot] = own;
 			FormManager.GetInstance().Pop(news);
 
-			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == AppData.GetInstance().newsList_[0].headLine_);
+			Assert.Equal(with - 1, without);
 		}
 
 		static int EventImages(List<Customer> found)
