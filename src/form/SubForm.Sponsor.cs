@@ -23,6 +23,7 @@ namespace form
 
 		private bool ProSponsor()
 		{
+			if (ExeEvent(EventData.EV_SPONSOR_OPEN)) return true;
 			if (processStep_ == SPONSOR_PRO_LIST) {
 				scrollList_.Update();
 				if (canvas_.CheckKeyPulse(1048576) && scrollList_.list_.Count > 0) {

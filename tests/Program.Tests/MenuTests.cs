@@ -136,6 +136,8 @@ namespace Program.Tests
 			sponsor.find_ = 0;
 			long money = ap.player_.GetMoney();
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_SPONSOR));
+			Frame();
+			Assert.True(TopIs(SubForm.TYPE_NEW_TALK));	// its guide first (EV_SPONSOR_OPEN)
 
 			Assert.True(PressUntil(() => sponsor.IsContract()));
 			Assert.Equal(money + sponsor.donations_, ap.player_.GetMoney());
@@ -151,6 +153,29 @@ namespace Program.Tests
 			Assert.True(PressUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == "1,234")));	// the guests it served: a count
 			Assert.True(PressUntil(() => !ap.player_.contractSponsor_.Contains(sponsor)));
 			Assert.False(sponsor.IsContract());
+		}
+
+		// A harvest given to a facility adds to its fee level: twice as much where it suits the facility, half where it does not.
+		[Fact]
+		public void AHarvestGivenToAFacilityCountsByHowItSuitsIt()
+		{
+			AppData ap = Start(null);
+			ChipModel restaurant = Array.Find(ap.chipModelList_, m => m != null && m.IsInterestChip() && m.buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_RESTAURANT);
+			Harvest snow = ap.harvestList_[0], wood = ap.harvestList_[1];
+
+			Assert.Equal(2 * snow.buildFee_, FeeExp(restaurant, snow));
+			Assert.Equal(wood.buildFee_ / 2, FeeExp(restaurant, wood));
+		}
+
+		static long FeeExp(ChipModel model, Harvest harvest)
+		{
+			long before = model.bonusFeeLv_.exp_;
+			SubForm add = (SubForm)typeof(SubForm).GetMethod("CreateChipUpdateEvent2", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { model, new List<object> { new object[] { harvest, new int[] { 1 } } } });
+			FieldInfo step = typeof(SubForm).GetField("processStep_", BindingFlags.NonPublic | BindingFlags.Instance);
+			FormManager.GetInstance().Push(add);
+			for (int f = 0; f < 300 && (int)step.GetValue(add) == 0; f++) Frame();
+			FormManager.GetInstance().Pop(add);
+			return model.bonusFeeLv_.exp_ - before;
 		}
 
 		[Fact]
@@ -380,14 +405,21 @@ namespace Program.Tests
 			Assert.Equal(1, ranking.value1_);
 		}
 
-		// A processing method found: once its text is all shown, a tap closes it.
+		// A processing method found shows its harvest's icon (the picture's part of image 1); once its text is all shown, a tap closes it.
 		[Fact]
-		public void AFoundProcessingMethodClosesOnATap()
+		public void AFoundProcessingMethodShowsItsHarvestAndClosesOnATap()
 		{
-			Start(null);
+			AppData ap = Start(null);
 			SubForm found = SubForm.CreateFindProcessSkill(1);
 			FormManager.GetInstance().Push(found);
 			for (int f = 0; f < 40; f++) Frame();
+			int icon = ap.resCom_.seb[61].GetSprite(0, 0)[1], with = UnityEngine.Frame.Images;
+			bririlin.unity.ui.Image own = ap.resCom_.img[icon], none = bririlin.unity.ui.Image.CreateImage(1, 1);
+			none.Dispose();
+			ap.resCom_.img[icon] = none;	// the harvest's icon draws nothing
+			Frame();
+			ap.resCom_.img[icon] = own;
+			Assert.Equal(with - 1, UnityEngine.Frame.Images);
 
 			Tap(120, 200);
 
