@@ -6,7 +6,7 @@ namespace form
 	// The title screen BootForm hands over to: a new game as the start-game form sets it, the later save of the last save slot, or the high score.
 	public class TitleForm : MyFormBase
 	{
-		private const int BGM_TITLE = 0;
+		private const int BGM_TITLE = AppData.RESSND_BGM_TITLE;
 		private const int MENU_NEW = 0;
 		private const int MENU_CONTINUE = 1;
 		private const int MENU_HI_SCORE = 2;	// the best clear points and money of every game played here (SubForm 70)

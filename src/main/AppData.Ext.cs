@@ -112,7 +112,7 @@ namespace main
 			DIRECT3_DIR = new[] { 0, 1, 2, 3 };
 			jumpTable_ = new[] { 3, 4, 5, 5, 4, 2 };
 			random = new JRandom();
-			BGM = new[] { 0, 1, 2, 3, 4 };
+			BGM = new[] { 0, 1, 2, 3, 4, 5 };
 			HISYO_SEB_LIST = new[] { 0 };
 			// The command buttons' icons (BuildCommand.TYPE_ICON_LIST), cells of the shortcut sprite's picture, 5 a row.
 			string[] icons = { "決定", "閉じる", "開拓", "予約", "戻す", "情報", "移動", "撤去", "補充", "切替", "調整", "強化", "回転", "編集", "戻る" };

@@ -138,6 +138,21 @@ namespace Program.Tests
 		}
 
 		// The slope's cold tires skiers in winter, but a run from the lift's top ends with its experience (a fall loses it).
+		// Out of winter a guest goes hiking in the forest, finds there what the area gives hikers and brings it home.
+		[Fact]
+		public void AHikerBringsHomeWhatTheForestGave()
+		{
+			AppData ap = NewGame();
+			HumanCustomer finder = null;
+			Frames(ap, 20000, () => { ap.save_.ints[AppData.SAVEI_MONTH] = 7; return (finder = Walkers(ap).Find(h => 0 < h.hikingGetHarvest_.Count)) != null; });
+			Assert.NotNull(finder);
+			Harvest found = ap.harvestList_[finder.hikingGetHarvest_[0]];
+			long had = found.GetNum();
+
+			Frames(ap, 3000, () => { ap.save_.ints[AppData.SAVEI_MONTH] = 7; return finder.hikingGetHarvest_.Count == 0; });
+			Assert.True(had < found.GetNum());
+		}
+
 		[Fact]
 		public void AWinterRunDownTheSlopeEndsWithItsExperience()
 		{

@@ -71,6 +71,16 @@ namespace Program.Tests
 			FormManager.GetInstance().ChangeCurrentForm(AppData.GetInstance().frmBoot_, true);
 		}
 
+		// The title plays its own music, as the main menu's ゲーム終了 has it on the way back (a BGM, repeating).
+		[Fact]
+		public void TheTitlePlaysItsOwnMusic()
+		{
+			AppData ap = AppData.GetInstance();
+			ap.frmTitle_.PlayBGM();
+
+			Assert.Equal(SoundPlayer.STATE_PLAY, ((SoundClip)ap.resSound_.sound[AppData.RESSND_BGM_TITLE]).GetState());
+		}
+
 		[Fact]
 		public void ABootRegistersOnceAndTheNextLogsInAsTheSameUser()
 		{

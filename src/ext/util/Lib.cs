@@ -653,7 +653,7 @@ namespace ext.util
 			short[] r = res.seb[seb].GetBoundingRect(0);
 			res.DrawSeb(g, x, y, seb, 0);
 			if (color != null) {
-				g.SetColor(color[0]);
+				g.SetColor(color[0], color[1], color[2]);
 				g.FillRect(x + r[0] + 1, y + r[1] + 1, (r[2] - 2) * ratio / 100, r[3] - 2);
 				return;
 			}
