@@ -53,7 +53,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void ThePumpkinVisitsAtTenFromTheSecondMonthAndSellsItsItemForItsPrice()
+		public void ThePumpkinVisitsAtTenFromTheSecondMonthAndSellsItsWaresForTheirPrice()
 		{
 			ShopTests.WaitBoot();
 			main.AppData ap = main.AppData.GetInstance();
@@ -68,6 +68,15 @@ namespace Program.Tests
 
 			Assert.True(MenuTests.PressUntil(() => h.GetNum() == num + item[3]));
 			Assert.Equal(money - (new form.SubForm().IsHalfDay() ? item[1] / 2 : item[1]), ap.player_.GetMoney());
+
+			// its last ware, a race item (the player's one source of them), once its thanks are over
+			int[] wax = ap.pumpkinList_[0].item_[2];
+			RallyItem r = ap.rallyItemList_[wax[2]];
+			long had = r.GetNum();
+			for (int i = 0; i < 20 && !(form.FormManager.GetInstance().GetTopForm() is form.SubForm s && s.type_ == form.SubForm.TYPE_PUMPKIN); i++) MenuTests.Press(UnityEngine.KeyCode.Return);
+			for (int f = 0; f < 5; f++) MenuTests.Frame();
+			MenuTests.Press(UnityEngine.KeyCode.LeftArrow);
+			Assert.True(MenuTests.PressUntil(() => r.GetNum() == had + wax[3]));
 		}
 	}
 }
