@@ -247,6 +247,28 @@ namespace Program.Tests
 			Assert.Contains(b, map.buildAll_);
 		}
 
+		// A facility that costs materials (the night light: stone) is refused without them and takes them when built.
+		[Fact]
+		public void AFacilityThatCostsMaterialsNeedsThemAndTakesThem()
+		{
+			AppData ap = game_.Value;
+			Map map = ap.player_.map_;
+			ChipModel light = ap.chipModelList_[19];
+			Harvest stone = ap.harvestList_[light.buildCostHarvest_[0][0]];
+			MapChip at = null;
+			foreach (MapChip[] line in map.mapchips_)
+			{
+				at = at ?? Array.Find(line, c => map.CheckBuild(light, c.ax_, c.ay_, ap.frmGame_.buildRotate_) && map.BuildArea(light, c.ax_, c.ay_, ap.frmGame_.buildRotate_).Count == 0);
+			}
+			stone.Add(-stone.GetNum());
+			Assert.True(ap.frmGame_.BuildCheck(map, light, at));	// refused: 石材が足りません
+
+			stone.Add(light.buildCostHarvest_[0][1]);
+			Assert.False(ap.frmGame_.BuildCheck(map, light, at));
+			ap.frmGame_.BuildChip(at, light);
+			Assert.Equal(0, stone.GetNum());
+		}
+
 		[Fact]
 		public void AMonthPassingPaysTheRunningCosts()
 		{
