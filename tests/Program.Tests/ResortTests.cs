@@ -138,6 +138,21 @@ namespace Program.Tests
 		}
 
 		// The slope's cold tires skiers in winter, but a run from the lift's top ends with its experience (a fall loses it).
+		// A guest trained to their limits is no longer a beginner (初心者), and a lift whose top suits their class is theirs.
+		[Fact]
+		public void AGuestTrainedToTheirLimitsOutgrowsTheBeginnersAndALiftSuitsTheirClass()
+		{
+			AppData ap = NewGame();
+			Customer c = ap.customerList_[0];
+			foreach (var lvo in c.lvo_) lvo.lv_ = lvo.lvMax_.Invoke();
+			c.interest_ = c.maxInterest_;
+			for (int t = 0; t < c.paramCache_.Length; t++) c.paramCache_[t] = -1;
+
+			HumanCustomer h = new HumanCustomer(c, HumanCustomer.TYPE_CUSTOMER);
+			Assert.True(1 <= h.GetClassLevel());
+			Assert.True(ap.player_.map_.liftSet_[0].CheckRank(h.GetClassLevel()));
+		}
+
 		// Out of winter a guest goes hiking in the forest, finds there what the area gives hikers and brings it home.
 		[Fact]
 		public void AHikerBringsHomeWhatTheForestGave()
