@@ -138,6 +138,8 @@ namespace Program.Tests
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_SPONSOR));
 			Frame();
 			Assert.True(TopIs(SubForm.TYPE_NEW_TALK));	// its guide first (EV_SPONSOR_OPEN)
+			for (int f = 0; f < 60; f++) Frame();
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.StartsWith("スポンサーと契約すると"));
 
 			Assert.True(PressUntil(() => sponsor.IsContract()));
 			Assert.Equal(money + sponsor.donations_, ap.player_.GetMoney());
