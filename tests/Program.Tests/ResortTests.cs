@@ -73,20 +73,26 @@ namespace Program.Tests
 			Assert.Contains(ap.player_.map_.liftSet_[0].lift_, l => l.humans_.Contains(rider));
 		}
 
-		// The map draws each lift's chairs, and a chair its riders (who are hidden from their own drawing while they ride).
+		// The map draws each lift's chairs, and a chair each of its riders in their own seat (riders are hidden from their own drawing while they ride).
 		[Fact]
-		public void AChairOfTheLiftIsDrawnWithItsRider()
+		public void AChairOfTheLiftIsDrawnWithItsRiders()
 		{
 			AppData ap = NewGame();
 			HumanCustomer rider = null;
 			Frames(ap, 20000, () => (rider = Rider(ap)) != null);
 			LiftSet.Lift chair = ap.player_.map_.liftSet_[0].lift_.Find(l => l.humans_.Contains(rider));
+			HumanCustomer second = Walkers(ap).Find(h => !chair.humans_.Contains(h));	// a second rider in the pair's other seat
+			second.liftState_ = HumanCustomer.LIFT_STATE_RIDE;
+			chair.humans_.Add(second);
 
-			int withRider = Pictures(ap), withoutRider;
+			int both = Pictures(ap), first, none;
+			chair.humans_.Remove(second);
+			first = Pictures(ap);
 			chair.humans_.Clear();
-			withoutRider = Pictures(ap);
+			none = Pictures(ap);
 
-			Assert.True(withoutRider < withRider, withRider + " pictures with the rider, " + withoutRider + " without");
+			Assert.True(first < both, both + " pictures with two riders, " + first + " with the first");
+			Assert.True(none < first, first + " pictures with the rider, " + none + " without");
 		}
 
 		// The pictures of the map drawn once.
