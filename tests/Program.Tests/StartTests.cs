@@ -189,6 +189,7 @@ namespace Program.Tests
 			for (int i = 0; i < 5 && !ap.IsTakeData(); i++) MenuTests.Press(KeyCode.Alpha1);	// 次へ
 			Assert.True(ap.IsTakeData());
 			Assert.True(0 < ap.sysSave_.lngs[0]);
+			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text.Contains(AppData.CommaSeparate(ap.sysSave_.lngs[0]) + "P"))));	// the new record told
 
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
 			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("ハイスコア"))));
