@@ -95,6 +95,18 @@ namespace Program.Tests
 			Assert.True(none < first, first + " pictures with the rider, " + none + " without");
 		}
 
+		// A lift's chairs go up on one wire and come down on another (wire points 0 and 3 of every station and pillar).
+		[Fact]
+		public void ALiftsChairsGoUpAndComeDownOnTwoWires()
+		{
+			AppData ap = NewGame();
+			foreach (LiftSet.Node n in ap.player_.map_.liftSet_[0].node_)
+				foreach (bool front in new[] { true, false }) {
+					int[][] w = n.GetWirePos(front, 0, 0);
+					Assert.False(w[0][0] == w[3][0] && w[0][1] == w[3][1], "node of type " + n.type_ + ": up and down meet at " + w[0][0] + "," + w[0][1]);
+				}
+		}
+
 		// The pictures of the map drawn once.
 		static int Pictures(AppData ap)
 		{
