@@ -213,6 +213,10 @@ namespace Program.Tests
 
 			Assert.True(popular != map.popular_ || mood != map.mood_);
 			Assert.Equal(new[] { 0, 0, popular, map.popular_ - popular, mood, map.mood_ - mood }, ap.frmGame_.pisteScoreEffect_);
+			UnityEngine.Frame.Begin();
+			ap.frmGame_.DrawPisteScore(bririlin.unity.ui.Canvas.GetInstance().GetGraphics());	// the panel, at the screen's right edge
+			Assert.NotEmpty(UnityEngine.Frame.Texts);
+			Assert.All(UnityEngine.Frame.Texts, t => Assert.InRange(t.x, 0, surface.GameView.GetInstance().GetGameWidth() - 1));
 		}
 
 		// 編集 of the start lift: its top can go back where it stood (the lift being edited is hidden, not in its own way),

@@ -8,8 +8,8 @@ namespace bririlin.unity.ui
 	// The images, sprites (Seb) and sounds of one resource pack. A pack (a record of the resource
 	// store, or a file the game ships) is UTF-8 text, one entry a line, '#' starting a comment:
 	//   img <name> <width> <height>                          blank image
-	//   seb <name> <width> <height> <frames> <image> [flip] [layers=<n>] [mark=<id>,<x>,<y>,<w>,<h>[,<flipX>[,<u>[,<angle>]]] ...]
-	//                                                        sprite: <frames> frames of one part showing img[<image>] (-1: none),
+	//   seb <name> <width> <height> <frames> <image> [flip] [layers=<n>] [at=<x>,<y>] [mark=<id>,<x>,<y>,<w>,<h>[,<flipX>[,<u>[,<angle>]]] ...]
+	//                                                        sprite: <frames> frames of one part showing img[<image>] (-1: none) at <x>,<y> (0,0),
 	//                                                        n - 1 empty parts, then a part for each mark=: its image or kind
 	//                                                        (a head, a corner) or, below -1, a point the game reads (visit,
 	//                                                        locker and ride places, lift routes (u: the timing))
@@ -85,7 +85,8 @@ namespace bririlin.unity.ui
 				case "seb":
 					string layers = Array.Find(w, x => x.StartsWith("layers="));
 					int[][] marks = Array.ConvertAll(Array.FindAll(w, x => x.StartsWith("mark=")), x => Array.ConvertAll(x.Substring(5).Split(','), int.Parse));
-					sebs.Add(new Seb(this, w[1], int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]), int.Parse(w[5]), Array.IndexOf(w, "flip") > 5, layers == null ? 1 : int.Parse(layers.Substring(7)), marks));
+					string at = Array.Find(w, x => x.StartsWith("at="));
+					sebs.Add(new Seb(this, w[1], int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]), int.Parse(w[5]), Array.IndexOf(w, "flip") > 5, layers == null ? 1 : int.Parse(layers.Substring(7)), marks, at == null ? null : Array.ConvertAll(at.Substring(3).Split(','), int.Parse)));
 					break;
 				case "snd":
 					snds.Add((flags & LOAD_SOUND) == 0 ? null : new SoundClip((nameBits_ & LOAD_SOUND) != 0 ? w[1] : null));

@@ -16,7 +16,7 @@ namespace bririlin.unity.ui
 
 		// Blank placeholder art: every frame is one part of the whole size on image (or -1), then layers - 1 empty parts of that size,
 		// then a part for each of marks ({id, x, y, width, height[, flipX[, u[, angle]]]}; id is its image or kind, below -1 a marker).
-		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip, int layers, int[][] marks)
+		public Seb(ResourceManager manager, string name, int width, int height, int frames, int image, bool flip, int layers, int[][] marks, int[] at = null)
 		{
 			manager_ = manager;
 			name_ = name;
@@ -26,7 +26,7 @@ namespace bririlin.unity.ui
 			for (int f = 0; f < frames; f++)
 			{
 				frames_[f] = new int[n + marks.Length][];
-				for (int l = 0; l < n; l++) frames_[f][l] = new int[] { l, l == 0 ? image : -1, 0, 0, width, height, 0, 0, 0, 0, 0, 0, -1, 0 };
+				for (int l = 0; l < n; l++) frames_[f][l] = new int[] { l, l == 0 ? image : -1, 0, 0, width, height, l == 0 && at != null ? at[0] : 0, l == 0 && at != null ? at[1] : 0, 0, 0, 0, 0, -1, 0 };
 				for (int m = 0; m < marks.Length; m++)
 				{
 					int[] k = marks[m];
