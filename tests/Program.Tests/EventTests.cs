@@ -54,14 +54,8 @@ namespace Program.Tests
 			SubForm idea = SubForm.MakeEvent(Array.Find(ap.evMessageList_, m => m != null && m.type_ == EvMessage.TYPE_IDEA), "");
 			FormManager.GetInstance().Push(idea);
 			MenuTests.Frame();
-			int slot = Hisyo.GetHisyo().eventIdea_;
-			bririlin.unity.ui.Image own = ap.resHisyo_.img[slot], none = bririlin.unity.ui.Image.CreateImage(1, 1);
-			none.Dispose();
 
-			int with = Images(), without;
-			ap.resHisyo_.img[slot] = none;	// the secretary's picture draws nothing
-			without = Images();
-			ap.resHisyo_.img[slot] = own;
+			int with = Images(), without = ImagesWithout(ap.resHisyo_, Hisyo.GetHisyo().eventIdea_);
 			FormManager.GetInstance().Pop(idea);
 
 			Assert.Equal(with - 1, without);
@@ -88,15 +82,10 @@ namespace Program.Tests
 			SubForm news = SubForm.MakeNews(0, "");
 			FormManager.GetInstance().Push(news);
 			MenuTests.Frame();
-			int slot = Hisyo.GetHisyo().eventPen6_;
-			bririlin.unity.ui.Image own = ap.resHisyo_.img[slot], none = bririlin.unity.ui.Image.CreateImage(1, 1);
-			none.Dispose();
 
 			int with = Images(), without;
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ap.newsList_[0].headLine_);
-			ap.resHisyo_.img[slot] = none;	// the secretary's picture draws nothing
-			without = Images();
-			ap.resHisyo_.img[slot] = own;
+			without = ImagesWithout(ap.resHisyo_, Hisyo.GetHisyo().eventPen6_);
 			FormManager.GetInstance().Pop(news);
 
 			Assert.Equal(with - 1, without);
@@ -116,6 +105,17 @@ namespace Program.Tests
 		{
 			MenuTests.Frame();
 			return UnityEngine.Frame.Images;
+		}
+
+		// The images of a frame in which one picture of a pack draws nothing.
+		internal static int ImagesWithout(bririlin.unity.ui.ResourceManager res, int image)
+		{
+			bririlin.unity.ui.Image own = res.img[image], none = bririlin.unity.ui.Image.CreateImage(1, 1);
+			none.Dispose();
+			res.img[image] = none;
+			int images = Images();
+			res.img[image] = own;
+			return images;
 		}
 	}
 }

@@ -415,13 +415,8 @@ namespace Program.Tests
 			SubForm found = SubForm.CreateFindProcessSkill(1);
 			FormManager.GetInstance().Push(found);
 			for (int f = 0; f < 40; f++) Frame();
-			int icon = ap.resCom_.seb[61].GetSprite(0, 0)[1], with = UnityEngine.Frame.Images;
-			bririlin.unity.ui.Image own = ap.resCom_.img[icon], none = bririlin.unity.ui.Image.CreateImage(1, 1);
-			none.Dispose();
-			ap.resCom_.img[icon] = none;	// the harvest's icon draws nothing
-			Frame();
-			ap.resCom_.img[icon] = own;
-			Assert.Equal(with - 1, UnityEngine.Frame.Images);
+			int with = UnityEngine.Frame.Images;
+			Assert.Equal(with - 1, EventTests.ImagesWithout(ap.resCom_, ap.resCom_.seb[61].GetSprite(0, 0)[1]));	// the harvest's icon drawing nothing
 
 			Tap(120, 200);
 
