@@ -563,6 +563,21 @@ namespace Program.Tests
 			Assert.DoesNotContain(Touches(), c => (c.value & ~0xFFFF) == 131072 && c.width == 140);	// the title's entry boxes
 		}
 
+		// A facility's command buttons take a tap on their own label: 情報 opens the facility's information.
+		[Fact]
+		public void AFacilitysCommandTakesATapOnItsLabel()
+		{
+			StartOnTheMap();
+			Tap(135, 165);	// the lobby (its first touch: a welcome talk over its commands)
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() is GameForm && UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("情報"))));
+			UnityEngine.Frame.Text info = UnityEngine.Frame.Texts.Find(t => t.text == MyFormBase.LT("情報"));
+			Assert.NotNull(info.text);
+
+			Tap(info.x + 4, info.y + 4);
+
+			Assert.True(TopIs(SubForm.TYPE_CHIP_INFO));
+		}
+
 		// A tap beside the main menu's entries goes back, as its 戻る key does.
 		[Fact]
 		public void ATapBesideTheMainMenuClosesIt()
