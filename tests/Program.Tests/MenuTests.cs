@@ -592,6 +592,20 @@ namespace Program.Tests
 			Assert.False(menu.IsAlive() || TopIs(SubForm.TYPE_BUILD_2));	// closed, not deciding its first entry (建築)
 		}
 
+		// お客一覧's 情報切替 turns the rows from the guests' parameters to their skills, as the up key does.
+		[Fact]
+		public void TheGuestListsSwitchButtonShowsTheGuestsSkills()
+		{
+			Start(new SubForm(SubForm.TYPE_CUSTOMER_LIST));
+			for (int f = 0; f < 10; f++) Frame();
+			UnityEngine.Frame.Text button = UnityEngine.Frame.Texts.Find(t => t.text == MyFormBase.LT("情報切替"));
+			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text.StartsWith(MyFormBase.LT("ｽｷﾙ:")));
+
+			Tap(button.x + 2, button.y + 2);
+
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.StartsWith(MyFormBase.LT("ｽｷﾙ:")));
+		}
+
 		// 遊び方: each topic shows its own text; the list's last entry is the page about the game.
 		[Fact]
 		public void AHelpTopicShowsItsOwnText()

@@ -178,7 +178,7 @@ namespace form
 				scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
 				scrollList_.DrawList(g, TYPE_WEB, TYPE_BALANCE_TABLE, 1, TYPE_BALANCE_TABLE, 221, 129, DrawListBox);
 				
-				DrawDecideButton(g, LT("情報切替"), 112, 175, true, true, true, Click(TYPE_INVENTION_COMPLETE));
+				DrawDecideButton(g, LT("情報切替"), 112, 175, true, true, true, Click(17));	// 上: ProCustomerList switches on KEY_UP
 			}
 			else if(processStep_ == 1)
 			{
