@@ -330,6 +330,23 @@ namespace Program.Tests
 			Assert.Equal(new[] { GameForm.STATE_BUILD, one.id_ }, new[] { ap.frmGame_.state_, ap.frmGame_.buildNo_ });
 		}
 
+		// A tap on the tab shown only shows it: the list stays, nothing is built.
+		[Fact]
+		public void ATapOnTheBuildListsShownTabKeepsTheList()
+		{
+			AppData ap = Start(null);
+			ap.eventList_[EventData.EV_FIRST_OPEN_BUILD].exeNum_ = 1;	// its first talk seen
+			SubForm form = new SubForm(SubForm.TYPE_BUILD_2);
+			FormManager.GetInstance().Push(form);
+			for (int f = 0; f < 3; f++) Frame();
+			TouchComponent tab = Touches().Find(c => c.value == 1703936);
+
+			Tap(tab.x + tab.width / 2, tab.y + tab.height / 2);
+
+			Assert.Same(form, FormManager.GetInstance().GetTopForm());
+			Assert.NotEqual(GameForm.STATE_BUILD, ap.frmGame_.state_);
+		}
+
 		// Its scroll bar, dragged to the foot, shows the last row.
 		[Fact]
 		public void TheScrollBarOfATwoColumnListDraggedToItsFootShowsTheLastRow()

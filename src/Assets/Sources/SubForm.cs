@@ -494,7 +494,7 @@ namespace form
 					apdat_.resWindow_.DrawSeb(g, tx + TYPE_FOOD_ADD_EXP - 2 - TYPE_WEB - 2, ty - 1 + 4 + 2, TYPE_GOODS_LIST);
 				}
 				
-				GameView.AddTouch(g, tw, tx - 2, ty, tw + 4, th, 1703936 | i);
+				GameView.AddTouch(g, GameView.TOUCH_RIGHT, tx - 2, ty, tw + 4, th, 1703936 | i);
 			}
 			
 			int sx = 192;
