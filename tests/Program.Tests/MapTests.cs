@@ -337,6 +337,10 @@ namespace Program.Tests
 			UnityEngine.Frame.Begin();
 			lamp.DrawSample(g, 50, 50, 1, 2);
 			Assert.Equal(2, UnityEngine.Frame.Images);	// the lamp, its glow
+
+			UnityEngine.Frame.Begin();
+			for (int side = 0; side < 4; side++) ap.resGame_.DrawSeb(g, 50, 50, 55, 0, side);	// placing a hotel facility: the arrow on each open entrance, a part a side
+			Assert.Equal(4, UnityEngine.Frame.Images);
 		}
 
 		[Fact]
