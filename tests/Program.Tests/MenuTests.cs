@@ -623,6 +623,20 @@ namespace Program.Tests
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.StartsWith(MyFormBase.LT("ｽｷﾙ:")));
 		}
 
+		// The season result, its ranks counted up, keeps its hint under them (it hops once as it comes).
+		[Fact]
+		public void TheSeasonResultsHintStaysUnderTheRanks()
+		{
+			Start(new SubForm(SubForm.TYPE_SEASON_END));
+			string hint = MyFormBase.LT("順位タップでランキング確認");
+			for (int f = 0; f < 400 && !UnityEngine.Frame.Texts.Exists(t => t.text == hint); f++) Frame();
+			int y = UnityEngine.Frame.Texts.Find(t => t.text == hint).y;
+
+			for (int f = 0; f < 20; f++) Frame();
+
+			Assert.Equal(y, UnityEngine.Frame.Texts.Find(t => t.text == hint).y);
+		}
+
 		// 遊び方: each topic shows its own text; the list's last entry is the page about the game.
 		[Fact]
 		public void AHelpTopicShowsItsOwnText()

@@ -121,7 +121,7 @@ namespace ext.util
 			return (float)Math.Cos(degree * Math.PI / 180.0);
 		}
 
-		// The quadratic Bezier point at t, t in 4096ths (4096 = the end).
+		// The quadratic Bezier point at t, t in 4096ths (4096 = the end; past it, the end).
 		public static int Bezier(int p0, int p1, int p2, int t)
 		{
 			return (int)Bezier((long)p0, p1, p2, t);
@@ -129,6 +129,7 @@ namespace ext.util
 
 		public static long Bezier(long p0, long p1, long p2, long t)
 		{
+			t = Math.Max(0, Math.Min(4096, t));
 			long u = 4096 - t;
 			return (u * u * p0 + 2 * u * t * p1 + t * t * p2) / (4096 * 4096);
 		}
