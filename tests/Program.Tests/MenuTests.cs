@@ -308,8 +308,8 @@ namespace Program.Tests
 			Assert.False(inv.IsListup());	// done once: a second run would open the next hidden area, the summit
 		}
 
-		// The build list has two items a row: with the lobby (item 2, row 1) chosen, a tap on item 1 chooses it, and only a
-		// second tap builds it.
+		// The build list has two items a row: a tap on the tab shown only shows it (the list stays, nothing is built); with the
+		// lobby (item 2, row 1) chosen, a tap on item 1 chooses it, and only a second tap builds it.
 		[Fact]
 		public void ATapOnAnItemOfATwoColumnListChoosesThatItem()
 		{
@@ -318,6 +318,10 @@ namespace Program.Tests
 			SubForm form = new SubForm(SubForm.TYPE_BUILD_2);
 			FormManager.GetInstance().Push(form);
 			Frame();
+			TouchComponent tab = Touches().Find(c => c.value == 1703936);
+			Tap(tab.x + tab.width / 2, tab.y + tab.height / 2);
+			Assert.Same(form, FormManager.GetInstance().GetTopForm());
+			Assert.NotEqual(GameForm.STATE_BUILD, ap.frmGame_.state_);
 			form.scrollList_.select_ = 2;
 			Frame();
 			List<TouchComponent> touches = Touches();
@@ -328,23 +332,6 @@ namespace Program.Tests
 			Assert.Equal(1, form.scrollList_.select_);
 			Tap(item.x + item.width / 2, item.y + item.height / 2);
 			Assert.Equal(new[] { GameForm.STATE_BUILD, one.id_ }, new[] { ap.frmGame_.state_, ap.frmGame_.buildNo_ });
-		}
-
-		// A tap on the tab shown only shows it: the list stays, nothing is built.
-		[Fact]
-		public void ATapOnTheBuildListsShownTabKeepsTheList()
-		{
-			AppData ap = Start(null);
-			ap.eventList_[EventData.EV_FIRST_OPEN_BUILD].exeNum_ = 1;	// its first talk seen
-			SubForm form = new SubForm(SubForm.TYPE_BUILD_2);
-			FormManager.GetInstance().Push(form);
-			for (int f = 0; f < 3; f++) Frame();
-			TouchComponent tab = Touches().Find(c => c.value == 1703936);
-
-			Tap(tab.x + tab.width / 2, tab.y + tab.height / 2);
-
-			Assert.Same(form, FormManager.GetInstance().GetTopForm());
-			Assert.NotEqual(GameForm.STATE_BUILD, ap.frmGame_.state_);
 		}
 
 		// Its scroll bar, dragged to the foot, shows the last row.
