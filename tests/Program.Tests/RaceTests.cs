@@ -93,7 +93,7 @@ namespace Program.Tests
 			RaceForm race = new RaceForm(rally.id_, c);
 			FormManager.GetInstance().ChangeCurrentForm(race, false);
 			Frame();
-			Assert.Contains(UnityEngine.Frame.Pictures, t => t.text.TrimStart('+') == AppData.CommaSeparate(rally.GetMeterLength()));	// ゴールまで: the whole course at the start
+			Assert.Contains(UnityEngine.Frame.Pictures, t => t.text == AppData.CommaSeparate(rally.GetMeterLength()));	// ゴールまで: the whole course at the start
 			for (int f = 0; f < 2000 && !(FormManager.GetInstance().GetCurrentForm() is GameForm); f++)
 				Frame(f % 40 == 39 ? KeyCode.Alpha2 : f % 8 == 0 ? KeyCode.Return : KeyCode.None);
 

@@ -774,11 +774,10 @@ namespace ext.util
 			DrawNum(g, AppData.CommaSeparate(value), x, y, anchor, seb < 2 ? DrawCommaNumSeb_ : seb);
 		}
 
-		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int sign, int comma)
+		// No sign: RaceForm's distance to the goal and trick points pass 1, 1.
+		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int font, int comma)
 		{
-			string s = comma != 0 ? AppData.CommaSeparate(value) : value.ToString();
-			if (sign != 0 && value >= 0) s = "+" + s;
-			DrawNum(g, s, x, y, anchor, DrawCommaNumSeb_);
+			DrawNum(g, comma != 0 ? AppData.CommaSeparate(value) : value.ToString(), x, y, anchor, DrawCommaNumSeb_);
 		}
 
 		public static int[] DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int money, int sign, int comma)
