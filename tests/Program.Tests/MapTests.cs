@@ -357,5 +357,39 @@ namespace Program.Tests
 			lift.node_.Add(new LiftSet.Node(map.mapchips_[5][w + LiftSet.Node.MARGIN], lift));
 			Assert.Single(form.GameForm.GetLiftSetPos(map, null, lift, false, false, false));
 		}
+
+		// What a facility holds (its clerks) is drawn before a facility standing in front of it in its row: the building's
+		// depth passed on to its objects carries no y, each adds its own.
+		[Fact]
+		public void AFacilitysClerkIsDrawnBeforeTheFacilityInFrontOfIt()
+		{
+			AppData ap = game_.Value;
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			Map map = ap.player_.map_;
+			map.drawChipCount_ = 0;
+			map.drawChips_ = new int[map.GetWidthNum() * map.GetHeightNum()][];
+			for (int y = 0; y < map.GetHeightNum(); y++) for (int x = 0; x < map.GetWidthNum(); x++) map.drawChips_[map.drawChipCount_++] = new[] { x, y };
+			map.RegistZSort(0, 0);
+			BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+			int n = ((int[])typeof(AppData).GetField("gameObjectSize_", own).GetValue(ap))[AppData.ZLIST_NORMAL];
+			System.Collections.IList list = (System.Collections.IList)((Array)typeof(AppData).GetField("gameObjects_", own).GetValue(ap)).GetValue(AppData.ZLIST_NORMAL);
+			Dictionary<object, int> depth = new Dictionary<object, int>();
+			for (int i = 0; i < n; i++)
+			{
+				object o = list[i].GetType().GetField("obj").GetValue(list[i]);
+				if (o != null) depth[o] = ((int[])list[i].GetType().GetField("p").GetValue(list[i]))[AppData.GOBJP_DEPTH];
+			}
+			int pairs = 0;
+			foreach (Building back in map.buildAll_)
+			{
+				foreach (Building front in map.buildAll_)
+				{
+					if (front.parent_.ay_ != back.parent_.ay_ || front.parent_.ax_ < back.parent_.ax_ + back.width_ || back.clerks_.Count == 0) continue;
+					pairs++;
+					Assert.All(back.clerks_, c => Assert.True(depth[c] < depth[front], back.GetModel().name_ + " " + front.GetModel().name_));
+				}
+			}
+			Assert.NotEqual(0, pairs);
+		}
 	}
 }

@@ -245,7 +245,7 @@ namespace game.map
 				apdat_.InsertGameObject(0, 0, depth, chip.x_ + ofX, chip.y_ + ofY, chip.building_, chip);
 				if (chip.building_ is Building)
 				{
-					((Building)chip.building_).RegistZSortObject(this, chip.x_, chip.y_, chip.x_ + ofX, chip.y_ + ofY, depth);
+					((Building)chip.building_).RegistZSortObject(this, chip.x_, chip.y_, chip.x_ + ofX, chip.y_ + ofY, depth - chip.y_);	// its objects add their own y
 				}
 			}
 			// リフトの搬器（乗っている客は搬器が描く）。編集中のリフトは隠れている
