@@ -554,9 +554,10 @@ namespace ext.util
 			ClearAlpha(g);
 		}
 
+		// frame: how dark, max = black (RaceForm fades in from 24 to 0; the hotel's extension darkens to 10 and back).
 		public static void FillFade(Graphics g, int frame, int max)
 		{
-			int alpha = 255 - GetRatio(Math.Min(frame, max), max) * 255 / 100;
+			int alpha = GetRatio(Math.Min(frame, max), max) * 255 / 100;
 			if (alpha <= 0) return;
 			GameView v = GameView.GetInstance();
 			SetAlpha(g, alpha);
