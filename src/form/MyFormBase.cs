@@ -491,11 +491,12 @@ namespace form
 		// Always shown: an inactive one (its text says why) is greyed.
 		public int[] DrawDecideButton(Graphics g, string text, int x, int y, bool active, bool light)
 		{
-			return DrawDecideButton(g, text, x, y, true, active, light, Click(KEY_BIT_S3));
+			return DrawDecideButton(g, text, x, y, light, active, true, Click(KEY_BIT_S3));
 		}
 
-		// The centred decide button at (x, y); with no touch given it stands for the decide key.
-		public int[] DrawDecideButton(Graphics g, string text, int x, int y, bool visible, bool active, bool cursor, int[] touch)
+		// The centred decide button at (x, y); with no touch given it stands for the decide key. The price buttons pass
+		// (ok, ok, true): one the player cannot pay for stays, greyed.
+		public int[] DrawDecideButton(Graphics g, string text, int x, int y, bool cursor, bool active, bool visible, int[] touch)
 		{
 			if (!visible) return null;
 			int w = Math.Max(80, g.GetFont(null).StringWidth(text) + 24);

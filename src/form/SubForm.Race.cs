@@ -105,7 +105,7 @@ namespace form
 					}
 				}
 			}
-			DrawDecideButton(g, LT("出場する"), 112, 150, true, select_ == STYLE_START, true, Click(Tv(131072, STYLE_START)));
+			DrawDecideButton(g, LT("出場する"), 112, 150, select_ == STYLE_START, true, true, Click(Tv(131072, STYLE_START)));
 		}
 
 		// ---- racers
@@ -128,6 +128,7 @@ namespace form
 
 		private void DrawRaceEntrant(Graphics g)
 		{
+			DrawWindowLRTouch_ = true;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("出場選手 <0>", LT(CUSTOMER_PAGE_LIST[customerPage_])), customerPage_, CUSTOMER_PAGE_LIST.Length);
 			apdat_.DrawBox(g, 10, 24, 203, 143, false);
 			scrollList_.DrawScrollBar(g, 215, 25, 142, true, true);

@@ -18,6 +18,18 @@ public class AppDataTests : IClassFixture<StartTests.Boot>
 		Assert.IsType<TitleForm>(a.frmTitle_);
 	}
 
+	// The race opens from black (its fade counts 24 down to 0) and leaves into it (0 up to 10).
+	[Fact]
+	public void AFadeIsBlackAtItsLastFrameAndGoneAtZero()
+	{
+		ShopTests.WaitBoot();	// the game view's size
+		Frame.Begin();
+		ext.util.Lib.FillFade(new Graphics(), 0, 24);
+		Assert.Equal(0, Frame.Shapes);
+		ext.util.Lib.FillFade(new Graphics(), 24, 24);
+		Assert.Equal(1, Frame.Shapes);
+	}
+
 	[Fact]
 	public void AZSortedObjectGivenAlphaZeroLikeVehiclesAndMoneyIsDrawn()
 	{

@@ -13,17 +13,6 @@ public class LibTests
 		Assert.Equal(0, ((long[])list[1])[1]);
 	}
 
-	// The race opens from black (its fade counts 24 down to 0) and leaves into it (0 up to 10).
-	[Fact]
-	public void AFadeIsBlackAtItsLastFrameAndGoneAtZero()
-	{
-		UnityEngine.Frame.Begin();
-		Lib.FillFade(new bririlin.unity.ui.Graphics(), 0, 24);
-		Assert.Equal(0, UnityEngine.Frame.Shapes);
-		Lib.FillFade(new bririlin.unity.ui.Graphics(), 24, 24);
-		Assert.Equal(1, UnityEngine.Frame.Shapes);
-	}
-
 	[Fact]
 	public void CommaMoneyGroupsThousandsAndWritesTheUnit()
 	{

@@ -249,6 +249,7 @@ namespace Program.Tests
 				node.SetArea(map, 2 + 3 * i, 2, false);
 				lift.node_.Add(node);
 			}
+			foreach (LiftModel m in ap.liftModelList_) m.find_ = 0;	// lifts to change it to
 			FormManager.GetInstance().Push(SubForm.CreateLiftInfo(map.mapchips_[2][2]));
 			Frame();
 			Frame();
@@ -256,6 +257,11 @@ namespace Program.Tests
 			int speed = lift.speedLevel_;
 			Tap(n.x + 64, n.y + 4);	// the right arrow, 40 right of the speed's centre
 			Assert.Equal(speed + 1, lift.speedLevel_);
+
+			// 変更する with no money: the change's price stays on its button (greyed)
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, -ap.player_.GetMoney());
+			Press(KeyCode.Return);
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.EndsWith("Ｇ") && t.text != ext.util.Lib.CommaMoney(0));
 		}
 
 		[Fact]
@@ -332,6 +338,53 @@ namespace Program.Tests
 			Assert.Equal(1, form.scrollList_.select_);
 			Tap(item.x + item.width / 2, item.y + item.height / 2);
 			Assert.Equal(new[] { GameForm.STATE_BUILD, one.id_ }, new[] { ap.frmGame_.state_, ap.frmGame_.buildNo_ });
+		}
+
+		// The race entry with a row chosen (アイテム): its 出場する button still takes a tap, and the race begins.
+		[Fact]
+		public void TheRaceEntrysStartButtonTakesATapWithARowChosen()
+		{
+			AppData ap = StartOnTheMap();
+			((Customer)ap.rallyDataList_[0].GetEntrant(true)[0]).SetEquip(ap.skiList_[0]);
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE).CreateStyleSelect(ap.rallyDataList_[0]));
+			Frame();
+			Frame();
+			Press(KeyCode.UpArrow);
+			for (int tap = 0; tap < 2; tap++)	// the first chooses it, the second decides
+			{
+				TouchComponent start = Touches().Find(c => c.value == MyFormBase.Tv(131072, 3));
+				Tap(start.x + start.width / 2, start.y + start.height / 2);
+			}
+			for (int f = 0; f < 10 && !(FormManager.GetInstance().GetCurrentForm() is RaceForm); f++) Frame();
+			Assert.IsType<RaceForm>(FormManager.GetInstance().GetCurrentForm());
+		}
+
+		// The racer list's order (its pages) turns on a tap on the window's right arrow, as on the right key.
+		[Fact]
+		public void TheRacerListsArrowTurnsItsPage()
+		{
+			AppData ap = StartOnTheMap();
+			RallyData rally = ap.rallyDataList_[0];
+			FormManager.GetInstance().Push((SubForm)typeof(SubForm).GetMethod("CreateRaceEntrant", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { rally, rally.GetEntrant(true)[0] }));
+			Frame();
+			Frame();
+			string title = UnityEngine.Frame.Texts.Find(t => t.text.StartsWith("出場選手")).text;
+			TouchComponent right = Touches().FindLast(c => c.width == 24 && c.height == 32);
+			Tap(right.x + right.width - 6, right.y + right.height / 2);	// its outer half: the scroll bar's margin takes the inner one
+			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text == title);
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.StartsWith("出場選手"));
+		}
+
+		// 売上ランク: each facility's month's sales, grouped by thousands as the other screens write them.
+		[Fact]
+		public void TheSalesRankGroupsTheSalesByThousands()
+		{
+			AppData ap = StartOnTheMap();
+			foreach (Building b in ap.player_.map_.buildAll_) b.monthlyProfit_ = 12345;
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_BUILD_RANK));
+			Frame();
+			Frame();
+			Assert.Contains(UnityEngine.Frame.Pictures, p => p.text == "12,345");
 		}
 
 		// Its scroll bar, dragged to the foot, shows the last row.

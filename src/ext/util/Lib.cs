@@ -775,8 +775,8 @@ namespace ext.util
 			DrawNum(g, AppData.CommaSeparate(value), x, y, anchor, seb < 2 ? DrawCommaNumSeb_ : seb);
 		}
 
-		// No sign: RaceForm's distance to the goal and trick points pass 1, 1.
-		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int font, int comma)
+		// No sign: RaceForm's distance to the goal and trick points pass 1, 1; the sales rank's sales 1, 0.
+		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int comma, int flag)
 		{
 			DrawNum(g, comma != 0 ? AppData.CommaSeparate(value) : value.ToString(), x, y, anchor, DrawCommaNumSeb_);
 		}
