@@ -110,7 +110,7 @@ namespace form
 		public int loopCounter_;
 		public int result_ = -1;
 		public bool backAlpha_ = true;
-		public bool DrawWindowLRTouch_;
+		public bool DrawWindowLRTouch_ = true;	// a paged window's arrows press left and right: 施設情報 and 全体情報 turn only on those keys
 		protected ScrollList.SetList vf;
 		protected ScrollList.SetList vg;
 

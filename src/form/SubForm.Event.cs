@@ -234,7 +234,6 @@ namespace form
 
 		private void InitPumpkin()
 		{
-			DrawWindowLRTouch_ = true;
 			list_ = new List<object>();
 			foreach (Pumpkin p in apdat_.pumpkinList_) {
 				if (!p.IsLineup()) continue;

@@ -63,7 +63,6 @@ namespace form
 		private void DrawSpotDictionary(Graphics g)
 		{
 			GameView.AddTouch(4);
-			DrawWindowLRTouch_ = true;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("スポット辞典"), page_, System.Math.Max(1, list_.Count));
 			apdat_.DrawBox(g, 10, 24, 203, 143, false);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
@@ -115,7 +114,6 @@ namespace form
 
 		private void DrawRanking(Graphics g)
 		{
-			DrawWindowLRTouch_ = true;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT(Ranking.TYPE_LIST[value1_]), value1_, Ranking.TYPE_LIST.Length);
 			g.SetColor(AppData.COLOR_FONT_BLUE);
 			g.DrawString(LT(Ranking.EXPLAIN[value1_]), 112, 22, Graphics.HCENTER);

@@ -128,7 +128,6 @@ namespace form
 
 		private void DrawRaceEntrant(Graphics g)
 		{
-			DrawWindowLRTouch_ = true;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("出場選手 <0>", LT(CUSTOMER_PAGE_LIST[customerPage_])), customerPage_, CUSTOMER_PAGE_LIST.Length);
 			apdat_.DrawBox(g, 10, 24, 203, 143, false);
 			scrollList_.DrawScrollBar(g, 215, 25, 142, true, true);

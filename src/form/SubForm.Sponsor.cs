@@ -69,7 +69,6 @@ namespace form
 			}
 			Sponsor sponsor = scrollList_.GetSelectItem<Sponsor>();
 			sponsor.newDelete_ = 0;
-			DrawWindowLRTouch_ = true;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, sponsor.name_, scrollList_.select_, scrollList_.list_.Count);
 			apdat_.DrawBox(g, 10, 22, 203, 126, false);
 			sponsor.Draw(g, 40, 82);

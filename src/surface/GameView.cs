@@ -15,6 +15,7 @@ namespace surface
 		public const int TOUCH_FULL = 2;		// 画面全体: 決定
 		public const int TOUCH_FULL_BACK = 4;	// 画面全体: 決定（ダイアログ送り）
 		public const int TOUCH_DECIDE = 5;		// 決定ボタン
+		public const int TOUCH_SCROLL_THIN = 12;	// フォームが描く細いバー: 値 {全体, 表示数, 選ぶ種類} の指の高さの所を選ぶ
 		public const int TOUCH_AREA = 13;		// 押した所で値を選ぶ、選択中を離すと決定。値 {全体, 表示数, 選択種類} があればスクロール
 		public const int TOUCH_SCROLL = 14;		// スクロールバー（描画もここ）
 		public const int TOUCH_VOLUME = 15;		// スライダー
@@ -91,7 +92,7 @@ namespace surface
 
 		public static void AddTouch(Graphics g, int id, float x, float y, float w, float h, int value, TouchOption option)
 		{
-			if (id == TOUCH_SCROLL && scrollBarMargin_)
+			if ((id == TOUCH_SCROLL || id == TOUCH_SCROLL_THIN) && scrollBarMargin_)
 			{
 				option = (option ?? TouchOption.Create()).Margin(8, 0, 8, 0);
 			}
@@ -216,6 +217,10 @@ namespace surface
 						form.SetTouchValue(c.value, Value(c.value));
 					}
 					else if (click && downSelected_) Canvas.GetInstance().KeyClick(Canvas.KEY_S3);
+					break;
+				case TOUCH_SCROLL_THIN:
+					if (IsScroll(c) && (e.type == TouchEvent.DOWN || e.type == TouchEvent.DRAG))
+						form.SetTouchValue(c.option.values_[2], Math.Max(0, Math.Min(c.option.values_[0] - 1, (e.y - c.y) * c.option.values_[0] / Math.Max(1, c.height))));
 					break;
 				case TOUCH_VOLUME:
 					if (e.type == TouchEvent.DOWN) Extend(form, c);

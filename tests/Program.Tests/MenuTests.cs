@@ -359,20 +359,29 @@ namespace Program.Tests
 			Assert.IsType<RaceForm>(FormManager.GetInstance().GetCurrentForm());
 		}
 
-		// The racer list's order (its pages) turns on a tap on the window's right arrow, as on the right key.
+		// A paged window (施設情報 1/4) turns its page on a tap on its right arrow, as on the right key; 収支表's thin bar
+		// chooses the year (its foot) and the month (its top).
 		[Fact]
-		public void TheRacerListsArrowTurnsItsPage()
+		public void APagedWindowsArrowAndAThinBarTakeTaps()
 		{
 			AppData ap = StartOnTheMap();
-			RallyData rally = ap.rallyDataList_[0];
-			FormManager.GetInstance().Push((SubForm)typeof(SubForm).GetMethod("CreateRaceEntrant", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { rally, rally.GetEntrant(true)[0] }));
+			FormManager.GetInstance().Push(SubForm.CreateMapChipInfo(ap.player_.map_.buildAll_.Find(b => b.GetModel().buildHotelType_ == 12).parent_));
 			Frame();
 			Frame();
-			string title = UnityEngine.Frame.Texts.Find(t => t.text.StartsWith("出場選手")).text;
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "1/4");
 			TouchComponent right = Touches().FindLast(c => c.width == 24 && c.height == 32);
-			Tap(right.x + right.width - 6, right.y + right.height / 2);	// its outer half: the scroll bar's margin takes the inner one
-			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text == title);
-			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.StartsWith("出場選手"));
+			Tap(right.x + right.width - 6, right.y + right.height / 2);	// its outer half: a scroll bar's margin may take the inner one
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "2/4");
+
+			FormManager.GetInstance().Pop();
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_BALANCE_TABLE));
+			Frame();
+			Frame();
+			TouchComponent bar = Touches().Find(c => c.id == GameView.TOUCH_SCROLL_THIN);
+			Tap(bar.x + 1, bar.y + bar.height - 2);
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains("年"));
+			Tap(bar.x + 1, bar.y + 2);
+			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text.Contains("年"));
 		}
 
 		// 売上ランク: each facility's month's sales, grouped by thousands as the other screens write them.
