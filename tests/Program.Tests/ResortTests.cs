@@ -22,6 +22,8 @@ namespace Program.Tests
 		static AppData NewGame()
 		{
 			ShopTests.WaitBoot();
+			// the guests' choices are random, and what a test waits for comes after a long tail of frames: one seed, one run
+			typeof(ext.util.Lib).GetField("rand_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Random(1));
 			AppData ap = AppData.GetInstance();
 			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
 			return ap;

@@ -31,7 +31,7 @@ namespace ext.util
 		public static readonly int[] DIR_BITS = { 1, 2, 4, 8 };
 		public static int DrawCommaNumSeb_ = 36;
 
-		private static readonly System.Random rand_ = new System.Random();
+		private static System.Random rand_ = new System.Random();
 		private static string host_;
 		private static int fpsSkip_;
 		private static long lastFrameTime_;
