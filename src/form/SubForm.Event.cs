@@ -78,13 +78,13 @@ namespace form
 
 		private void DrawLinkGet(Graphics g)
 		{
+			GameView.AddTouch(4);	// first: the list's bar and rows drawn over it take their own taps
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("入手"));
 			apdat_.DrawBox(g, 10, 24, 203, 131, false);
 			scrollList_.DrawScrollBar(g, 215, 25, 130, true, true);
 			scrollList_.DrawList(g, 12, 25, 1, 25, 211, 129, DrawGetRow, false, false, true);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString(LT("<0>つ手に入れた！", list_.Count), 112, 158, Graphics.HCENTER);
-			GameView.AddTouch(4);
 		}
 
 		private int[] DrawGetRow(Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)

@@ -384,6 +384,25 @@ namespace Program.Tests
 			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text.Contains("年"));
 		}
 
+		// 入手 of more things than its four rows: a tap on its bar's foot scrolls the list, a tap beside it closes the window.
+		[Fact]
+		public void TheGotListScrollsOnItsBarAndClosesOnATapBesideIt()
+		{
+			AppData ap = StartOnTheMap();
+			List<int[]> found = new List<int[]>();
+			for (int i = 0; i < ap.inventionList_.Length; i++) found.Add(new[] { EventData.EVENT_TYPE_FIND_INVENTION, i });
+			SubForm got = SubForm.CreateLinkget(found);
+			FormManager.GetInstance().Push(got);
+			for (int f = 0; f < 30; f++) Frame();	// its first 20 frames take no decide
+			Assert.True(4 < got.scrollList_.list_.Count);
+			TouchComponent bar = Touches().Find(c => c.id == GameView.TOUCH_SCROLL);
+			Tap(bar.x + 1, bar.y + bar.height - 2);
+			Assert.Same(got, FormManager.GetInstance().GetTopForm());
+			Assert.True(0 < got.scrollList_.scrollValue_);
+			Tap(120, 10);
+			Assert.NotSame(got, FormManager.GetInstance().GetTopForm());
+		}
+
 		// 売上ランク: each facility's month's sales, grouped by thousands as the other screens write them.
 		[Fact]
 		public void TheSalesRankGroupsTheSalesByThousands()
