@@ -403,16 +403,26 @@ namespace Program.Tests
 			Assert.NotSame(got, FormManager.GetInstance().GetTopForm());
 		}
 
-		// 売上ランク: each facility's month's sales, grouped by thousands as the other screens write them.
+		// 売上ランク: each facility's month's sales, grouped by thousands as the other screens write them; the down key moves
+		// down its rows, its window's arrow turns its page (来客ランク).
 		[Fact]
-		public void TheSalesRankGroupsTheSalesByThousands()
+		public void TheSalesRankGroupsTheSalesByThousandsAndTurnsOnItsArrow()
 		{
 			AppData ap = StartOnTheMap();
 			foreach (Building b in ap.player_.map_.buildAll_) b.monthlyProfit_ = 12345;
-			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_BUILD_RANK));
+			SubForm rank = new SubForm(SubForm.TYPE_BUILD_RANK);
+			FormManager.GetInstance().Push(rank);
 			Frame();
 			Frame();
 			Assert.Contains(UnityEngine.Frame.Pictures, p => p.text == "12,345");
+			string title = UnityEngine.Frame.Texts.Find(t => t.text.EndsWith("ランク")).text;
+			int row = rank.scrollList_.select_;
+			Press(KeyCode.DownArrow);
+			Assert.Equal(row + 1, rank.scrollList_.select_);
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == title);
+			TouchComponent right = Touches().FindLast(c => c.width == 24 && c.height == 32);
+			Tap(right.x + right.width - 6, right.y + right.height / 2);
+			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text == title);
 		}
 
 		// Its scroll bar, dragged to the foot, shows the last row.
