@@ -425,6 +425,26 @@ namespace Program.Tests
 			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text == title);
 		}
 
+		// A hotel facility chosen to build with the cursor on free hotel floor keeps the view there (no camera command);
+		// elsewhere it goes to the hotel's entrance.
+		[Fact]
+		public void AHotelFacilityChosenOverHotelFloorKeepsTheView()
+		{
+			AppData ap = StartOnTheMap();
+			Map map = ap.player_.map_;
+			int no = Array.FindIndex(ap.chipModelList_, m => m != null && m.type_ == ChipModel.TYPE_HOTEL_BUILD && m.buildCost_ > 0);
+			MapChip floor = null;
+			foreach (MapChip[] line in map.mapchips_) floor = floor ?? Array.Find(line, c => c.building_ == null && c.baseType_ == MapChip.BASE_TYPE_HOTEL && map.CheckBuild(ap.chipModelList_[no], c.ax_, c.ay_, 1));
+			int[] xy = (int[])floor.GetCellCenter().Clone();
+			ap.frmGame_.SetCursor(xy[0], xy[1], true);
+			Frame();
+			Assert.Same(floor, ap.frmGame_.GetCursorChip());
+			System.Collections.IList script = (System.Collections.IList)typeof(GameForm).GetField("script_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ap.frmGame_);
+			int commands = script.Count;
+			ap.frmGame_.BuildMode(no);
+			Assert.Equal(commands, script.Count);
+		}
+
 		// Its scroll bar, dragged to the foot, shows the last row.
 		[Fact]
 		public void TheScrollBarOfATwoColumnListDraggedToItsFootShowsTheLastRow()
