@@ -445,6 +445,32 @@ namespace Program.Tests
 			Assert.Equal(commands, script.Count);
 		}
 
+		// The map dragged 5 a frame: let go still moving (a flick), it glides on past the finger's 35; held still 10 frames
+		// before the finger leaves, it stays where it was left.
+		[Fact]
+		public void TheMapFlickedGlidesOnAndADragHeldStillStays()
+		{
+			AppData ap = StartOnTheMap();
+			GameForm map = ap.frmGame_;
+			int from = map.camX_;
+			Touch(true, 150, 200);
+			Frame();
+			for (int i = 1; i <= 6; i++) { Touch(true, 150 - i * 5, 200); Frame(); }
+			Touch(false, 115, 200);
+			for (int f = 0; f < 20; f++) Frame();
+			Assert.True(35 < map.camX_ - from);
+
+			from = map.camX_;
+			Touch(true, 150, 200);
+			Frame();
+			for (int i = 1; i <= 6; i++) { Touch(true, 150 - i * 5, 200); Frame(); }
+			for (int f = 0; f < 10; f++) Frame();
+			int held = map.camX_;
+			Touch(false, 120, 200);
+			for (int f = 0; f < 20; f++) Frame();
+			Assert.Equal(held, map.camX_);
+		}
+
 		// Its scroll bar, dragged to the foot, shows the last row.
 		[Fact]
 		public void TheScrollBarOfATwoColumnListDraggedToItsFootShowsTheLastRow()

@@ -137,12 +137,12 @@ namespace bririlin.unity.surface
 			if (under_ != null)
 			{
 				if (Math.Abs(lx - startX_) > DRAG_SLOP || Math.Abs(ly - startY_) > DRAG_SLOP) moved_ = true;
-				if (dx != 0 || dy != 0) FireUnder(TouchEvent.DRAG, lx, ly, dx, dy);
+				FireUnder(TouchEvent.DRAG, lx, ly, dx, dy);
 			}
 			if (first_.IsDrag())
 			{
 				if (Math.Abs(lx - startX_) > DRAG_SLOP || Math.Abs(ly - startY_) > DRAG_SLOP) moved_ = true;
-				if (dx != 0 || dy != 0) Fire(TouchEvent.DRAG, lx, ly, dx, dy);
+				Fire(TouchEvent.DRAG, lx, ly, dx, dy);
 			}
 			else if (!out_ && !first_.Contains(lx, ly))
 			{
@@ -158,10 +158,15 @@ namespace bririlin.unity.surface
 			{
 				bool drag = first_.IsDrag();
 				float dx = lx - lastX_, dy = ly - lastY_;
+				if (dx != 0 || dy != 0)
+				{
+					if (drag) Fire(TouchEvent.DRAG, lx, ly, dx, dy);
+					FireUnder(TouchEvent.DRAG, lx, ly, dx, dy);
+				}
 				if (!out_ && !moved_ && first_.Contains(lx, ly)) Fire(TouchEvent.CLICK, lx, ly, 0, 0);
-				if (drag) Fire(TouchEvent.DRAG_END, lx, ly, dx, dy);
+				if (drag) Fire(TouchEvent.DRAG_END, lx, ly, 0, 0);
 				Fire(TouchEvent.UP, lx, ly, 0, 0);
-				FireUnder(TouchEvent.DRAG_END, lx, ly, dx, dy);
+				FireUnder(TouchEvent.DRAG_END, lx, ly, 0, 0);
 				FireUnder(TouchEvent.UP, lx, ly, 0, 0);
 			}
 			first_ = under_ = null;
