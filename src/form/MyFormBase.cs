@@ -160,11 +160,6 @@ namespace form
 			return true;
 		}
 
-		public bool Pop()
-		{
-			return formMan_.Pop(this);
-		}
-
 		public bool Push(string text)
 		{
 			return Push(text, string.Empty);
