@@ -471,6 +471,20 @@ namespace Program.Tests
 			Assert.Equal(held, map.camX_);
 		}
 
+		// The mini map, opened and closed by its button, leaves no camera of its picture behind.
+		[Fact]
+		public void TheMiniMapClosedLeavesNoCameraBehind()
+		{
+			GameForm map = StartOnTheMap().frmGame_;
+			map.SetTouchValue(2097152, 0);
+			Frame();
+			Assert.Equal(GameForm.STATE_MINI_MAP, map.state_);
+			bririlin.unity.graphics.Offscreen mini = (bririlin.unity.graphics.Offscreen)typeof(GameForm).GetField("miniOffScreen_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(map);
+			map.SetTouchValue(2097152, 0);
+			Frame();
+			Assert.True(mini.gameObject == null);
+		}
+
 		// Its scroll bar, dragged to the foot, shows the last row.
 		[Fact]
 		public void TheScrollBarOfATwoColumnListDraggedToItsFootShowsTheLastRow()

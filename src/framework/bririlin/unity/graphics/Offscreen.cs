@@ -65,6 +65,7 @@ namespace bririlin.unity.graphics
 		{
 			live_.Remove(this);
 			Image.Dispose();
+			Destroy(gameObject);
 		}
 	}
 }
