@@ -471,6 +471,18 @@ namespace Program.Tests
 			Assert.Equal(held, map.camX_);
 		}
 
+		// The soft keys' labels stay on the pad after its first frame (which ends by drawing the version in a font of its own).
+		[Fact]
+		public void TheSoftKeysLabelStaysAfterThePadsFirstFrame()
+		{
+			Start(new SubForm(SubForm.TYPE_CONFIG));
+			for (int f = 0; f < 3; f++) Frame();
+			UnityEngine.Frame.Begin();
+			Frame();
+			string label = Language.TranslateSoftLabel(Canvas.GetInstance().GetSoftLabelR());
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == label);
+		}
+
 		// The mini map, opened and closed by its button, leaves no camera of its picture behind.
 		[Fact]
 		public void TheMiniMapClosedLeavesNoCameraBehind()

@@ -113,11 +113,12 @@ namespace bririlin.unity.ui
 		// ---- fonts
 		public Font GetFont() { return font_; }
 
-		// A layout format ("size,dx,dy", blanks keep the value) gives its own font; null gives the current one.
+		// A layout format ("size,dx,dy", blanks keep the value) gives its own font; null gives one like the current one
+		// (GamePad sets its size for a label, pushes it and pops it).
 		public Font GetFont(string lf)
 		{
 			int[] f = ParseLF(lf);
-			return f == null || f[0] <= 0 ? font_ : new Font(f[0]);
+			return f == null || f[0] <= 0 ? new Font(font_.size_) { scaled_ = font_.scaled_ } : new Font(f[0]);
 		}
 
 		public void SetFont(Font font) { font_ = font; }
