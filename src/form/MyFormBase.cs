@@ -132,6 +132,7 @@ namespace form
 			app_ = IApplication.GetCurrentApp();
 			pad_ = GamePad.GetInstance();
 			loopCounter_ = 0;
+			if (formMan_.GetTopForm() == this) ApplySoftLabels();	// a form that sets none shows none (PrintForm starts off the stack)
 			return true;
 		}
 

@@ -483,6 +483,21 @@ namespace Program.Tests
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == label);
 		}
 
+		// The title's ｻｲﾄ button goes with the title: the map fading in shows no soft keys until it sets its own.
+		[Fact]
+		public void TheTitlesSoftKeyGoesWithTheTitle()
+		{
+			AppData ap = Start(null);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
+			for (int f = 0; f < 3; f++) Frame();
+			string site = Canvas.GetInstance().GetSoftLabelL();
+			Assert.False(string.IsNullOrEmpty(site));
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			for (int f = 0; f < 2; f++) Frame();
+			Assert.Equal("", Canvas.GetInstance().GetSoftLabelL());
+		}
+
 		// The mini map, opened and closed by its button, leaves no camera of its picture behind.
 		[Fact]
 		public void TheMiniMapClosedLeavesNoCameraBehind()
