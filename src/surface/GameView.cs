@@ -39,6 +39,7 @@ namespace surface
 		bool downSelected_;
 		long chosenKey_ = -1;
 		int chosenValue_;
+		FormBase chosenForm_;
 
 		public static GameView GetInstance()
 		{
@@ -195,6 +196,7 @@ namespace surface
 		{
 			TouchComponent c = e.component;
 			bool click = e.type == TouchEvent.CLICK;
+			if (click && (form != chosenForm_ || c.GetKey() != chosenKey_)) chosenKey_ = -1;	// 別の物を押したか別のフォームなら、選んだ物は忘れる
 			switch (c.id)
 			{
 				case TOUCH_CAMERA:
@@ -262,6 +264,7 @@ namespace surface
 						form.SetTouchValue(c.value, Value(c.value));
 						chosenKey_ = c.GetKey();
 						chosenValue_ = form.GetTouchValue(c.value, 0);
+						chosenForm_ = form;
 					}
 					break;
 			}

@@ -512,6 +512,26 @@ namespace Program.Tests
 			Assert.True(mini.gameObject == null);
 		}
 
+		// An item tapped in a build list closed since is chosen by the first tap in a new one; the item under the cursor,
+		// in the same row, is not built.
+		[Fact]
+		public void AnItemChosenInAClosedBuildListIsChosenAgainNotItsRowMateBuilt()
+		{
+			AppData ap = Start(null);
+			ap.eventList_[EventData.EV_FIRST_OPEN_BUILD].exeNum_ = 1;	// its first talk seen
+			for (int i = 0; i < 2; i++) {
+				SubForm list = new SubForm(SubForm.TYPE_BUILD_2);
+				FormManager.GetInstance().Push(list);
+				Frame();
+				TouchComponent item = Touches().Find(t => t.value == (1966080 | 1));
+				Tap(item.x + item.width / 2, item.y + item.height / 2);
+				Assert.Same(list, FormManager.GetInstance().GetTopForm());
+				Assert.Equal(1, list.scrollList_.select_);
+				FormManager.GetInstance().Pop(list);
+				Frame();
+			}
+		}
+
 		// Its scroll bar, dragged to the foot, shows the last row.
 		[Fact]
 		public void TheScrollBarOfATwoColumnListDraggedToItsFootShowsTheLastRow()
