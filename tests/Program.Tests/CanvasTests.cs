@@ -69,5 +69,33 @@ namespace Program.Tests
 			Assert.Equal("ab", Frame.Texts[0].text);
 			Assert.Equal(50 - 12, Frame.Texts[0].x);
 		}
+
+		[Fact]
+		public void TheDefaultResortNamesMarkTakesNoRoom()
+		{
+			Graphics g = new Graphics();
+			Frame.Begin();
+			g.DrawString(game.Player.defTeamName, 100, 0, Graphics.RIGHT);
+			Assert.Equal("ほがらか高原", Frame.Texts[0].text);
+			Assert.Equal(100 - 72, Frame.Texts[0].x);
+		}
+
+		[Fact]
+		public void ALineStartsWithNoClosingMarkAndAColourTagShowsOnlyWhole()
+		{
+			TextLayout t = new TextLayout();
+			t.SetSize(160, 0);
+			t.SetText("週末は大雪になる見込みです。");
+			t.Flush();
+			Frame.Begin();
+			t.Draw(new Graphics(), 0, 0);
+			Assert.Equal(new[] { "週末は大雪になる見込みで", "す。" }, Frame.Texts.ConvertAll(x => x.text));
+			t.SetText("本部との<co=255,0,0>通信</co>");
+			t.SetSpeed(800);
+			t.Frame();
+			Frame.Begin();
+			t.Draw(new Graphics(), 0, 0);
+			Assert.Equal("本部との", Frame.Texts[0].text);
+		}
 	}
 }

@@ -570,7 +570,7 @@ namespace ext.util
 		{
 			string[] lines = GetEraseTagStr(str, "").Split('\n');
 			int h = g.GetFont(null).GetHeight() + lineSpace;
-			int top = (anchor & Graphics.VCENTER) != 0 ? y - h * lines.Length / 2 : y;
+			int top = (anchor & Graphics.VCENTER) != 0 ? y - (h * lines.Length - lineSpace) / 2 : y;
 			for (int i = 0; i < lines.Length; i++) {
 				g.DrawString(lines[i], x, top + i * h, anchor & ~Graphics.VCENTER);
 			}

@@ -45,10 +45,11 @@ namespace bririlin.unity.ui
 			return Math.Max(max, w);
 		}
 
-		// The text without its colour markup ("<co=r,g,b>" ... "</co>"), which takes no room.
+		// The text without its colour markup ("<co=r,g,b>" ... "</co>") and control marks (the default resort name's "\b"),
+		// which take no room.
 		internal static string Plain(string text)
 		{
-			return System.Text.RegularExpressions.Regex.Replace(text, "<co=[^>]*>|</co>", "");
+			return System.Text.RegularExpressions.Regex.Replace(text, "<co=[^>]*>|</co>|[\x00-\x09\x0B-\x1F]", "");
 		}
 
 		internal static bool IsHalfWidth(char ch)

@@ -54,6 +54,8 @@ namespace bririlin.unity.ui
 			foreach (string l in lines_) length_ += l.Length;
 		}
 
+		const string CLOSING = "、。，．」』）！？";	// no line starts with one
+
 		static List<string> Break(string text, Font font, float width)
 		{
 			List<string> lines = new List<string>();
@@ -64,8 +66,10 @@ namespace bririlin.unity.ui
 				{
 					if (width > 0 && i - start > 1 && font.StringWidthF(para.Substring(start, i - start)) > width)
 					{
-						lines.Add(para.Substring(start, i - 1 - start));
-						start = i - 1;
+						int cut = i - 1;
+						if (CLOSING.IndexOf(para[cut]) >= 0 && cut - start > 1) cut--;	// a closing mark takes the letter before it along
+						lines.Add(para.Substring(start, cut - start));
+						start = cut;
 					}
 				}
 				lines.Add(para.Substring(start));
@@ -133,7 +137,10 @@ namespace bririlin.unity.ui
 				float top = i * lh;
 				letters -= line.Length;
 				if (top < scrollY || (h > 0 && top + g.GetFont().GetHeight() > scrollY + h)) continue;
-				g.DrawString(letters < 0 ? line.Substring(0, line.Length + letters) : line, x, y + top, a);
+				string part = letters < 0 ? line.Substring(0, line.Length + letters) : line;
+				int tag = part.LastIndexOf('<');
+				if (letters < 0 && tag >= 0 && part.IndexOf('>', tag) < 0) part = part.Substring(0, tag);	// a colour tag shows once whole
+				g.DrawString(part, x, y + top, a);
 			}
 		}
 	}
