@@ -101,6 +101,7 @@ namespace form
 			SubForm form = new SubForm(TYPE_RALLY_CEREMONY);
 			form.rally_ = rally;
 			form.racer_ = new List<game.race.Racer>(ranks);
+			form.racer_.Sort((a, b) => a.rank_.CompareTo(b.rank_));	// ranks holds racers still running in start order; rank_ is their place
 			return form;
 		}
 

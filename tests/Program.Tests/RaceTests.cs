@@ -168,6 +168,38 @@ namespace Program.Tests
 			Assert.True(shortCourse.goalAX_ - shortCourse.startAX_ < longCourse.goalAX_ - longCourse.startAX_);
 		}
 
+		// The course's rough is laid as bumps (こぶ), not as more plain course.
+		[Fact]
+		public void TheCoursesRoughIsLaidAsBumps()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[1];
+			RaceMap map = new RaceMap(1);
+			map.CreateCourse(rally);
+			Assert.True(0 < rally.courseRough_);
+			Assert.Equal(rally.courseRough_, map.courseList_[0].FindAll(c => c.GetModel() != null && c.GetModel().name_ == "こぶ").Count);
+		}
+
+		// A winner far ahead who taps through the result opens the ceremony while rivals still run: RaceForm hands them on
+		// in start order after the finished ones, and the podium shows each in its running place.
+		[Fact]
+		public void TheCeremonysPodiumShowsRivalsStillRunningInTheirPlaces()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[1];
+			RaceForm race = new RaceForm(rally.id_, (Customer)rally.GetEntrant(true)[0]);
+			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			Frame();
+			BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+			List<Racer> racers = new List<Racer>((List<Racer>)typeof(RaceForm).GetField("racer_", own).GetValue(race));
+			for (int i = 0; i < racers.Count; i++) racers[i].rank_ = (racers.Count - i) % racers.Count;	// the first finished, the rest run in reverse
+
+			SubForm ceremony = SubForm.CreateRallyCeremony(rally, racers);
+
+			List<Racer> podium = (List<Racer>)typeof(SubForm).GetField("racer_", own).GetValue(ceremony);
+			for (int k = 0; k < 3; k++) Assert.Equal(k, podium[k].rank_);
+		}
+
 		[Fact]
 		public void TheEntryDropsARaceItemNoLongerHeld()
 		{

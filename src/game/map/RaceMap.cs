@@ -65,7 +65,7 @@ namespace game.map
 				{
 					jumps.Add(i);
 				}
-				else if (rough == -1)
+				else if (rough == -1 && models[i].id_ != 0)	// 0 is the plain course itself
 				{
 					rough = i;
 				}
