@@ -496,6 +496,7 @@ namespace game
 							food = items[Lib.Random(items.Count)][0];
 							FoodHeal(apdat_.foodList_[food], b);
 						}
+						else if (b.foodStock_ != null) break;	// sold out before they came: nothing served, nothing paid
 						else if (m.shopParam_ != null) BuildHeal(b);
 						fee = b.GetVisitFee(food);
 					}

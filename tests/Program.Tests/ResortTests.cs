@@ -157,6 +157,28 @@ namespace Program.Tests
 			Assert.Equal(price, shop.monthlyProfit_);
 		}
 
+		// A guest who comes to a restaurant sold out since they chose it is served nothing and pays nothing.
+		[Fact]
+		public void ARestaurantSoldOutBeforeTheGuestCameTakesNoMoney()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			Building shop = map.buildAll_.Find(b => b.foodStock_ != null);
+			HumanCustomer h = new HumanCustomer(ap.customerList_[0], HumanCustomer.TYPE_CUSTOMER);
+			h.SetMap(map);
+			h.SetPosition(map.entrance_[0].parent_.GetCellCenter(), 2);
+			ap.humans_[0].Add(h);
+			h.GoBuild(shop.parent_, -1, 0);
+			for (int i = 0; i < shop.foodStock_.Length; i++) shop.foodStock_[i] = 0;
+			long money = h.money_;
+
+			Frames(ap, 3000, () => 0 < h.visitBuildHistory_.Count);
+
+			Assert.NotEmpty(h.visitBuildHistory_);
+			Assert.Equal(money, h.money_);
+			Assert.Equal(0, shop.monthlyProfit_);
+		}
+
 		// The slope's cold tires skiers in winter, but a run from the lift's top ends with its experience (a fall loses it).
 		// A guest trained to their limits is no longer a beginner (初心者), and a lift whose top suits their class is theirs.
 		[Fact]
