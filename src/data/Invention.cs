@@ -167,7 +167,7 @@ public class Invention : BaseData {
 			return apdat_.eventCharList_[clientID_].name_;
 		if(clientType_ == CLIENT_CUSTOMER)
 			return apdat_.customerList_[clientID_].name_;
-		return apdat_.hisyoList_[clientID_].name_;
+		return Hisyo.GetHisyo().name_;	// DrawClient draws the secretary chosen
 	}
 
 	//--------------------------------

@@ -110,6 +110,30 @@ namespace Program.Tests
 			return sum;
 		}
 
+		// The secretary chosen in 秘書 is named as herself in her talks and as the researches' 依頼人.
+		[Fact]
+		public void TheSecretaryChosenTalksUnderHerOwnName()
+		{
+			AppData ap = StartOnTheMap();
+			ap.hisyoList_[1].purchased_ = 1;	// as the shop gives her
+			try {
+				FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_HISYO_SELECT));
+				for (int f = 0; f < 5; f++) Frame();
+				Press(KeyCode.RightArrow);
+				Press(KeyCode.Return);
+				List<string> seen = new List<string>();
+				PressUntil(() => { foreach (var t in UnityEngine.Frame.Texts) seen.Add(t.text); return false; });
+
+				Assert.Equal(1, ap.sysSave_.ints[22]);
+				Assert.Contains(ap.hisyoList_[1].name_, seen);
+				Assert.DoesNotContain(ap.hisyoList_[0].name_, seen);
+				Assert.Equal(ap.hisyoList_[1].name_, Array.Find(ap.inventionList_, i => i.clientType_ == Invention.CLIENT_HISYO).GetClientName());
+			} finally {
+				ap.sysSave_.ints[22] = 0;
+				ap.hisyoList_[1].purchased_ = 0;
+			}
+		}
+
 		[Fact]
 		public void AnAdvertIsPaidForAndTheFansItBringsFillTheFeverGauge()
 		{
