@@ -220,7 +220,7 @@ namespace form
 				int y = 68 + i * 18;
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString(LT(rank.GetTerm(i)), 20, y);
-				g.DrawString(bririlin.unity.util.StringUtil.Replace(rank.GetTermFooter(i), "" + rank.GetTermValue(i)), 150, y, Graphics.RIGHT);
+				g.DrawString(bririlin.unity.util.StringUtil.Replace(rank.GetTermFooter(i), AppData.CommaSeparate(rank.GetTermValue(i))), 150, y, Graphics.RIGHT);
 				DrawMark(g, 160, y, rank.CheckTerm(i) ? LT("OK") : LT("NG"), rank.CheckTerm(i));
 			}
 			bool money = rank.requestCost_ <= player.GetMoney();

@@ -690,6 +690,20 @@ namespace Program.Tests
 			Assert.True(TopIs(SubForm.TYPE_ACHIEVE));
 		}
 
+		// The next rank's money term is written as money is.
+		[Fact]
+		public void TheRankUpsMoneyTermHasItsCommas()
+		{
+			AppData ap = Start(null);
+			ap.rankList_[0].clear_ = 0;
+			ap.player_.updateDatasFlag_ = true;
+			ap.player_.UpdateDatas();
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RANK_UP));
+			Frame();
+			Frame();
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "1,000,000G以上");
+		}
+
 		// A finger held on the entry's 装備 row while 戻る closes the entry chooses nothing in the rally list under it
 		// (it chose row 1 of a one-rally list, which then threw at each frame).
 		[Fact]

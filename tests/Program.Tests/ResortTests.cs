@@ -574,17 +574,22 @@ namespace Program.Tests
 			Assert.All(riders, h => Assert.Equal(HumanCustomer.LIFT_STATE_NONE, h.liftState_));
 		}
 
-		// はじめの一歩 asks for 1,000,000Ｇ saved, にぎわうホテル for a guest room: each hour's check meets neither in a new game.
+		// はじめの一歩 asks for 1,000,000Ｇ saved, にぎわうホテル for a guest room, 記念日 the second year: each hour's check
+		// meets none in a new game.
 		[Fact]
 		public void AchievementsAreMetOnlyWhenTheirTermsHold()
 		{
 			AppData ap = NewGame();
+			ap.player_.updateDatasFlag_ = true;	// the map counts its buildings for the terms each frame before the clock moves
+			ap.player_.UpdateDatas();
 			ap.frmGame_.ProgressTime(1, 0);
-			Assert.Equal(new sbyte[] { 1, 1 }, new[] { ap.achieveList_[0].clear_, ap.achieveList_[1].clear_ });
+			Assert.Equal(new sbyte[] { 1, 1, 1 }, new[] { ap.achieveList_[0].clear_, ap.achieveList_[1].clear_, ap.achieveList_[2].clear_ });
 
 			ap.player_.AddMoney(Player.MONEY_TYPE_OTHER, 1000000 - ap.player_.GetMoney());
+			ap.save_.ints[1] = 2;
 			ap.frmGame_.ProgressTime(1, 0);
 			Assert.Equal(0, ap.achieveList_[0].clear_);
+			Assert.Equal(0, ap.achieveList_[2].clear_);
 		}
 
 		// Two fingers on a surface: the one the first went down on gets the change of their distance.
