@@ -41,7 +41,7 @@ namespace form
 			foreach (Harvest h in apdat_.harvestList_) {
 				if (h.find_ == 0) list.Add(h);
 			}
-			scrollList_ = new ScrollList(list, 6, 22, 1, 0);
+			scrollList_ = new ScrollList(list, 6, 21, 1, 0);	// six whole rows in the box
 		}
 
 		private bool ProHarvestList()
@@ -63,7 +63,7 @@ namespace form
 			g.DrawString(LT("<0>種類", scrollList_.list_.Count), 112, 22, Graphics.HCENTER);
 			apdat_.DrawBox(g, 10, 36, 203, 131, false);
 			scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
-			scrollList_.DrawList(g, 12, 37, 1, 37, 211, 129, DrawHarvestBox, false, false, true);
+			scrollList_.DrawList(g, 12, 37, 1, 37, 211, 126, DrawHarvestBox, false, false, true);
 		}
 
 		private int[] DrawHarvestBox(Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
@@ -71,7 +71,7 @@ namespace form
 			Harvest h = (Harvest)obj;
 			if (select) {
 				g.SetColor(AppData.COLOR_COMMAND_BG);
-				g.FillRect(x, y, 199, 21);
+				g.FillRect(x, y, 199, 20);
 			}
 			h.DrawIcon(g, x + 4, y + 2, 1f, false);
 			if (0 < h.create_.Length) Harvest.DrawProcessIcon(g, x + 24, y + 3);
@@ -79,8 +79,8 @@ namespace form
 			g.DrawString(h.name_, x + 44, y + 4);
 			g.DrawString(LT("<0>個", h.GetNum()), x + 195, y + 4, Graphics.RIGHT);
 			g.SetColor(62, 67, 75);
-			g.FillRect(x, y + 21, 199, 1);
-			return new[] { 199, 22 };
+			g.FillRect(x, y + 20, 199, 1);
+			return new[] { 199, 21 };
 		}
 
 		// ---- one resource (object_)

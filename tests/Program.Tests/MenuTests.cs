@@ -579,6 +579,19 @@ namespace Program.Tests
 			Assert.Equal(rows - form.scrollList_.showMax_ / 2, form.scrollList_.scrollValue_ / 2);
 		}
 
+		// 資源一覧's rows all stand whole in its list, the last one shown too.
+		[Fact]
+		public void TheResourceListsRowsAreAllWhole()
+		{
+			AppData ap = Start(null);
+			foreach (Harvest h in ap.harvestList_) h.find_ = 0;
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_HARVEST_LIST));
+			for (int f = 0; f < 3; f++) Frame();
+			List<TouchComponent> rows = Touches().FindAll(c => (c.value & ~0xFFFF) == 1966080);
+			Assert.Equal(6, rows.Count);
+			Assert.All(rows, r => Assert.Equal(rows[0].height, r.height));
+		}
+
 		// A resource got: its box shows the count beside the picture, both drawn twice as large about where they stand.
 		[Fact]
 		public void AGotResourcesBoxShowsItsCount()
