@@ -238,6 +238,7 @@ namespace form
 			foreach (Pumpkin p in apdat_.pumpkinList_) {
 				if (!p.IsLineup()) continue;
 				foreach (int[] item in p.item_) {
+					if (PumpkinHad(item)) continue;
 					string text = item[0] <= 2 ? LT("<0>を<1>個でどうだい？") : item[0] == 3 ? LT("<0>はいかがかな？") : LT("<0>の情報はいかがかな？");
 					list_.Add(new object[] { item, text });
 				}
@@ -264,11 +265,25 @@ namespace form
 				Get.Add(PumpkinGet(item));
 				apdat_.PlaySe(TYPE_MOVE_CAMERA);
 				PushEvent(EventData.EV_PUMPKIN_BUY);
+				if (PumpkinHad(item)) {	// had once for all: off the list
+					list_.RemoveAt(focus_);
+					if (list_.Count > 0) focus_ %= list_.Count;
+					else {
+						processStep_ = 2;
+						PushEvent(EventData.EV_PUMPKIN_END);
+					}
+				}
 			} else if (apdat_.IsPushSoftLabel(3)) {
 				processStep_ = 2;
 				PushEvent(EventData.EV_PUMPKIN_END);
 			}
 			return true;
+		}
+
+		// Equipment and a spot's information are had once.
+		private static bool PumpkinHad(int[] item)
+		{
+			return item[0] == 3 ? apdat_.skiList_[item[2]].find_ == 0 : item[0] == 4 && apdat_.spotList_[item[2]].find_ == 0;
 		}
 
 		private static int[] PumpkinGet(int[] item)

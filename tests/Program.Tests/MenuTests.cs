@@ -592,6 +592,30 @@ namespace Program.Tests
 			Assert.All(rows, r => Assert.Equal(rows[0].height, r.height));
 		}
 
+		// A spot's information is sold once: bought, it leaves the list, and the next visit does not offer it.
+		[Fact]
+		public void ThePumpkinSellsASpotsInformationOnce()
+		{
+			AppData ap = Start(null);
+			ap.pumpkinList_[0].find_ = 0;
+			int[] spot = Array.Find(ap.pumpkinList_[0].item_, i => i[0] == 4);
+			SubForm shop = new SubForm(SubForm.TYPE_PUMPKIN);
+			FormManager.GetInstance().Push(shop);
+			for (int i = 0; i < 20 && shop.focus_ == 0; i++) {
+				if (FormManager.GetInstance().GetTopForm() == shop) Press(KeyCode.RightArrow);
+				else Press(KeyCode.Return);
+			}
+			Assert.Same(spot, ((object[])shop.list_[shop.focus_])[0]);
+			Press(KeyCode.Return);
+
+			Assert.Equal(0, ap.spotList_[spot[2]].find_);
+			Assert.DoesNotContain(shop.list_, o => ((object[])o)[0] == spot);
+			SubForm next = new SubForm(SubForm.TYPE_PUMPKIN);
+			FormManager.GetInstance().Push(next);
+			Frame();
+			Assert.DoesNotContain(next.list_, o => ((object[])o)[0] == spot);
+		}
+
 		// A resource got: its box shows the count beside the picture, both drawn twice as large about where they stand.
 		[Fact]
 		public void AGotResourcesBoxShowsItsCount()
