@@ -729,6 +729,13 @@ namespace main
 				Seb s = b.GetSeb();
 				int[][] spr = s.GetSprites(b.GetFrame());
 				for (int i = 0; i < spr.Length; i++) {
+					if (spr[i][ResourceManager.SEB_SPRITE_ID] == -110 && b is Building && GetTimeZone() == 3) {	// a lamp's glow at night, in its colour (as ChipModel.DrawSample)
+						g.PushBlendMode(2, Building.LAMP_COLOR[((Building)b).lampColor_]);
+						g.PushRenderMode(1, spr[i][ResourceManager.SEB_SPRITE_ANGLE], 255 - spr[i][ResourceManager.SEB_SPRITE_ANGLE]);
+						resGame_.DrawSeb(g, x + spr[i][ResourceManager.SEB_SPRITE_SX], y + spr[i][ResourceManager.SEB_SPRITE_SY], 45);
+						g.PopRenderMode();
+						g.PopBlendMode();
+					}
 					if (i + 1 >= spr.Length || spr[i + 1][1] != -99) b.parent_.DrawMapChip(g, x + (s.IsFlipHorizontal() ? 60 : 0), y, s, b.GetFrame(), i);
 				}
 			} else if (obj is LiftSet.Lift) {

@@ -258,7 +258,8 @@ namespace Program.Tests
 			Assert.Contains(top, form.GameForm.GetLiftSetPos(map, null, ap.frmGame_.editLift_, true, true, true));
 		}
 
-		// At night the map is tinted dark blue, and round a lamp its light is added to that blue (DebugForm's light page).
+		// At night the map is tinted dark blue, and round a lamp its light is added to that blue (DebugForm's light page),
+		// the mini map draws those cells lit, and the lamp shows its glow.
 		[Fact]
 		public void AtNightALampAddsItsLightToTheNightsBlue()
 		{
@@ -266,9 +267,21 @@ namespace Program.Tests
 			Map map = ap.player_.map_;
 			Building lamp = map.buildAll_.Find(b => b.GetModel().IsLighting());
 			int[] light = lamp.GetModel().GetLightColor();
+			System.Reflection.MethodInfo draw = typeof(AppData).GetMethod("DrawGameObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			int[] place = new int[32];
+			ap.save_.ints[AppData.SAVEI_SEC] = 12 * 3600;
+			UnityEngine.Frame.Begin();
+			draw.Invoke(ap, new object[] { new bririlin.unity.ui.Graphics(), 0, place, lamp });
+			int byDay = UnityEngine.Frame.Images;
 			ap.save_.ints[AppData.SAVEI_SEC] = 20 * 3600;
 
 			ap.player_.UpdataMapInfo();
+			UnityEngine.Frame.Begin();
+			draw.Invoke(ap, new object[] { new bririlin.unity.ui.Graphics(), 0, place, lamp });
+
+			Assert.Equal(byDay + 1, UnityEngine.Frame.Images);
+			Assert.NotEqual(0, map.mapchips_[lamp.parent_.ay_][lamp.parent_.ax_].lightArea_);
+			Assert.Equal(0, map.mapchips_[0][map.mapchips_[0].Length - 1].lightArea_);
 
 			UnityEngine.Color dark = map.lightMap_[0][map.lightMap_[0].Length - 1], lit = map.lightMap_[lamp.parent_.ay_][lamp.parent_.ax_];
 			Assert.Equal(new[] { 0, 17, 126 }, new[] { (int)Math.Round(dark.r * 255), (int)Math.Round(dark.g * 255), (int)Math.Round(dark.b * 255) });

@@ -453,6 +453,7 @@ namespace game.map
 				for (int x = 0; x < lightMap_[y].Length; x++)
 				{
 					lightMap_[y][x] = def;
+					mapchips_[y][x].lightArea_ = 0;
 				}
 			}
 			if (!night)
@@ -474,6 +475,7 @@ namespace game.map
 					{
 						if (Lib.CheckLength(lightMap_, x, y))
 						{
+							mapchips_[y][x].lightArea_ = 1;	// the mini map's lit cells
 							lightMap_[y][x] = new UnityEngine.Color(AppData.Clamp(NIGHT_COLOR[0] + rgb[0], 0, 255) / 255f, AppData.Clamp(NIGHT_COLOR[1] + rgb[1], 0, 255) / 255f, AppData.Clamp(NIGHT_COLOR[2] + rgb[2], 0, 255) / 255f, 1f);
 						}
 					}
