@@ -133,13 +133,18 @@ namespace form
 			}
 			value2_ = exp;
 			ski.lvo_.AddExp(exp);
+			if (ski.lvo_.IsLvMax()) ski.lvo_.AddExp(0);	// at its max: lv_ and exp_ held at maxLv_ (AddExp's own clamp)
 			for (int p = 0; p < ski.paramCache_.Length; p++) ski.paramCache_[p] = -1;
 		}
 
 		private bool ProTuneEvent()
 		{
 			if (frame_++ == 0) apdat_.PlaySe(equip_.lvo_.lv_ > value1_ ? TYPE_RALLY_CEREMONY : TYPE_MOVE_CAMERA);
-			if (20 < frame_ && (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3))) return Pop();
+			if (20 < frame_ && (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3))) {
+				bririlin.unity.form.FormBase under = formMan_.GetForm(formMan_.GetFormsNum() - 2);
+				if (equip_.lvo_.IsLvMax() && under is SubForm && ((SubForm)under).object_ == equip_) formMan_.Pop(under);	// no more tuning, as the list says
+				return Pop();
+			}
 			if (canvas_.CheckKeyPulse(1048576)) frame_ = 20;
 			return true;
 		}

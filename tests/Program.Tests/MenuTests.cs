@@ -616,6 +616,33 @@ namespace Program.Tests
 			Assert.DoesNotContain(next.list_, o => ((object[])o)[0] == spot);
 		}
 
+		// Tuning gives an item no more than its last level, and at it the resources' screen closes with the result: as the
+		// list says, no more tuning.
+		[Fact]
+		public void TuningStopsAtTheItemsLastLevel()
+		{
+			AppData ap = Start(null);
+			Ski goggles = ap.skiList_[5];
+			Harvest crystal = ap.harvestList_[0];
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 200000);
+			crystal.Add(999 - crystal.GetNum());
+			SubForm list = new SubForm(SubForm.TYPE_TUNE_LIST);
+			FormManager.GetInstance().Push(list);
+			for (int f = 0; f < 5; f++) Frame();
+			list.scrollList_.select_ = list.scrollList_.list_.IndexOf(goggles);
+			Press(KeyCode.Return);
+			for (int f = 0; f < 3; f++) Frame();
+			SubForm given = (SubForm)FormManager.GetInstance().GetTopForm();
+			foreach (object[] row in given.scrollList_.list_) if (row[0] == crystal) ((int[])row[1])[0] = 999;
+			Press(KeyCode.Return);
+			for (int f = 0; f < 40; f++) Frame();
+
+			Assert.Equal(goggles.lvo_.lvMax_(), goggles.lvo_.lv_);
+			Press(KeyCode.Return);
+			for (int f = 0; f < 5; f++) Frame();
+			Assert.Same(list, FormManager.GetInstance().GetTopForm());
+		}
+
 		// A resource got: its box shows the count beside the picture, both drawn twice as large about where they stand.
 		[Fact]
 		public void AGotResourcesBoxShowsItsCount()
