@@ -643,6 +643,24 @@ namespace Program.Tests
 			Assert.Same(list, FormManager.GetInstance().GetTopForm());
 		}
 
+		// A season ended first in sales gives its wairo ticket, once.
+		[Fact]
+		public void FirstInSalesGivesAWairoTicket()
+		{
+			AppData ap = Start(null);
+			WairoTicket sales = Array.Find(ap.wairoTicket_, t => t.script_[0] == WairoTicket.SCR_SALE_RANKING);
+			int had = sales.getFlag_;
+			try {
+				sales.getFlag_ = 0;
+				ap.player_.seasonInfo.moneyProfit_ = 100000000;
+				ap.player_.UpdateRanking();
+				Assert.True(ap.player_.GetWairoTicket(0));
+				Assert.True(sales.IsGet());
+			} finally {
+				sales.getFlag_ = had;
+			}
+		}
+
 		// A resource got: its box shows the count beside the picture, both drawn twice as large about where they stand.
 		[Fact]
 		public void AGotResourcesBoxShowsItsCount()

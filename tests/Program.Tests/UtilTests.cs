@@ -111,7 +111,7 @@ namespace Program.Tests
 			Language.SetTextTable(new string[][] { new string[] { "<0>個", "<0> pcs" } });
 			Assert.Equal(Language.Japanese() ? "3個" : "3 pcs", Language.LT("<0>個", "3"));
 			Assert.Equal("未訳", Language.LT("未訳"));
-			Assert.Equal("お金", game.Player.GetLowCostText(game.Player.LOW_COST_MONEY));	// the game's LT("", name): the name
+			Assert.Equal("お金が足りません", game.Player.GetLowCostText(game.Player.LOW_COST_MONEY));
 		}
 
 		[Fact]
