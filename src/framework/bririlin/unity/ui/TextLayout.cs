@@ -54,7 +54,7 @@ namespace bririlin.unity.ui
 			foreach (string l in lines_) length_ += l.Length;
 		}
 
-		const string CLOSING = "、。，．」』）！？";	// no line starts with one
+		const string NO_LINE_START = "、。，．」』）！？ーぁぃぅぇぉっゃゅょァィゥェォッャュョ";	// closing marks, ー and small kana start no line
 
 		static List<string> Break(string text, Font font, float width)
 		{
@@ -67,7 +67,7 @@ namespace bririlin.unity.ui
 					if (width > 0 && i - start > 1 && font.StringWidthF(para.Substring(start, i - start)) > width)
 					{
 						int cut = i - 1;
-						if (CLOSING.IndexOf(para[cut]) >= 0 && cut - start > 1) cut--;	// a closing mark takes the letter before it along
+						if (NO_LINE_START.IndexOf(para[cut]) >= 0 && cut - start > 1) cut--;	// such a letter takes the one before it along
 						lines.Add(para.Substring(start, cut - start));
 						start = cut;
 					}
