@@ -661,6 +661,18 @@ namespace Program.Tests
 			}
 		}
 
+		// An item received from the shop rings its bell (SE 14) as its screen opens.
+		[Fact]
+		public void AnItemReceivedRingsAsItsScreenOpens()
+		{
+			AppData ap = Start(null);
+			long rung = ap.playSeTime_[14];
+			Thread.Sleep(20);
+			FormManager.GetInstance().Push(SubForm.CreateReceiveBilling(ap.billingList_[0]));
+			for (int f = 0; f < 3; f++) Frame();
+			Assert.NotEqual(rung, ap.playSeTime_[14]);
+		}
+
 		// A resource got: its box shows the count beside the picture, both drawn twice as large about where they stand.
 		[Fact]
 		public void AGotResourcesBoxShowsItsCount()
