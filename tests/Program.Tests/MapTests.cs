@@ -289,6 +289,20 @@ namespace Program.Tests
 			Assert.Equal(cost, ap.player_.moneyTable_[Player.MONEY_TYPE_RUNNING][Player.MONEY_MONTH][1]);
 		}
 
+		// The map's static layer, drawn once and moved as the view scrolls, holds the whole map, not only the chips in view.
+		[Fact]
+		public void TheMapsStaticLayerHoldsEveryChip()
+		{
+			Map map = game_.Value.player_.map_;
+			int grounds = 0;
+			foreach (MapChip[] row in map.mapchips_) foreach (MapChip chip in row) if (chip.groundID_ >= 0) grounds++;
+			UnityEngine.Frame.Begin();
+
+			map.DrawOffScreen(Canvas.GetInstance().GetGraphics(), 0, 0, 0, 0, 0, 0);
+
+			Assert.True(grounds <= UnityEngine.Frame.Images, UnityEngine.Frame.Images + " of " + grounds);
+		}
+
 		// The hotel's entrance is laid under the people with the resort's door design (MapChip.DrawUnder finds its door part).
 		[Fact]
 		public void TheEntranceIsLaidWithTheResortsDoor()

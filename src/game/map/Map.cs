@@ -216,13 +216,17 @@ namespace game.map
 			return AddRouteCost(chip, angle);
 		}
 
+		// The static layer: the whole map (its caller passes no view; the offscreen's statics transform moves it).
 		public override void DrawOffScreen(Graphics g, int viewX, int viewY, int viewW, int viewH, int ofX, int ofY)
 		{
-			for (int i = 0; i < drawChipCount_; i++)
+			foreach (MapChip[] row in mapchips_)
 			{
-				MapChip chip = mapchips_[drawChips_[i][1]][drawChips_[i][0]];
-				chip.DrawOffScreen(g, ofX, ofY);
-				chip.DrawUnder(g, ofX, ofY);
+				foreach (MapChip chip in row)
+				{
+					if (chip.groundID_ < 0) continue;
+					chip.DrawOffScreen(g, ofX, ofY);
+					chip.DrawUnder(g, ofX, ofY);
+				}
 			}
 		}
 
