@@ -673,6 +673,21 @@ namespace Program.Tests
 			Assert.NotEqual(rung, ap.playSeTime_[14]);
 		}
 
+		// A shop item's talk (its ﾍﾙﾌﾟ) shows each time it is asked for, not only the first.
+		[Fact]
+		public void AShopItemsHelpTalksEachTime()
+		{
+			AppData ap = StartOnTheMap();
+			EventData help = ap.eventList_[ap.billingList_[0].GetEventID()];
+			help.ExeEvent(-99, 0, string.Empty);
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
+
+			help.ExeEvent(-99, 0, string.Empty);
+			for (int f = 0; f < 3; f++) Frame();
+
+			Assert.NotSame(ap.frmGame_, FormManager.GetInstance().GetTopForm());
+		}
+
 		// A resource got: its box shows the count beside the picture, both drawn twice as large about where they stand.
 		[Fact]
 		public void AGotResourcesBoxShowsItsCount()
