@@ -167,12 +167,13 @@ namespace Program.Tests
 			Map map = MakeMap(12, 12, MapChip.BASE_TYPE_HOTEL);
 			map.mapchips_[1][1].Build(combo.targetA_[0], 1, 1);
 			map.mapchips_[11][11].Build(combo.targetB_[0], 1, 1);
-			map.mapchips_[11][0].Build(spot.chips_[0][0], 1, 1);
+			map.mapchips_[8][4].Build(spot.chips_[0][0], 1, 1);	// a restaurant, with a bench below it (展望台)
+			map.mapchips_[10][4].Build(spot.chips_[1][0], 1, 1);
 			map.UpdataMapInfo();
 			Building room = (Building)map.mapchips_[1][1].building_;
-			Building bench = (Building)map.mapchips_[11][0].building_;
+			Building restaurant = (Building)map.mapchips_[8][4].building_;
 			Assert.Empty(room.buildCombo_);
-			Assert.Empty(bench.buildSpot_);	// not found yet
+			Assert.Empty(restaurant.buildSpot_);	// not found yet
 
 			map.mapchips_[3][3].Build(combo.targetB_[0], 1, 1);	// two cells from the room
 			spot.find_ = 0;
@@ -181,7 +182,7 @@ namespace Program.Tests
 			object[] c = Assert.Single(room.buildCombo_);
 			Assert.Same(combo, c[0]);
 			Assert.Equal(combo.targetB_[0], ((ChipModel)c[1]).id_);
-			Assert.Same(spot, Assert.Single(bench.buildSpot_));
+			Assert.Same(spot, Assert.Single(restaurant.buildSpot_));
 			Assert.True(spot.active_);
 			spot.find_ = 1;
 		}
