@@ -375,6 +375,21 @@ namespace Program.Tests
 			Assert.Equal(WallDoor.TYPE_DOOR, ap.wallDoorList_[next].type_);
 		}
 
+		// Entrances are needed one of each way (in, dir 1; out, the others): with two ways out built, one of them may go.
+		[Fact]
+		public void AnEntranceGoesWhileOneOfEachWayStays()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			ChipModel model = ap.chipModelList_[10];
+			ap.frmGame_.DestructChip(map.buildAll_.Find(b => b.foodStock_ != null).parent_, false);	// the restaurant makes room
+			foreach (int x in new[] { 1, 3 }) ap.frmGame_.BuildChip(map.GetEntranceBuildPos(model, 0).Find(c => c.ax_ == x && c.ay_ == 15), model, 1);
+			Assert.Equal(2, map.entrance_.FindAll(e => e.dir_ != 1).Count);
+
+			Assert.True(ap.frmGame_.DestructCheck(map.mapchips_[15][3]));
+			Assert.False(ap.frmGame_.DestructCheck(map.entrance_.Find(e => e.dir_ == 1).parent_));
+		}
+
 		[Fact]
 		public void TheBusStopsAndItsGroupGetsOffAsHotelGuests()
 		{

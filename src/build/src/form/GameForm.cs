@@ -458,10 +458,10 @@ namespace form {
                                 exitCount++;
                             }
                         }
-                        if (enterCount <= 1) {
+                        if (enterCount == 0) {
                             Push(SubForm.MakeDialog(LT("ホテルに入れなくなります")));
                             return false;
-                        } else if (exitCount <= 1) {
+                        } else if (exitCount == 0) {
                             Push(SubForm.MakeDialog(LT("ゲレンデに出れなくなります")));
                             return false;
                         }
