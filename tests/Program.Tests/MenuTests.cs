@@ -495,6 +495,20 @@ namespace Program.Tests
 			Assert.Equal(held, map.camX_);
 		}
 
+		// A stall of some frames is made up by that many updates (19 seconds of the clock each) in the frame after it, and
+		// the next frame on time runs one update again.
+		[Fact]
+		public void TheMapCatchesUpAStallOnceAndThenRunsAtItsPace()
+		{
+			AppData ap = StartOnTheMap();
+			Frame();
+			Thread.Sleep(300);
+			Frame();
+			int time = ap.save_.ints[3];
+			Frame();
+			Assert.Equal(19, ap.save_.ints[3] - time);
+		}
+
 		// The soft keys' labels stay on the pad after its first frame (which ends by drawing the version in a font of its own).
 		[Fact]
 		public void TheSoftKeysLabelStaysAfterThePadsFirstFrame()

@@ -474,8 +474,8 @@ namespace ext.util
 			long frame = 1000 / Math.Max(1, global::form.FormManager.GetInstance().GetTargetFps());
 			if (lastFrameTime_ != 0 && now - lastFrameTime_ > frame * 2) {
 				fpsSkip_ = (int)Math.Min(4, (now - lastFrameTime_) / frame - 1);
-			} else if (fpsSkip_ > 0) {
-				fpsSkip_--;
+			} else {
+				fpsSkip_ = 0;
 			}
 			lastFrameTime_ = now;
 		}
