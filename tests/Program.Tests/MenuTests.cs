@@ -361,7 +361,25 @@ namespace Program.Tests
 			Assert.Same(form, FormManager.GetInstance().GetTopForm());
 			Assert.Equal(1, form.scrollList_.select_);
 			Tap(item.x + item.width / 2, item.y + item.height / 2);
-			Assert.Equal(new[] { GameForm.STATE_BUILD, one.id_ }, new[] { ap.frmGame_.state_, ap.frmGame_.buildNo_ });
+			Assert.True(ap.frmGame_.IsBuildState());
+			Assert.Equal(one.id_, ap.frmGame_.buildNo_);
+		}
+
+		// カーペット is laid as the hotel's floor, over the chips from where the decide key first falls to where it falls
+		// again, at its price a chip.
+		[Fact]
+		public void ACarpetIsLaidAsTheHotelsFloor()
+		{
+			AppData ap = StartOnTheMap();
+			ChipModel carpet = ap.chipModelList_[9];
+			long money = ap.player_.GetMoney();
+			ap.frmGame_.BuildMode(carpet.id_);
+			for (int f = 0; f < 30; f++) Frame();	// the view goes to the hotel
+			Press(KeyCode.Return);
+			Press(KeyCode.Return);
+			MapChip chip = (MapChip)ap.frmGame_.GetCursorChip();
+			Assert.Equal(carpet.id_, chip.GetCarpetID());
+			Assert.Equal(money - carpet.buildCost_, ap.player_.GetMoney());
 		}
 
 		// The race entry with a row chosen (アイテム): its 出場する button still takes a tap, and the race begins.
