@@ -142,6 +142,8 @@ namespace Program.Tests
 			ap.save_.ints[AppData.SAVEI_MONTH] = 3;
 			ap.save_.ints[AppData.SAVEI_SEC] = 4567;
 			int buildings = ap.player_.map_.buildAll_.Count;
+			ap.player_.map_.curX_ = -100;	// the view's cursor, where the player scrolled
+			ap.player_.map_.curY_ = 300;
 			ap.SaveGame(false);
 			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
 
@@ -151,6 +153,7 @@ namespace Program.Tests
 			Assert.Equal(20000 + 1234, ap.player_.GetMoney());
 			Assert.Equal(new[] { 2, 3, 4567 }, new[] { ap.save_.ints[AppData.SAVEI_YEAR], ap.save_.ints[AppData.SAVEI_MONTH], ap.save_.ints[AppData.SAVEI_SEC] });
 			Assert.Equal(buildings, ap.player_.map_.buildAll_.Count);
+			Assert.Equal(new[] { -100, 300 }, new[] { ap.player_.map_.curX_, ap.player_.map_.curY_ });
 		}
 
 		// ゲーム終了 saves to the slot's auto save: the title's つづきから takes whichever of the two saves was made last.

@@ -1057,6 +1057,8 @@ namespace game.map
 			StreamUtil.WriteInt(os, pisteEndX_);
 			StreamUtil.WriteInt(os, pisteEndY_);
 			StreamUtil.WriteInt(os, liftRunningCost_);
+			apdat_.save_.ints[AppData.SAVEI_CURSOR_X] = curX_;	// where the view was, in the first commit's slots for it
+			apdat_.save_.ints[AppData.SAVEI_CURSOR_Y] = curY_;
 		}
 
 		public void Load(java.io.InputStream ism)
@@ -1111,6 +1113,8 @@ namespace game.map
 			pisteEndX_ = StreamUtil.ReadInt(ism);
 			pisteEndY_ = StreamUtil.ReadInt(ism);
 			liftRunningCost_ = StreamUtil.ReadInt(ism);
+			curX_ = apdat_.save_.ints[AppData.SAVEI_CURSOR_X];
+			curY_ = apdat_.save_.ints[AppData.SAVEI_CURSOR_Y];
 		}
 
 		public void LoadFinal()
