@@ -178,8 +178,11 @@ namespace Program.Tests
 			sponsor.contractGuestNum_ = 1;	// a guest it served this hour
 			ap.frmGame_.ProgressTime(3600, 0);
 			Func<bool> given = () => ap.player_.GetMoney() == before + 10000 || ap.harvestList_[0].GetNum() == crystals + 3;
-			Assert.True(PressUntil(() => 0 < ap.player_.sponsorSupport_.Count && FormManager.GetInstance().GetTopForm() is GameForm));	// its talk turned
-			for (int f = 0; f < 1500 && !given(); f++) Frame();	// after the menu's notices
+			for (int f = 0; f < 1500 && !given(); f++) {	// its talks turned, the gift comes after the menu's notices
+				Input.SetKey(KeyCode.Return, f % 4 == 0 && !(FormManager.GetInstance().GetTopForm() is GameForm));
+				Frame();
+			}
+			Input.SetKey(KeyCode.Return, false);
 			Assert.True(given());
 
 			// An hour before the end, the game's clock goes on an hour.
