@@ -380,13 +380,19 @@ namespace Program.Tests
 			Assert.Equal(one.id_, ap.frmGame_.buildNo_);
 		}
 
-		// カーペット is laid as the hotel's floor, over the chips from where the decide key first falls to where it falls
-		// again, at its price a chip.
+		// カーペット, found by its research, is laid as the hotel's floor, over the chips from where the decide key first falls
+		// to where it falls again, at its price a chip.
 		[Fact]
 		public void ACarpetIsLaidAsTheHotelsFloor()
 		{
 			AppData ap = StartOnTheMap();
 			ChipModel carpet = ap.chipModelList_[9];
+			Invention research = ap.inventionList_[2];	// results {10 (a chip), 9, 5}
+			Assert.Equal(1, carpet.find_);
+			research.StartExe();
+			research.exeTime_ = research.time_;
+			Assert.True(PressUntil(() => !research.IsExe() && FormManager.GetInstance().GetTopForm() is GameForm));
+			Assert.Equal(0, carpet.find_);
 			long money = ap.player_.GetMoney();
 			ap.frmGame_.BuildMode(carpet.id_);
 			for (int f = 0; f < 30; f++) Frame();	// the view goes to the hotel
