@@ -15,6 +15,7 @@ namespace game
 		private const int GET_OFF_TIME = 15;	// リフトを降りる動作
 		private const int FALL_TIME = 40;		// 転倒している時間
 		private const int HIKING_TIME = 60;		// ハイキングで探す時間
+		private const int BREAK_TIME = 120;		// ベンチでひと休みする時間
 		private const int SCRIPT_STEP_MAX = 64;	// 1フレームに進めるスクリプトの数
 
 		// スクリプトの戻り値
@@ -286,6 +287,10 @@ namespace game
 					return SkiTrickScript(scr);
 				case SCR_SKI_END:
 					return SkiEndScript(scr);
+				case SCR_BREAK:	// {SCR_BREAK, フレーム}: 休憩地点で止まり、体力を戻す（滑走は SCR_BREAK の間止まる）
+					if (++scr[1] < BREAK_TIME) return WAIT;
+					physical_ = Math.Max(physical_, GetPhysicalMax() / 2);
+					return Done(scr);
 				case SCR_HIKING_PREPARATION:
 					AddCommandGoSkiPreparationBuild(ChipModel.HOTEL_BUILD_TYPE_LOCKER, LOCKER_RUCK_EQUIP);
 					AddCommand(new int[] { SCR_LETS_HIKING, 0, 0, -1, 0 });
@@ -694,6 +699,11 @@ namespace game
 				jumpEvent_.jumpSeb_ = jumpEvent_.landingSeb_ = overwriteSeb_;
 				jumpEvent_.jumpPow_ = jumpEvent_.jumpHeight_ = skiSpeed_;
 			}
+			else if (GetPhysicalRatio() < 50 && IsBreakCell(node))
+			{
+				script_.InsertElementAt(new int[] { SCR_BREAK, 0 }, 0);
+				return WAIT;
+			}
 			else if (IsPhysicalZero() || Lib.Random(1000) < throbbing_)
 			{
 				// 転倒: 貯めた経験値を落とす
@@ -704,6 +714,19 @@ namespace game
 				AddExpMul(scr, TRICK_MUL, 0, true);
 			}
 			return WAIT;
+		}
+
+		// ノードの 3x3 マスに休憩地点（ベンチ）があるか
+		private bool IsBreakCell(TrickNode node)
+		{
+			for (int y = node.aryY_ * 3; y < node.aryY_ * 3 + 3; y++)
+				for (int x = node.aryX_ * 3; x < node.aryX_ * 3 + 3; x++)
+				{
+					MapChip c = map_.GetMapChip(x, y);
+					ChipModel m = c != null && c.building_ is Building ? c.building_.GetModel() : null;
+					if (m != null && m.type_ == ChipModel.TYPE_PISTE_BUILD && m.buildPisteType_ == ChipModel.PISTE_BUILD_TYPE_BREAK) return true;
+				}
+			return false;
 		}
 
 		// 滑り終わり {SCR_SKI_END, 経験値(体力,技量,魅力), 倍率}: 経験値を得て、元気ならもう一度リフトへ
