@@ -405,7 +405,8 @@ namespace Program.Tests
 			Assert.Equal(WallDoor.TYPE_DOOR, ap.wallDoorList_[next].type_);
 		}
 
-		// Entrances are needed one of each way (in, dir 1; out, the others): with two ways out built, one of them may go.
+		// Entrances are needed one of each way (in, dir 1; out, the others): with two ways out built where the build mode
+		// offers them (the lowest, by x 1 and 3), the destruct mode removes one.
 		[Fact]
 		public void AnEntranceGoesWhileOneOfEachWayStays()
 		{
@@ -413,11 +414,13 @@ namespace Program.Tests
 			Map map = ap.player_.map_;
 			ChipModel model = ap.chipModelList_[10];
 			ap.frmGame_.DestructChip(map.buildAll_.Find(b => b.foodStock_ != null).parent_, false);	// the restaurant makes room
-			foreach (int x in new[] { 1, 3 }) ap.frmGame_.BuildChip(map.GetEntranceBuildPos(model, 0).Find(c => c.ax_ == x && c.ay_ == 15), model, 1);
+			MapChip built = null;
+			foreach (int x in new[] { 1, 3 }) ap.frmGame_.BuildChip(built = map.GetEntranceBuildPos(model, 0).FindLast(c => c.ax_ == x), model, 1);
 			Assert.Equal(2, map.entrance_.FindAll(e => e.dir_ != 1).Count);
-
-			Assert.True(ap.frmGame_.DestructCheck(map.mapchips_[15][3]));
 			Assert.False(ap.frmGame_.DestructCheck(map.entrance_.Find(e => e.dir_ == 1).parent_));
+
+			Assert.True(ap.frmGame_.DestructCheck(built) && ap.frmGame_.DestructChip(built, true));
+			Assert.Equal(2, map.entrance_.Count);
 		}
 
 		[Fact]

@@ -624,8 +624,8 @@ namespace game.map
 					return chip.baseType_ == MapChip.BASE_TYPE_HOTEL;
 				case ChipModel.TYPE_PISTE_BUILD:
 					return chip.baseType_ == MapChip.BASE_TYPE_PISTE || chip.baseType_ == MapChip.BASE_TYPE_ALWAYS_HARVEST;
-				case ChipModel.TYPE_ENTRANCE:
-					return chip.baseType_ == MapChip.BASE_TYPE_HOTEL || chip.baseType_ == MapChip.BASE_TYPE_SIDE_WALK;
+				case ChipModel.TYPE_ENTRANCE:	// on the hotel's edge: MapChip.IsDestruct removes nothing standing on the sidewalk
+					return chip.baseType_ == MapChip.BASE_TYPE_HOTEL;
 			}
 			return chip.baseType_ != MapChip.BASE_TYPE_ROADWAY && chip.baseType_ != MapChip.BASE_TYPE_NONE;
 		}
