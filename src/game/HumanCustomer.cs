@@ -74,7 +74,7 @@ namespace game
 		// 滑走中に貯めた経験値 {技量, 体力, 魅力}
 		public int[] GetSkiTrickExp()
 		{
-			int[] scr = GetFirstScript();
+			int[] scr = GetFirstScriptID() == SCR_BREAK && 1 < script_.Size() ? script_.ElementAt(1) : GetFirstScript();	// 休憩中は次が滑走
 			for (int i = 0; i < GetSkiTrickExpTmp_.Length; i++)
 			{
 				GetSkiTrickExpTmp_[i] = scr != null && scr[0] == SCR_SKI_TRICK ? scr[TRICK_EXP + (i < 2 ? 1 - i : i)] * scr[TRICK_MUL] / 100 : 0;
@@ -699,8 +699,9 @@ namespace game
 				jumpEvent_.jumpSeb_ = jumpEvent_.landingSeb_ = overwriteSeb_;
 				jumpEvent_.jumpPow_ = jumpEvent_.jumpHeight_ = skiSpeed_;
 			}
-			else if (GetPhysicalRatio() < 50 && IsBreakCell(node))
+			else if (GetPhysicalRatio() < 50 && IsBreakCell(GetCellLocation()))
 			{
+				skiSpeed_ = 0;
 				script_.InsertElementAt(new int[] { SCR_BREAK, 0 }, 0);
 				return WAIT;
 			}
@@ -716,11 +717,12 @@ namespace game
 			return WAIT;
 		}
 
-		// ノードの 3x3 マスに休憩地点（ベンチ）があるか
-		private bool IsBreakCell(TrickNode node)
+		// 立ち止まるマスとその周りに休憩地点（ベンチ）があるか
+		private bool IsBreakCell(int[] at)
 		{
-			for (int y = node.aryY_ * 3; y < node.aryY_ * 3 + 3; y++)
-				for (int x = node.aryX_ * 3; x < node.aryX_ * 3 + 3; x++)
+			int ax = at[0], ay = at[1];
+			for (int y = ay - 1; y <= ay + 1; y++)
+				for (int x = ax - 1; x <= ax + 1; x++)
 				{
 					MapChip c = map_.GetMapChip(x, y);
 					ChipModel m = c != null && c.building_ is Building ? c.building_.GetModel() : null;

@@ -221,7 +221,8 @@ namespace Program.Tests
 			Assert.Contains(ap.customerList_, c => c != null && 0 < c.lvo_[0].exp_);
 		}
 
-		// A tired skier passing a bench (休憩地点) stops there for a rest (SCR_BREAK) and goes on with half their strength.
+		// A tired skier passing a bench (休憩地点) stops by it for a rest (SCR_BREAK), the run's experience still theirs, and
+		// goes on with half their strength.
 		[Fact]
 		public void ATiredSkierRestsAtABenchOnTheWayDown()
 		{
@@ -229,24 +230,32 @@ namespace Program.Tests
 			Map map = ap.player_.map_;
 			ChipModel bench = ap.chipModelList_[20];
 			HumanCustomer skier = null;
-			Func<HumanCustomer> skiing = () => {	// one with two nodes and more still ahead
+			Func<HumanCustomer> skiing = () => {	// one on the way down (past the first node), two nodes and more still ahead
 				for (int i = 0; i < ap.humans_[0].Size(); i++)
-					if (ap.humans_[0].ElementAt(i) is HumanCustomer c && c.GetFirstScriptID() == HumanCustomer.SCR_SKI_TRICK && c.GetFirstScript()[1] + 2 < c.skiNode_.Count) return c;
+					if (ap.humans_[0].ElementAt(i) is HumanCustomer c && c.GetFirstScriptID() == HumanCustomer.SCR_SKI_TRICK
+						&& 0 < c.GetFirstScript()[1] && c.GetFirstScript()[1] + 2 < c.skiNode_.Count) return c;
 				return null;
 			};
 			Frames(ap, 20000, () => (skier = skiing()) != null);
 			MapChip at = null;
-			for (int j = skier.GetFirstScript()[1] + 1; j < skier.skiNode_.Count && at == null; j++)
-				for (int y = skier.skiNode_[j].aryY_ * 3; y < skier.skiNode_[j].aryY_ * 3 + 3 && at == null; y++)
-					for (int x = skier.skiNode_[j].aryX_ * 3; x < skier.skiNode_[j].aryX_ * 3 + 3 && at == null; x++)
+			for (int j = skier.GetFirstScript()[1] + 1; j < skier.skiNode_.Count && at == null; j++) {
+				int[] node = (int[])map.GetCellLocation(skier.skiNode_[j].x_, skier.skiNode_[j].y_).Clone();	// where the skier stops
+				for (int y = node[1] - 1; y <= node[1] + 1 && at == null; y++)
+					for (int x = node[0] - 1; x <= node[0] + 1 && at == null; x++)
 						if (map.CheckBuild(bench, x, y, 1)) at = map.GetMapChip(x, y);
+			}
 			ap.frmGame_.BuildChip(at, bench, 1);
-			skier.physical_ = skier.GetPhysicalMax() * 3 / 10;
 
-			Frames(ap, 3000, () => skier.GetFirstScriptID() == HumanCustomer.SCR_BREAK);
+			Frames(ap, 3000, () => {
+				skier.physical_ = Math.Min(skier.physical_, skier.GetPhysicalMax() * 3 / 10);	// tired all the way
+				return skier.GetFirstScriptID() == HumanCustomer.SCR_BREAK;
+			});
 			float x0 = skier.x_, y0 = skier.y_;
 			Frames(ap, 60, () => false);
 			Assert.Equal(new[] { HumanCustomer.SCR_BREAK, x0, y0 }, new[] { skier.GetFirstScriptID(), skier.x_, skier.y_ });
+			int[] cell = skier.GetCellLocation();
+			Assert.True(Math.Abs(cell[0] - at.ax_) <= 1 && Math.Abs(cell[1] - at.ay_) <= 1);
+			Assert.NotEqual(0, skier.GetSkiTrickExp()[0]);
 			Frames(ap, 200, () => skier.GetFirstScriptID() != HumanCustomer.SCR_BREAK);
 			Assert.True(skier.GetPhysicalMax() / 2 <= skier.physical_);
 		}
