@@ -170,14 +170,13 @@ namespace Program.Tests
 			Assert.Contains(sponsor, ap.player_.contractSponsor_);
 			Assert.Equal(sponsor.contractPeriod_ * 24, sponsor.startMonth_);
 
-			// Past 80% friendship its event brings one of its gifts (10,000Ｇ or 雪の結晶 x3).
+			// Past 80% friendship its event brings one of its gifts (10,000Ｇ or 5,000Ｇ).
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
 			long before = ap.player_.GetMoney();
-			int crystals = ap.harvestList_[0].GetNum();
 			sponsor.friendship_ = sponsor.friendshipMax_ * 85 / 100;
 			sponsor.contractGuestNum_ = 1;	// a guest it served this hour
 			ap.frmGame_.ProgressTime(3600, 0);
-			Func<bool> given = () => ap.player_.GetMoney() == before + 10000 || ap.harvestList_[0].GetNum() == crystals + 3;
+			Func<bool> given = () => ap.player_.GetMoney() == before + 10000 || ap.player_.GetMoney() == before + 5000;
 			for (int f = 0; f < 1500 && !given(); f++) {	// its talks turned, the gift comes after the menu's notices
 				Input.SetKey(KeyCode.Return, f % 4 == 0 && !(FormManager.GetInstance().GetTopForm() is GameForm));
 				Frame();
