@@ -281,6 +281,7 @@ namespace game
 					skiAngle_ = 270;
 					jumpEvent_ = null;
 					skiNode_ = CreateTrickNode();
+					restBench_ = null;
 					AddCommand(new int[] { SCR_SKI_TRICK, 0, 0, 0, 0, 0, 100, 0 });
 					return Done(scr);
 				case SCR_SKI_TRICK:
@@ -699,8 +700,9 @@ namespace game
 				jumpEvent_.jumpSeb_ = jumpEvent_.landingSeb_ = overwriteSeb_;
 				jumpEvent_.jumpPow_ = jumpEvent_.jumpHeight_ = skiSpeed_;
 			}
-			else if (GetPhysicalRatio() < 50 && IsBreakCell(GetCellLocation()))
+			else if (GetPhysicalRatio() < 50 && GetBreakChip(GetCellLocation()) is MapChip bench && bench != restBench_)
 			{
+				restBench_ = bench;	// ひと滑りで同じベンチには一度
 				skiSpeed_ = 0;
 				script_.InsertElementAt(new int[] { SCR_BREAK, 0 }, 0);
 				return WAIT;
@@ -717,8 +719,10 @@ namespace game
 			return WAIT;
 		}
 
-		// 立ち止まるマスとその周りに休憩地点（ベンチ）があるか
-		private bool IsBreakCell(int[] at)
+		private MapChip restBench_;	// 最後に休んだベンチ
+
+		// 立ち止まるマスとその周りの休憩地点（ベンチ）
+		private MapChip GetBreakChip(int[] at)
 		{
 			int ax = at[0], ay = at[1];
 			for (int y = ay - 1; y <= ay + 1; y++)
@@ -726,9 +730,9 @@ namespace game
 				{
 					MapChip c = map_.GetMapChip(x, y);
 					ChipModel m = c != null && c.building_ is Building ? c.building_.GetModel() : null;
-					if (m != null && m.type_ == ChipModel.TYPE_PISTE_BUILD && m.buildPisteType_ == ChipModel.PISTE_BUILD_TYPE_BREAK) return true;
+					if (m != null && m.type_ == ChipModel.TYPE_PISTE_BUILD && m.buildPisteType_ == ChipModel.PISTE_BUILD_TYPE_BREAK) return c.building_.parent_;
 				}
-			return false;
+			return null;
 		}
 
 		// 滑り終わり {SCR_SKI_END, 経験値(体力,技量,魅力), 倍率}: 経験値を得て、元気ならもう一度リフトへ

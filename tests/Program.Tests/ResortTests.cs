@@ -222,7 +222,7 @@ namespace Program.Tests
 		}
 
 		// A tired skier passing a bench (休憩地点) stops by it for a rest (SCR_BREAK), the run's experience still theirs, and
-		// goes on with half their strength.
+		// goes on with half their strength, resting there once a run.
 		[Fact]
 		public void ATiredSkierRestsAtABenchOnTheWayDown()
 		{
@@ -258,6 +258,11 @@ namespace Program.Tests
 			Assert.NotEqual(0, skier.GetSkiTrickExp()[0]);
 			Frames(ap, 200, () => skier.GetFirstScriptID() != HumanCustomer.SCR_BREAK);
 			Assert.True(skier.GetPhysicalMax() / 2 <= skier.physical_);
+			Frames(ap, 3000, () => {	// tired again by the same bench: no second rest this run
+				skier.physical_ = Math.Min(skier.physical_, skier.GetPhysicalMax() * 3 / 10);
+				return skier.GetFirstScriptID() != HumanCustomer.SCR_SKI_TRICK;
+			});
+			Assert.NotEqual(HumanCustomer.SCR_BREAK, skier.GetFirstScriptID());
 		}
 
 		// A bench built: the score panel counts the resort's popularity and mood from the old values to the new.
