@@ -623,6 +623,29 @@ namespace Program.Tests
 			foreach (LiftSet lift in map.liftSet_) lift.CheckRank(0);
 		}
 
+		// A skier heading for the top of a chain A -> B -> C starts at its bottom lift A, whichever search ran before.
+		[Fact]
+		public void TheWayToATopLiftStartsAtTheChainsBottomLift()
+		{
+			Map map = NewGame().player_.map_;
+			int h = map.mapchips_.Length;
+			Func<int, MapChip> row = y => map.mapchips_[y][map.mapchips_[y].Length / 2];
+			Func<int, LiftSet> lift = y =>
+			{
+				LiftSet set = new LiftSet { liftLink_ = new[] { new List<LiftSet>(), new List<LiftSet>() } };
+				set.node_.Add(new LiftSet.Node(row(y), set));
+				set.node_.Add(new LiftSet.Node(row(y - 4), set));
+				return set;
+			};
+			LiftSet a = lift(h - 2), b = lift(h - 7), c = lift(h - 12);
+			a.riseLink_.Add(b); b.downLink_.Add(a); b.riseLink_.Add(c); c.downLink_.Add(b);
+			map.liftSet_.AddRange(new[] { a, b, c });
+
+			Assert.Same(a, c.GetLink()[0]);
+			Assert.Same(a, b.GetLink()[0]);
+			Assert.Same(a, c.GetLink()[0]);
+		}
+
 		// Removing a lift sends home everyone riding it, two to a chair as well.
 		[Fact]
 		public void RemovingALiftSendsHomeEveryoneRidingIt()

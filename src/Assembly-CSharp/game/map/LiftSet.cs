@@ -201,9 +201,8 @@ namespace game.map
 			LiftSet.MinLinkSearch minLinkSearch = new LiftSet.MinLinkSearch();
 			minLinkSearch.min_ = this.node_[0].parent_.GetElevation();
 			minLinkSearch.link_ = this;
-			for (int num = 0; num < this.downLink_.Count; num++)
+			foreach (LiftSet liftSet in this.node_[0].parent_.map_.liftSet_)
 			{
-				LiftSet liftSet = this.downLink_[num];
 				liftSet.linkSearch_ = false;
 			}
 			this.GetMinLink(this, minLinkSearch);
