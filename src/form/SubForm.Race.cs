@@ -144,12 +144,12 @@ namespace form
 			return form;
 		}
 
-		// The foot parts the racer can wear, of the rally's genre if it has one.
+		// What the racer can wear (Customer.SetEquip takes wear and foot parts), the foot parts of the rally's genre if it has one.
 		private void InitEquiList()
 		{
 			List<object> list = new List<object>();
 			foreach (Ski ski in apdat_.skiList_) {
-				if (ski == null || ski.find_ != 0 || !ski.IsFootParts() || !ski.UseCheck(customer_, true) || (rally_.genre_ != -1 && ski.type_ != rally_.genre_)) continue;
+				if (ski == null || ski.find_ != 0 || !ski.UseCheck(customer_, true) || (ski.IsFootParts() && rally_.genre_ != -1 && ski.type_ != rally_.genre_)) continue;
 				list.Add(ski);
 			}
 			scrollList_ = new ScrollList(list, 4, 32, 1, 0);
@@ -190,7 +190,7 @@ namespace form
 				Customer.DrawParamIcon(g, p, x + 32 + p * 40, y + 15);
 				apdat_.DrawNumImage(g, 14, ski.GetParam(p), x + 48 + p * 40, y + 17);
 			}
-			if (ski == customer_.GetStyle()) DrawMark(g, x + 150, y + 15, LT("装備中"), true);
+			if (ski.IsFootParts() ? ski == customer_.GetStyle() : customer_.equip_[ski.type_] == ski.id_) DrawMark(g, x + 150, y + 15, LT("装備中"), true);
 			g.SetColor(62, 67, 75);
 			g.FillRect(x, y + 31, 199, 1);
 			return new[] { 199, 32 };

@@ -228,6 +228,30 @@ namespace Program.Tests
 			Assert.IsNotType<RaceForm>(FormManager.GetInstance().GetCurrentForm());
 		}
 
+		// 装備変更 lists the wear beside the foot parts (Customer.SetEquip takes both): the racer goes in it.
+		[Fact]
+		public void TheRacerPutsOnWearFromTheEquipmentList()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			Customer racer = (Customer)rally.GetEntrant(true)[0];
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE).CreateStyleSelect(rally));
+			Frame();
+			Frame();
+			Frame(KeyCode.UpArrow);
+			Frame();
+			Frame(KeyCode.UpArrow);
+			Frame();
+			Frame(KeyCode.Return);	// 装備
+			Frame();
+			SubForm list = (SubForm)FormManager.GetInstance().GetTopForm();
+			Ski wear = list.scrollList_.list_.Find(o => !((Ski)o).IsFootParts()) as Ski;
+			Assert.NotNull(wear);
+			while (list.scrollList_.GetSelectItem<Ski>() != wear) { Frame(KeyCode.DownArrow); Frame(); }
+			Frame(KeyCode.Return);
+			Assert.Equal(wear.id_, racer.equip_[wear.type_]);
+		}
+
 		[Fact]
 		public void TheErrorReportClosesAtOnceInAReleaseBuild()
 		{
