@@ -139,6 +139,19 @@ namespace Program.Tests
 			Assert.True(0 < images);	// its chips
 		}
 
+		// The course has what the rally's layout asks for: the start gate across the lanes, nets, flag gates and signboards beside them.
+		[Fact]
+		public void TheCourseIsLaidAsTheRallyAsks()
+		{
+			RallyData rally = NewGame().rallyDataList_[0];
+			RaceMap map = new RaceMap(rally.id_);
+			map.CreateCourse(rally);
+			HashSet<int> laid = new HashSet<int>();
+			foreach (RaceChip[] row in map.mapchips_) foreach (RaceChip chip in row) laid.Add(chip.modelID_);
+			Assert.Equal(rally.layoutStart_, map.mapchips_[map.startAY_][map.startAX_].modelID_);
+			Assert.Superset(new HashSet<int> { RaceMap.NET_MODEL_ID, RaceMap.FLAG_MODEL_ID, RaceMap.SIGNBOARD_MODEL_ID }, laid);
+		}
+
 		// The racer list's pages (スキル順 ...): turning one leaves the chosen racer chosen, wherever the cursor stood.
 		[Fact]
 		public void TurningTheRacerListsPageKeepsTheChosenRacer()

@@ -16,6 +16,9 @@ namespace game.map
 
 		public const int LANE_NUM = 5;
 		public const int GOAL_MODEL_ID = 11;
+		public const int FLAG_MODEL_ID = 5;
+		public const int SIGNBOARD_MODEL_ID = 6;
+		public const int NET_MODEL_ID = 7;
 
 		public int id_;
 		public RaceChip[][] mapchips_;
@@ -93,6 +96,14 @@ namespace game.map
 					mapchips_[startAY_ + lane][ax].modelID_ = obstacles[order[i]];
 				}
 			}
+			// 大会のレイアウト (RallyData.layout*): スタートのゲート、コース脇のネットと旗門、その外の看板
+			for (int x = startAX_ + 1; x < goalAX_; x++)
+			{
+				int side = rally.layoutFlag_ != 0 && x % 6 == 0 ? FLAG_MODEL_ID : rally.layoutNet_ != 0 ? NET_MODEL_ID : -1;
+				mapchips_[startAY_ - 1][x].modelID_ = mapchips_[startAY_ + LANE_NUM][x].modelID_ = side;
+				if (rally.layoutSignboard_ != 0 && x % 4 == 0) mapchips_[startAY_ - 2][x].modelID_ = mapchips_[startAY_ + LANE_NUM + 1][x].modelID_ = SIGNBOARD_MODEL_ID;
+			}
+			for (int lane = 0; lane < LANE_NUM && 0 <= rally.layoutStart_; lane++) mapchips_[startAY_ + lane][startAX_].modelID_ = rally.layoutStart_;
 			for (int i = 0; i < models.Length; i++)
 			{
 				if (models[i] != null && models[i].id_ == GOAL_MODEL_ID)
