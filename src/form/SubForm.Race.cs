@@ -82,7 +82,9 @@ namespace form
 				g.DrawString(titles[i], 18, y + 3);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				if (i == STYLE_ENTRANT) {
-					customer_.DrawBody(g, 190, y + 32, 5, 0);
+					int waitSeb = customer_.GetRallyWaitSeb();	// the racer in its gear, waiting
+					if (waitSeb == -1) customer_.DrawBody(g, 190, y + 32, 5, 0);
+					else customer_.DrawRallyEquip(g, 190, y + 32, waitSeb, 0);
 					g.DrawString(customer_.name_, 70, y + 3);
 					for (int p = 0; p < Ski.PARAM_LIST.Length; p++) {
 						Customer.DrawParamIcon(g, p, 70 + p * 34, y + 17);

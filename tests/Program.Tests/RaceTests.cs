@@ -241,7 +241,7 @@ namespace Program.Tests
 			Assert.IsNotType<RaceForm>(FormManager.GetInstance().GetCurrentForm());
 		}
 
-		// 装備変更 lists the wear beside the foot parts (Customer.SetEquip takes both): the racer goes in it.
+		// 装備変更 lists the wear beside the foot parts (Customer.SetEquip takes both): the racer goes in it, and the entry shows it.
 		[Fact]
 		public void TheRacerPutsOnWearFromTheEquipmentList()
 		{
@@ -251,6 +251,7 @@ namespace Program.Tests
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE).CreateStyleSelect(rally));
 			Frame();
 			Frame();
+			int undressed = UnityEngine.Frame.Images;
 			Frame(KeyCode.UpArrow);
 			Frame();
 			Frame(KeyCode.UpArrow);
@@ -262,7 +263,9 @@ namespace Program.Tests
 			Assert.NotNull(wear);
 			while (list.scrollList_.GetSelectItem<Ski>() != wear) { Frame(KeyCode.DownArrow); Frame(); }
 			Frame(KeyCode.Return);
+			Frame();
 			Assert.Equal(wear.id_, racer.equip_[wear.type_]);
+			Assert.True(undressed < UnityEngine.Frame.Images);
 		}
 
 		[Fact]
