@@ -248,6 +248,9 @@ namespace Program.Tests
 			AppData ap = NewGame();
 			RallyData rally = ap.rallyDataList_[0];
 			Customer racer = (Customer)rally.GetEntrant(true)[0];
+			UnityEngine.Frame.Begin();
+			racer.DrawRallyEquip(new Graphics(), 0, 0, racer.GetRallyWaitSeb(), 0);
+			Assert.Equal(1, UnityEngine.Frame.Images);	// its head: no foot part it does not have
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE).CreateStyleSelect(rally));
 			Frame();
 			Frame();

@@ -830,6 +830,7 @@ public class Customer : BaseData {
     if (DrawRallyEquipTmp_ == null) {
       DrawRallyEquipTmp_ = new int[Ski.TYPE_LIST.Length];
     }
+    for (int i = 0; i < DrawRallyEquipTmp_.Length; i++) DrawRallyEquipTmp_[i] = -1;
     for (int j = 0; j < EQUIP_LIST.Length; j++) {
       int type = GetEquipType(j);
       Ski ski = GetEquip(type);
