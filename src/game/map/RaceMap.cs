@@ -100,10 +100,18 @@ namespace game.map
 			for (int x = startAX_ + 1; x < goalAX_; x++)
 			{
 				int side = rally.layoutFlag_ != 0 && x % 6 == 0 ? FLAG_MODEL_ID : rally.layoutNet_ != 0 ? NET_MODEL_ID : -1;
-				mapchips_[startAY_ - 1][x].modelID_ = mapchips_[startAY_ + LANE_NUM][x].modelID_ = side;
-				if (rally.layoutSignboard_ != 0 && x % 4 == 0) mapchips_[startAY_ - 2][x].modelID_ = mapchips_[startAY_ + LANE_NUM + 1][x].modelID_ = SIGNBOARD_MODEL_ID;
+				mapchips_[startAY_ - 1][x].modelID_ = side;
+				mapchips_[startAY_ + LANE_NUM][x].modelID_ = side;
+				if (rally.layoutSignboard_ != 0 && x % 4 == 0)
+				{
+					mapchips_[startAY_ - 2][x].modelID_ = SIGNBOARD_MODEL_ID;
+					mapchips_[startAY_ + LANE_NUM + 1][x].modelID_ = SIGNBOARD_MODEL_ID;
+				}
 			}
-			for (int lane = 0; lane < LANE_NUM && 0 <= rally.layoutStart_; lane++) mapchips_[startAY_ + lane][startAX_].modelID_ = rally.layoutStart_;
+			for (int lane = 0; lane < LANE_NUM; lane++)
+			{
+				mapchips_[startAY_ + lane][startAX_].modelID_ = rally.layoutStart_;
+			}
 			for (int i = 0; i < models.Length; i++)
 			{
 				if (models[i] != null && models[i].id_ == GOAL_MODEL_ID)
