@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -118,6 +119,24 @@ namespace Program.Tests
 				Assert.Equal(Http.GetErrorText(), dialog.text_);
 			} finally {
 				boot_.StartServer();
+			}
+		}
+
+		// The packs and maps read their numbers as written wherever the device is (ar-SA writes its minus sign as U+061C and a hyphen).
+		[Fact]
+		public void ABootAndANewMapReadTheirNumbersWhateverTheDevicesLanguage()
+		{
+			CultureInfo was = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("ar-SA");
+			try {
+				Reboot();
+				Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
+				AppData ap = AppData.GetInstance();
+				ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+				Assert.Equal(new[] { 12, 18 }, new[] { ap.player_.map_.GetWidthNum(), ap.player_.map_.GetHeightNum() });
+			} finally {
+				CultureInfo.CurrentCulture = was;
+				CultureInfo.DefaultThreadCurrentCulture = null;
 			}
 		}
 

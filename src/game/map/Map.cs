@@ -87,8 +87,8 @@ namespace game.map
 		{
 			string[] lines = text.Replace("\r", "").Split('\n');
 			string[] size = lines[0].Split('\t');
-			int w = int.Parse(size[0]);
-			int h = int.Parse(size[1]);
+			int w = java.lang.JInteger.ParseInt(size[0]);
+			int h = java.lang.JInteger.ParseInt(size[1]);
 			mapchips_ = new MapChip[h][];
 			for (int y = 0; y < h; y++)
 			{
@@ -111,14 +111,14 @@ namespace game.map
 				int[] v = null;
 				if (line[0] != 'B' && line[0] != 'L')
 				{
-					v = Array.ConvertAll(rest.Split('\t'), int.Parse);
+					v = Array.ConvertAll(rest.Split('\t'), java.lang.JInteger.ParseInt);
 				}
 				switch (line[0])
 				{
 					case 'B':
 						{
 							int tab = rest.IndexOf('\t');
-							Building.UnPack(this, rest.Substring(tab + 1), int.Parse(rest.Substring(0, tab)));
+							Building.UnPack(this, rest.Substring(tab + 1), java.lang.JInteger.ParseInt(rest.Substring(0, tab)));
 						}
 						break;
 					case 'L':

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using bririlin.unity.graphics;
 
 namespace bririlin.unity.ui
@@ -143,7 +144,7 @@ namespace bririlin.unity.ui
 			for (int i = 0; i < 3 && i < p.Length; i++)
 			{
 				int v;
-				if (int.TryParse(p[i].Trim().TrimStart('+'), out v)) r[i] = v;
+				if (int.TryParse(p[i].Trim().TrimStart('+'), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out v)) r[i] = v;
 			}
 			return r;
 		}

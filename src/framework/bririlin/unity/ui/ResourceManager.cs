@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using bririlin.unity.io;
+using java.lang;
 
 namespace bririlin.unity.ui
 {
@@ -77,16 +78,16 @@ namespace bririlin.unity.ui
 					Image im = null;
 					if ((flags & LOAD_IMAGE) != 0)
 					{
-						im = Image.CreateImage(int.Parse(w[2]), int.Parse(w[3]));
+						im = Image.CreateImage(JInteger.ParseInt(w[2]), JInteger.ParseInt(w[3]));
 						if ((nameBits_ & LOAD_IMAGE) != 0) im.SetName(w[1]);
 					}
 					imgs.Add(im);
 					break;
 				case "seb":
 					string layers = Array.Find(w, x => x.StartsWith("layers="));
-					int[][] marks = Array.ConvertAll(Array.FindAll(w, x => x.StartsWith("mark=")), x => Array.ConvertAll(x.Substring(5).Split(','), int.Parse));
+					int[][] marks = Array.ConvertAll(Array.FindAll(w, x => x.StartsWith("mark=")), x => Array.ConvertAll(x.Substring(5).Split(','), JInteger.ParseInt));
 					string at = Array.Find(w, x => x.StartsWith("at="));
-					sebs.Add(new Seb(this, w[1], int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]), int.Parse(w[5]), Array.IndexOf(w, "flip") > 5, layers == null ? 1 : int.Parse(layers.Substring(7)), marks, at == null ? null : Array.ConvertAll(at.Substring(3).Split(','), int.Parse)));
+					sebs.Add(new Seb(this, w[1], JInteger.ParseInt(w[2]), JInteger.ParseInt(w[3]), JInteger.ParseInt(w[4]), JInteger.ParseInt(w[5]), Array.IndexOf(w, "flip") > 5, layers == null ? 1 : JInteger.ParseInt(layers.Substring(7)), marks, at == null ? null : Array.ConvertAll(at.Substring(3).Split(','), JInteger.ParseInt)));
 					break;
 				case "snd":
 					snds.Add((flags & LOAD_SOUND) == 0 ? null : new SoundClip((nameBits_ & LOAD_SOUND) != 0 ? w[1] : null));
