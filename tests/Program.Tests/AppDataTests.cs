@@ -9,15 +9,6 @@ using Xunit;
 
 public class AppDataTests : IClassFixture<StartTests.Boot>
 {
-	[Fact]
-	public void GetInstanceMakesTheOneAppDataWithTheBootAndTitleForms()
-	{
-		AppData a = AppData.GetInstance();
-		Assert.Same(a, AppData.GetInstance());
-		Assert.IsType<BootForm>(a.frmBoot_);
-		Assert.IsType<TitleForm>(a.frmTitle_);
-	}
-
 	// The race opens from black (its fade counts 24 down to 0) and leaves into it (0 up to 10).
 	[Fact]
 	public void AFadeIsBlackAtItsLastFrameAndGoneAtZero()

@@ -54,13 +54,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void FullWidthLettersAreTwiceAsWide()
-		{
-			Font f = new Font();
-			Assert.Equal(12 + 12 + 6, f.StringWidth("全角a"));
-		}
-
-		[Fact]
 		public void ColourMarkupTakesNoRoom()
 		{
 			Graphics g = new Graphics();

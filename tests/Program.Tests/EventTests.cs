@@ -45,22 +45,6 @@ namespace Program.Tests
 			Assert.Same(ap.talkList_[guide.moveScript_[0][1]], talks[0].parent_);
 		}
 
-		// The idea event (a research becomes possible) shows the secretary the player has chosen in its picture.
-		[Fact]
-		public void TheIdeaEventShowsTheChosenSecretary()
-		{
-			Boot();
-			AppData ap = AppData.GetInstance();
-			SubForm idea = SubForm.MakeEvent(Array.Find(ap.evMessageList_, m => m != null && m.type_ == EvMessage.TYPE_IDEA), "");
-			FormManager.GetInstance().Push(idea);
-			MenuTests.Frame();
-
-			int with = Images(), without = ImagesWithout(ap.resHisyo_, Hisyo.GetHisyo().eventIdea_);
-			FormManager.GetInstance().Pop(idea);
-
-			Assert.Equal(with - 1, without);
-		}
-
 		// The event of guests found shows each of them (a head and a body).
 		[Fact]
 		public void TheEventOfGuestsFoundShowsEachOfThem()
@@ -73,22 +57,33 @@ namespace Program.Tests
 			Assert.Equal(one + 2, two);
 		}
 
-		// A news item shows its headline in a balloon over its picture, and the chosen secretary (a news picture names pen6.png).
+		// The idea event (a research becomes possible) and a news item (its headline in a balloon; a news picture names
+		// pen6.png) show the secretary the player has chosen.
 		[Fact]
-		public void ANewsItemShowsItsHeadlineAndTheSecretary()
+		public void TheIdeaEventAndANewsItemShowTheChosenSecretary()
 		{
 			Boot();
 			AppData ap = AppData.GetInstance();
-			SubForm news = SubForm.MakeNews(0, "");
-			FormManager.GetInstance().Push(news);
-			MenuTests.Frame();
+			ap.sysSave_.ints[22] = 1;
+			try {
+				SubForm idea = SubForm.MakeEvent(Array.Find(ap.evMessageList_, m => m != null && m.type_ == EvMessage.TYPE_IDEA), "");
+				FormManager.GetInstance().Push(idea);
+				MenuTests.Frame();
+				int with = Images(), without = ImagesWithout(ap.resHisyo_, ap.hisyoList_[1].eventIdea_);
+				FormManager.GetInstance().Pop(idea);
+				Assert.Equal(with - 1, without);
 
-			int with = Images(), without;
-			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ap.newsList_[0].headLine_);
-			without = ImagesWithout(ap.resHisyo_, Hisyo.GetHisyo().eventPen6_);
-			FormManager.GetInstance().Pop(news);
-
-			Assert.Equal(with - 1, without);
+				SubForm news = SubForm.MakeNews(0, "");
+				FormManager.GetInstance().Push(news);
+				MenuTests.Frame();
+				with = Images();
+				Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ap.newsList_[0].headLine_);
+				without = ImagesWithout(ap.resHisyo_, ap.hisyoList_[1].eventPen6_);
+				FormManager.GetInstance().Pop(news);
+				Assert.Equal(with - 1, without);
+			} finally {
+				ap.sysSave_.ints[22] = 0;
+			}
 		}
 
 		static int EventImages(List<Customer> found)

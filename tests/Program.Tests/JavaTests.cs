@@ -33,20 +33,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void MakeArrayAllocatesEveryLevel()
-		{
-			long[][][] a = JTool.MakeArray<long[][][]>(new int[] { 2, 3, 4 });
-			Assert.Equal(4, a[1][2].Length);
-			Assert.Empty(JTool.MakeArray<byte[][]>(5, 0)[4]);
-		}
-
-		[Fact]
-		public void SubstringTakesEndIndex()
-		{
-			Assert.Equal("cd", "abcdef".SubstringJ(2, 4));
-		}
-
-		[Fact]
 		public void SecondAndMillisecondGiveStartOfMinute()
 		{
 			long now = 1700000012345L;

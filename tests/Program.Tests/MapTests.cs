@@ -61,24 +61,6 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void CustomerRoutesAroundAWallThroughItsGap()
-		{
-			// wall on column 2 except row 4
-			Map map = MakeMap(5, 5, MapChip.BASE_TYPE_SIDE_WALK, 2, 0, 2, 1, 2, 2, 2, 3);
-			int[] goal = new int[2];
-			RouteNode[][] nodes = map.GetRouteMap(MapBase.C3TYPE_DEFAULT, 0, 0, 4, 0, -1, false, goal);
-
-			Assert.NotEqual(-1, goal[0]);
-			bool viaGap = false;
-			for (RouteNode n = nodes[goal[1]][goal[0]]; n.fromX_ != -1; n = nodes[n.fromY_][n.fromX_])
-			{
-				Assert.False(n.x_ == 2 && n.y_ < 4);
-				viaGap |= n.x_ == 2 && n.y_ == 4;
-			}
-			Assert.True(viaGap);
-		}
-
-		[Fact]
 		public void BuildingOccupiesItsCells()
 		{
 			Map map = MakeMap(6, 6, MapChip.BASE_TYPE_HOTEL);

@@ -540,9 +540,11 @@ namespace Program.Tests
 		{
 			AppData ap = StartOnTheMap();
 			Frame();
+			int before = ap.save_.ints[3];
 			Thread.Sleep(300);
 			Frame();
 			int time = ap.save_.ints[3];
+			Assert.True(time - before > 19);
 			Frame();
 			Assert.Equal(19, ap.save_.ints[3] - time);
 		}
@@ -1040,6 +1042,8 @@ namespace Program.Tests
 			AppData ap = Start(null);
 			ap.save_.ints[1] = 5;	// from rank 5 the reward is drawn from every pool
 			long money = ap.player_.GetMoney();
+			Func<int> harvests = () => { int n = 0; foreach (Harvest h in ap.harvestList_) n += h.GetNum(); return n; };
+			int had = harvests();
 			for (int i = 0; i < 20; i++) {
 				SubForm menu = new SubForm(SubForm.TYPE_MAIN_MENU);
 				FormManager.GetInstance().Push(menu);
@@ -1047,6 +1051,7 @@ namespace Program.Tests
 				menu.SetTouchValue(0x240000, 1);	// its button's touch
 			}
 			Assert.Equal(money + 20 * 3000, ap.player_.GetMoney());
+			Assert.True(harvests() > had);
 		}
 
 		// A tap on the menu's reward button let go in the frame a window opens over the menu reaches no window not yet
@@ -1064,13 +1069,6 @@ namespace Program.Tests
 			Tap(reward.x + 50, reward.y + 30);
 
 			Assert.Same(dialog, FormManager.GetInstance().GetTopForm());
-		}
-
-		[Fact]
-		public void EmptyArgumentsLeaveThePlaceholdersForTheCallerToFill()
-		{
-			string footer = StringUtil.Replace("<0>以上", string.Empty);
-			Assert.Equal("20以上", StringUtil.Replace(footer, "20"));
 		}
 	}
 }

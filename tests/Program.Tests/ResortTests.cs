@@ -179,7 +179,6 @@ namespace Program.Tests
 			Assert.Equal(0, shop.monthlyProfit_);
 		}
 
-		// The slope's cold tires skiers in winter, but a run from the lift's top ends with its experience (a fall loses it).
 		// A guest trained to their limits is no longer a beginner (初心者), and a lift whose top suits their class is theirs.
 		[Fact]
 		public void AGuestTrainedToTheirLimitsOutgrowsTheBeginnersAndALiftSuitsTheirClass()
@@ -210,6 +209,7 @@ namespace Program.Tests
 			Assert.True(had < found.GetNum());
 		}
 
+		// The slope's cold tires skiers in winter, but a run from the lift's top ends with its experience (a fall loses it).
 		[Fact]
 		public void AWinterRunDownTheSlopeEndsWithItsExperience()
 		{
@@ -591,6 +591,8 @@ namespace Program.Tests
 
 			ap.frmGame_.ProgressTime(1, 0);
 
+			List<int[]> script = (List<int[]>)typeof(form.GameForm).GetField("script_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ap.frmGame_);
+			Assert.Contains(script, c => c[0] == 1 && c[1] == 21 && c[2] == 3 && c[3] == 3);	// the volunteer's event, at the clerk
 			Assert.Equal(new[] { 0, 5 }, new[] { ap.player_.count_[1], ap.player_.count_[5] });
 		}
 
@@ -643,7 +645,7 @@ namespace Program.Tests
 
 			Assert.Same(a, c.GetLink()[0]);
 			Assert.Same(a, b.GetLink()[0]);
-			Assert.Same(a, c.GetLink()[0]);
+			Assert.Same(a, c.GetLink()[0]);	// again, after the search from b
 		}
 
 		// Removing a lift sends home everyone riding it, two to a chair as well.

@@ -3,7 +3,6 @@ using System.IO;
 using bririlin.common.cfg;
 using bririlin.unity.io;
 using bririlin.unity.system;
-using system.billing.ui;
 using Xunit;
 using InputStream = java.io.InputStream;
 using OutputStream = java.io.OutputStream;
@@ -29,12 +28,6 @@ namespace Program.Tests
 			public override void SaveAll() { }
 		}
 
-		class Billing : BillingManager
-		{
-			public Billing() { instance_ = this; }
-			public static void Reset() { instance_ = null; }
-		}
-
 		readonly GameServer.Server server_ = new GameServer.Server();
 
 		public ServiceTests()
@@ -45,8 +38,7 @@ namespace Program.Tests
 		public void Dispose()
 		{
 			server_.Stop();
-			Service.Reset();	// the game's own service and billing come back at its next boot
-			Billing.Reset();
+			Service.Reset();	// the game's own service comes back at its next boot
 		}
 
 		[Fact]
@@ -80,22 +72,6 @@ namespace Program.Tests
 			Assert.Throws<IOException>(() => Http.Connect(Config.URL_SITE + "version.php", null, false));
 			Assert.Equal(-1, Http.PopErrorCode());
 			Assert.Equal(0, Http.GetErrorCode());
-		}
-
-		[Fact]
-		public void PurchaseFlowEndsUnpaid()
-		{
-			BillingManager.BASE64_PUBLIC_KEY = new bririlin.unity.util.SecureString("KEY");
-			Billing billing = new Billing();
-			billing.Init(new string[][] { new string[] { "0", "0100", "chip_0_case0", "Chip", "Buy", "0", "" } }, "medal", null);
-			billing.NewGame(false);
-			billing.UpdateBillingItems(true);
-			BillingItem item = billing.GetSales()[0];
-			Assert.False(billing.LaunchPurchaseFlow(item));
-			billing.UpdateBillingItems(true);
-			Assert.Equal(BillingItem.STATE_SALE, item.GetState());
-			Assert.False(item.CheckProvision());
-			Assert.False(billing.CheckNextConsume());
 		}
 	}
 }

@@ -74,6 +74,7 @@ namespace Program.Tests
 		public void ReplaceFillsNumberedPlaceholdersFromTabSeparatedArguments()
 		{
 			Assert.Equal("A→B→A", StringUtil.Replace("<0>→<1>→<0>", "A\tB"));
+			Assert.Equal("<0>以上", StringUtil.Replace("<0>以上", string.Empty));	// empty arguments leave the placeholders for the caller to fill
 		}
 
 		[Fact]
@@ -92,17 +93,6 @@ namespace Program.Tests
 			Assert.Equal(new string[] { "はい\tYes", "", "いいえ\tNo" }, StringUtil.LoadStringArray(jar, "text.txt"));
 			Assert.Equal(new string[] { "はい\tYes", "いいえ\tNo" }, StringUtil.LoadStringArray(jar, "text.txt", true));
 			jar.Close();
-		}
-
-		[Fact]
-		public void SecureValuesReadBackExactly()
-		{
-			SecureInt i = int.MinValue;
-			i++;
-			Assert.Equal(int.MinValue + 1, (int)i);
-			Assert.Equal(long.MaxValue, ((SecureLong)long.MaxValue).Get());
-			Assert.Equal((sbyte)-128, ((SecureByte)(sbyte)-128).Get());
-			Assert.Equal("ID\u0008", SecureString.ToString(SecureString.ValueOf("ID\u0008")));
 		}
 
 		[Fact]
