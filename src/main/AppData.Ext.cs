@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using bririlin.common.cfg;
 using bririlin.unity.io;
 using bririlin.unity.ui;
@@ -459,7 +460,7 @@ namespace main
 
 		public void DrawNumImage(Graphics g, int seb, long value, float x, float y, int space = 0, int anchor = Graphics.LEFT, int[] rect = null, float scale = 1f)
 		{
-			DrawNumImage(g, resCom_, seb, value.ToString(), x, y, space, anchor, rect, scale);
+			DrawNumImage(g, resCom_, seb, value.ToString(CultureInfo.InvariantCulture), x, y, space, anchor, rect, scale);
 		}
 
 		public void DrawNumImage(Graphics g, int seb, string text, float x, float y, int space = 0, int anchor = Graphics.LEFT, int[] rect = null, float scale = 1f)
@@ -469,7 +470,7 @@ namespace main
 
 		public void DrawNumImage(Graphics g, int seb, string head, long value, string tail, float x, float y, int space, int anchor, int[] rect, float scale)
 		{
-			DrawNumImage(g, resCom_, seb, head + value + tail, x, y, space, anchor, rect, scale);
+			DrawNumImage(g, resCom_, seb, head + value.ToString(CultureInfo.InvariantCulture) + tail, x, y, space, anchor, rect, scale);
 		}
 
 		// Draws the characters of text (digits and + - , × . : /) with the frames of the number sprite seb,

@@ -4,6 +4,7 @@
 // the plain "regist" and "score" requests with HTTP 400.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -160,7 +161,7 @@ namespace GameServer
 		static long Number(string s)
 		{
 			long n;
-			if (!long.TryParse(s, out n)) throw new Ng(101, "不正なリクエストです");
+			if (!long.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out n)) throw new Ng(101, "不正なリクエストです");
 			return n;
 		}
 

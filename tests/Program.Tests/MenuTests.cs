@@ -446,6 +446,31 @@ namespace Program.Tests
 			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text.Contains("年"));
 		}
 
+		// A restaurant's menu page writes a dish's cost as a negative number, its minus drawn whatever the device's language
+		// (ar-SA writes one as U+061C and a hyphen, sv-SE as U+2212: the number pictures have neither).
+		[Fact]
+		public void ANegativeNumberIsDrawnWithItsMinusWhateverTheDevicesLanguage()
+		{
+			AppData ap = StartOnTheMap();
+			Building restaurant = ap.player_.map_.buildAll_.Find(b => b.GetModel().buildHotelType_ == 12);
+			for (int i = 0; i < restaurant.foodCost_.Length; i++) restaurant.foodCost_[i] = 120;
+			System.Globalization.CultureInfo was = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
+			try {
+				FormManager.GetInstance().Push(SubForm.CreateMapChipInfo(restaurant.parent_));
+				Frame();
+				bool seen = false;
+				for (int page = 0; page < 4 && !seen; page++) {
+					Press(KeyCode.RightArrow);
+					seen = UnityEngine.Frame.Pictures.Exists(p => p.text == "$-120");	// 材料費
+				}
+				Assert.True(seen);
+			} finally {
+				System.Globalization.CultureInfo.CurrentCulture = was;
+				FormManager.GetInstance().Pop();
+			}
+		}
+
 		// 入手 of more things than its four rows: a tap on its bar's foot scrolls the list, a tap beside it closes the window.
 		[Fact]
 		public void TheGotListScrollsOnItsBarAndClosesOnATapBesideIt()

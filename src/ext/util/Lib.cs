@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using java.io;
 using bririlin.unity.ui;
@@ -748,7 +749,7 @@ namespace ext.util
 		{
 			int dy = table == null || table.Length == 0 ? 0 : table[Math.Max(0, Math.Min(frame, table.Length - 1))];
 			int[] rect = new int[4];
-			AppData.GetInstance().DrawNumImage(g, seb < 0 ? DrawCommaNumSeb_ : seb, flag != 0 ? AppData.CommaSeparate(value) : value.ToString(), x, y + dy, space, anchor, rect);
+			AppData.GetInstance().DrawNumImage(g, seb < 0 ? DrawCommaNumSeb_ : seb, flag != 0 ? AppData.CommaSeparate(value) : value.ToString(CultureInfo.InvariantCulture), x, y + dy, space, anchor, rect);
 			return rect;
 		}
 
@@ -778,12 +779,12 @@ namespace ext.util
 		// No sign: RaceForm's distance to the goal and trick points pass 1, 1; the sales rank's sales 1, 0.
 		public static void DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int comma, int flag)
 		{
-			DrawNum(g, comma != 0 ? AppData.CommaSeparate(value) : value.ToString(), x, y, anchor, DrawCommaNumSeb_);
+			DrawNum(g, comma != 0 ? AppData.CommaSeparate(value) : value.ToString(CultureInfo.InvariantCulture), x, y, anchor, DrawCommaNumSeb_);
 		}
 
 		public static int[] DrawCommaNum(Graphics g, long value, float x, float y, int anchor, int money, int sign, int comma)
 		{
-			string s = comma != 0 ? AppData.CommaSeparate(value) : value.ToString();
+			string s = comma != 0 ? AppData.CommaSeparate(value) : value.ToString(CultureInfo.InvariantCulture);
 			if (sign != 0 && value >= 0) s = "+" + s;
 			if (money != 0) s = "$" + s;
 			return DrawNum(g, s, x, y, anchor, DrawCommaNumSeb_);
@@ -809,7 +810,7 @@ namespace ext.util
 
 		public static void DrawMiniNum(Graphics g, long value, float x, float y, int anchor, bool sign)
 		{
-			DrawNum(g, (sign && value >= 0 ? "+" : "") + value, x, y, anchor, AppData.RESCOM_SEB_NUM_MINI);
+			DrawNum(g, (sign && value >= 0 ? "+" : "") + value.ToString(CultureInfo.InvariantCulture), x, y, anchor, AppData.RESCOM_SEB_NUM_MINI);
 		}
 	}
 }

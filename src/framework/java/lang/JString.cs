@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 
 namespace java.lang
@@ -11,12 +12,12 @@ namespace java.lang
 
 		public static string ValueOf(int i)
 		{
-			return i.ToString();
+			return i.ToString(CultureInfo.InvariantCulture);
 		}
 
 		public static string ValueOf(long l)
 		{
-			return l.ToString();
+			return l.ToString(CultureInfo.InvariantCulture);
 		}
 	}
 }

@@ -30,9 +30,9 @@ namespace system.billing.ui
 			string[] f = line.Split('\t');
 			if (f.Length != 10) return;
 			try {
-				provisionValueI_ = new SecureInt(int.Parse(f[5]));
-				talkCharaId_ = int.Parse(f[7]);
-				type_ = int.Parse(f[1]);
+				provisionValueI_ = new SecureInt(java.lang.JInteger.ParseInt(f[5]));
+				talkCharaId_ = java.lang.JInteger.ParseInt(f[7]);
+				type_ = java.lang.JInteger.ParseInt(f[1]);
 			} catch (FormatException) {
 				return;
 			}
