@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using bririlin.common.cfg;
 using bririlin.unity.form;
 using bririlin.unity.io;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using ext.ui;
+using ext.util;
 using form;
 using main;
 using surface;
@@ -234,5 +237,98 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		Mouse(false, x, top + 50);
 		for (int f = 0; f < 10; f++) Frame();
 		Assert.True(0 < form.scrollList_.scrollValue_);
+	}
+
+	// The map of a new game shows its money at the top right and its date as number pictures: year 1, month 1, 0:00
+	// (GameForm.UpdateOffscreenTopBar).
+	[Fact]
+	public void TheMapOfANewGameShowsItsMoneyAndItsDate()
+	{
+		AppData ap = Boot();
+		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+		FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+		for (int f = 0; f < 5; f++) Frame();
+		Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "20,000Ｇ");
+		List<UnityEngine.Frame.Text> date = UnityEngine.Frame.Pictures.FindAll(t => t.y < 20);
+		date.Sort((a, b) => a.x - b.x);
+		Assert.Equal(new[] { "1", "1", "0", "00" }, date.ConvertAll(t => t.text));
+	}
+
+	// Two fingers spread on the map zoom it in, pinched together zoom it out, each only as far as its scale goes
+	// (GameForm's pinch event: pinchScaleValue_ clamped, 40 to 200).
+	[Fact]
+	public void PinchingTheMapZoomsItWithinItsScale()
+	{
+		AppData ap = OnTheMap();
+		Assert.Equal(100, ap.frmGame_.GetScale());
+		Pinch(20, 220);
+		Assert.Equal(200, ap.frmGame_.GetScale());
+		for (int i = 0; i < 2; i++) Pinch(220, 20);
+		Assert.Equal(40, ap.frmGame_.GetScale());
+	}
+
+	// A new game with its opening talks turned over, the map on top (as MenuTests.StartOnTheMap).
+	static AppData OnTheMap()
+	{
+		AppData ap = Boot();
+		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+		FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+		for (int i = 0; i < 3; i++) {
+			Assert.True(Program.Tests.MenuTests.PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
+			for (int f = 0; f < 30; f++) Frame();
+		}
+		return ap;
+	}
+
+	// Two fingers on a level line across the middle of the game view, moved from one distance apart to another, then lifted.
+	static void Pinch(int from, int to)
+	{
+		GameView v = GameView.GetInstance();
+		float r = (float)UnityEngine.Screen.width / Canvas.GetInstance().GetWidth(), s = v.GetScaleRatio() / 100;
+		int cx = v.GetGameWidth() / 2, cy = v.GetGameHeight() / 2;
+		for (int i = 0; i <= 5; i++) {
+			int d = from + (to - from) * i / 5;
+			UnityEngine.Input.SetMouse(true, (v.GetX() + (cx - d / 2) * s) * r, UnityEngine.Screen.height - (v.GetY() + cy * s) * r);
+			UnityEngine.Input.SetSecondTouch(i > 0, (v.GetX() + (cx + d / 2) * s) * r, UnityEngine.Screen.height - (v.GetY() + cy * s) * r);
+			Frame();
+		}
+		UnityEngine.Input.SetSecondTouch(false, 0, 0);
+		Mouse(false, cx, cy);
+		Frame();
+	}
+
+	// While a boot loads the resources (BootForm's アプリ起動中), its gauge fills: empty at first, a later frame's reads more.
+	[Fact]
+	public void TheBootsGaugeFillsAsTheResourcesLoad()
+	{
+		Boot();
+		foreach (System.Type t in new[] { typeof(bririlin.unity.system.BririlinBase), typeof(system.billing.ui.BillingManager) })	// a new boot, as StartTests.Reboot
+			t.GetField("instance_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		BootForm boot = AppData.GetInstance().frmBoot_ = new BootForm();
+		FormManager.GetInstance().ChangeCurrentForm(boot, true);
+		FieldInfo max = typeof(BootForm).GetField("loadMax_", BindingFlags.NonPublic | BindingFlags.Instance);
+		List<int> gauge = new List<int>();
+		Assert.True(Program.Tests.ShopTests.RunUntil(() => {
+			if (UnityEngine.Frame.Texts.Exists(t => t.text.StartsWith(MyFormBase.LT("ｱﾌﾟﾘ起動中")))) gauge.Add(Lib.GetRatio(boot.loadCnt_, (int)max.GetValue(boot)));	// as its LoadBox draws it
+			return FormManager.GetInstance().GetTopForm() is TitleForm;
+		}));
+		Assert.Equal(0, gauge[0]);
+		Assert.True(gauge[0] < gauge[gauge.Count - 1]);
+	}
+
+	// In a debug build, key 0 on the map opens the debug form (GameForm: Config.DEBUG && KEY_BIT_0 pushes a DebugForm); 戻る closes it.
+	[Fact]
+	public void KeyZeroOnTheMapOfADebugBuildOpensTheDebugForm()
+	{
+		AppData ap = OnTheMap();
+		Config.DEBUG = true;	// a debug build
+		try {
+			Program.Tests.MenuTests.Press(UnityEngine.KeyCode.Alpha0);
+			Assert.IsType<DebugForm>(FormManager.GetInstance().GetTopForm());
+			Program.Tests.MenuTests.Press(UnityEngine.KeyCode.Menu);
+			Assert.Same(ap.frmGame_, FormManager.GetInstance().GetTopForm());
+		} finally {
+			Config.DEBUG = false;
+		}
 	}
 }

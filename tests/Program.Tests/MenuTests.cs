@@ -1095,5 +1095,95 @@ namespace Program.Tests
 
 			Assert.Same(dialog, FormManager.GetInstance().GetTopForm());
 		}
+
+		// The main menu's row and its entry chosen with the keys, as the player opens a screen (the menu pushes new SubForm(sub)).
+		static SubForm FromTheMenu(string row, int type)
+		{
+			AppData.GetInstance().eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talks seen
+			SubForm menu = new SubForm(SubForm.TYPE_MAIN_MENU);
+			FormManager.GetInstance().Push(menu);
+			for (int f = 0; f < 10; f++) Frame();
+			for (int i = 0; (string)((object[])menu.ary1_.ElementAt(i))[1] != MyFormBase.LT(row); i++) Press(KeyCode.DownArrow);
+			Press(KeyCode.Return);
+			for (int f = 0; f < 10; f++) Frame();	// its entries open
+			for (int i = 0; i < 10 && (int)((object[])menu.ary2_.ElementAt(menu.focus_))[1] != type; i++) Press(KeyCode.DownArrow);
+			Press(KeyCode.Return);
+			for (int f = 0; f < 300 && !TopIs(type); f++) {	// the menu closes, the screen opens; a talk come due over it is turned over
+				if (TopIs(SubForm.TYPE_NEW_TALK)) Press(KeyCode.Return);
+				else Frame();
+			}
+			Assert.True(TopIs(type));
+			return (SubForm)FormManager.GetInstance().GetTopForm();
+		}
+
+		// 開発 → 研究: the research listed first, decided on its page, runs and takes its money and materials.
+		[Fact]
+		public void TheResearchListStartsAResearchAndTakesItsCost()
+		{
+			AppData ap = StartOnTheMap();
+			ap.eventList_[EventData.EV_FIRST_OPEN_RESEARCH].exeNum_ = 1;	// its first talk seen
+			SubForm list = FromTheMenu("開発", SubForm.TYPE_INVENTION);
+			Invention research = list.scrollList_.GetSelectItem<Invention>();
+			foreach (int[] m in research.material_) ap.harvestList_[m[0]].Add(m[1]);
+			int[] had = Array.ConvertAll(research.material_, m => ap.harvestList_[m[0]].GetNum());
+			long money = ap.player_.GetMoney();
+
+			Assert.True(PressUntil(() => research.IsExe()));
+			Assert.Equal(money - research.cost_, ap.player_.GetMoney());
+			for (int i = 0; i < had.Length; i++) Assert.Equal(had[i] - research.material_[i][1], ap.harvestList_[research.material_[i][0]].GetNum());
+		}
+
+		// 開発 → 商品開発: a restaurant's dish not yet on its menu, its materials held, is developed on the decide key with them.
+		[Fact]
+		public void CreatingAFoodDevelopsItWithItsMaterials()
+		{
+			AppData ap = StartOnTheMap();
+			ap.player_.EventFlagOn(9);	// 商品開発 open in the menu
+			SubForm list = FromTheMenu("開発", SubForm.TYPE_CREATE_FOOD);
+			ChipModel model = (ChipModel)list.scrollList_.GetSelectItem<object[]>()[0];
+			Food food = Array.Find(ap.foodList_, f => Array.IndexOf(f.modelIDs_, model.id_) >= 0 && !model.CheckFoodFind(f) && 0 < f.script_.Length);
+			foreach (int[] m in food.script_) ap.harvestList_[m[0]].Add(m[1]);
+			int[] had = Array.ConvertAll(food.script_, m => ap.harvestList_[m[0]].GetNum());
+			Assert.True(PressUntil(() => TopIs(SubForm.TYPE_GOODS_LIST)));
+			SubForm goods = (SubForm)FormManager.GetInstance().GetTopForm();	// its dishes
+			Frame();
+			goods.scrollList_.select_ = goods.scrollList_.list_.FindIndex(o => ((object[])o)[0] == food);
+
+			Assert.True(PressUntil(() => model.CheckFoodFind(food)));
+			for (int i = 0; i < had.Length; i++) Assert.Equal(had[i] - food.script_[i][1], ap.harvestList_[food.script_[i][0]].GetNum());
+		}
+
+		// 情報 → 施設一覧: a row for each kind of facility built on the map, with how many stand.
+		[Fact]
+		public void TheFacilityListNamesEachFacilityBuilt()
+		{
+			AppData ap = StartOnTheMap();
+			SubForm list = FromTheMenu("情報", SubForm.TYPE_BUILD_LIST_2);
+			Frame();
+			foreach (Building b in ap.player_.map_.buildAll_) {
+				object[] row = (object[])list.scrollList_.list_.Find(o => ((object[])o)[0] == b.GetModel());
+				Assert.NotNull(row);
+				Assert.Equal(ap.player_.map_.buildAll_.FindAll(c => c.GetModel() == b.GetModel()).Count, ((int[])row[1])[0]);	// 設置数
+			}
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ((ChipModel)list.scrollList_.GetSelectItem<object[]>()[0]).GetName());
+		}
+
+		// 情報 → ｽﾎﾟｯﾄ辞典: a spot found shows its name; not found, the dictionary has no spot to show.
+		[Fact]
+		public void TheSpotDictionaryNamesASpotFoundOnly()
+		{
+			AppData ap = StartOnTheMap();
+			Spot spot = ap.spotList_[0];
+			spot.find_ = 0;
+			FromTheMenu("情報", SubForm.TYPE_SPOT_DICTIONARY);
+			Frame();
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == spot.name_);
+
+			Press(KeyCode.Return);
+			spot.find_ = 1;
+			FromTheMenu("情報", SubForm.TYPE_SPOT_DICTIONARY);
+			Frame();
+			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text == spot.name_);
+		}
 	}
 }

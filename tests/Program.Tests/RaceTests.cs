@@ -271,6 +271,30 @@ namespace Program.Tests
 			Assert.True(undressed < UnityEngine.Frame.Images);
 		}
 
+		// The entry's アイテム row opens the race items (SubForm.Race.cs:63): the item chosen there is taken to the race.
+		[Fact]
+		public void TheEntrysItemRowPutsTheChosenItemInTheEntry()
+		{
+			AppData ap = NewGame();
+			RallyItem wax = ap.rallyItemList_[1];
+			wax.find_ = 0;
+			wax.Add(1);
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RACE).CreateStyleSelect(ap.rallyDataList_[0]));
+			Frame();
+			Frame();
+			Frame(KeyCode.UpArrow);	// from 出場する to アイテム
+			Frame();
+			Frame(KeyCode.Return);
+			Frame();
+			SubForm list = (SubForm)FormManager.GetInstance().GetTopForm();
+			Assert.Equal(SubForm.TYPE_RALLY_ITEM_SELECT, list.type_);
+			for (int i = 0; i < 10 && list.scrollList_.GetSelectItem<object>() != wax; i++) { Frame(KeyCode.DownArrow); Frame(); }
+
+			Frame(KeyCode.Return);
+
+			Assert.Equal(wax.id_, ap.player_.rallyItem_[0]);
+		}
+
 		[Fact]
 		public void TheErrorReportClosesAtOnceInAReleaseBuild()
 		{

@@ -692,6 +692,61 @@ namespace Program.Tests
 			Assert.Equal(0, ap.achieveList_[2].clear_);
 		}
 
+		// A guest touched on the map: its command's 情報 (BuildCommand.cs:385, CreateCustomerDetail) shows that guest's name and purse.
+		[Fact]
+		public void AGuestTouchedOnTheMapShowsTheirNameAndMoney()
+		{
+			AppData ap = NewGame();
+			HumanCustomer guest = null;
+			Frames(ap, 2000, () => (guest = Walkers(ap).Find(h => h.school_ == null && 0 < h.money_)) != null);
+			form.FormManager forms = form.FormManager.GetInstance();
+			forms.ChangeCurrentForm(ap.frmGame_, false);
+			try {
+				BuildCommand command = new BuildCommand(ap.frmGame_);
+				Assert.True(command.Init(guest));
+
+				command.command_.Find(c => c.type_ == BuildCommand.TYPE_INFO).func_();
+				MenuTests.Frame();
+				MenuTests.Frame();
+
+				Assert.Contains(UnityEngine.Frame.Texts, t => t.text == guest.GetModel().name_);
+				Assert.Contains(UnityEngine.Frame.Pictures, t => t.text == "$" + AppData.CommaSeparate(guest.money_));	// the number font's money sign
+			} finally {
+				forms.ChangeCurrentForm(ap.frmTitle_, false);	// the title again, as the other tests start from it
+			}
+		}
+
+		// The map's ｾｰﾌﾞ (left soft key, GameForm.cs:1274) saves the game in its slot: the slot's date is set, and loading
+		// the slot gives back the money saved.
+		[Fact]
+		public void TheMapsSaveKeySavesTheGameToLoadAsItWas()
+		{
+			AppData ap = NewGame();
+			form.FormManager forms = form.FormManager.GetInstance();
+			forms.ChangeCurrentForm(ap.frmGame_, false);
+			try {
+				for (int i = 0; i < 3; i++) {	// the opening talks turned over
+					Assert.True(MenuTests.PressUntil(() => forms.GetTopForm() == ap.frmGame_));
+					for (int f = 0; f < 30; f++) MenuTests.Frame();
+				}
+				ap.player_.AddMoney(Player.MONEY_TYPE_OTHER, 1234);
+				long money = ap.player_.GetMoney();
+				int slot = ap.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE];
+				ap.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + slot] = -1;
+
+				MenuTests.Press(UnityEngine.KeyCode.Escape);
+				Assert.Equal(form.SubForm.TYPE_SAVE, ((form.SubForm)forms.GetTopForm()).type_);
+				Assert.True(MenuTests.PressUntil(() => forms.GetTopForm() == ap.frmGame_));
+
+				Assert.NotEqual(-1, ap.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + slot]);
+				ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+				ap.LoadGame(slot, false);
+				Assert.Equal(money, ap.player_.GetMoney());
+			} finally {
+				forms.ChangeCurrentForm(ap.frmTitle_, false);	// the title again, as the other tests start from it
+			}
+		}
+
 		// Two fingers on a surface: the one the first went down on gets the change of their distance.
 		class Pad : SurfaceBase
 		{

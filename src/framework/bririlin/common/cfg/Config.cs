@@ -6,7 +6,7 @@ namespace bririlin.common.cfg
 	public static class Config
 	{
 		// A release build: the debug build's tools (the debug form and the like) only with PROGRAM_DEBUG=1 in the environment.
-		public static readonly bool DEBUG = Environment.GetEnvironmentVariable("PROGRAM_DEBUG") == "1";
+		public static bool DEBUG = Environment.GetEnvironmentVariable("PROGRAM_DEBUG") == "1";
 		public const bool PRINT = false;
 		public const bool DEBUG_CMD = false;
 		public const bool DEBUG_FAST = false;
