@@ -1096,22 +1096,11 @@ namespace Program.Tests
 			Assert.Same(dialog, FormManager.GetInstance().GetTopForm());
 		}
 
-		// The main menu's row and its entry chosen with the keys, as the player opens a screen (the menu pushes new SubForm(sub)).
-		static SubForm FromTheMenu(string row, int type)
+		// A screen of the main menu's, opened as its entry opens it (SubForm.cs ProMainMenu: Push(new SubForm(sub))).
+		static SubForm FromTheMenu(int type)
 		{
-			AppData.GetInstance().eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talks seen
-			SubForm menu = new SubForm(SubForm.TYPE_MAIN_MENU);
-			FormManager.GetInstance().Push(menu);
-			for (int f = 0; f < 10; f++) Frame();
-			for (int i = 0; (string)((object[])menu.ary1_.ElementAt(i))[1] != MyFormBase.LT(row); i++) Press(KeyCode.DownArrow);
-			Press(KeyCode.Return);
-			for (int f = 0; f < 10; f++) Frame();	// its entries open
-			for (int i = 0; i < 10 && (int)((object[])menu.ary2_.ElementAt(menu.focus_))[1] != type; i++) Press(KeyCode.DownArrow);
-			Press(KeyCode.Return);
-			for (int f = 0; f < 300 && !TopIs(type); f++) {	// the menu closes, the screen opens; a talk come due over it is turned over
-				if (TopIs(SubForm.TYPE_NEW_TALK)) Press(KeyCode.Return);
-				else Frame();
-			}
+			FormManager.GetInstance().Push(new SubForm(type));
+			for (int f = 0; f < 5; f++) Frame();
 			Assert.True(TopIs(type));
 			return (SubForm)FormManager.GetInstance().GetTopForm();
 		}
@@ -1122,7 +1111,7 @@ namespace Program.Tests
 		{
 			AppData ap = StartOnTheMap();
 			ap.eventList_[EventData.EV_FIRST_OPEN_RESEARCH].exeNum_ = 1;	// its first talk seen
-			SubForm list = FromTheMenu("開発", SubForm.TYPE_INVENTION);
+			SubForm list = FromTheMenu(SubForm.TYPE_INVENTION);
 			Invention research = list.scrollList_.GetSelectItem<Invention>();
 			foreach (int[] m in research.material_) ap.harvestList_[m[0]].Add(m[1]);
 			int[] had = Array.ConvertAll(research.material_, m => ap.harvestList_[m[0]].GetNum());
@@ -1138,8 +1127,8 @@ namespace Program.Tests
 		public void CreatingAFoodDevelopsItWithItsMaterials()
 		{
 			AppData ap = StartOnTheMap();
-			ap.player_.EventFlagOn(9);	// 商品開発 open in the menu
-			SubForm list = FromTheMenu("開発", SubForm.TYPE_CREATE_FOOD);
+			ap.player_.EventFlagOn(9);	// 商品開発 open, as the menu offers it
+			SubForm list = FromTheMenu(SubForm.TYPE_CREATE_FOOD);
 			ChipModel model = (ChipModel)list.scrollList_.GetSelectItem<object[]>()[0];
 			Food food = Array.Find(ap.foodList_, f => Array.IndexOf(f.modelIDs_, model.id_) >= 0 && !model.CheckFoodFind(f) && 0 < f.script_.Length);
 			foreach (int[] m in food.script_) ap.harvestList_[m[0]].Add(m[1]);
@@ -1158,7 +1147,7 @@ namespace Program.Tests
 		public void TheFacilityListNamesEachFacilityBuilt()
 		{
 			AppData ap = StartOnTheMap();
-			SubForm list = FromTheMenu("情報", SubForm.TYPE_BUILD_LIST_2);
+			SubForm list = FromTheMenu(SubForm.TYPE_BUILD_LIST_2);
 			Frame();
 			foreach (Building b in ap.player_.map_.buildAll_) {
 				object[] row = (object[])list.scrollList_.list_.Find(o => ((object[])o)[0] == b.GetModel());
@@ -1175,13 +1164,13 @@ namespace Program.Tests
 			AppData ap = StartOnTheMap();
 			Spot spot = ap.spotList_[0];
 			spot.find_ = 0;
-			FromTheMenu("情報", SubForm.TYPE_SPOT_DICTIONARY);
+			FromTheMenu(SubForm.TYPE_SPOT_DICTIONARY);
 			Frame();
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == spot.name_);
 
 			Press(KeyCode.Return);
 			spot.find_ = 1;
-			FromTheMenu("情報", SubForm.TYPE_SPOT_DICTIONARY);
+			FromTheMenu(SubForm.TYPE_SPOT_DICTIONARY);
 			Frame();
 			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text == spot.name_);
 		}

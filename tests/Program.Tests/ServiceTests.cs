@@ -68,8 +68,7 @@ namespace Program.Tests
 		[Fact]
 		public void NoAnswerIsErrorCodeMinusOne()
 		{
-			server_.Stop();
-			Assert.Throws<IOException>(() => Http.Connect(Config.URL_SITE + "version.php", null, false));
+			Assert.Throws<IOException>(() => Http.Connect("http://127.0.0.1:1/version.php", null, false));	// nothing listens there (a server stopped in this process may still answer on a kept connection)
 			Assert.Equal(-1, Http.PopErrorCode());
 			Assert.Equal(0, Http.GetErrorCode());
 		}
