@@ -273,11 +273,7 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 		AppData ap = Boot();
 		ap.NewGame(0, string.Empty, false, 0, false, null, 0);
 		FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
-		for (int i = 0; i < 3; i++) {
-			Assert.True(Program.Tests.MenuTests.PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
-			for (int f = 0; f < 30; f++) Frame();
-		}
-		return ap;
+		return Program.Tests.MenuTests.TalksTurnedOver(ap);
 	}
 
 	// Two fingers on a level line across the middle of the game view, moved from one distance apart to another, then lifted.
@@ -302,10 +298,8 @@ public class GameTouchTests : IClassFixture<Program.Tests.StartTests.Boot>
 	public void TheBootsGaugeFillsAsTheResourcesLoad()
 	{
 		Boot();
-		foreach (System.Type t in new[] { typeof(bririlin.unity.system.BririlinBase), typeof(system.billing.ui.BillingManager) })	// a new boot, as StartTests.Reboot
-			t.GetField("instance_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		BootForm boot = AppData.GetInstance().frmBoot_ = new BootForm();
-		FormManager.GetInstance().ChangeCurrentForm(boot, true);
+		Program.Tests.StartTests.Reboot();
+		BootForm boot = AppData.GetInstance().frmBoot_;
 		FieldInfo max = typeof(BootForm).GetField("loadMax_", BindingFlags.NonPublic | BindingFlags.Instance);
 		List<int> gauge = new List<int>();
 		Assert.True(Program.Tests.ShopTests.RunUntil(() => {

@@ -95,7 +95,12 @@ namespace Program.Tests
 		// A new game with its opening talks turned over, the map on top.
 		static AppData StartOnTheMap()
 		{
-			AppData ap = Start(null);
+			return TalksTurnedOver(Start(null));
+		}
+
+		// The opening talks of a new game on the map turned over.
+		internal static AppData TalksTurnedOver(AppData ap)
+		{
 			for (int i = 0; i < 3; i++) {
 				Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
 				for (int f = 0; f < 30; f++) Frame();

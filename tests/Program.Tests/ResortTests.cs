@@ -725,10 +725,7 @@ namespace Program.Tests
 			form.FormManager forms = form.FormManager.GetInstance();
 			forms.ChangeCurrentForm(ap.frmGame_, false);
 			try {
-				for (int i = 0; i < 3; i++) {	// the opening talks turned over
-					Assert.True(MenuTests.PressUntil(() => forms.GetTopForm() == ap.frmGame_));
-					for (int f = 0; f < 30; f++) MenuTests.Frame();
-				}
+				MenuTests.TalksTurnedOver(ap);
 				ap.player_.AddMoney(Player.MONEY_TYPE_OTHER, 1234);
 				long money = ap.player_.GetMoney();
 				int slot = ap.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE];

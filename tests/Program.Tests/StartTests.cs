@@ -65,7 +65,7 @@ namespace Program.Tests
 		}
 
 		// A new boot form, as a new process starts with (an earlier boot may have ended in its error dialog).
-		static void Reboot()
+		internal static void Reboot()
 		{
 			ForgetService();
 			AppData.GetInstance().frmBoot_ = new BootForm();
