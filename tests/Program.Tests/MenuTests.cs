@@ -575,6 +575,7 @@ namespace Program.Tests
 			Frame();
 			int time = ap.save_.ints[3];
 			Assert.True(time - before > 19);
+			typeof(ext.util.Lib).GetField("lastFrameTime_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, java.lang.JSystem.CurrentTimeMillis());	// the next frame on time, however slow the host
 			Frame();
 			Assert.Equal(19, ap.save_.ints[3] - time);
 		}

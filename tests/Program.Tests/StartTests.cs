@@ -120,6 +120,8 @@ namespace Program.Tests
 			} finally {
 				boot_.StartServer();
 			}
+			Reboot();	// the title back on top, as the fixture leaves it (a boot left in its error state ends the next class's boot)
+			Assert.True(RunUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
 		}
 
 		// The packs and maps read their numbers as written wherever the device is (ar-SA writes its minus sign as U+061C and a hyphen).
