@@ -1,5 +1,5 @@
 // Stand-in for the game's packet servers (login server and game server on one listener at 127.0.0.1): the framing and
-// header crypt of the client's NetManager, with players, mail (a welcome mail for each new player), orders and cloud saves kept in memory. Orders are never paid.
+// header crypt of the client's NetManager, with players and mail (a welcome mail for each new player) kept in memory. Nothing is ever paid; no save is kept.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -23,17 +23,6 @@ namespace GameServer
 			public string name_;
 			public int level_ = 1;
 			public List<Mail_Proto> mails_ = new List<Mail_Proto>();
-			public List<Order> orders_ = new List<Order>();
-			public List<GS2C_OSS_Get_Bucket_Res.UserBucket> buckets_ = new List<GS2C_OSS_Get_Bucket_Res.UserBucket>();
-			public HashSet<string> usedCodes_ = new HashSet<string>();
-		}
-
-		class Order
-		{
-			public string id_;
-			public int goodsId_;
-			// The stand-in takes no payment: no order is ever paid.
-			public bool paid_ = false;
 		}
 
 		class Connection
@@ -47,7 +36,6 @@ namespace GameServer
 		}
 
 		const int MAX_PACKET_SIZE = 1024 * 100;
-		const string OSS_BUCKET = "saves";
 		const int PORT_ID = 1;
 
 		readonly TcpListener listener_;
@@ -58,12 +46,8 @@ namespace GameServer
 		readonly List<Connection> connections_ = new List<Connection>();
 		long nextPlayerId_ = 10001;
 		long nextMailId_ = 1;
-		int nextOperateId_ = 1;
-		int nextOrderId_ = 1;
 
 		public string Version { get; set; } = "1.0.0";
-		public List<LS2C_Login_Game_Notify_Res.Bulletin> Bulletins { get; } = new List<LS2C_Login_Game_Notify_Res.Bulletin>();
-		public Dictionary<string, List<RewardItem>> RedeemCodes { get; } = new Dictionary<string, List<RewardItem>>();
 
 		public PacketServer(int port)
 		{
@@ -155,8 +139,6 @@ namespace GameServer
 
 		static Player_Role Role(Player p) { return new Player_Role { playerId = p.id_, portId = PORT_ID, name = p.name_, level = p.level_ }; }
 
-		static string NewKey() { return Convert.ToHexString(RandomNumberGenerator.GetBytes(16)); }
-
 		string SessionAccount(byte[] sessionKey)
 		{
 			string account;
@@ -200,9 +182,7 @@ namespace GameServer
 				return;
 			}
 			case PacketOpcode.ALL_GAME_BULLETIN_BOARD: {
-				LS2C_Login_Game_Notify_Res res = new LS2C_Login_Game_Notify_Res { errorCode = Code(c.proved_, ErrorCode.ERR_UNLAWFUL) };
-				if (c.proved_) res.bulletins.AddRange(Bulletins);
-				Send(c, op, res);
+				Send(c, op, new LS2C_Login_Game_Notify_Res { errorCode = Code(c.proved_, ErrorCode.ERR_UNLAWFUL) });
 				return;
 			}
 			case PacketOpcode.CONFORM_SERVER_REQ: {
@@ -293,90 +273,15 @@ namespace GameServer
 				Send(c, op, new GS2C_Mail_Send_Res { errorCode = Code(to != null, ErrorCode.NAME_NOT_EXIST) });
 				break;
 			}
-			case PacketOpcode.C2GS_Mail_Read_Req: {
-				Mail_Proto m = me.mails_.Find(x => x.mailId == Read<C2GS_Mail_Id_Req>(body).mailId);
-				if (m != null) m.isRead = true;
-				Send(c, op, new GS2C_Mail_Read_Res { errorCode = Code(m != null, ErrorCode.ERR_UNLAWFUL) });
+			case PacketOpcode.C2GS_Get_Player_Pay_Info_Req:
+				Send(c, op, new GS2C_Get_Player_Pay_Info_Res { errorcode = ok });
 				break;
-			}
-			case PacketOpcode.C2GS_Mail_Delete_Req: {
-				long id = Read<C2GS_Mail_Id_Req>(body).mailId;
-				Send(c, op, new GS2C_Mail_Delete_Res { errorCode = Code(me.mails_.RemoveAll(x => x.mailId == id) > 0, ErrorCode.ERR_UNLAWFUL), mailId = id });
-				break;
-			}
-			case PacketOpcode.C2GS_Mail_Get_Item_Req: {
-				long id = Read<C2GS_Mail_Id_Req>(body).mailId;
-				Mail_Proto m = me.mails_.Find(x => x.mailId == id);
-				bool has = m != null && m.isHaveItem;
-				GS2C_Mail_Get_Item_Res res = new GS2C_Mail_Get_Item_Res { errorCode = Code(has, ErrorCode.ERR_UNLAWFUL), mailId = id };
-				if (has) {
-					res.items.AddRange(m.items);
-					m.isHaveItem = false;
-				}
-				Send(c, op, res);
-				break;
-			}
-			case PacketOpcode.C2GS_Mail_Get_New_Num_Req:
-				Send(c, op, new GS2C_Mail_Get_New_Num_Res { errorCode = ok, newMailNum = me.mails_.Count(x => !x.isRead) });
-				break;
-			case PacketOpcode.PAY_ADD_ORDER_REQ: {
-				C2GS_Pay_Add_Order_Req q = Read<C2GS_Pay_Add_Order_Req>(body);
-				Order o = new Order { id_ = "order" + nextOrderId_++, goodsId_ = q.goodsId };
-				me.orders_.Add(o);
-				Send(c, op, new GS2C_Pay_Add_Order_Res { errorCode = ok, orderId = o.id_, goodsId = q.goodsId, extra = q.extra });
-				break;
-			}
-			case PacketOpcode.C2GS_Get_Player_Pay_Info_Req: {
-				List<Order> paid = me.orders_.Where(o => o.paid_).ToList();
-				GS2C_Get_Player_Pay_Info_Res res = new GS2C_Get_Player_Pay_Info_Res { errorcode = ok, totalBuyTimes = paid.Count };
-				foreach (IGrouping<int, Order> g in paid.GroupBy(o => o.goodsId_))
-					res.payGoods.Add(new GS2C_Get_Player_Pay_Info_Res.PayGood { goodRegId = g.Key, buyTimes = g.Count() });
-				Send(c, op, res);
-				break;
-			}
 			case PacketOpcode.C2GS_PAY_IS_BUY_REQ:
-				Send(c, op, new GS2C_Pay_Is_Buy_Res { errorCode = ok, isBuy = me.orders_.Any(o => o.paid_) });
+				Send(c, op, new GS2C_Pay_Is_Buy_Res { errorCode = ok, isBuy = false });
 				break;
-			case PacketOpcode.C2GS_Redeem_CODE_Exchange_REQ: {
-				string code = Read<C2GS_Redeem_Code_Exchange_Req>(body).code ?? string.Empty;
-				List<RewardItem> items;
-				ErrorCode e = !RedeemCodes.TryGetValue(code, out items) ? ErrorCode.ERR_UNLAWFUL : !me.usedCodes_.Add(code) ? ErrorCode.EXCHANGE_CODE_USERD : ErrorCode.SUCCESS;
-				GS2C_Redeem_Code_Exchange_Res res = new GS2C_Redeem_Code_Exchange_Res { errorCode = (int)e };
-				if (e == ErrorCode.SUCCESS)
-					foreach (RewardItem i in items) res.exchangeGoods.Add(new GS2C_Redeem_Code_Exchange_Res.Exchange_Goods { goodsId = i.itemId, goodsNum = i.itemNum });
-				Send(c, op, res);
+			case PacketOpcode.C2GS_OSS_GET_BUCKET_REQ:
+				Send(c, op, new GS2C_OSS_Get_Bucket_Res { errorCode = ok });
 				break;
-			}
-			case PacketOpcode.C2GS_OSS_GET_BUCKET_KEY_REQ: {
-				GS2C_OSS_Get_Bucket_Key_Res res = new GS2C_OSS_Get_Bucket_Key_Res { errorCode = ok };
-				for (int type = 1; type <= 2; type++)
-					res.userBucketKeys.Add(new GS2C_OSS_Get_Bucket_Key_Res.UserBucketKey { keyType = type, accessKeyId = "STS." + NewKey(), accessKeySecret = NewKey(), securityToken = NewKey(), endpoint = "127.0.0.1" });
-				Send(c, op, res);
-				break;
-			}
-			case PacketOpcode.C2GS_OSS_GET_BUCKET_REQ: {
-				GS2C_OSS_Get_Bucket_Res res = new GS2C_OSS_Get_Bucket_Res { errorCode = ok };
-				res.userBuckets.AddRange(me.buckets_);
-				Send(c, op, res);
-				break;
-			}
-			case PacketOpcode.C2GS_OSS_PUT_BUCKET_REQ: {
-				C2GS_OSS_Put_Bucket_Req q = Read<C2GS_OSS_Put_Bucket_Req>(body);
-				GS2C_OSS_Get_Bucket_Res.UserBucket b = new GS2C_OSS_Get_Bucket_Res.UserBucket { operateId = nextOperateId_++, type = q.type, objKey = me.id_ + "/" + q.fname, bucket = OSS_BUCKET, gold = q.gold, fname = q.fname, saveTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), md5 = q.md5 };
-				me.buckets_.Add(b);
-				Send(c, op, new GS2C_OSS_Put_Bucket_Res { errorCode = ok, operateId = b.operateId, bucketName = b.bucket, bucketKey = b.objKey });
-				break;
-			}
-			case PacketOpcode.C2GS_OSS_DEL_BUCKET_REQ: {
-				int id = Read<C2GS_OSS_Operate_Req>(body).operateId;
-				Send(c, op, new GS2C_OSS_Del_Bucket_Res { errorCode = Code(me.buckets_.RemoveAll(b => b.operateId == id) > 0, ErrorCode.ERR_UNLAWFUL), operateId = id });
-				break;
-			}
-			case PacketOpcode.C2GS_OSS_NOTIFY_End_REQ: {
-				int id = Read<C2GS_OSS_Operate_Req>(body).operateId;
-				Send(c, op, new GS2C_OSS_Notify_End_Res { errorCode = Code(me.buckets_.Any(b => b.operateId == id), ErrorCode.ERR_UNLAWFUL) });
-				break;
-			}
 			}
 		}
 	}

@@ -38,7 +38,6 @@ namespace ext.util
 		private static long lastFrameTime_;
 		private static int loadCount_;
 		private static readonly List<string> samples_ = new List<string>();
-		private static readonly List<Action> pending_ = new List<Action>();
 		private static int[] alphaStack_ = new int[0];
 
 		// --- numbers -----------------------------------------------------
@@ -152,11 +151,6 @@ namespace ext.util
 			return array == null ? 0 : array.Length;
 		}
 
-		public static int Length<T>(List<T> list)
-		{
-			return list == null ? 0 : list.Count;
-		}
-
 		public static bool CheckLength(Array array, int index)
 		{
 			return array != null && 0 <= index && index < array.Length;
@@ -170,11 +164,6 @@ namespace ext.util
 		public static bool CheckLength<T>(T[][] array, int x, int y)
 		{
 			return CheckLength(array, y) && CheckLength(array[y], x);
-		}
-
-		public static bool CheckLength<T>(T[,] array, int x, int y)
-		{
-			return array != null && 0 <= x && x < array.GetLength(0) && 0 <= y && y < array.GetLength(1);
 		}
 
 		// op: 0 "=", 1 ">=", 2 "<=", 3 ">", 4 "<", 5 "!=" (EventData's terms give the value, then the op)
@@ -487,16 +476,8 @@ namespace ext.util
 			return fpsSkip_ + 1;
 		}
 
-		public static void Post(Action action)
-		{
-			lock (pending_) pending_.Add(action);
-		}
-
 		public static void process()
 		{
-			Action[] run;
-			lock (pending_) { run = pending_.ToArray(); pending_.Clear(); }
-			foreach (Action a in run) a();
 		}
 
 		// --- drawing -----------------------------------------------------
@@ -590,11 +571,6 @@ namespace ext.util
 		public static void DrawSprite(Graphics g, ResourceManager res, int[] sprite, float x, float y, float scale)
 		{
 			DrawSprite(g, res.img, sprite, x, y, scale);
-		}
-
-		public static void DrawSprite(Graphics g, Image[] imgs, int[] s, float x, float y)
-		{
-			DrawSprite(g, imgs, s, x, y, 1f);
 		}
 
 		public static void DrawSprite(Graphics g, Image[] imgs, int[] s, float x, float y, float scale)

@@ -5,11 +5,6 @@ namespace java.io
 		// Next byte 0..255, or -1 at the end.
 		public abstract int Read();
 
-		public virtual int Read(byte[] b)
-		{
-			return Read(b, 0, b.Length);
-		}
-
 		public virtual int Read(byte[] b, int off, int len)
 		{
 			if (len == 0) return 0;
