@@ -13,8 +13,8 @@ namespace UnityEngine
 
 		public static bool GetMouseButton(int button) { return button == 0 && mouse_; }
 		public static int touchCount { get { return (mouse_ ? 1 : 0) + (mouse_ && second_ ? 1 : 0); } }
-		// The fingers down: the first is the mouse.
-		public static Touch GetTouch(int index) { return new Touch { fingerId = index, position = index == 0 ? mousePosition : secondPosition_ }; }
+		// The fingers down: the first is the mouse. As on Unity, an index past the fingers down is refused.
+		public static Touch GetTouch(int index) { if (index < 0 || index >= touchCount) throw new System.ArgumentException("Index out of bounds."); return new Touch { fingerId = index, position = index == 0 ? mousePosition : secondPosition_ }; }
 		static Vector3 secondPosition_;
 		public static bool GetKey(KeyCode key) { return keys_.Contains(key); }
 

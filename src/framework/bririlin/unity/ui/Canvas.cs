@@ -89,7 +89,7 @@ namespace bririlin.unity.ui
 				Vector3 m = Input.mousePosition;
 				float ratio = (float)Screen.width / GetWidth();
 				surfaceManager_.UpdateTouch(Input.GetMouseButton(0), (int)(m.x / ratio), (int)((Screen.height - m.y) / ratio));
-				Vector3 p = Input.GetTouch(1).position;
+				Vector3 p = Input.touchCount >= 2 ? Input.GetTouch(1).position : m;
 				surfaceManager_.UpdatePinch(Input.touchCount >= 2, (int)(m.x / ratio), (int)((Screen.height - m.y) / ratio), (int)(p.x / ratio), (int)((Screen.height - p.y) / ratio));
 			}
 		}
