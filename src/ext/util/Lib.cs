@@ -37,7 +37,6 @@ namespace ext.util
 		private static int fpsSkip_;
 		private static long lastFrameTime_;
 		private static int loadCount_;
-		private static readonly List<string> samples_ = new List<string>();
 		private static int[] alphaStack_ = new int[0];
 
 		// --- numbers -----------------------------------------------------
@@ -441,14 +440,13 @@ namespace ext.util
 			if (apdat.frmBoot_ != null) apdat.frmBoot_.loadCnt_++;
 		}
 
+		// Profiler marks, as Unity's Profiler outside the profiler: nothing is kept (an event begun in GameForm ends no sample).
 		public static void BeginSample(string name)
 		{
-			samples_.Add(name);
 		}
 
 		public static void EndSample()
 		{
-			if (samples_.Count > 0) samples_.RemoveAt(samples_.Count - 1);
 		}
 
 		public static void InitFpsBoost()
