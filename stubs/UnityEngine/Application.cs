@@ -10,15 +10,22 @@ namespace UnityEngine
 	public static class Application
 	{
 		static string dataPath_;
+		// The thread that runs the frames: as on Unity, the paths are answered there only.
+		internal static System.Threading.Thread mainThread_;
+
+		static void CheckMainThread(string member)
+		{
+			if (mainThread_ != null && System.Threading.Thread.CurrentThread != mainThread_) throw new UnityException(member + " can only be called from the main thread.");
+		}
 
 		// The save folder, as Android has it (<storage>/Android/data/<package>/files); the Player's --data option sets it.
 		public static string persistentDataPath
 		{
-			get { if (dataPath_ == null) persistentDataPath = Path.Combine(Path.GetTempPath(), "UnityPlayer", "Android", "data", "Program", "files"); return dataPath_; }
+			get { CheckMainThread("get_persistentDataPath"); if (dataPath_ == null) persistentDataPath = Path.Combine(Path.GetTempPath(), "UnityPlayer", "Android", "data", "Program", "files"); return dataPath_; }
 			set { Directory.CreateDirectory(value); dataPath_ = value; }
 		}
 
-		public static string streamingAssetsPath { get { return Path.Combine(Path.GetDirectoryName(Assembly.Load("Program").Location), "StreamingAssets"); } }
+		public static string streamingAssetsPath { get { CheckMainThread("get_streamingAssetsPath"); return Path.Combine(Path.GetDirectoryName(Assembly.Load("Program").Location), "StreamingAssets"); } }
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
@@ -71,6 +78,11 @@ namespace UnityEngine
 			frameCount++;
 			deltaTime = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 		}
+	}
+
+	public class UnityException : Exception
+	{
+		public UnityException(string message) : base(message) { }
 	}
 
 	public static class SystemInfo

@@ -121,12 +121,14 @@ namespace UnityEngine
 		// Player loop: Start before a behaviour's first Update, a message to every live enabled behaviour, the coroutines' step.
 		public static void StartNew()
 		{
+			Application.mainThread_ = System.Threading.Thread.CurrentThread;
 			foreach (MonoBehaviour b in live_.ToArray())
 				if (!b.started_ && b.enabled && !b.destroyed_) { b.started_ = true; b.CallMessage("Start"); }
 		}
 
 		public static void SendToAll(string message)
 		{
+			Application.mainThread_ = System.Threading.Thread.CurrentThread;
 			foreach (MonoBehaviour b in live_.ToArray())
 				if (b.enabled && !b.destroyed_) b.CallMessage(message);
 		}

@@ -8,7 +8,7 @@ namespace Assets.Scripts.data {
 public static class ScratchPad {
 	private static string GetPath(int sp)
 	{
-		return Path.Combine(UnityEngine.Application.persistentDataPath, "scratchpad" + sp + ".bin");
+		return Path.Combine(bririlin.unity.io.PathKit.GetDataPath(), "scratchpad" + sp + ".bin");
 	}
 
 	public static int GetSPSize(int sp)
@@ -32,7 +32,7 @@ public static class ScratchPad {
 
 	public static void WriteByteArray(int sp, int offset, byte[] data)
 	{
-		Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+		Directory.CreateDirectory(bririlin.unity.io.PathKit.GetDataPath());
 		using (FileStream fs = new FileStream(GetPath(sp), FileMode.OpenOrCreate, FileAccess.Write)) {
 			fs.Seek(offset, SeekOrigin.Begin);
 			fs.Write(data, 0, data.Length);

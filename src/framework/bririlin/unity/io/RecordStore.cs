@@ -21,18 +21,18 @@ namespace bririlin.unity.io
 
 		static string WritePath(int store, int record)
 		{
-			return Path.Combine(UnityEngine.Application.persistentDataPath, DIR, store + record.ToString("D3"));
+			return Path.Combine(PathKit.GetDataPath(), DIR, store + record.ToString("D3"));
 		}
 
 		static string ReadPath(int store, int record)
 		{
 			string path = WritePath(store, record);
-			return File.Exists(path) ? path : Path.Combine(UnityEngine.Application.streamingAssetsPath, DIR, store + record.ToString("D3"));
+			return File.Exists(path) ? path : Path.Combine(PathKit.GetStreamingPath(), DIR, store + record.ToString("D3"));
 		}
 
 		public static void CreateRecordStore()
 		{
-			Directory.CreateDirectory(Path.Combine(UnityEngine.Application.persistentDataPath, DIR));
+			Directory.CreateDirectory(Path.Combine(PathKit.GetDataPath(), DIR));
 		}
 
 		public static RecordStore OpenRecordStore(int store)
@@ -48,7 +48,7 @@ namespace bririlin.unity.io
 		public int GetSizeAvailable()
 		{
 			CreateRecordStore();
-			long free = new DriveInfo(Path.GetFullPath(UnityEngine.Application.persistentDataPath)).AvailableFreeSpace;
+			long free = new DriveInfo(Path.GetFullPath(PathKit.GetDataPath())).AvailableFreeSpace;
 			return (int)Math.Min(free, int.MaxValue);
 		}
 
@@ -65,7 +65,7 @@ namespace bririlin.unity.io
 		{
 			string prefix = store_.ToString();
 			int n = 0;
-			foreach (string dir in new[] { UnityEngine.Application.persistentDataPath, UnityEngine.Application.streamingAssetsPath })
+			foreach (string dir in new[] { PathKit.GetDataPath(), PathKit.GetStreamingPath() })
 			{
 				string d = Path.Combine(dir, DIR);
 				if (!Directory.Exists(d)) continue;

@@ -11,7 +11,7 @@ namespace bririlin.unity.io
 		public static byte[] Read(int type, bool cache, string name)
 		{
 			string path = type == TYPE_ASSET ? PathKit.GetStreamingPathByExt(name, string.Empty)
-				: Path.Combine(UnityEngine.Application.persistentDataPath, "storage" + type, name);
+				: Path.Combine(PathKit.GetDataPath(), "storage" + type, name);
 			return File.ReadAllBytes(path);
 		}
 	}

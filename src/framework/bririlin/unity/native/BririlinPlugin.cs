@@ -13,7 +13,7 @@ namespace bririlin.unity.native
 		// The storage's welmelia folder, where SNSShareUtil reads the captures: the storage is what precedes /Android in the data path.
 		public static string GetCaptureRoot()
 		{
-			string data = UnityEngine.Application.persistentDataPath;
+			string data = io.PathKit.GetDataPath();
 			return System.IO.Path.Combine(data.Substring(0, data.IndexOf("/Android")), "welmelia");
 		}
 

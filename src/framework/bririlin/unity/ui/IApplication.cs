@@ -19,6 +19,8 @@ namespace bririlin.unity.ui
 		{
 			current_ = app;
 			uiThread_ = Thread.CurrentThread;
+			io.PathKit.GetDataPath();
+			io.PathKit.GetStreamingPath();
 		}
 
 		public static IApplication GetCurrentApp() { return current_; }
@@ -101,7 +103,7 @@ namespace bririlin.unity.ui
 
 		public string GetPackageName() { return GetType().Assembly.GetName().Name; }
 
-		public string GetDataPath() { return UnityEngine.Application.persistentDataPath; }
+		public string GetDataPath() { return io.PathKit.GetDataPath(); }
 
 		public bool CheckUiThread() { return Thread.CurrentThread == uiThread_; }
 
