@@ -474,6 +474,7 @@ namespace ext.util
 			return fpsSkip_ + 1;
 		}
 
+		// FormManager's hook each frame for work other threads hand over: no code hands any.
 		public static void process()
 		{
 		}
