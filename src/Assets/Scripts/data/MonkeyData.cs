@@ -9,8 +9,8 @@ namespace Assets.Scripts.data
 	// The game's side of the cloud saves.
 	public static class MonkeyData
 	{
-		// A save fetched over HTTP (the web server's "store/") is kept as HighLevelPlayer in the data folder, the file
-		// MonkeyForBanhao copies into the record stores; then the login is done.
+		// A save fetched over HTTP (the web server's "store/") is kept as HighLevelPlayer in the data folder, where
+		// SpForm's received save goes (MonkeyForBanhao.SaveStreamDownloadData); then the login is done.
 		public static void DownloadPlayerNetData(string fileName)
 		{
 			Globals.Instance.MGSNetManager.StartCoroutine(Download(Config.URL_SITE + "store/" + fileName));
