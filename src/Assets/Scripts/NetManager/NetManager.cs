@@ -361,7 +361,7 @@ public abstract class NetManager : MonoBehaviour
 
         while (true)
         {
-            if ((m_socket != null) && (true == m_socket.Connected) && (true == m_socket.Poll(1, SelectMode.SelectRead)))
+            if ((true == m_socket.Connected) && (true == m_socket.Poll(1, SelectMode.SelectRead)))
             {
                 if (BeCanGetNextMessage() && ForceReadByte(header, header.Length))
                 {
