@@ -407,6 +407,29 @@ namespace Program.Tests
 			Assert.Equal(money - carpet.buildCost_, ap.player_.GetMoney());
 		}
 
+		// With a develop area reserved (予約) and the next one's commands open, the panel's back button (its second, key 6)
+		// takes the last reservation back and opens its commands again.
+		[Fact]
+		public void TheReservationsBackButtonTakesTheLastOneBack()
+		{
+			AppData ap = StartOnTheMap();
+			ap.eventList_[0].ExeEvent();	// the first event of the map opens the development
+			MapChip first = ap.player_.map_.mapchips_[3][9], next = ap.frmGame_.GetDevelopReserveArea(first)[0];
+			game.BuildCommand command = new game.BuildCommand(ap.frmGame_);
+			Assert.True(command.Init(first));
+			command.command_.Find(c => c.type_ == game.BuildCommand.TYPE_RESERVE).func_();
+			ap.frmGame_.buildCommand_ = new game.BuildCommand(ap.frmGame_);	// as the map's reserving opens it, the view on it
+			ap.frmGame_.buildCommand_.Init(next);
+			typeof(GameForm).GetMethod("AddCommandMoveToChip", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ap.frmGame_, new object[] { next });
+			for (int f = 0; f < 30; f++) Frame();
+			Assert.Equal(game.BuildCommand.TYPE_BACKSPACE, ap.frmGame_.buildCommand_.command_[1].type_);
+
+			Press(KeyCode.Alpha6);
+
+			Assert.Empty(ap.frmGame_.developReserve_);
+			Assert.True(ap.frmGame_.buildCommand_.CheckObject(first));
+		}
+
 		// The race entry with a row chosen (アイテム): its 出場する button still takes a tap, and the race begins.
 		[Fact]
 		public void TheRaceEntrysStartButtonTakesATapWithARowChosen()
