@@ -995,7 +995,8 @@ namespace Program.Tests
 			Assert.Equal(bgm - 1, ap.sysSave_.ints[AppData.SYSSAVEI_BGM_LEVEL]);
 		}
 
-		// The lobby touched: its balloon of the month's information stands above it, whole on the screen.
+		// The lobby touched: its balloon of the month's information stands above it, whole on the screen, its title in
+		// the row above the first line (the box's top + 4, the first line's + 24).
 		[Fact]
 		public void TheLobbysBalloonStandsAboveItOnTheScreen()
 		{
@@ -1004,6 +1005,7 @@ namespace Program.Tests
 
 			UnityEngine.Frame.Text title = UnityEngine.Frame.Texts.Find(t => t.text == "月間情報");
 			Assert.True(title.y < 165 && title.x + 60 <= GameView.GetInstance().GetGameWidth(), title.x + "," + title.y);	// the title at the middle of a box 120 wide
+			Assert.Equal(title.y + 20, UnityEngine.Frame.Texts.Find(t => t.text.StartsWith("全体来客数")).y);
 		}
 
 		// The title under a window: its entries take no tap (the window on top would take it as its own choice).

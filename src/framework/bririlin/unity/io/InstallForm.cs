@@ -47,7 +47,7 @@ namespace bririlin.unity.io
 			g.SetColor(0, 0, 0);
 			g.FillRect(0, c.GetHeight() / 2 - 16, c.GetWidth(), 32);
 			g.SetColor(255, 255, 255);
-			g.DrawString(text, c.GetWidth() / 2, c.GetHeight() / 2, Graphics.CENTER);
+			g.DrawString(text, c.GetWidth() / 2, c.GetHeight() / 2, Graphics.HCENTER | Graphics.VCENTER);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace bririlin.unity.ui
 		public const int TOP = 16;
 		public const int VCENTER = 32;
 		internal const int BOTTOM = 64;
-		public const int CENTER = HCENTER | VCENTER;
+		public const int CENTER = HCENTER;	// centred across, the top at y: the map balloons' titles and footers sit in their rows
 
 		public const int FONT_SMALL = 10;
 
