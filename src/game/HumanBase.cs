@@ -90,9 +90,10 @@ namespace game
 			return slowBalloon_ != -1;
 		}
 
-		// 吹き出し（text が null なら設定中の吹き出し番号）
+		// 吹き出し（text が null なら設定中の吹き出し番号）. 文字は黒: 色を変える吹き出しは呼び手が BalloonData で描く
 		public void DrawFukidashi(Graphics g, string text, float x, float y)
 		{
+			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			if (text != null)
 			{
 				data.BalloonData.DrawFukidashi(g, text, x, y - 14 * FUKIDASHI_HEIGHT);
