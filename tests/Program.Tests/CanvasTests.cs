@@ -53,6 +53,24 @@ namespace Program.Tests
 			Assert.Equal(20, Frame.Texts[0].y);
 		}
 
+		// A text stands where its anchor puts it: above a BOTTOM point (the boot's label over its gauge), centred in a
+		// DrawText's width and shrunk into it (the pad's soft keys), a DrawString2's lines one under the other.
+		[Fact]
+		public void TextsStandWhereTheirAnchorsPutThem()
+		{
+			Graphics g = new Graphics();
+			int h = g.GetFont().GetHeight();
+			Frame.Begin();
+			g.DrawString("ab", 50, 100, Graphics.LEFT | 64);	// BOTTOM, as BootForm writes it
+			g.DrawText("ab", 20, 0, 60, Graphics.HCENTER | Graphics.TOP);
+			g.DrawText("abcdefghijklmnopqrst", 100, 0, 60, Graphics.HCENTER | Graphics.TOP);
+			g.DrawString2("a<br>b", 0, 0);
+			Assert.Equal(100 - h, Frame.Texts[0].y);
+			Assert.Equal(20 + 30 - 6, Frame.Texts[1].x);
+			Assert.InRange(Frame.Texts[2].x, 100, 130);
+			Assert.True(Frame.Texts[3].y + h <= Frame.Texts[4].y, Frame.Texts[4].y.ToString());
+		}
+
 		[Fact]
 		public void ColourMarkupTakesNoRoom()
 		{

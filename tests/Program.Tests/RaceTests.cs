@@ -93,9 +93,14 @@ namespace Program.Tests
 			RaceForm race = new RaceForm(rally.id_, c);
 			FormManager.GetInstance().ChangeCurrentForm(race, false);
 			Frame();
-			Assert.Contains(UnityEngine.Frame.Pictures, t => t.text == AppData.CommaSeparate(rally.GetMeterLength()));	// ゴールまで: the whole course at the start
-			for (int f = 0; f < 2000 && !(FormManager.GetInstance().GetCurrentForm() is GameForm); f++)
+			UnityEngine.Frame.Text toGoal = UnityEngine.Frame.Pictures.Find(t => t.text == AppData.CommaSeparate(rally.GetMeterLength()));	// ゴールまで: the whole course at the start
+			Assert.NotNull(toGoal.text);
+			bool nearer = false;	// the way left, on the way
+			for (int f = 0; f < 2000 && !(FormManager.GetInstance().GetCurrentForm() is GameForm); f++) {
 				Frame(f % 40 == 39 ? KeyCode.Alpha2 : f % 8 == 0 ? KeyCode.Return : KeyCode.None);
+				nearer |= UnityEngine.Frame.Pictures.Exists(t => t.y == toGoal.y && t.x <= toGoal.x + 20 && int.TryParse(t.text.Replace(",", ""), out int left) && 0 < left && left < rally.GetMeterLength());
+			}
+			Assert.True(nearer);
 
 			Racer player = race.GetPlayer();
 			List<Racer> ranks = (List<Racer>)typeof(RaceForm).GetField("ranks_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(race);

@@ -404,7 +404,7 @@ namespace Program.Tests
 		}
 
 		[Fact]
-		public void TheEntrancesCommandChangesItsDoorToTheNextOne()
+		public void TheEntrancesCommandChangesItsDoorAndWallsToTheNextOnes()
 		{
 			AppData ap = NewGame();
 			MapChip entrance = ap.player_.map_.entrance_[0].parent_;
@@ -417,6 +417,8 @@ namespace Program.Tests
 			int next = (int)ap.player_.state_[Player.ST_EXIT_ID];
 			Assert.NotEqual(door, next);
 			Assert.Equal(WallDoor.TYPE_DOOR, ap.wallDoorList_[next].type_);
+			Assert.Equal(WallDoor.TYPE_IN_WALL, ap.wallDoorList_[(int)ap.player_.state_[Player.ST_IN_DOOR_ID]].type_);	// the walls change with it, each from its own kind
+			Assert.Equal(WallDoor.TYPE_OUT_WALL, ap.wallDoorList_[(int)ap.player_.state_[Player.ST_OUT_DOOR_ID]].type_);
 		}
 
 		// Entrances are needed one of each way (in, dir 1; out, the others): with two ways out built where the build mode
@@ -714,6 +716,23 @@ namespace Program.Tests
 			} finally {
 				forms.ChangeCurrentForm(ap.frmTitle_, false);	// the title again, as the other tests start from it
 			}
+		}
+
+		// A guest's balloon stands over their head (28 above the point they are drawn at, where DrawOpt puts their gauges),
+		// its text clear of the tail (5) that points down at it.
+		[Fact]
+		public void AGuestsBalloonStandsOverTheirHead()
+		{
+			AppData ap = NewGame();
+			HumanCustomer guest = null;
+			Frames(ap, 2000, () => (guest = Walkers(ap).Find(h => h.slowBalloon_ == -1)) != null);
+			guest.SetFukidashi(BalloonData.LIFT_RIDE, 100, true);
+			UnityEngine.Frame.Begin();
+			guest.DrawOpt(new bririlin.unity.ui.Graphics(), 0, 0);
+
+			UnityEngine.Frame.Text balloon = UnityEngine.Frame.Texts.Find(t => t.text == ap.fukidashiList_[BalloonData.LIFT_RIDE].text_);
+			Assert.NotNull(balloon.text);
+			Assert.True(balloon.y + 10 <= guest.GetDrawPos()[1] - 28 - 5, balloon.y + " over " + guest.GetDrawPos()[1]);
 		}
 
 		// The map's ｾｰﾌﾞ (left soft key, GameForm.cs:1274) saves the game in its slot: the slot's date is set, and loading

@@ -217,7 +217,8 @@ namespace Program.Tests
 
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);
 			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("ハイスコア"))));
-			ap.frmTitle_.SetTouchValue(131072, 2);	// ハイスコア: the points kept
+			ap.frmTitle_.SetTouchValue(131072, 0);
+			MenuTests.Press(KeyCode.UpArrow);	// up from はじめから, round to ハイスコア: the points kept
 			MenuTests.Press(KeyCode.Return);
 			Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == AppData.CommaSeparate(ap.sysSave_.lngs[0]) + "P")));
 			for (int i = 0; i < 5 && !(FormManager.GetInstance().GetTopForm() is TitleForm); i++) MenuTests.Press(KeyCode.Menu);	// 戻る
