@@ -258,6 +258,7 @@ namespace Program.Tests
 			AppData ap = game_.Value;
 			Map map = ap.player_.map_;
 			// every facility's monthly cost, what the lifts ran up, and the lifts' share for the month's last hour
+			map.liftRunningCost_ += 100;
 			int cost = map.liftRunningCost_;
 			foreach (Building b in map.buildAll_) cost += b.GetModel().GetRunningCost();
 			foreach (LiftSet l in map.liftSet_) cost += (int)(l.GetRunningCost() / 24f + 0.5f);
@@ -270,6 +271,7 @@ namespace Program.Tests
 			Assert.Equal(month + 1, ap.save_.ints[2]);
 			Assert.Equal(money - cost, ap.player_.GetMoney());
 			Assert.Equal(cost, ap.player_.moneyTable_[Player.MONEY_TYPE_RUNNING][Player.MONEY_MONTH][1]);
+			Assert.Equal(0, map.liftRunningCost_);	// settled: the next month starts from nothing
 		}
 
 		// The map's static layer, drawn once and moved as the view scrolls, holds the whole map, not only the chips in view.

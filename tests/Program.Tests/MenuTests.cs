@@ -921,6 +921,30 @@ namespace Program.Tests
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "1,000,000G以上");
 		}
 
+		// With the rank's terms met (the map's mood and popularity, its cost in hand), the decide key ranks up and pays.
+		[Fact]
+		public void ARankUpWithItsTermsMetTakesItsCost()
+		{
+			AppData ap = Start(null);
+			game.Player player = ap.player_;
+			player.EventFlagOn(game.Player.FLAG_OPEN_RANK);
+			data.Rank rank = player.rank_;
+			player.AddMoney(game.Player.MONEY_TYPE_OTHER, rank.requestCost_);
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_RANK_UP));
+			Frame();
+			Frame();
+			game.map.Map map = (game.map.Map)player.GetCurrentMap();
+			map.mood_ = rank.mood_;
+			map.popular_ = rank.popular_;
+			long money = player.GetMoney();
+
+			Press(KeyCode.Return);
+
+			Assert.Equal(0, rank.clear_);
+			Assert.Equal(1, player.rankNum_);
+			Assert.Equal(money - rank.requestCost_, player.GetMoney());
+		}
+
 		// A finger held on the entry's 装備 row while 戻る closes the entry chooses nothing in the rally list under it
 		// (it chose row 1 of a one-rally list, which then threw at each frame).
 		[Fact]

@@ -300,6 +300,20 @@ namespace Program.Tests
 			Assert.Equal(wax.id_, ap.player_.rallyItem_[0]);
 		}
 
+		// The race's speed and distances are in km/h and m until the config turns them to mph and ft.
+		[Fact]
+		public void TheRacesUnitsAreTheConfigs()
+		{
+			AppData ap = AppData.GetInstance();
+			Assert.Equal(new object[] { 100.0, 100.0, "m" }, new object[] { ext.util.Lib.ChangeMile(100), ext.util.Lib.ChangeFt(100), ext.util.Lib.GetFtUnit() });
+			ap.sysSave_.ints[AppData.SYSSAVEI_DISP_SPEED] = ap.sysSave_.ints[AppData.SYSSAVEI_DISP_HEIGHT] = 1;
+			try {
+				Assert.Equal(new object[] { 62, 328, "ft" }, new object[] { (int)ext.util.Lib.ChangeMile(100), (int)ext.util.Lib.ChangeFt(100), ext.util.Lib.GetFtUnit() });
+			} finally {
+				ap.sysSave_.ints[AppData.SYSSAVEI_DISP_SPEED] = ap.sysSave_.ints[AppData.SYSSAVEI_DISP_HEIGHT] = 0;
+			}
+		}
+
 		[Fact]
 		public void TheErrorReportClosesAtOnceInAReleaseBuild()
 		{

@@ -692,6 +692,9 @@ namespace Program.Tests
 			ap.frmGame_.ProgressTime(1, 0);
 			Assert.Equal(0, ap.achieveList_[0].clear_);
 			Assert.Equal(0, ap.achieveList_[2].clear_);
+			int popups = ap.player_.achievePopup_.Count;
+			ap.frmGame_.ProgressTime(1, 0);
+			Assert.Equal(popups, ap.player_.achievePopup_.Count);	// met once, told once
 		}
 
 		// A guest touched on the map: its command's 情報 (BuildCommand.cs:385, CreateCustomerDetail) shows that guest's name and purse.

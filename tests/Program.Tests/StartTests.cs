@@ -178,6 +178,7 @@ namespace Program.Tests
 		}
 
 		// ゲーム終了 saves to the slot's auto save: the title's つづきから takes whichever of the two saves was made last.
+		// (the one on leaving alone when the player saved none)
 		[Fact]
 		public void TheTitleContinuesFromTheLaterOfTheSaveAndTheSaveOnLeaving()
 		{
@@ -194,6 +195,9 @@ namespace Program.Tests
 			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 500);
 			ap.SaveGame(false);
 			Assert.Equal(21500, Continue(ap));
+
+			ap.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + ap.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE]] = -1;	// none of the player's own
+			Assert.Equal(21000, Continue(ap));	// the save on leaving alone continues
 		}
 
 		// Ten years on, the ending (event 66) scores the game; its 次へ keeps the score and hands what each table takes over
@@ -210,6 +214,8 @@ namespace Program.Tests
 			Assert.True(MenuTests.PressUntil(() => (score = FormManager.GetInstance().GetTopForm() as SubForm) != null && score.type_ == SubForm.TYPE_CLEAR_POINT));
 			Assert.True(MenuTests.PressUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == MyFormBase.LT("次へ"))));	// its talk over it turned, its points all shown
 			int crystals = ap.harvestList_[0].GetNum();
+			data.ChipModel kept = ap.player_.map_.buildAll_.ConvertAll(b => b.GetModel()).Find(m => m.type_ != data.ChipModel.TYPE_ENTRANCE && m.type_ != data.ChipModel.TYPE_HOTEL_BUILD && m.noNumLimit_ != 1);
+			int keptNum = kept.GetNum() + ap.player_.map_.buildAll_.FindAll(b => b.GetModel() == kept).Count;	// in hand and built
 			for (int i = 0; i < 5 && !ap.IsTakeData(); i++) MenuTests.Press(KeyCode.Alpha1);	// 次へ
 			Assert.True(ap.IsTakeData());
 			Assert.True(0 < ap.sysSave_.lngs[0]);
@@ -234,6 +240,7 @@ namespace Program.Tests
 			Assert.True(ap.IsHardMode());
 			Assert.Equal(20000, ap.player_.GetMoney());
 			Assert.Equal(ap.harvestList_[0].firstGet_ + crystals, ap.harvestList_[0].GetNum());	// 雪の結晶 is taken over: added
+			Assert.Equal(kept.GetFirstGetNum() + keptNum, kept.GetNum());	// a facility too, those built with those in hand
 		}
 
 		static long Continue(AppData ap)
