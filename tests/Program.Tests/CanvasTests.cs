@@ -54,7 +54,8 @@ namespace Program.Tests
 		}
 
 		// A text stands where its anchor puts it: above a BOTTOM point (the boot's label over its gauge), centred in a
-		// DrawText's width and shrunk into it (the pad's soft keys), a DrawString2's lines one under the other.
+		// DrawText's width and shrunk into it (the pad's soft keys), a DrawString2's lines one under the other, a message
+		// in the middle of its box.
 		[Fact]
 		public void TextsStandWhereTheirAnchorsPutThem()
 		{
@@ -65,10 +66,12 @@ namespace Program.Tests
 			g.DrawText("ab", 20, 0, 60, Graphics.HCENTER | Graphics.TOP);
 			g.DrawText("abcdefghijklmnopqrst", 100, 0, 60, Graphics.HCENTER | Graphics.TOP);
 			g.DrawString2("a<br>b", 0, 0);
+			TextLayout.Draw(g, "ab", 0, 200, 100, 60, 0, 5, Graphics.LEFT | Graphics.VCENTER);	// an event's message in its box
 			Assert.Equal(100 - h, Frame.Texts[0].y);
 			Assert.Equal(20 + 30 - 6, Frame.Texts[1].x);
 			Assert.InRange(Frame.Texts[2].x, 100, 130);
 			Assert.True(Frame.Texts[3].y + h <= Frame.Texts[4].y, Frame.Texts[4].y.ToString());
+			Assert.Equal(200 + (60 - h) / 2, Frame.Texts[5].y);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using bririlin.unity.surface;
@@ -848,6 +849,8 @@ namespace Program.Tests
 			int left = (v.GetGameWidth() - 224) / 2, top = (v.GetGameHeight() - 173) / 2 + MyFormBase.WINDOW_OFFSET_Y;
 			Tap(left + 230, top + 86);	// the right arrow, just out of the window's right edge
 			Assert.Equal(1, ranking.value1_);
+			List<long> values = ranking.scrollList_.list_.ConvertAll(o => o is long[] ? ((long[])o)[0] : ((Ranking)o).GetValue(1));
+			Assert.Equal(values.OrderByDescending(x => x), values);	// that ranking, the highest first
 		}
 
 		// A processing method found shows its harvest's icon (the picture's part of image 1); once its text is all shown, a tap closes it.
@@ -919,6 +922,33 @@ namespace Program.Tests
 			Frame();
 			Frame();
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "1,000,000G以上");
+		}
+
+		// 装備強化: a resource put into the equipment gives it the resource's experience and bonuses, its rental price among them.
+		[Fact]
+		public void TuningAnEquipmentWithAResourceGivesItsExperienceAndBonuses()
+		{
+			AppData ap = Start(null);
+			data.Harvest h = System.Array.Find(ap.harvestList_, x => x.find_ != 1 && x.noUse_ != 0);	// one found, for equipment
+			h.Add(1);
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_TUNE_LIST));
+			Assert.True(PressUntil(() => TopIs(0x26)));	// the resources to put into the equipment
+			SubForm put = (SubForm)FormManager.GetInstance().GetTopForm();
+			for (int f = 0; f < 3; f++) Frame();	// its keys wait two frames
+			object[] row = (object[])put.scrollList_.list_.Find(o => ((object[])o)[0] == h);
+			data.Ski ski = (data.Ski)put.object_;
+			((int[])row[1])[0] = 1;
+			int[] bonus = (int[])ski.bonus_.Clone();
+			bonus[data.Ski.BONUS_COST] += h.equipRentalPrice_;
+			bonus[data.Ski.BONUS_BOOST] += h.equipBoost_;
+			for (int p = 0; p < h.equipParam_.Length && p < data.Ski.PARAM_LIST.Length; p++) bonus[data.Ski.BONUS_PHYSICAL + p] += h.equipParam_[p];
+			long exp = ski.lvo_.exp_;
+
+			Press(KeyCode.Return);
+
+			Assert.True(TopIs(SubForm.TYPE_TUNE_EVENT));
+			Assert.Equal(bonus, ski.bonus_);
+			Assert.True(exp < ski.lvo_.exp_ || 1 < ski.lvo_.lv_);
 		}
 
 		// With the rank's terms met (the map's mood and popularity, its cost in hand), the decide key ranks up and pays.
@@ -1171,6 +1201,10 @@ namespace Program.Tests
 			foreach (int[] m in research.material_) ap.harvestList_[m[0]].Add(m[1]);
 			int[] had = Array.ConvertAll(research.material_, m => ap.harvestList_[m[0]].GetNum());
 			long money = ap.player_.GetMoney();
+			int rank = research.rank_;
+			research.rank_ = ap.player_.rankNum_;	// its text "ランク<rank_ + 2>以上": one above the resort's
+			Assert.False(research.CheckRank());
+			research.rank_ = rank;
 
 			Assert.True(PressUntil(() => research.IsExe()));
 			Assert.Equal(money - research.cost_, ap.player_.GetMoney());

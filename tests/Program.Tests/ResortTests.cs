@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using bririlin.unity.surface;
 using data;
 using game;
@@ -613,7 +614,7 @@ namespace Program.Tests
 		// A lift leads up only to lifts whose tops stand higher: a second lift built with its station by the first lift's top
 		// and its top by the first's does not make the two each other's way up, and a beginner's search for a lift ends.
 		[Fact]
-		public void LiftsLeadUpOnlyToHigherTops()
+		public void LiftsLeadUpOnlyToHigherTopsAndCountInTheMood()
 		{
 			AppData ap = NewGame();
 			Map map = ap.player_.map_;
@@ -622,6 +623,8 @@ namespace Program.Tests
 			second.UpdateLiftRoot();
 			map.liftSet_.Add(second);
 			map.UpdataMapInfo();
+			Assert.Equal(map.GetLiftMood() + map.buildAll_.ConvertAll(b => b.GetPisteMood()).Sum(), map.mood_);	// the resort's ムード counts each lift's
+			Assert.True(second.GetMood() > 0);
 
 			foreach (LiftSet lift in map.liftSet_) foreach (LiftSet up in lift.riseLink_) Assert.DoesNotContain(lift, up.riseLink_);
 			foreach (LiftSet lift in map.liftSet_) lift.CheckRank(0);

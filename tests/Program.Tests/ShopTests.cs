@@ -46,15 +46,20 @@ namespace Program.Tests
 			ap.hisyoList_[1].purchased_ = 1;
 			ap.wairoTicket_[0].getFlag_ = 1;
 			ap.wairoTicket_[0].useFlag_ = 1;
+			data.Billing bought = Array.Find(ap.billingList_, b => b != null);
+			bought.consumNum_ = 3;	// an item bought three times
 			ap.SaveSystem();
 			ap.hisyoList_[1].purchased_ = 0;
 			ap.wairoTicket_[0].useFlag_ = 0;
+			bought.consumNum_ = 0;
 
 			Assert.True(ap.LoadSystem());
 			ap.LoadBilling();
 
 			Assert.True(ap.hisyoList_[1].IsPurchased());
 			Assert.True(ap.wairoTicket_[0].IsUse());
+			Assert.Equal(3, (int)bought.consumNum_);
+			bought.consumNum_ = 0;
 		}
 
 		[Fact]

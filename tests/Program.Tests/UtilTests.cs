@@ -27,6 +27,7 @@ namespace Program.Tests
 			StreamUtil.WriteBoolean(bos, true);
 			StreamUtil.WriteFloat(bos, 1.25f);
 			StreamUtil.WriteString(bos, "ゲレンデ");
+			StreamUtil.WriteString(bos, "");	// an empty one (a delayed event's parameter) stays empty, not null
 			StreamUtil.Write(bos, new byte[] { 9, 8 }, true);
 			Property save = NewBlock();
 			save.props[0].ints[0] = 42;
@@ -50,6 +51,7 @@ namespace Program.Tests
 			Assert.True(StreamUtil.ReadBoolean(bis));
 			Assert.Equal(1.25f, StreamUtil.ReadFloat(bis));
 			Assert.Equal("ゲレンデ", StreamUtil.ReadString(bis));
+			Assert.Equal("", StreamUtil.ReadString(bis));
 			Assert.Equal(new byte[] { 9, 8 }, StreamUtil.Read(bis, true));
 		}
 
