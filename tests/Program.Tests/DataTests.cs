@@ -64,10 +64,13 @@ namespace Program.Tests
 			int[] item = ap.pumpkinList_[0].item_[0];	// {type (0: a harvest), price, id, num}, as SubForm.DrawPumpkin reads it
 			Harvest h = ap.harvestList_[item[2]];
 			int num = h.GetNum();
-			long money = ap.player_.GetMoney();
+			Assert.True(MenuTests.PressUntil(() => form.FormManager.GetInstance().GetTopForm() is form.SubForm s && s.type_ == form.SubForm.TYPE_PUMPKIN));
+			int cost = new form.SubForm().IsHalfDay() ? item[1] / 2 : item[1];
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, cost - ap.player_.GetMoney());	// its price exactly in hand
 
 			Assert.True(MenuTests.PressUntil(() => h.GetNum() == num + item[3]));
-			Assert.Equal(money - (new form.SubForm().IsHalfDay() ? item[1] / 2 : item[1]), ap.player_.GetMoney());
+			Assert.Equal(0, ap.player_.GetMoney());
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 20000);
 
 			// its last ware, a race item (the player's one source of them), once its thanks are over
 			int[] wax = ap.pumpkinList_[0].item_[2];

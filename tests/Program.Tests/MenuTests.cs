@@ -929,7 +929,7 @@ namespace Program.Tests
 		public void TuningAnEquipmentWithAResourceGivesItsExperienceAndBonuses()
 		{
 			AppData ap = Start(null);
-			data.Harvest h = System.Array.Find(ap.harvestList_, x => x.find_ != 1 && x.noUse_ != 0);	// one found, for equipment
+			data.Harvest h = System.Array.Find(ap.harvestList_, x => x.find_ != 1 && x.noUse_ != 0 && 0 < x.equipExp_);	// one found, for equipment
 			h.Add(1);
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_TUNE_LIST));
 			Assert.True(PressUntil(() => TopIs(0x26)));	// the resources to put into the equipment
@@ -949,6 +949,37 @@ namespace Program.Tests
 			Assert.True(TopIs(SubForm.TYPE_TUNE_EVENT));
 			Assert.Equal(bonus, ski.bonus_);
 			Assert.True(exp < ski.lvo_.exp_ || 1 < ski.lvo_.lv_);
+			Assert.Equal(h.equipExp_ * (ski.GetUseHarvestCompati(h) == 1 ? 2 : 1), ((SubForm)FormManager.GetInstance().GetTopForm()).value2_);	// twice for a resource that suits it (◎)
+		}
+
+		// 実績 X/Y: X counts the achievements met (clear_ 0), Y those listed.
+		[Fact]
+		public void TheAchievementsTitleCountsThoseMet()
+		{
+			AppData ap = Start(null);
+			foreach (Achieve a in ap.achieveList_) a.find_ = 1;
+			for (int i = 0; i < 3; i++) {
+				ap.achieveList_[i].find_ = 0;
+				ap.achieveList_[i].clear_ = (sbyte)(i == 0 ? 0 : 1);
+			}
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_ACHIEVE));
+			Frame();
+			Frame();
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains("1/3"));
+		}
+
+		// With every contract slot taken, the decide key on a sponsor signs nothing.
+		[Fact]
+		public void NoSponsorSignsWithNoContractSlotLeft()
+		{
+			AppData ap = Start(null);
+			Sponsor sponsor = ap.sponsorList_[0];
+			sponsor.find_ = 0;
+			ap.player_.state_[game.Player.STATE_CONTRACT] = (SecureInt)ap.player_.GetContractNum();
+			long money = ap.player_.GetMoney();
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_SPONSOR));
+			Assert.False(PressUntil(() => sponsor.IsContract()));
+			Assert.Equal(money, ap.player_.GetMoney());
 		}
 
 		// With the rank's terms met (the map's mood and popularity, its cost in hand), the decide key ranks up and pays.

@@ -16,6 +16,15 @@ namespace Program.Tests
 			return new Property(new Property[] { inner }, new int[] { 1, 2 }, new long[] { 3 }, new string[] { "a", null }, new byte[][] { new byte[0], null });
 		}
 
+		// A level's value runs from the low end at level 1 to the high end at the top (skis', foods' and facilities' prices,
+		// stocks and parameters); a list of 10 at 5 a page fills 2 pages, 11 needs 3, none still shows 1.
+		[Fact]
+		public void LevelsAndPagesRunFromTheFirstToTheLast()
+		{
+			Assert.Equal(new[] { 10, 20, 50 }, new[] { ext.util.Lib.GetLvParam(1, 5, 10, 50), ext.util.Lib.GetLvParam(2, 5, 10, 50), ext.util.Lib.GetLvParam(5, 5, 10, 50) });
+			Assert.Equal(new[] { 2, 3, 1 }, new[] { ext.util.Lib.GetPageMax(10, 5), ext.util.Lib.GetPageMax(11, 5), ext.util.Lib.GetPageMax(0, 5) });
+		}
+
 		[Fact]
 		public void SaveBlockWrittenThroughPropertyAndStreamUtilReadsBackEqual()
 		{
