@@ -613,6 +613,7 @@ namespace Program.Tests
 
 		// A lift leads up only to lifts whose tops stand higher: a second lift built with its station by the first lift's top
 		// and its top by the first's does not make the two each other's way up, and a beginner's search for a lift ends.
+		// Its ムード counts in the resort's.
 		[Fact]
 		public void LiftsLeadUpOnlyToHigherTopsAndCountInTheMood()
 		{
