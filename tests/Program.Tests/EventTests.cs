@@ -51,6 +51,7 @@ namespace Program.Tests
 		{
 			Boot();
 			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);	// the guests of a game
 
 			int one = EventImages(new List<Customer> { ap.customerList_[0] }), two = EventImages(new List<Customer> { ap.customerList_[0], ap.customerList_[1] });
 

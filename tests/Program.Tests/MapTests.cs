@@ -306,9 +306,10 @@ namespace Program.Tests
 		{
 			MethodInfo frame = typeof(form.GameForm).GetMethod("DrawChipFrame", BindingFlags.NonPublic | BindingFlags.Instance, null,
 				new[] { typeof(Graphics), typeof(int), typeof(int), typeof(int), typeof(int), typeof(int), typeof(int), typeof(bool), typeof(bool), typeof(bool) }, null);
+			form.GameForm game = game_.Value.frmGame_;	// the boot's frames before the count
 			UnityEngine.Frame.Begin();
 
-			frame.Invoke(game_.Value.frmGame_, new object[] { Canvas.GetInstance().GetGraphics(), 10, 10, 2, 2, 0, 0, true, false, false });
+			frame.Invoke(game, new object[] { Canvas.GetInstance().GetGraphics(), 10, 10, 2, 2, 0, 0, true, false, false });
 
 			Assert.Equal(4, UnityEngine.Frame.Images);
 		}
