@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using form;
 using main;
+using PlayBilling;
 using system.billing;
 using system.billing.ui;
 using system.form;
@@ -77,6 +78,26 @@ namespace Program.Tests
 			Assert.Equal(BillingItem.STATE_SALE, item.GetState());
 			Assert.False(ap.IsOpenHighSpeed());
 			Assert.All(boot_.server_.state_.Users, u => Assert.Empty(u.Pending));
+		}
+
+		// A shop that cannot reach the store tells so in its clerk's talks and closes, the first time.
+		[Fact]
+		public void AShopThatCannotReachTheStoreSaysSoAndCloses()
+		{
+			WaitBoot();
+			AppData.GetInstance().NewGame(0, string.Empty, false, 0, false, null, 0);
+			BillingClient.EndConnection();
+			try {
+				BillingForm shop = new BillingForm(5);
+				FormManager.GetInstance().Push(shop);
+
+				Assert.True(MenuTests.PressUntil(() => !shop.IsAlive()));
+				Assert.IsType<SubForm>(FormManager.GetInstance().GetTopForm());
+				Assert.True(system.BririlinService.GetInstance().Check(65536));
+				Assert.True(MenuTests.PressUntil(() => FormManager.GetInstance().GetTopForm() is TitleForm));
+			} finally {
+				BillingClient.StartConnection("store");
+			}
 		}
 	}
 }
