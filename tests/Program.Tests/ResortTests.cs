@@ -770,6 +770,33 @@ namespace Program.Tests
 			}
 		}
 
+		// A save that cannot be written says so, not that it is done.
+		[Fact]
+		public void ASaveThatCannotBeWrittenSaysSo()
+		{
+			AppData ap = NewGame();
+			form.FormManager forms = form.FormManager.GetInstance();
+			forms.ChangeCurrentForm(ap.frmGame_, false);
+			int slot = ap.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE];
+			string record = System.IO.Path.Combine(bririlin.unity.io.PathKit.GetDataPath(), "rs", "0" + (1 + slot).ToString("D3"));
+			byte[] saved = System.IO.File.ReadAllBytes(record);
+			System.IO.File.Delete(record);
+			System.IO.Directory.CreateDirectory(record);	// where the slot's record would be written
+			try {
+				MenuTests.TalksTurnedOver(ap);
+				MenuTests.Press(UnityEngine.KeyCode.Escape);
+				form.SubForm save = (form.SubForm)forms.GetTopForm();
+				string saving = save.text_;
+				for (int f = 0; f < 20 && save.text_ == saving; f++) MenuTests.Frame();
+
+				Assert.StartsWith(form.MyFormBase.LT("セーブに失敗しました【<0>】<1>", ap.saveErrLine_ + "\t"), save.text_);
+			} finally {
+				System.IO.Directory.Delete(record);
+				System.IO.File.WriteAllBytes(record, saved);
+				forms.ChangeCurrentForm(ap.frmTitle_, false);
+			}
+		}
+
 		// Two fingers on a surface: the one the first went down on gets the change of their distance.
 		class Pad : SurfaceBase
 		{
