@@ -144,17 +144,24 @@ namespace Program.Tests
 			Assert.True(0 < images);	// its chips
 		}
 
-		// The course has what the rally's layout asks for: the start gate across the lanes, nets, flag gates and signboards beside them.
+		// The course has what the rally's layout asks for: the start gate across the lanes, nets, flag gates and signboards
+		// beside them, its rough laid as bumps (こぶ), not as more plain course; a longer rally runs a longer course.
 		[Fact]
 		public void TheCourseIsLaidAsTheRallyAsks()
 		{
-			RallyData rally = NewGame().rallyDataList_[0];
-			RaceMap map = new RaceMap(rally.id_);
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[1], shorter = ap.rallyDataList_[0];
+			RaceMap map = new RaceMap(1), shortCourse = new RaceMap(0);
 			map.CreateCourse(rally);
+			shortCourse.CreateCourse(shorter);
 			HashSet<int> laid = new HashSet<int>();
 			foreach (RaceChip[] row in map.mapchips_) foreach (RaceChip chip in row) laid.Add(chip.modelID_);
 			Assert.Equal(rally.layoutStart_, map.mapchips_[map.startAY_][map.startAX_].modelID_);
 			Assert.Superset(new HashSet<int> { RaceMap.NET_MODEL_ID, RaceMap.FLAG_MODEL_ID, RaceMap.SIGNBOARD_MODEL_ID }, laid);
+			Assert.True(0 < rally.courseRough_);
+			Assert.Equal(rally.courseRough_, map.courseList_[0].FindAll(c => c.GetModel() != null && c.GetModel().name_ == "こぶ").Count);
+			Assert.True(shorter.length_ < rally.length_);
+			Assert.True(shortCourse.goalAX_ - shortCourse.startAX_ < map.goalAX_ - map.startAX_);
 		}
 
 		// The racer list's pages (スキル順 ...): turning one leaves the chosen racer chosen, wherever the cursor stood.
@@ -173,29 +180,6 @@ namespace Program.Tests
 			Frame(KeyCode.RightArrow);
 
 			Assert.Same(chosen, typeof(SubForm).GetField("customer_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list));
-		}
-
-		[Fact]
-		public void ALongerRallyRunsALongerCourse()
-		{
-			AppData ap = NewGame();
-			RaceMap shortCourse = new RaceMap(0), longCourse = new RaceMap(1);
-			shortCourse.CreateCourse(ap.rallyDataList_[0]);
-			longCourse.CreateCourse(ap.rallyDataList_[1]);
-			Assert.True(ap.rallyDataList_[0].length_ < ap.rallyDataList_[1].length_);
-			Assert.True(shortCourse.goalAX_ - shortCourse.startAX_ < longCourse.goalAX_ - longCourse.startAX_);
-		}
-
-		// The course's rough is laid as bumps (こぶ), not as more plain course.
-		[Fact]
-		public void TheCoursesRoughIsLaidAsBumps()
-		{
-			AppData ap = NewGame();
-			RallyData rally = ap.rallyDataList_[1];
-			RaceMap map = new RaceMap(1);
-			map.CreateCourse(rally);
-			Assert.True(0 < rally.courseRough_);
-			Assert.Equal(rally.courseRough_, map.courseList_[0].FindAll(c => c.GetModel() != null && c.GetModel().name_ == "こぶ").Count);
 		}
 
 		// A winner far ahead who taps through the result opens the ceremony while rivals still run: RaceForm hands them on
