@@ -176,12 +176,13 @@ namespace Program.Tests
 			Assert.Contains(sponsor, ap.player_.contractSponsor_);
 			Assert.Equal(sponsor.contractPeriod_ * 24, sponsor.startMonth_);
 
-			// Past 80% friendship its event brings one of its gifts (10,000Ｇ or 5,000Ｇ).
+			// A guest it served adds five to its friendship at the hour; past 80% its event brings one of its gifts (10,000Ｇ or 5,000Ｇ).
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
 			long before = ap.player_.GetMoney();
 			sponsor.friendship_ = sponsor.friendshipMax_ * 85 / 100;
 			sponsor.contractGuestNum_ = 1;	// a guest it served this hour
 			ap.frmGame_.ProgressTime(3600, 0);
+			Assert.Equal(sponsor.friendshipMax_ * 85 / 100 + 5, sponsor.friendship_);	// five for the guest
 			Func<bool> given = () => ap.player_.GetMoney() == before + 10000 || ap.player_.GetMoney() == before + 5000;
 			for (int f = 0; f < 1500 && !given(); f++) {	// its talks turned, the gift comes after the menu's notices
 				Input.SetKey(KeyCode.Return, f % 4 == 0 && !(FormManager.GetInstance().GetTopForm() is GameForm));
@@ -797,7 +798,7 @@ namespace Program.Tests
 			Assert.NotSame(ap.frmGame_, FormManager.GetInstance().GetTopForm());
 		}
 
-		// A resource got: its box shows the count beside the picture, both drawn twice as large about where they stand.
+		// A resource got: its message names it, its box shows the count beside the picture, both drawn twice as large about where they stand.
 		[Fact]
 		public void AGotResourcesBoxShowsItsCount()
 		{
@@ -806,6 +807,7 @@ namespace Program.Tests
 			UnityEngine.Frame.Text count = UnityEngine.Frame.Pictures.Find(t => t.text == "37");
 			Assert.Equal("37", count.text);
 			Assert.InRange(count.x, 0, GameView.GetInstance().GetGameWidth() - 16);
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains(AppData.GetInstance().harvestList_[0].name_));	// its message names it
 
 			FormManager.GetInstance().Push(SubForm.CreateGetEvent(new[] { game.Get.TYPE_MONEY, 1500 }));
 			Assert.True(PressUntil(() => UnityEngine.Frame.Pictures.Exists(t => t.text == "$1,500")));	// money got: no sign
@@ -924,7 +926,7 @@ namespace Program.Tests
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "1,000,000G以上");
 		}
 
-		// 装備強化: a resource put into the equipment gives it the resource's experience and bonuses, its rental price among them.
+		// 装備強化: a resource put into the equipment gives it the resource's experience and bonuses, its rental price among them, for its cost.
 		[Fact]
 		public void TuningAnEquipmentWithAResourceGivesItsExperienceAndBonuses()
 		{
@@ -943,10 +945,12 @@ namespace Program.Tests
 			bonus[data.Ski.BONUS_BOOST] += h.equipBoost_;
 			for (int p = 0; p < h.equipParam_.Length && p < data.Ski.PARAM_LIST.Length; p++) bonus[data.Ski.BONUS_PHYSICAL + p] += h.equipParam_[p];
 			long exp = ski.lvo_.exp_;
+			long money = ap.player_.GetMoney();
 
 			Press(KeyCode.Return);
 
 			Assert.True(TopIs(SubForm.TYPE_TUNE_EVENT));
+			Assert.Equal(money - h.GetCost(ski), ap.player_.GetMoney());	// its price paid
 			Assert.Equal(bonus, ski.bonus_);
 			Assert.True(exp < ski.lvo_.exp_ || 1 < ski.lvo_.lv_);
 			Assert.Equal(h.equipExp_ * (ski.GetUseHarvestCompati(h) == 1 ? 2 : 1), ((SubForm)FormManager.GetInstance().GetTopForm()).value2_);	// twice for a resource that suits it (◎)
