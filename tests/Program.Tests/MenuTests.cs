@@ -1266,7 +1266,7 @@ namespace Program.Tests
 			for (int i = 0; i < had.Length; i++) Assert.Equal(had[i] - food.script_[i][1], ap.harvestList_[food.script_[i][0]].GetNum());
 		}
 
-		// 情報 → 施設一覧: a row for each kind of facility built on the map, with how many stand.
+		// 情報 → 施設一覧: a row for each kind of facility built on the map, with how many stand, and their running costs' total.
 		[Fact]
 		public void TheFacilityListNamesEachFacilityBuilt()
 		{
@@ -1278,6 +1278,8 @@ namespace Program.Tests
 				Assert.NotNull(row);
 				Assert.Equal(ap.player_.map_.buildAll_.FindAll(c => c.GetModel() == b.GetModel()).Count, ((int[])row[1])[0]);	// 設置数
 			}
+			int upkeep = ap.player_.map_.buildAll_.Sum(b => b.GetModel().GetRunningCost()) + ap.player_.map_.liftSet_.Sum(l => l.GetRunningCost());
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ext.util.Lib.CommaMoney(upkeep));	// 合計: the facilities' and lifts' running costs
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ((ChipModel)list.scrollList_.GetSelectItem<object[]>()[0]).GetName());
 		}
 
