@@ -149,13 +149,15 @@ namespace Program.Tests
 			advert.exeNum_ = 20;	// a leaflet run many times still brings fans
 			long money = ap.player_.GetMoney();
 			int fans = Fans(ap);
-			long fever = ap.player_.feverExp_.exp_;
+			long fever = ap.player_.feverExp_.exp_ = ap.player_.feverExp_.lvExp_(1) - 1;	// a fan short of the gauge's next level
+			Assert.False(ap.player_.IsFever());
 
 			Assert.True(PressUntil(() => advert.exeNum_ == 21));
 			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == list));
 			Assert.Equal(money - advert.cost_, ap.player_.GetMoney());
 			Assert.True(fans < Fans(ap));
 			Assert.Equal(Fans(ap) - fans, ap.player_.feverExp_.exp_ - fever);
+			Assert.True(ap.player_.IsFever());	// the gauge filled: フィーバー
 		}
 
 		[Fact]
@@ -407,6 +409,71 @@ namespace Program.Tests
 			MapChip chip = (MapChip)ap.frmGame_.GetCursorChip();
 			Assert.Equal(carpet.id_, chip.GetCarpetID());
 			Assert.Equal(money - carpet.buildCost_, ap.player_.GetMoney());
+		}
+
+		// 建築's modes on the map, each decided by the select key on the cursor's cell: a facility built there at its cost,
+		// then 移動 (the facility chosen, then its new place: moved with its figures), then 撤去 (removed).
+		[Fact]
+		public void AFacilityIsBuiltMovedAndRemovedWithTheSelectKey()
+		{
+			AppData ap = StartOnTheMap();
+			Map map = ap.player_.map_;
+			ChipModel bench = ap.chipModelList_[20];
+			List<MapChip> free = new List<MapChip>();
+			foreach (MapChip[] line in map.mapchips_) free.AddRange(Array.FindAll(line, c => map.CheckBuild(bench, c.ax_, c.ay_, 1) && map.BuildArea(bench, c.ax_, c.ay_, 1).Count == 0));
+			long money = ap.player_.GetMoney();
+			ap.frmGame_.BuildMode(bench.id_);
+			for (int f = 0; f < 30; f++) Frame();	// the view goes where the mode asks
+			int[] center = (int[])ap.frmGame_.GetCursor().Clone();
+			free = free.OrderBy(c => Math.Abs(c.GetCellCenter()[0] - center[0]) + Math.Abs(c.GetCellCenter()[1] - center[1])).ToList();	// in view
+			MapChip at = free[0], to = free.Find(c => Math.Abs(c.ax_ - at.ax_) + Math.Abs(c.ay_ - at.ay_) > 2);
+			DecideOn(ap, at);
+			Assert.Same(bench, at.building_.GetModel());
+			Assert.Equal(money - bench.buildCost_, ap.player_.GetMoney());
+
+			((Building)at.building_).monthlyProfit_ = 7;
+			ap.frmGame_.ReplaceMode(null);
+			DecideOn(ap, at);
+			DecideOn(ap, to);
+			Assert.Null(at.building_);
+			Assert.Equal(7, ((Building)to.building_).monthlyProfit_);
+
+			ap.frmGame_.DestructMode(0);
+			DecideOn(ap, to);
+			Assert.Null(to.building_);
+		}
+
+		// A lift built in its mode: stations decided at (11,11), (6,10) and (6,7), 切替 to its top, the top decided at (3,7);
+		// its cost is paid and it stands among the map's lifts.
+		[Fact]
+		public void ALiftIsBuiltStationByStationToItsTop()
+		{
+			AppData ap = StartOnTheMap();
+			Map map = ap.player_.map_;
+			int lifts = map.liftSet_.Count;
+			long money = ap.player_.GetMoney();
+			ap.frmGame_.BuildLiftMode(ap.liftModelList_[0]);
+			foreach (int[] at in new[] { new[] { 11, 11 }, new[] { 6, 10 }, new[] { 6, 7 } }) DecideOn(ap, map.mapchips_[at[1]][at[0]]);
+			for (int f = 0; f < 30; f++) Frame();	// the view on the next place, and the panel's commands
+			int touch = ap.frmGame_.buildCommand_.command_.Find(c => c.type_ == game.BuildCommand.TYPE_MODE_CHANGE).touch_;
+			TouchComponent change = Touches().Find(c => (c.value & 0xFFFF) == touch);	// 切替
+			Tap(change.x + change.width / 2, change.y + change.height / 2);
+			DecideOn(ap, map.mapchips_[7][3]);
+			Assert.Equal(lifts + 1, map.liftSet_.Count);
+			Assert.Equal(4, map.liftSet_[lifts].node_.Count);
+			Assert.Equal(money - 3 * ap.liftModelList_[0].buildCost_, ap.player_.GetMoney());	// a station's cost for each before the top
+		}
+
+		// The view scrolled to the chip (as a drag does), under the cursor at its middle, and the select key pressed.
+		static void DecideOn(AppData ap, MapChip chip)
+		{
+			GameForm map = ap.frmGame_;
+			int[] xy = (int[])chip.GetCellCenter().Clone();
+			for (int f = 0; f < 30; f++) Frame();	// the view where the last step left it
+			map.SetCursor(xy[0], xy[1]);
+			Frame();
+			Press(KeyCode.Return);
+			for (int f = 0; f < 5; f++) Frame();
 		}
 
 		// With a develop area reserved (予約) and the next one's commands open, the panel's back button (its second, key 6)
