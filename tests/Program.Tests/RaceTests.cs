@@ -88,7 +88,12 @@ namespace Program.Tests
 			AppData ap = NewGame();
 			RallyData rally = ap.rallyDataList_[0];
 			Customer c = (Customer)rally.GetEntrant(true)[0];
-			c.SetEquip(ap.skiList_[0]);
+			Ski ski = Array.Find(ap.skiList_, s => s != null && s.type_ == ap.skiList_[0].type_ && s.GetContractSponsor() != null);
+			c.SetEquip(ski);
+			Sponsor sponsor = ski.GetContractSponsor();	// under contract: its ski worn in the race
+			sponsor.Contract();
+			ap.player_.contractSponsor_.Add(sponsor);
+			int evaluation = sponsor.evaluation_;
 			long money = ap.player_.GetMoney();
 			RaceForm race = new RaceForm(rally.id_, c);
 			FormManager.GetInstance().ChangeCurrentForm(race, false);
@@ -115,6 +120,10 @@ namespace Program.Tests
 			Assert.Equal(player.time_, rally.clearTime_);
 			Assert.Equal(player.rank_, rally.bestRank_);
 			Assert.Equal(player.rank_ == 0, rally.IsWin());
+			// スポンサー宣伝効果: trick, viewing rate and sponsor item points (100 for its ski), by the rank's rate
+			float rate = new[] { 5f, 1f, 0.5f, 0.25f, 0.1f }[Math.Min(player.rank_, 4)];
+			int points = (int)((player.trickPoint_ + bririlin.unity.graph.Graph.Easing(50, 1000, 75, rally.GetDifficult(), 0) + 100) * rate + 0.5f);
+			Assert.Equal(evaluation + points + points * player.GetSkillValue(3) / 100, sponsor.evaluation_);
 		}
 
 		// The race lays its course (the ground and what stands on it) in its offscreen's statics, which the first frame draws
