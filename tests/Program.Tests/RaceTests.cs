@@ -126,6 +126,23 @@ namespace Program.Tests
 			Assert.Equal(evaluation + points + points * player.GetSkillValue(3) / 100, sponsor.evaluation_);
 		}
 
+		// A racer over the course's jumps lands them for trick points (by the ramp, its height and speed, the racer's charm).
+		[Fact]
+		public void AJumpLandedScoresTrickPoints()
+		{
+			AppData ap = NewGame();
+			RallyData rally = Array.Find(ap.rallyDataList_, r => 0 < r.courseMiniJump_ + r.courseBigJump_);
+			Customer c = (Customer)rally.GetEntrant(true)[0];
+			c.SetEquip(ap.skiList_[0]);
+			c.lvo_[0].lv_ = c.lvo_[0].lvMax_();	// trained to its stamina's limit
+			c.paramCache_[0] = -1;
+			RaceForm race = new RaceForm(rally.id_, c);
+			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			Frame();
+			for (int f = 0; f < 2000 && !race.GetPlayer().goal_; f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);
+			Assert.True(0 < race.GetPlayer().trickPoint_);
+		}
+
 		// The race lays its course (the ground and what stands on it) in its offscreen's statics, which the first frame draws
 		// once by itself: the race never asks for them.
 		[Fact]
