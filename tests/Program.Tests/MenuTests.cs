@@ -1193,6 +1193,26 @@ namespace Program.Tests
 			Assert.True(TopIs(SubForm.TYPE_CHIP_INFO));
 		}
 
+		// The pad below the game view: its right soft key (戻る) tapped leaves the main menu, as the key does.
+		[Fact]
+		public void ThePadsSoftKeyTappedClosesTheMenu()
+		{
+			StartOnTheMap().eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talks seen
+			SubForm menu = new SubForm(SubForm.TYPE_MAIN_MENU);
+			FormManager.GetInstance().Push(menu);
+			for (int f = 0; f < 10; f++) Frame();
+			GamePad pad = GamePad.GetInstance();
+			TouchComponent back = ((List<TouchComponent>)typeof(SurfaceBase).GetField("components_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pad)).Find(c => c.id == 1);	// ID_SOFT2
+			float r = (float)Screen.width / Canvas.GetInstance().GetWidth(), s = pad.GetScaleRatio() / 100;
+			for (int i = 0; i < 2; i++) {	// down a frame, up the next
+				Input.SetMouse(i == 0, (pad.GetX() + (back.x + back.width / 2) * s) * r, Screen.height - (pad.GetY() + (back.y + back.height / 2) * s) * r);
+				Frame();
+			}
+			Frame();
+
+			Assert.False(menu.IsAlive());
+		}
+
 		// A tap beside the main menu's entries goes back, as its 戻る key does.
 		[Fact]
 		public void ATapBesideTheMainMenuClosesIt()
