@@ -266,6 +266,26 @@ namespace Program.Tests
 			Assert.NotEqual(HumanCustomer.SCR_BREAK, skier.GetFirstScriptID());
 		}
 
+		// 雪の畑, built on the piste, grows its crop hour by hour in its season and gives it when the month ends.
+		[Fact]
+		public void ASnowFieldGivesItsCropAtTheMonthsEnd()
+		{
+			AppData ap = NewGame();
+			Map map = ap.player_.map_;
+			ChipModel field = ap.chipModelList_[21];
+			MapChip at = null;
+			foreach (MapChip[] line in map.mapchips_) at = at ?? Array.Find(line, c => map.CheckBuild(field, c.ax_, c.ay_, 1) && map.BuildArea(field, c.ax_, c.ay_, 1).Count == 0);
+			ap.frmGame_.BuildChip(at, field, 1);
+			Harvest crop = field.productHarvest_[0];
+			int had = crop.GetNum(), month = ap.save_.ints[2];
+			ap.save_.ints[AppData.SAVEI_SEC] = (24 - crop.harvestHour_) * 3600;
+
+			for (int h = 0; h < crop.harvestHour_; h++) ap.frmGame_.ProgressTime(3600, 0);
+
+			Assert.Equal(month + 1, ap.save_.ints[2]);
+			Assert.Equal(had + 1, crop.GetNum());
+		}
+
 		// A bench built: the score panel counts the resort's popularity and mood from the old values to the new.
 		[Fact]
 		public void BuildingABenchShowsTheScoresChangeOnThePanel()
