@@ -45,6 +45,31 @@ namespace Program.Tests
 			Assert.Same(ap.talkList_[guide.moveScript_[0][1]], talks[0].parent_);
 		}
 
+		// The events that find an advert (event 45) and a research (event 49) make them available, the research shown found.
+		[Fact]
+		public void EventsFindAnAdvertAndAResearch()
+		{
+			Boot();
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			Advert advert = ap.advertList_[Array.Find(ap.eventList_[45].moveScript_, s => s[0] == EventData.EVENT_TYPE_FIND_AD)[1]];
+			Invention research = ap.inventionList_[Array.Find(ap.eventList_[49].moveScript_, s => s[0] == EventData.EVENT_TYPE_FIND_INVENTION)[1]];
+			Assert.Equal(new[] { 1, 1 }, new int[] { advert.find_, research.find_ });
+
+			bool shown = false;
+			foreach (int id in new[] { 45, 49 }) {
+				ap.eventList_[id].ExeEvent();
+				PressUntil(() => {
+					shown |= (FormManager.GetInstance().GetTopForm() as SubForm)?.type_ == SubForm.TYPE_FIND_INVENTION;
+					return ap.player_.delayEventStock_.Size() == 0 && FormManager.GetInstance().GetTopForm() is GameForm;
+				});
+			}
+
+			Assert.Equal(new[] { 0, 0 }, new int[] { advert.find_, research.find_ });
+			Assert.True(shown);
+		}
+
 		// The event of guests found shows each of them (a head and a body).
 		[Fact]
 		public void TheEventOfGuestsFoundShowsEachOfThem()
