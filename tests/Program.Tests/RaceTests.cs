@@ -310,6 +310,31 @@ namespace Program.Tests
 			Assert.Equal(wax.id_, ap.player_.rallyItem_[0]);
 		}
 
+		// A race item taken to the race (スピードワックス, a boost) is used on its key as the racer runs: spent, and the racer
+		// boosts.
+		[Fact]
+		public void ARaceItemIsUsedOnItsKeyInTheRace()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			RallyItem wax = ap.rallyItemList_[1];
+			wax.Add(1);
+			int had = wax.GetNum();
+			ap.player_.rallyItem_[0] = wax.id_;	// as the entry's アイテム row puts it
+			Customer c = (Customer)rally.GetEntrant(true)[0];
+			c.SetEquip(ap.skiList_[0]);
+			RaceForm race = new RaceForm(rally.id_, c);
+			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			Frame();
+			for (int f = 0; f < 600 && !race.IsPlayState(); f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// its start
+			Assert.False(race.GetPlayer().IsBoost());
+
+			Frame(KeyCode.Alpha3);	// the first item's key
+
+			Assert.Equal(had - 1, wax.GetNum());
+			Assert.True(race.GetPlayer().IsBoost());
+		}
+
 		// The race's speed and distances are in km/h and m until the config turns them to mph and ft.
 		[Fact]
 		public void TheRacesUnitsAreTheConfigs()
