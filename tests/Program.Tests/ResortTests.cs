@@ -266,6 +266,24 @@ namespace Program.Tests
 			Assert.NotEqual(HumanCustomer.SCR_BREAK, skier.GetFirstScriptID());
 		}
 
+		// A game saved in play (a guest skiing down, guests on a bus) and loaded saves again to the same record.
+		[Fact]
+		public void AGameSavedInPlayLoadsToTheSameSave()
+		{
+			AppData ap = NewGame();
+			Func<bool> skiing = () => Enumerable.Range(0, ap.humans_[0].Size()).Any(i => 0 < ((HumanCustomer)ap.humans_[0].ElementAt(i)).skiNode_.Count);
+			Func<bool> riding = () => Enumerable.Range(0, ap.humans_[1].Size()).Any(i => 0 < ((Vehicle)ap.humans_[1].ElementAt(i)).passenger_.Count);
+			Frames(ap, 20000, () => skiing() && riding());
+			Assert.True(skiing() && riding());
+
+			ap.SaveGame(false);
+			byte[] saved = bririlin.unity.io.RecordStore.ReadRecord(0, 1);	// slot 1's record
+			ap.LoadGame(0, false);
+			ap.SaveGame(false);
+
+			Assert.Equal(saved, bririlin.unity.io.RecordStore.ReadRecord(0, 1));
+		}
+
 		// 雪の畑, built on the piste, grows its crop hour by hour in its season and gives it when the month ends.
 		[Fact]
 		public void ASnowFieldGivesItsCropAtTheMonthsEnd()

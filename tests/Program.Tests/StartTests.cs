@@ -179,27 +179,6 @@ namespace Program.Tests
 			Assert.Equal(new[] { 9, 3 }, Assert.Single(ap.player_.workers_.ConvertAll(w => new[] { w.ax_, w.ay_ })));
 		}
 
-		// A game saved in play (guests about the resort, a bus on the road) and loaded saves again to the same bytes.
-		[Fact]
-		public void AGameSavedInPlayLoadsToTheSameSave()
-		{
-			AppData ap = AppData.GetInstance();
-			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
-			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
-			MenuTests.TalksTurnedOver(ap);
-			for (int f = 0; f < 3000 && (ap.humans_[0].Size() < 5 || ap.humans_[1].Size() < 1); f++) {	// guests, and a bus on the road
-				Input.SetKey(KeyCode.Return, f % 30 == 0 && !(FormManager.GetInstance().GetTopForm() is GameForm));	// talks turned over
-				MonoBehaviour.SendToAll("Update");
-				Time.Advance();
-			}
-			Assert.True(5 <= ap.humans_[0].Size());
-			ap.SaveGame(false);
-			byte[] saved = RecordStore.ReadRecord(0, 1);	// slot 1's record
-			ap.LoadGame(0, false);
-			ap.SaveGame(false);
-			Assert.Equal(saved, RecordStore.ReadRecord(0, 1));
-		}
-
 		// ゲーム終了 saves to the slot's auto save: the title's つづきから takes whichever of the two saves was made last.
 		// (the one on leaving alone when the player saved none)
 		[Fact]
