@@ -425,7 +425,7 @@ namespace Program.Tests
 			ap.frmGame_.BuildMode(bench.id_);
 			for (int f = 0; f < 30; f++) Frame();	// the view goes where the mode asks
 			int[] center = (int[])ap.frmGame_.GetCursor().Clone();
-			free = free.OrderBy(c => Math.Abs(c.GetCellCenter()[0] - center[0]) + Math.Abs(c.GetCellCenter()[1] - center[1])).ToList();	// in view
+			free = free.OrderBy(c => Math.Abs(c.GetCellCenter()[0] - center[0]) + Math.Abs(c.GetCellCenter()[1] - center[1])).ToList();	// near the view, where the cursor reaches
 			MapChip at = free[0], to = free.Find(c => Math.Abs(c.ax_ - at.ax_) + Math.Abs(c.ay_ - at.ay_) > 2);
 			DecideOn(ap, at);
 			Assert.Same(bench, at.building_.GetModel());

@@ -266,7 +266,8 @@ namespace Program.Tests
 			Assert.NotEqual(HumanCustomer.SCR_BREAK, skier.GetFirstScriptID());
 		}
 
-		// A game saved in play (a guest skiing down, guests on a bus) and loaded saves again to the same record.
+		// A game saved in play (a guest skiing down, guests on a bus, a worker clearing an area) and loaded saves again to the
+		// same record.
 		[Fact]
 		public void AGameSavedInPlayLoadsToTheSameSave()
 		{
@@ -275,6 +276,7 @@ namespace Program.Tests
 			Func<bool> riding = () => Enumerable.Range(0, ap.humans_[1].Size()).Any(i => 0 < ((Vehicle)ap.humans_[1].ElementAt(i)).passenger_.Count);
 			Frames(ap, 20000, () => skiing() && riding());
 			Assert.True(skiing() && riding());
+			ap.player_.AddWorker(ap.player_.map_.mapchips_[3][9]);
 
 			ap.SaveGame(false);
 			byte[] saved = bririlin.unity.io.RecordStore.ReadRecord(0, 1);	// slot 1's record

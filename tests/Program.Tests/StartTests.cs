@@ -165,7 +165,6 @@ namespace Program.Tests
 			int buildings = ap.player_.map_.buildAll_.Count;
 			ap.player_.map_.curX_ = -100;	// the view's cursor, where the player scrolled
 			ap.player_.map_.curY_ = 300;
-			ap.player_.AddWorker(ap.player_.map_.mapchips_[3][9]);	// clearing a develop area
 			ap.SaveGame(false);
 			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
 
@@ -176,7 +175,6 @@ namespace Program.Tests
 			Assert.Equal(new[] { 2, 3, 4567 }, new[] { ap.save_.ints[AppData.SAVEI_YEAR], ap.save_.ints[AppData.SAVEI_MONTH], ap.save_.ints[AppData.SAVEI_SEC] });
 			Assert.Equal(buildings, ap.player_.map_.buildAll_.Count);
 			Assert.Equal(new[] { -100, 300 }, new[] { ap.player_.map_.curX_, ap.player_.map_.curY_ });
-			Assert.Equal(new[] { 9, 3 }, Assert.Single(ap.player_.workers_.ConvertAll(w => new[] { w.ax_, w.ay_ })));
 		}
 
 		// ゲーム終了 saves to the slot's auto save: the title's つづきから takes whichever of the two saves was made last.
