@@ -200,6 +200,27 @@ namespace Program.Tests
 			Assert.Equal(21000, Continue(ap));	// the save on leaving alone continues
 		}
 
+		// A month's end in play saves the game by itself (the map screen's next frame after the month closes): つづきから
+		// takes up the new month.
+		[Fact]
+		public void AMonthEndingInPlaySavesTheGameByItself()
+		{
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			ap.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + ap.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE]] = -1;	// none of the player's own
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 4321);
+			int month = ap.save_.ints[AppData.SAVEI_MONTH];
+			ap.save_.ints[AppData.SAVEI_SEC] = 60 * 60 * 24 - 1;
+
+			Assert.True(MenuTests.PressUntil(() => ap.save_.ints[AppData.SAVEI_MONTH] != month && FormManager.GetInstance().GetTopForm() is GameForm));
+			MenuTests.Frame();
+			long money = ap.player_.GetMoney();
+
+			Assert.Equal(money, Continue(ap));
+			Assert.Equal(month + 1, ap.save_.ints[AppData.SAVEI_MONTH]);
+		}
+
 		// Ten years on, the ending (event 66) scores the game; its 次へ keeps the score and hands what each table takes over
 		// (not the money) to the next game, whose start form (the title's はじめから) then offers the wide map and the hard mode.
 		[Fact]
