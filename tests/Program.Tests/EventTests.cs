@@ -70,6 +70,32 @@ namespace Program.Tests
 			Assert.True(shown);
 		}
 
+		// The lobby's clerk, called as for a guest staying the night, steps out with its talk (event 7, which runs once): its
+		// next step does not queue it again, nor take the view back to the clerk.
+		[Fact]
+		public void TheLobbyClerksTalkIsQueuedOnceAsItStepsOut()
+		{
+			Boot();
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			ap.eventList_[EventData.EV_FIRST_TALK].exeNum_ = 1;
+			game.map.Building lobby = ap.player_.map_.hotelBuildTypes_[ChipModel.HOTEL_BUILD_TYPE_LOBBY][0];
+			game.map.Building.Clerk clerk = lobby.clerks_.Find(c => c.modelID_ == 1);
+			List<int[]> script = (List<int[]>)typeof(GameForm).GetField("script_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ap.frmGame_);
+
+			ap.player_.map_.CallLobby();
+			for (int f = 0; f < 400 && clerk.step_ != 3; f++) {	// its talks turned over (a key on the map would open what stands under the cursor)
+				Input.SetKey(KeyCode.Return, f % 4 == 0 && !(FormManager.GetInstance().GetTopForm() is GameForm));
+				MenuTests.Frame();
+			}
+			Input.SetKey(KeyCode.Return, false);
+
+			Assert.Equal(3, clerk.step_);
+			Assert.Equal(1, ap.eventList_[7].exeNum_);
+			Assert.Empty(script);
+		}
+
 		// The event of guests found shows each of them (a head and a body).
 		[Fact]
 		public void TheEventOfGuestsFoundShowsEachOfThem()
