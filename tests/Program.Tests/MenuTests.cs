@@ -1227,6 +1227,31 @@ namespace Program.Tests
 			Assert.False(menu.IsAlive() || TopIs(SubForm.TYPE_BUILD_2));	// closed, not deciding its first entry (建築)
 		}
 
+		// The main menu's rows chosen with the arrow keys and decided with the select key (a few frames apart, as a player
+		// presses them): 建築 opens at once in the menu's place; 運営 and 情報 list their entries found, and the one decided
+		// opens: 運営's first is 広告 (大会 is listed only when a cup is lined up), 情報's second お客一覧.
+		[Fact]
+		public void TheMainMenuOpensARowAtOnceOrAnEntryOfItsList()
+		{
+			AppData ap = StartOnTheMap();
+			foreach (int id in new[] { EventData.EV_MENU_OPEN, EventData.EV_FIRST_OPEN_BUILD, EventData.EV_ADVERT_OPEN }) ap.eventList_[id].exeNum_ = 1;	// their first talks seen
+			KeyCode down = KeyCode.DownArrow, decide = KeyCode.Return;
+			foreach (var (keys, type) in new[] { (new[] { decide }, SubForm.TYPE_BUILD_2), (new[] { down, down, decide, decide }, SubForm.TYPE_ADVERT),
+				(new[] { down, down, down, decide, down, decide }, SubForm.TYPE_CUSTOMER_LIST) }) {
+				SubForm menu = new SubForm(SubForm.TYPE_MAIN_MENU);
+				FormManager.GetInstance().Push(menu);
+				for (int f = 0; f < 10; f++) Frame();
+				foreach (KeyCode key in keys) {
+					Press(key);
+					for (int f = 0; f < 3; f++) Frame();
+				}
+
+				Assert.False(menu.IsAlive());
+				Assert.True(TopIs(type));
+				FormManager.GetInstance().Pop(FormManager.GetInstance().GetTopForm());
+			}
+		}
+
 		// お客一覧's 情報切替 turns the rows from the guests' parameters to their skills, as the up key does.
 		[Fact]
 		public void TheGuestListsSwitchButtonShowsTheGuestsSkills()
