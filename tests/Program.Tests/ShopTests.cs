@@ -80,6 +80,42 @@ namespace Program.Tests
 			Assert.All(boot_.server_.state_.Users, u => Assert.Empty(u.Pending));
 		}
 
+		// The ﾜｲﾛｼｮｯﾌﾟ exchanges a wairo ticket for an item: its first item (高速モード, below the advert's row) decided, its
+		// exchange key (7) and はい give the item and use the ticket.
+		[Fact]
+		public void TheWairoShopExchangesATicketForAnItem()
+		{
+			WaitBoot();
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			data.WairoTicket ticket = ap.wairoTicket_[0];
+			data.Billing highSpeed = ap.billingList_[0];
+			int open = ap.sysSave_.ints[11];
+			ticket.getFlag_ = 1;
+			BillingForm shop = new BillingForm(5);
+			try {
+				FormManager.GetInstance().Push(shop);
+				Func<int> step = () => (int)typeof(BillingForm).GetField("processStep_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shop);
+				Assert.True(MenuTests.PressUntil(() => step() == 2));	// its clerk's talks turned over: its list, the advert's row first
+				MenuTests.Press(KeyCode.DownArrow);
+				MenuTests.Press(KeyCode.Return);
+				Assert.True(MenuTests.PressUntil(() => step() == 3 && FormManager.GetInstance().GetTopForm() == shop));	// its talk on the item turned over
+
+				MenuTests.Press(KeyCode.Alpha7);
+				Assert.True(MenuTests.PressUntil(() => step() == 2 && FormManager.GetInstance().GetTopForm() == shop));	// はい, and what came shown
+
+				Assert.True(ap.IsOpenHighSpeed());
+				Assert.True(ticket.IsUse());
+				Assert.Equal(0, data.WairoTicket.GetTicketNum());
+			} finally {
+				FormManager.GetInstance().Pop(shop);
+				ticket.getFlag_ = ticket.useFlag_ = 0;
+				highSpeed.purchased_ = highSpeed.consumNum_ = 0;
+				ap.sysSave_.ints[11] = open;
+				ap.SaveSystem();	// as it was (the exchange saved it)
+			}
+		}
+
 		// A shop that cannot reach the store tells so in its clerk's talks and closes, the first time.
 		[Fact]
 		public void AShopThatCannotReachTheStoreSaysSoAndCloses()
@@ -87,8 +123,8 @@ namespace Program.Tests
 			WaitBoot();
 			AppData.GetInstance().NewGame(0, string.Empty, false, 0, false, null, 0);
 			BillingClient.EndConnection();
+			BillingForm shop = new BillingForm(5);
 			try {
-				BillingForm shop = new BillingForm(5);
 				FormManager.GetInstance().Push(shop);
 
 				Assert.True(MenuTests.PressUntil(() => !shop.IsAlive()));
