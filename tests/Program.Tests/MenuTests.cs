@@ -388,6 +388,40 @@ namespace Program.Tests
 			Assert.Equal(one.id_, ap.frmGame_.buildNo_);
 		}
 
+		// 建築's rows other than a facility, decided with the select key: 撤去, 移動 and 開拓 (listed once the land may be
+		// developed) put the map in their modes, ﾜｲﾛｼｮｯﾌﾟ opens over the list; a lift (ｹﾞﾚﾝﾃﾞ's tab) is built only with its
+		// cost in hand and one more lift allowed (none at the start): else the list stays.
+		[Fact]
+		public void TheBuildListsOtherRowsPutTheMapInTheirModes()
+		{
+			const int SHOP = -1, STAYS = -2;
+			Predicate<object> lift = o => o is LiftModel;
+			Func<int, Predicate<object>> row = v => o => o is int[] a && a[0] == v;
+			foreach (var (choose, tab, money, allowed, state) in new (Predicate<object>, int, bool, bool, int)[] { (row(-1), 0, true, false, GameForm.STATE_DESTRUCT),
+				(row(-2), 0, true, false, GameForm.STATE_REPLACE), (row(-3), 0, true, false, GameForm.STATE_DEVELOP), (row(-4), 0, true, false, SHOP),
+				(lift, 3, true, false, STAYS), (lift, 3, false, true, STAYS), (lift, 3, true, true, GameForm.STATE_BUILD_LIFT) }) {
+				AppData ap = Start(null);
+				ap.eventList_[EventData.EV_FIRST_OPEN_BUILD].exeNum_ = 1;	// its first talk seen
+				ap.player_.EventFlagOn(game.Player.FLAG_OPEN_DEVELOP);
+				if (!money) ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, -ap.player_.GetMoney());
+				if (allowed) ap.player_.state_[game.Player.STATE_LIFT_NUM] = (SecureInt)(ap.player_.map_.liftSet_.Count + 1);
+				SubForm list = new SubForm(SubForm.TYPE_BUILD_2);
+				FormManager.GetInstance().Push(list);
+				Frame();
+				list.tab_ = tab;
+				Frame();
+				list.scrollList_.select_ = list.scrollList_.list_.FindIndex(choose);
+				Frame();
+
+				Press(KeyCode.Return);
+
+				if (state == SHOP) Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() is system.form.BillingForm));	// its clerk's talk turned over
+				else if (state == STAYS) Assert.Same(list, FormManager.GetInstance().GetTopForm());
+				else Assert.Equal(state, ap.frmGame_.state_);
+				while (!(FormManager.GetInstance().GetTopForm() is GameForm)) FormManager.GetInstance().Pop(FormManager.GetInstance().GetTopForm());
+			}
+		}
+
 		// カーペット, found by its research, is laid as the hotel's floor, over the chips from where the decide key first falls
 		// to where it falls again, at its price a chip.
 		[Fact]
