@@ -160,6 +160,27 @@ namespace Program.Tests
 			Assert.True(ap.player_.IsFever());	// the gauge filled: フィーバー
 		}
 
+		// Without its price in hand, the pumpkin's item and an advert are refused: the game's お金が足りません, nothing paid.
+		[Fact]
+		public void APurchaseWithoutItsPriceInHandIsRefused()
+		{
+			foreach (int type in new[] { SubForm.TYPE_PUMPKIN, SubForm.TYPE_ADVERT }) {
+				AppData ap = Start(null);
+				ap.pumpkinList_[0].find_ = 0;
+				ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 1 - ap.player_.GetMoney());
+				int adverts = ap.advertList_[0].exeNum_;
+				SubForm shop = new SubForm(type);
+				FormManager.GetInstance().Push(shop);
+
+				Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() is SubForm top && top.type_ == SubForm.TYPE_DIALOG));
+
+				Frame();
+				Assert.Contains(UnityEngine.Frame.Texts, t => t.text == game.Player.GetLowCostText(game.Player.LOW_COST_MONEY));
+				Assert.Equal(1, ap.player_.GetMoney());
+				Assert.Equal(adverts, ap.advertList_[0].exeNum_);
+			}
+		}
+
 		[Fact]
 		public void ASponsorPaysOnSigningAndTheContractEndsWithItsPeriod()
 		{
