@@ -554,6 +554,36 @@ namespace Program.Tests
 			Assert.True(ap.frmGame_.buildCommand_.CheckObject(first));
 		}
 
+		// 開拓 on the map: in its mode the select key on a develop area's chip (the nearest to the view) opens the area's
+		// commands, whose 開拓, tapped, pays its cost, sends a worker to clear it, and leaves the mode.
+		[Fact]
+		public void AnAreaIsDevelopedFromItsCommandsOnTheMap()
+		{
+			AppData ap = StartOnTheMap();
+			ap.eventList_[0].ExeEvent();	// the first event of the map opens the development
+			GameForm game = ap.frmGame_;
+			Map map = ap.player_.map_;
+			long money = ap.player_.GetMoney();
+			int workers = ap.player_.workers_.Count;
+			game.DevelopMode();
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == game));	// the camera and the talk on developing
+			int[] center = (int[])game.GetCursor().Clone();
+			MapChip area = map.mapchips_.SelectMany(line => line).Where(c => c.GetDevelopArea() != null && map.CheckDevelop(c))
+				.OrderBy(c => Math.Abs(c.GetCellCenter()[0] - center[0]) + Math.Abs(c.GetCellCenter()[1] - center[1])).First();
+			DecideOn(ap, area);
+			Assert.True(PressUntil(() => game.buildCommand_ != null && FormManager.GetInstance().GetTopForm() == game));	// after a talk the place began
+			Assert.True(game.buildCommand_.CheckObject(area));
+			for (int f = 0; f < 30; f++) Frame();	// the view on the area, and the panel's commands
+			int touch = game.buildCommand_.command_.Find(c => c.type_ == global::game.BuildCommand.TYPE_DEVELOP).touch_;
+			TouchComponent develop = Touches().Find(c => (c.value & 0xFFFF) == touch);
+
+			Tap(develop.x + develop.width / 2, develop.y + develop.height / 2);
+
+			Assert.Equal(money - area.GetDevelopArea().GetCost(), ap.player_.GetMoney());
+			Assert.Equal(workers + 1, ap.player_.workers_.Count);
+			Assert.Equal(GameForm.STATE_NONE, game.state_);
+		}
+
 		// The race entry with a row chosen (アイテム): its 出場する button still takes a tap, and the race begins.
 		[Fact]
 		public void TheRaceEntrysStartButtonTakesATapWithARowChosen()
