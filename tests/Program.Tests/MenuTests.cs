@@ -498,6 +498,30 @@ namespace Program.Tests
 			Assert.Null(to.building_);
 		}
 
+		// 雪の畑's crop, grown by the hours, is collected by the select key on the field before the month's end.
+		[Fact]
+		public void AFieldsGrownCropIsCollectedWithTheSelectKey()
+		{
+			AppData ap = StartOnTheMap();
+			Map map = ap.player_.map_;
+			ChipModel field = ap.chipModelList_[21];
+			int[] center = (int[])ap.frmGame_.GetCursor().Clone();
+			MapChip at = map.mapchips_.SelectMany(line => line).Where(c => map.CheckBuild(field, c.ax_, c.ay_, 1) && map.BuildArea(field, c.ax_, c.ay_, 1).Count == 0)
+				.OrderBy(c => Math.Abs(c.GetCellCenter()[0] - center[0]) + Math.Abs(c.GetCellCenter()[1] - center[1])).First();	// near the view
+			ap.frmGame_.BuildChip(at, field, 1);
+			Building building = map.buildAll_.Find(b => b.GetModel() == field);
+			Harvest crop = field.productHarvest_[0];
+			int had = crop.GetNum();
+			ap.save_.ints[AppData.SAVEI_SEC] = 3600;
+			for (int h = 0; h < crop.harvestHour_; h++) ap.frmGame_.ProgressTime(3600, 0);
+			Assert.NotNull(building.GetFirstHarvest());
+
+			DecideOn(ap, building.areaChips_[0][0]);
+			PressUntil(() => building.GetFirstHarvest() == null);	// after a talk the place began
+
+			Assert.Equal(had + 1, crop.GetNum());
+		}
+
 		// A lift built in its mode: stations decided at (11,11), (6,10) and (6,7), 切替 to its top, the top decided at (3,7);
 		// its cost is paid and it stands among the map's lifts.
 		[Fact]
