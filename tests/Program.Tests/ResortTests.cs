@@ -266,24 +266,28 @@ namespace Program.Tests
 			Assert.NotEqual(HumanCustomer.SCR_BREAK, skier.GetFirstScriptID());
 		}
 
-		// A game saved in play (a guest skiing down, guests on a bus, a worker clearing an area) and loaded saves again to the
-		// same record.
+		// A game saved in play (a guest skiing down and guests on a bus, a worker clearing an area; later a guest with lifts
+		// to ride planned) and loaded saves again to the same record.
 		[Fact]
 		public void AGameSavedInPlayLoadsToTheSameSave()
 		{
 			AppData ap = NewGame();
 			Func<bool> skiing = () => Enumerable.Range(0, ap.humans_[0].Size()).Any(i => 0 < ((HumanCustomer)ap.humans_[0].ElementAt(i)).skiNode_.Count);
 			Func<bool> riding = () => Enumerable.Range(0, ap.humans_[1].Size()).Any(i => 0 < ((Vehicle)ap.humans_[1].ElementAt(i)).passenger_.Count);
-			Frames(ap, 20000, () => skiing() && riding());
-			Assert.True(skiing() && riding());
-			ap.player_.AddWorker(ap.player_.map_.mapchips_[3][9]);
+			Func<bool> lifts = () => Enumerable.Range(0, ap.humans_[0].Size()).Any(i => 0 < ((HumanCustomer)ap.humans_[0].ElementAt(i)).liftInfo_.Count);
+			Func<bool>[] moments = { () => skiing() && riding(), lifts };
+			for (int m = 0; m < moments.Length; m++) {
+				Frames(ap, 20000, moments[m]);
+				Assert.True(moments[m]());
+				if (m == 0) ap.player_.AddWorker(ap.player_.map_.mapchips_[3][9]);
 
-			ap.SaveGame(false);
-			byte[] saved = bririlin.unity.io.RecordStore.ReadRecord(0, 1);	// slot 1's record
-			ap.LoadGame(0, false);
-			ap.SaveGame(false);
+				ap.SaveGame(false);
+				byte[] saved = bririlin.unity.io.RecordStore.ReadRecord(0, 1);	// slot 1's record
+				ap.LoadGame(0, false);
+				ap.SaveGame(false);
 
-			Assert.Equal(saved, bririlin.unity.io.RecordStore.ReadRecord(0, 1));
+				Assert.Equal(saved, bririlin.unity.io.RecordStore.ReadRecord(0, 1));
+			}
 		}
 
 		// 雪の畑, built on the piste, grows its crop hour by hour in its season and gives it when the month ends.

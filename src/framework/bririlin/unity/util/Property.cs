@@ -69,9 +69,10 @@ namespace bririlin.unity.util
 			return os.ToByteArray();
 		}
 
+		// Empties the byte arrays once written (as a load leaves them): a save after a save writes them as a load's would.
 		public void DisposeBin()
 		{
-			Array.Clear(bins);
+			for (int n = 0; n < bins.Length; n++) bins[n] = new byte[0];
 		}
 	}
 }
