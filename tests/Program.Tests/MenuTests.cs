@@ -498,6 +498,22 @@ namespace Program.Tests
 			Assert.Null(to.building_);
 		}
 
+		// 撤去 refuses the last of a room the hotel needs (its only lobby): the game's dialog says so, and the lobby stands.
+		[Fact]
+		public void TheHotelsOnlyLobbyIsNotRemoved()
+		{
+			AppData ap = StartOnTheMap();
+			Building lobby = Assert.Single(ap.player_.map_.hotelBuildTypes_[ChipModel.HOTEL_BUILD_TYPE_LOBBY]);
+			MapChip at = lobby.areaChips_[0][0];
+			ap.frmGame_.DestructMode(0);
+
+			DecideOn(ap, at);
+
+			Assert.True(TopIs(SubForm.TYPE_DIALOG));
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains(MyFormBase.LT("最後の一つは撤去できません")));
+			Assert.Same(lobby, at.building_);
+		}
+
 		// 雪の畑's crop, grown by the hours, is collected by the select key on the field before the month's end.
 		[Fact]
 		public void AFieldsGrownCropIsCollectedWithTheSelectKey()
