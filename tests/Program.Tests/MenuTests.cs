@@ -1462,7 +1462,8 @@ namespace Program.Tests
 			return (SubForm)FormManager.GetInstance().GetTopForm();
 		}
 
-		// 開発 → 研究: the research listed first, decided on its page, runs and takes its money and materials.
+		// 開発 → 研究: the research listed first, decided on its page, runs and takes its money and materials; with the
+		// resort's researches at once all running, another decided does not start.
 		[Fact]
 		public void TheResearchListStartsAResearchAndTakesItsCost()
 		{
@@ -1481,6 +1482,14 @@ namespace Program.Tests
 			Assert.True(PressUntil(() => research.IsExe()));
 			Assert.Equal(money - research.cost_, ap.player_.GetMoney());
 			for (int i = 0; i < had.Length; i++) Assert.Equal(had[i] - research.material_[i][1], ap.harvestList_[research.material_[i][0]].GetNum());
+
+			// with as many running as the resort may run at once (one here), another decided does not start
+			ap.player_.state_[game.Player.STATE_RESEARCH] = (SecureInt)1;
+			Invention other = (Invention)list.scrollList_.list_.Find(o => o is Invention i && !i.IsExe());
+			foreach (int[] m in other.material_) ap.harvestList_[m[0]].Add(m[1]);
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == list));
+			list.scrollList_.select_ = list.scrollList_.list_.IndexOf(other);
+			Assert.False(PressUntil(() => other.IsExe()));
 		}
 
 		// 開発 → 商品開発: a restaurant's dish not yet on its menu, its materials held, is developed on the decide key with them.
