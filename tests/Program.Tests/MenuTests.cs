@@ -1226,7 +1226,8 @@ namespace Program.Tests
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ap.rallyDataList_[0].name_);
 		}
 
-		// The map's build modes show 戻る (developing) or 閉じる (lift building) on the right soft key, which leaves them.
+		// The map's build modes show 戻る (developing) or 閉じる (lift building) on the right soft key, which leaves them; a
+		// facility's build mode goes back to the build list with the facility chosen.
 		[Fact]
 		public void TheRightSoftKeyLeavesDevelopingAndLiftBuilding()
 		{
@@ -1245,6 +1246,15 @@ namespace Program.Tests
 			Press(KeyCode.Menu);
 			Assert.Equal(GameForm.STATE_NONE, game.state_);
 			Assert.Same(game, FormManager.GetInstance().GetTopForm());
+
+			ChipModel bench = ap.chipModelList_[20];
+			ap.eventList_[EventData.EV_FIRST_OPEN_BUILD].exeNum_ = 1;	// the list's first talk seen
+			game.BuildMode(bench.id_);
+			for (int f = 0; f < 12; f++) Frame();
+			Press(KeyCode.Menu);
+			Assert.Equal(GameForm.STATE_NONE, game.state_);
+			Assert.True(TopIs(SubForm.TYPE_BUILD_2));
+			Assert.Same(bench, ((SubForm)FormManager.GetInstance().GetTopForm()).scrollList_.GetSelectItem<object>());	// back in the list, the facility chosen
 		}
 
 		// 撮影モード (the system menu's photo button) takes the map on its 撮影 button and shares its picture.
