@@ -945,21 +945,33 @@ namespace Program.Tests
 			Assert.Same(list, FormManager.GetInstance().GetTopForm());
 		}
 
-		// A season ended first in sales gives its wairo ticket, once.
+		// A season ended first in sales gives its wairo ticket, once; in the hard mode the normal mode's tickets are not
+		// given, and the hard mode's spot ticket is, a spot found.
 		[Fact]
 		public void FirstInSalesGivesAWairoTicket()
 		{
 			AppData ap = Start(null);
 			WairoTicket sales = Array.Find(ap.wairoTicket_, t => t.script_[0] == WairoTicket.SCR_SALE_RANKING);
-			int had = sales.getFlag_;
+			WairoTicket spots = Array.Find(ap.wairoTicket_, t => t.script_[0] == WairoTicket.SCR_SPOT);
+			int[] had = { sales.getFlag_, spots.getFlag_ };
 			try {
 				sales.getFlag_ = 0;
 				ap.player_.seasonInfo.moneyProfit_ = 100000000;
 				ap.player_.UpdateRanking();
 				Assert.True(ap.player_.GetWairoTicket(0));
 				Assert.True(sales.IsGet());
+
+				sales.getFlag_ = spots.getFlag_ = 0;
+				ap.player_.EventFlagOn(game.Player.FLAG_HARD);
+				ap.spotList_[0].active_ = true;
+				EventData.AlreadyTermCount();
+				Assert.True(ap.player_.GetWairoTicket(0));
+				Assert.False(sales.IsGet());
+				Assert.True(spots.IsGet());
 			} finally {
-				sales.getFlag_ = had;
+				sales.getFlag_ = had[0];
+				spots.getFlag_ = had[1];
+				ap.SaveSystem();	// as it was (a ticket got saved it)
 			}
 		}
 
