@@ -123,8 +123,8 @@ namespace Program.Tests
 			WaitBoot();
 			AppData.GetInstance().NewGame(0, string.Empty, false, 0, false, null, 0);
 			BillingClient.EndConnection();
-			BillingForm shop = new BillingForm(5);
 			try {
+				BillingForm shop = new BillingForm(5);
 				FormManager.GetInstance().Push(shop);
 
 				Assert.True(MenuTests.PressUntil(() => !shop.IsAlive()));
