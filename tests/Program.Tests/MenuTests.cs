@@ -539,9 +539,10 @@ namespace Program.Tests
 		}
 
 		// A lift built in its mode: stations decided at (11,11), (6,10) and (6,7), 切替 to its top, the top decided at (3,7);
-		// its cost is paid and it stands among the map's lifts.
+		// its cost is paid and it stands among the map's lifts. Its details' 変更 then puts another lift found on the same
+		// stations for that lift's cost at each, after はい; with less money the game's dialog refuses it.
 		[Fact]
-		public void ALiftIsBuiltStationByStationToItsTop()
+		public void ALiftIsBuiltStationByStationToItsTopAndChanged()
 		{
 			AppData ap = StartOnTheMap();
 			Map map = ap.player_.map_;
@@ -557,6 +558,28 @@ namespace Program.Tests
 			Assert.Equal(lifts + 1, map.liftSet_.Count);
 			Assert.Equal(4, map.liftSet_[lifts].node_.Count);
 			Assert.Equal(money - 3 * ap.liftModelList_[0].buildCost_, ap.player_.GetMoney());	// a station's cost for each before the top
+
+			LiftSet lift = map.liftSet_[lifts];
+			LiftModel other = ap.liftModelList_[1];
+			other.find_ = 0;
+			long cost = other.buildCost_ * lift.node_.Count;
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, cost - 1 - ap.player_.GetMoney());
+			FormManager.GetInstance().Push(SubForm.CreateLiftInfo(map.mapchips_[11][11]));
+			Frame();
+			Frame();
+			Press(KeyCode.Return);	// 変更: the lifts to change it to
+			Frame();
+			Press(KeyCode.Return);
+			Assert.True(TopIs(SubForm.TYPE_DIALOG));
+			Assert.Equal(cost - 1, ap.player_.GetMoney());
+			Assert.True(PressUntil(() => TopIs(SubForm.TYPE_LIFT_INFO)));
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, 1);
+			Assert.True(PressUntil(() => !map.liftSet_.Contains(lift)));	// はい
+
+			LiftSet changed = map.liftSet_.Find(l => l.modelID_ == other.id_);
+			Assert.Equal(lift.node_.Select(n => n.parent_), changed.node_.Select(n => n.parent_));
+			Assert.Same(changed, ((LiftSet.Node)map.mapchips_[11][11].building_).liftSet_);
+			Assert.Equal(0, ap.player_.GetMoney());
 		}
 
 		// The view scrolled to the chip (as a drag does), under the cursor at its middle, and the select key pressed.
