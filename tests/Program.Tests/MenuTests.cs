@@ -538,6 +538,52 @@ namespace Program.Tests
 			Assert.Equal(had + 1, crop.GetNum());
 		}
 
+		// 強化, a hotel facility's command once the event flag TYPE_HATENO_GEAR is on: the resources put into it are paid for
+		// and leave the stock, and its update follows; with less money the game's dialog refuses it and nothing goes.
+		[Fact]
+		public void AFacilityIsUpgradedWithResourcesFromItsCommand()
+		{
+			AppData ap = StartOnTheMap();
+			Map map = ap.player_.map_;
+			ap.player_.EventFlagOn(EventData.TYPE_HATENO_GEAR);
+			int[] center = (int[])ap.frmGame_.GetCursor().Clone();
+			ChipModel model = null;
+			MapChip at = null;
+			foreach (ChipModel m in ap.chipModelList_.Where(m => m != null && m.IsInterestChip())) {
+				at = map.mapchips_.SelectMany(line => line).Where(c => map.CheckBuild(m, c.ax_, c.ay_, 1) && map.BuildArea(m, c.ax_, c.ay_, 1).Count == 0)
+					.OrderBy(c => Math.Abs(c.GetCellCenter()[0] - center[0]) + Math.Abs(c.GetCellCenter()[1] - center[1])).FirstOrDefault();	// near the view
+				if (at != null) { model = m; break; }
+			}
+			ap.frmGame_.BuildChip(at, model, 1);
+			Building building = map.buildAll_.Find(b => b.GetModel() == model);
+			Harvest h = Array.Find(ap.harvestList_, x => x.find_ != 1 && x.noUse_ != 0 && 0 < x.GetCost(model));
+			h.Add(2);
+			int had = h.GetNum();
+			DecideOn(ap, building.areaChips_[0][0]);
+			Assert.True(PressUntil(() => ap.frmGame_.buildCommand_ != null && FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// after a talk the place began
+			for (int f = 0; f < 30; f++) Frame();	// the view on it, and the panel's commands
+			int touch = ap.frmGame_.buildCommand_.command_.Find(c => c.type_ == game.BuildCommand.TYPE_UPDATE).touch_;
+			TouchComponent update = Touches().Find(c => (c.value & 0xFFFF) == touch);
+			Tap(update.x + update.width / 2, update.y + update.height / 2);
+			Assert.True(TopIs(0x26));	// the resources to put in
+			SubForm put = (SubForm)FormManager.GetInstance().GetTopForm();
+			for (int f = 0; f < 3; f++) Frame();
+			((int[])((object[])put.scrollList_.list_.Find(o => ((object[])o)[0] == h))[1])[0] = 2;
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, 2 * h.GetCost(model) - 1 - ap.player_.GetMoney());
+
+			Press(KeyCode.Return);
+			Assert.True(TopIs(SubForm.TYPE_DIALOG));
+			Assert.Equal(had, h.GetNum());
+			Assert.True(PressUntil(() => TopIs(0x26)));
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, 1);
+			for (int f = 0; f < 3; f++) Frame();
+			Press(KeyCode.Return);
+
+			Assert.True(TopIs(SubForm.TYPE_CHIP_UPDATE_EVENT_2));
+			Assert.Equal(0, ap.player_.GetMoney());
+			Assert.Equal(had - 2, h.GetNum());
+		}
+
 		// A lift built in its mode: stations decided at (11,11), (6,10) and (6,7), 切替 to its top, the top decided at (3,7);
 		// its cost is paid and it stands among the map's lifts. Its details' 変更 then puts another lift found on the same
 		// stations for that lift's cost at each, after はい; with less money the game's dialog refuses it.
