@@ -640,7 +640,7 @@ namespace Program.Tests
 			for (int f = 0; f < 5; f++) Frame();
 		}
 
-		// With a develop area reserved (予約) and the next one's commands open, the panel's back button (its second, key 6)
+		// With a develop area reserved (予約) and the next one's commands opened by the select key, the panel's back button (its second, key 6)
 		// takes the last reservation back and opens its commands again.
 		[Fact]
 		public void TheReservationsBackButtonTakesTheLastOneBack()
@@ -651,10 +651,9 @@ namespace Program.Tests
 			game.BuildCommand command = new game.BuildCommand(ap.frmGame_);
 			Assert.True(command.Init(first));
 			command.command_.Find(c => c.type_ == game.BuildCommand.TYPE_RESERVE).func_();
-			ap.frmGame_.buildCommand_ = new game.BuildCommand(ap.frmGame_);	// as the map's reserving opens it, the view on it
-			ap.frmGame_.buildCommand_.Init(next);
-			typeof(GameForm).GetMethod("AddCommandMoveToChip", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ap.frmGame_, new object[] { next });
+			DecideOn(ap, next);	// the select key on the next area opens its commands, the view on it
 			for (int f = 0; f < 30; f++) Frame();
+			Assert.True(ap.frmGame_.buildCommand_.CheckObject(next));
 			Assert.Equal(game.BuildCommand.TYPE_BACKSPACE, ap.frmGame_.buildCommand_.command_[1].type_);
 
 			Press(KeyCode.Alpha6);
