@@ -538,6 +538,41 @@ namespace Program.Tests
 			Assert.Equal(had + 1, crop.GetNum());
 		}
 
+		// 編集, the start lift's command: its top taken off, 切替 to the top, turned as it was, the top decided where it
+		// stood. The lift stands again in place of the old one, and the stations it had are not paid for again.
+		[Fact]
+		public void ALiftIsEditedFromItsCommandsPayingOnlyForStationsAdded()
+		{
+			AppData ap = StartOnTheMap();
+			Map map = ap.player_.map_;
+			LiftSet lift = Assert.Single(map.liftSet_);
+			MapChip top = lift.node_[lift.node_.Count - 1].parent_;
+			long money = ap.player_.GetMoney();
+
+			DecideOn(ap, lift.node_[0].parent_);
+			Assert.True(PressUntil(() => ap.frmGame_.buildCommand_ != null && FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// after a talk the place began
+			TapCommand(ap, game.BuildCommand.TYPE_EDIT);
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// the talk on editing
+			Assert.Equal(GameForm.STATE_BUILD_LIFT, ap.frmGame_.state_);
+			TapCommand(ap, game.BuildCommand.TYPE_MODE_CHANGE);	// 切替
+			TapCommand(ap, game.BuildCommand.TYPE_ROTATE);	// it faces the other way
+			DecideOn(ap, top);
+
+			LiftSet edited = Assert.Single(map.liftSet_);
+			Assert.NotSame(lift, edited);
+			Assert.Equal(lift.node_.Select(n => n.parent_), edited.node_.Select(n => n.parent_));
+			Assert.Equal(money, ap.player_.GetMoney());
+		}
+
+		// A command of the map's panel tapped, the view on its place first.
+		static void TapCommand(AppData ap, int type)
+		{
+			for (int f = 0; f < 30; f++) Frame();
+			int touch = ap.frmGame_.buildCommand_.command_.Find(c => c.type_ == type).touch_;
+			TouchComponent button = Touches().Find(c => (c.value & 0xFFFF) == touch);
+			Tap(button.x + button.width / 2, button.y + button.height / 2);
+		}
+
 		// 強化, a hotel facility's command once the event flag TYPE_HATENO_GEAR is on: the resources put into it are paid for
 		// and leave the stock, and its update follows; with less money the game's dialog refuses it and nothing goes.
 		[Fact]
@@ -561,10 +596,7 @@ namespace Program.Tests
 			int had = h.GetNum();
 			DecideOn(ap, building.areaChips_[0][0]);
 			Assert.True(PressUntil(() => ap.frmGame_.buildCommand_ != null && FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// after a talk the place began
-			for (int f = 0; f < 30; f++) Frame();	// the view on it, and the panel's commands
-			int touch = ap.frmGame_.buildCommand_.command_.Find(c => c.type_ == game.BuildCommand.TYPE_UPDATE).touch_;
-			TouchComponent update = Touches().Find(c => (c.value & 0xFFFF) == touch);
-			Tap(update.x + update.width / 2, update.y + update.height / 2);
+			TapCommand(ap, game.BuildCommand.TYPE_UPDATE);
 			Assert.True(TopIs(0x26));	// the resources to put in
 			SubForm put = (SubForm)FormManager.GetInstance().GetTopForm();
 			for (int f = 0; f < 3; f++) Frame();
