@@ -498,9 +498,10 @@ namespace Program.Tests
 			Assert.Null(to.building_);
 		}
 
-		// 撤去 refuses the last of a room the hotel needs (its only lobby): the game's dialog says so, and the lobby stands.
+		// 撤去 refuses the last of a room the hotel needs (its only lobby), and the last lift: the game's dialog says so, and
+		// each stands.
 		[Fact]
-		public void TheHotelsOnlyLobbyIsNotRemoved()
+		public void TheHotelsOnlyLobbyAndTheOnlyLiftAreNotRemoved()
 		{
 			AppData ap = StartOnTheMap();
 			Building lobby = Assert.Single(ap.player_.map_.hotelBuildTypes_[ChipModel.HOTEL_BUILD_TYPE_LOBBY]);
@@ -512,6 +513,13 @@ namespace Program.Tests
 			Assert.True(TopIs(SubForm.TYPE_DIALOG));
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains(MyFormBase.LT("最後の一つは撤去できません")));
 			Assert.Same(lobby, at.building_);
+
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
+			LiftSet lift = Assert.Single(ap.player_.map_.liftSet_);
+			DecideOn(ap, lift.node_[0].parent_);
+			Assert.True(TopIs(SubForm.TYPE_DIALOG));
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains(MyFormBase.LT("リフトの最後の一つは")));
+			Assert.Same(lift, Assert.Single(ap.player_.map_.liftSet_));
 		}
 
 		// 雪の畑's crop, grown by the hours, is collected by the select key on the field before the month's end.
