@@ -581,6 +581,23 @@ namespace Program.Tests
 			Tap(button.x + button.width / 2, button.y + button.height / 2);
 		}
 
+		// A restaurant sold out shows only 補充 among its commands; tapped, it fills each dish's stock again.
+		[Fact]
+		public void ASoldOutRestaurantIsRestockedFromItsCommand()
+		{
+			AppData ap = StartOnTheMap();
+			Building shop = ap.player_.map_.buildAll_.Find(b => b.foodStock_ != null);
+			for (int i = 0; i < shop.foodStock_.Length; i++) shop.foodStock_[i] = 0;
+			ap.player_.UpdataMapInfo();
+
+			DecideOn(ap, shop.areaChips_[0][0]);
+			Assert.True(PressUntil(() => ap.frmGame_.buildCommand_ != null && FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// after a talk the place began
+			Assert.Equal(new[] { game.BuildCommand.TYPE_SUPPLY }, ap.frmGame_.buildCommand_.command_.Select(c => c.type_));
+			TapCommand(ap, game.BuildCommand.TYPE_SUPPLY);
+
+			Assert.All(shop.GetModel().foodList_, id => Assert.Equal(ap.foodList_[id].GetStock(), shop.foodStock_[id]));
+		}
+
 		// 強化, a hotel facility's command once the event flag TYPE_HATENO_GEAR is on: the resources put into it are paid for
 		// and leave the stock, and its update follows; with less money the game's dialog refuses it and nothing goes.
 		[Fact]
