@@ -838,7 +838,7 @@ namespace Program.Tests
 		}
 
 		// 売上ランク: each facility's month's sales, grouped by thousands as the other screens write them; the down key moves
-		// down its rows, its window's arrow turns its page (来客ランク).
+		// down its rows, its window's arrow turns its page (来客ランク). A facility's 情報 opens it with that facility chosen.
 		[Fact]
 		public void TheSalesRankGroupsTheSalesByThousandsAndTurnsOnItsArrow()
 		{
@@ -857,6 +857,16 @@ namespace Program.Tests
 			TouchComponent right = Touches().FindLast(c => c.width == 24 && c.height == 32);
 			Tap(right.x + right.width - 6, right.y + right.height / 2);
 			Assert.DoesNotContain(UnityEngine.Frame.Texts, t => t.text == title);
+
+			FormManager.GetInstance().Pop(rank);
+			Building restaurant = ap.player_.map_.buildAll_.Find(b => b.GetModel().buildHotelType_ == 12);
+			restaurant.monthlyProfit_ = 1;	// last
+			FormManager.GetInstance().Push(SubForm.CreateMapChipInfo(restaurant.parent_));
+			Frame();
+			Frame();
+			Press(KeyCode.Escape);	// its 情報's ランク: the rank with that facility chosen
+			Assert.True(TopIs(SubForm.TYPE_BUILD_RANK));
+			Assert.Same(restaurant, ((SubForm)FormManager.GetInstance().GetTopForm()).scrollList_.GetSelectItem<Building>());
 		}
 
 		// A hotel facility chosen to build with the cursor on free hotel floor keeps the view there (no camera command);
