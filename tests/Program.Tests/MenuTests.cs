@@ -498,6 +498,39 @@ namespace Program.Tests
 			Assert.Null(to.building_);
 		}
 
+		// A facility built over another: without its cost the map says so and nothing is built; with it, the game asks
+		// 置き換えますか, and はい removes the one under it and builds the new one for its cost.
+		[Fact]
+		public void AFacilityBuiltOverAnotherReplacesItAfterTheDialog()
+		{
+			AppData ap = StartOnTheMap();
+			Map map = ap.player_.map_;
+			ChipModel bench = ap.chipModelList_[20];
+			ap.frmGame_.BuildMode(bench.id_);
+			for (int f = 0; f < 30; f++) Frame();	// the view goes where the mode asks
+			int[] center = (int[])ap.frmGame_.GetCursor().Clone();
+			MapChip at = map.mapchips_.SelectMany(line => line).Where(c => map.CheckBuild(bench, c.ax_, c.ay_, 1) && map.BuildArea(bench, c.ax_, c.ay_, 1).Count == 0)
+				.OrderBy(c => Math.Abs(c.GetCellCenter()[0] - center[0]) + Math.Abs(c.GetCellCenter()[1] - center[1])).First();	// near the view
+			ap.frmGame_.BuildChip(at, bench, 1, false);
+			Building under = (Building)at.building_;
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, bench.buildCost_ - 1 - ap.player_.GetMoney());
+
+			DecideOn(ap, at);
+			Assert.Same(ap.frmGame_, FormManager.GetInstance().GetTopForm());
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == game.Player.GetLowCostText(game.Player.LOW_COST_MONEY));
+			Assert.Same(under, at.building_);
+
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, 1);
+			DecideOn(ap, at);
+			Assert.True(TopIs(SubForm.TYPE_DIALOG));
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// はい
+			Frame();
+			Assert.NotSame(under, at.building_);
+			Assert.DoesNotContain(under, map.buildAll_);
+			Assert.Same(bench, at.building_.GetModel());
+			Assert.Equal(0, ap.player_.GetMoney());
+		}
+
 		// 撤去 refuses the last of a room the hotel needs (its only lobby), and the last lift: the game's dialog says so, and
 		// each stands.
 		[Fact]
