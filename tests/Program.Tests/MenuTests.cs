@@ -1595,7 +1595,7 @@ namespace Program.Tests
 			Assert.Equal(y, UnityEngine.Frame.Texts.Find(t => t.text == hint).y);
 		}
 
-		// 遊び方: each topic shows its own text; the list's last entry is the page about the game.
+		// 遊び方: each topic shows its own text, page by page; the list's last entry is the page about the game.
 		[Fact]
 		public void AHelpTopicShowsItsOwnText()
 		{
@@ -1606,6 +1606,14 @@ namespace Program.Tests
 			help.scrollList_.select_ = Array.FindIndex(ap.helpList_, h => h.headLine_ == "開拓");
 
 			Assert.True(PressUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text.StartsWith("森や岩"))));
+
+			// the left and right keys turn its pages, and past a topic's first or last page go on to the topic beside it
+			for (int f = 0; f < 3; f++) Frame();	// its keys wait two frames
+			foreach (var (key, text) in new[] { (KeyCode.LeftArrow, "ホテルの床に"), (KeyCode.LeftArrow, "お客様が増えると"), (KeyCode.LeftArrow, "ゲレンデにリフト"), (KeyCode.RightArrow, "お客様が増えると"), (KeyCode.RightArrow, "ホテルの床に") }) {
+				Press(key);
+				Frame();
+				Assert.Contains(UnityEngine.Frame.Texts, t => t.text.StartsWith(text));
+			}
 		}
 
 		[Fact]
