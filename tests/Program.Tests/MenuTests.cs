@@ -194,7 +194,21 @@ namespace Program.Tests
 			for (int f = 0; f < 60; f++) Frame();
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.StartsWith("スポンサーと契約すると"));
 
-			Assert.True(PressUntil(() => sponsor.IsContract()));
+			// its bonus to a kind of facility (our sponsor gives none): here 8 popularity and 300 to the fee of restaurants
+			Building restaurant = ap.player_.map_.buildAll_.Find(b => b.GetModel().buildHotelType_ == ChipModel.HOTEL_BUILD_TYPE_RESTAURANT);
+			int popular = restaurant.GetPopular(), fee = restaurant.GetVisitFeeBonus(), type = sponsor.chipEffectType_;
+			int[][] effect = sponsor.chipEffect_;
+			sponsor.chipEffectType_ = ChipModel.HOTEL_BUILD_TYPE_RESTAURANT;
+			sponsor.chipEffect_ = new[] { new[] { 0, 8 }, new[] { 1, 300 } };
+			try {
+				Assert.True(PressUntil(() => sponsor.IsContract()));
+				Frame();
+				Assert.Equal(popular + 8, restaurant.GetPopular());
+				Assert.Equal(fee - popular / 2 + (popular + 8) / 2 + 300, restaurant.GetVisitFeeBonus());
+			} finally {
+				sponsor.chipEffectType_ = type;
+				sponsor.chipEffect_ = effect;
+			}
 			Assert.Equal(money + sponsor.donations_, ap.player_.GetMoney());
 			Assert.Contains(sponsor, ap.player_.contractSponsor_);
 			Assert.Equal(sponsor.contractPeriod_ * 24, sponsor.startMonth_);
