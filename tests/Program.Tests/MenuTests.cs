@@ -458,7 +458,7 @@ namespace Program.Tests
 		}
 
 		// カーペット, found by its research, is laid as the hotel's floor, over the chips from where the decide key first falls
-		// to where it falls again, at its price a chip.
+		// to where it falls again, at its price a chip; 撤去 takes it up the same way.
 		[Fact]
 		public void ACarpetIsLaidAsTheHotelsFloor()
 		{
@@ -473,11 +473,22 @@ namespace Program.Tests
 			long money = ap.player_.GetMoney();
 			ap.frmGame_.BuildMode(carpet.id_);
 			for (int f = 0; f < 30; f++) Frame();	// the view goes to the hotel
+			int[] center = (int[])ap.frmGame_.GetCursor().Clone();
+			MapChip chip = ap.player_.map_.mapchips_.SelectMany(line => line).Where(c => c.CheckBuildFloor() && c.building_ == null)
+				.OrderBy(c => Math.Abs(c.GetCellCenter()[0] - center[0]) + Math.Abs(c.GetCellCenter()[1] - center[1])).First();	// free floor near the view
+			ap.frmGame_.SetCursor(chip.GetCellCenter()[0], chip.GetCellCenter()[1]);
+			Frame();
 			Press(KeyCode.Return);
 			Press(KeyCode.Return);
-			MapChip chip = (MapChip)ap.frmGame_.GetCursorChip();
 			Assert.Equal(carpet.id_, chip.GetCarpetID());
 			Assert.Equal(money - carpet.buildCost_, ap.player_.GetMoney());
+
+			ap.frmGame_.DestructMode(0);
+			for (int f = 0; f < 30; f++) Frame();
+			Assert.Same(chip, ap.frmGame_.GetCursorChip());
+			Press(KeyCode.Return);
+			Press(KeyCode.Return);
+			Assert.Equal(ChipModel.EMPTY_FLOOR_ID, chip.groundID_);
 		}
 
 		// 建築's modes on the map, each decided by the select key on the cursor's cell: a facility built there at its cost,
