@@ -81,7 +81,7 @@ namespace Program.Tests
 		}
 
 		// The ﾜｲﾛｼｮｯﾌﾟ exchanges a wairo ticket for an item: its first item (高速モード, below the advert's row) decided, its
-		// exchange key (7) and はい give the item and use the ticket.
+		// exchange key (7) and はい give the item and use the ticket. The config's 高速 is open only then.
 		[Fact]
 		public void TheWairoShopExchangesATicketForAnItem()
 		{
@@ -94,6 +94,7 @@ namespace Program.Tests
 			ticket.getFlag_ = 1;
 			BillingForm shop = new BillingForm(5);
 			try {
+				Assert.Equal(0, ChooseFastSpeed(ap));	// ｽﾋﾟｰﾄﾞ stays 普通 without 高速モード
 				FormManager.GetInstance().Push(shop);
 				Func<int> step = () => (int)typeof(BillingForm).GetField("processStep_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shop);
 				Assert.True(MenuTests.PressUntil(() => step() == 2));	// its clerk's talks turned over: its list, the advert's row first
@@ -107,13 +108,36 @@ namespace Program.Tests
 				Assert.True(ap.IsOpenHighSpeed());
 				Assert.True(ticket.IsUse());
 				Assert.Equal(0, data.WairoTicket.GetTicketNum());
+
+				// with it, 高速 runs the map's clock at two updates (19 s each) a frame
+				FormManager.GetInstance().Pop(shop);
+				Assert.Equal(1, ChooseFastSpeed(ap));
+				FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+				MenuTests.TalksTurnedOver(ap);
+				long clock = ap.save_.ints[2] * 86400L + ap.save_.ints[3];
+				for (int f = 0; f < 10; f++) MenuTests.Frame();
+				Assert.True(ap.save_.ints[2] * 86400L + ap.save_.ints[3] - clock >= 10 * 2 * 19);
 			} finally {
+				ap.save_.ints[AppData.SAVEI_GAME_SPEED] = 0;
 				FormManager.GetInstance().Pop(shop);
 				ticket.getFlag_ = ticket.useFlag_ = 0;
 				highSpeed.purchased_ = highSpeed.consumNum_ = 0;
 				ap.sysSave_.ints[11] = open;
 				ap.SaveSystem();	// as it was (the exchange saved it)
 			}
+		}
+
+		// The config's ｽﾋﾟｰﾄﾞ row, the right key on it: the game speed it leaves.
+		static int ChooseFastSpeed(AppData ap)
+		{
+			form.SubForm config = new form.SubForm(form.SubForm.TYPE_CONFIG);
+			FormManager.GetInstance().Push(config);
+			MenuTests.Frame();
+			MenuTests.Frame();
+			MenuTests.Press(KeyCode.DownArrow);
+			MenuTests.Press(KeyCode.RightArrow);
+			FormManager.GetInstance().Pop(config);
+			return ap.save_.ints[AppData.SAVEI_GAME_SPEED];
 		}
 
 		// A shop that cannot reach the store tells so in its clerk's talks and closes, the first time.
