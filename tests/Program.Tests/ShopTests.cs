@@ -119,6 +119,7 @@ namespace Program.Tests
 				Assert.True(ap.save_.ints[2] * 86400L + ap.save_.ints[3] - clock >= 10 * 2 * 19);
 			} finally {
 				ap.save_.ints[AppData.SAVEI_GAME_SPEED] = 0;
+				FormManager.GetInstance().ChangeCurrentForm(ap.frmTitle_, false);	// where the boot left it, for the class's next test
 				FormManager.GetInstance().Pop(shop);
 				ticket.getFlag_ = ticket.useFlag_ = 0;
 				highSpeed.purchased_ = highSpeed.consumNum_ = 0;
