@@ -335,6 +335,30 @@ namespace Program.Tests
 			Assert.True(race.GetPlayer().IsBoost());
 		}
 
+		// 棄権, the race's left soft key, asks first; はい leaves the race for the map, and the rally keeps no result.
+		[Fact]
+		public void ARaceQuitOnItsSoftKeyLeavesForTheMapWithNoResult()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			long best = rally.clearTime_;
+			Customer c = (Customer)rally.GetEntrant(true)[0];
+			c.SetEquip(ap.skiList_[0]);
+			RaceForm race = new RaceForm(rally.id_, c);
+			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			Frame();
+			for (int f = 0; f < 600 && !race.IsPlayState(); f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// its start
+
+			Frame();	// its soft keys come the frame after
+			Frame(KeyCode.Escape);
+			Frame();
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "棄権しますか");
+			for (int f = 0; f < 100 && FormManager.GetInstance().GetCurrentForm() == race; f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// はい
+
+			Assert.Same(ap.frmGame_, FormManager.GetInstance().GetCurrentForm());
+			Assert.Equal(best, rally.clearTime_);
+		}
+
 		// The race's speed and distances are in km/h and m until the config turns them to mph and ft.
 		[Fact]
 		public void TheRacesUnitsAreTheConfigs()
