@@ -1735,7 +1735,8 @@ namespace Program.Tests
 			for (int i = 0; i < had.Length; i++) Assert.Equal(had[i] - food.script_[i][1], ap.harvestList_[food.script_[i][0]].GetNum());
 		}
 
-		// 情報 → 施設一覧: a row for each kind of facility built on the map, with how many stand, and their running costs' total.
+		// 情報 → 施設一覧: a row for each kind of facility built on the map, with how many stand, and their running costs' total;
+		// through a row, each of its facilities, and the view taken to one.
 		[Fact]
 		public void TheFacilityListNamesEachFacilityBuilt()
 		{
@@ -1750,6 +1751,21 @@ namespace Program.Tests
 			int upkeep = ap.player_.map_.buildAll_.Sum(b => b.GetModel().GetRunningCost()) + ap.player_.map_.liftSet_.Sum(l => l.GetRunningCost());
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ext.util.Lib.CommaMoney(upkeep));	// 合計: the facilities' and lifts' running costs
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == ((ChipModel)list.scrollList_.GetSelectItem<object[]>()[0]).GetName());
+
+			// a row decided lists each facility of its kind; one decided there closes the lists and takes the view to it
+			ChipModel kind = (ChipModel)list.scrollList_.GetSelectItem<object[]>()[0];
+			Press(KeyCode.Return);
+			SubForm each = (SubForm)FormManager.GetInstance().GetTopForm();
+			Assert.Equal(ap.player_.map_.buildAll_.FindAll(b => b.GetModel() == kind).OrderBy(b => b.ax_).ThenBy(b => b.ay_), each.scrollList_.list_.Cast<Building>());
+			Building chosen = (Building)each.scrollList_.list_[0];
+			int[] before = (int[])ap.frmGame_.GetCursor().Clone();
+			for (int f = 0; f < 3; f++) Frame();	// its keys wait two frames
+			Press(KeyCode.Return);
+			for (int f = 0; f < 60; f++) Frame();
+			Assert.Same(ap.frmGame_, FormManager.GetInstance().GetTopForm());
+			int[] at = ap.player_.map_.GetCellCenter(chosen.ax_, chosen.ay_), view = ap.frmGame_.GetCursor();
+			Assert.Equal(at[0], view[0]);
+			Assert.True(Math.Abs(at[1] - view[1]) < Math.Abs(at[1] - before[1]));	// as near as the map's edge lets it
 		}
 
 		// 情報 → ｽﾎﾟｯﾄ辞典: a spot found shows its name; not found, the dictionary has no spot to show.
