@@ -335,6 +335,36 @@ namespace Program.Tests
 			Assert.True(race.GetPlayer().IsBoost());
 		}
 
+		// A racer out of the first three has no ceremony: the rally's result pays that rank's prize and the participation
+		// prize (a resource), and the race leaves for the map.
+		[Fact]
+		public void ARacerOutOfTheFirstThreeGetsTheParticipationPrize()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			Customer c = (Customer)rally.GetEntrant(true)[0];
+			c.SetEquip(ap.skiList_[0]);
+			Harvest prize = ap.harvestList_[rally.prizeForParticipation_[0]];
+			int had = prize.GetNum();
+			long money = ap.player_.GetMoney();
+			RaceForm race = new RaceForm(rally.id_, c);
+			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			Frame();
+			for (int f = 0; f < 600 && !race.IsPlayState(); f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// its start
+			Racer player = race.GetPlayer();
+			List<Racer> racers = (List<Racer>)typeof(RaceForm).GetField("racer_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(race);
+
+			for (int f = 0; f < 4000 && !(FormManager.GetInstance().GetCurrentForm() is GameForm); f++) {
+				if (!racers.TrueForAll(r => r == player || r.goal_)) player.accel_ = 0;	// held back till the rivals are in
+				Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);
+			}
+
+			Assert.IsType<GameForm>(FormManager.GetInstance().GetCurrentForm());
+			Assert.True(3 <= player.rank_);
+			Assert.Equal(money + rally.GetResultPrize(player.rank_), ap.player_.GetMoney());
+			Assert.Equal(had + rally.prizeForParticipation_[1], prize.GetNum());
+		}
+
 		// 棄権, the race's left soft key, asks first; はい leaves the race for the map, and the rally keeps no result.
 		[Fact]
 		public void ARaceQuitOnItsSoftKeyLeavesForTheMapWithNoResult()
