@@ -1462,14 +1462,20 @@ namespace Program.Tests
 			Assert.Same(bench, ((SubForm)FormManager.GetInstance().GetTopForm()).scrollList_.GetSelectItem<object>());	// back in the list, the facility chosen
 		}
 
-		// 撮影モード (the system menu's photo button) takes the map on its 撮影 button and shares its picture.
+		// 撮影モード (the system menu's photo button, its key 9 from ｼｽﾃﾑ) takes the map on its 撮影 button and shares its picture.
 		[Fact]
 		public void ThePhotoModesButtonSharesThePictureOfTheMap()
 		{
 			AppData ap = StartOnTheMap();
 			GameForm game = ap.frmGame_;
-			game.CaptureMode();	// as 撮影モード does
-			Frame();
+			ap.eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talk seen
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
+			for (int f = 0; f < 10; f++) Frame();
+			foreach (KeyCode key in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Alpha9 }) {
+				Press(key);	// ｼｽﾃﾑ, then its photo button's key
+				for (int f = 0; f < 3; f++) Frame();
+			}
+			Assert.Equal(GameForm.STATE_CAPTURE, game.state_);
 			SocialConnector.lastShare_ = null;
 			UnityEngine.Frame.Text button = UnityEngine.Frame.Texts.Find(t => t.text == "撮影");
 			Tap(button.x, button.y);
