@@ -116,15 +116,22 @@ namespace Program.Tests
 			return sum;
 		}
 
-		// The secretary chosen in 秘書 is named as herself in her talks and as the researches' 依頼人.
+		// The secretary chosen in 秘書変更 (ｼｽﾃﾑ's button, its key 7) is named as herself in her talks and as the researches'
+		// 依頼人.
 		[Fact]
 		public void TheSecretaryChosenTalksUnderHerOwnName()
 		{
 			AppData ap = StartOnTheMap();
 			ap.hisyoList_[1].purchased_ = 1;	// as the shop gives her
 			try {
-				FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_HISYO_SELECT));
-				for (int f = 0; f < 5; f++) Frame();
+				ap.eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talk seen
+				FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
+				for (int f = 0; f < 10; f++) Frame();
+				foreach (KeyCode key in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Alpha7 }) {
+					Press(key);	// ｼｽﾃﾑ, then its 秘書変更 button's key
+					for (int f = 0; f < 3; f++) Frame();
+				}
+				Assert.True(TopIs(SubForm.TYPE_HISYO_SELECT));
 				Press(KeyCode.RightArrow);
 				Press(KeyCode.Return);
 				List<string> seen = new List<string>();
