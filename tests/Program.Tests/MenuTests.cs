@@ -1469,6 +1469,31 @@ namespace Program.Tests
 			Assert.Same(bench, ((SubForm)FormManager.GetInstance().GetTopForm()).scrollList_.GetSelectItem<object>());	// back in the list, the facility chosen
 		}
 
+		// The select key on a guest, the cursor over their head, has the view follow them; again, it opens their details.
+		[Fact]
+		public void TheSelectKeyOnAGuestFollowsThemThenOpensTheirDetails()
+		{
+			AppData ap = StartOnTheMap();
+			game.HumanCustomer guest = null;
+			for (int f = 0; f < 3000 && guest == null; f++) {
+				Frame();
+				for (int i = 0; i < ap.humans_[0].Size() && guest == null; i++)
+					if (ap.humans_[0].ElementAt(i) is game.HumanCustomer h && h.school_ == null && h.FocusLock()) guest = h;
+			}
+			int[] at = guest.GetDrawPos();
+			ap.frmGame_.SetCursor(at[0] + 3, at[1] - guest.GetHeight()[0] - 15);
+			Press(KeyCode.LeftArrow);	// the cursor moved by the keys, as a player brings it
+
+			Press(KeyCode.Return);
+			for (int f = 0; f < 20; f++) Frame();
+			Assert.Same(guest, ap.frmGame_.focus_);
+			Assert.Equal(GameForm.CAMERA_MODE_PURSUIT, ap.frmGame_.cameraMode_);	// the view follows them
+			Press(KeyCode.Return);
+			Frame();
+			Assert.True(TopIs(SubForm.TYPE_CUSTOMER_DETAIL));
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == guest.GetModel().name_);
+		}
+
 		// 撮影モード (the system menu's photo button, its key 9 from ｼｽﾃﾑ) takes the map on its 撮影 button and shares its picture.
 		[Fact]
 		public void ThePhotoModesButtonSharesThePictureOfTheMap()
