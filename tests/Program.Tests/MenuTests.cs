@@ -732,9 +732,9 @@ namespace Program.Tests
 			other.find_ = 0;
 			long cost = other.buildCost_ * lift.node_.Count;
 			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, cost - 1 - ap.player_.GetMoney());
-			FormManager.GetInstance().Push(SubForm.CreateLiftInfo(map.mapchips_[11][11]));
-			Frame();
-			Frame();
+			DecideOn(ap, map.mapchips_[11][11]);
+			Assert.True(PressUntil(() => TopIs(SubForm.TYPE_LIFT_INFO)));	// its commands, then the select key on it again: its details
+			for (int f = 0; f < 3; f++) Frame();
 			Press(KeyCode.Return);	// 変更: the lifts to change it to
 			Frame();
 			Press(KeyCode.Return);
