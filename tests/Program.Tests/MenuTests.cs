@@ -706,9 +706,10 @@ namespace Program.Tests
 			Assert.Equal(had - 2, h.GetNum());
 		}
 
-		// A lift built in its mode: stations decided at (11,11), (6,10) and (6,7), 切替 to its top, the top decided at (3,7);
-		// its cost is paid and it stands among the map's lifts. Its details' 変更 then puts another lift found on the same
-		// stations for that lift's cost at each, after はい; with less money the game's dialog refuses it.
+		// A lift built in its mode: stations decided at (11,11), (6,10) and (6,7) (戻る takes the last back, and it is decided
+		// again), 切替 to its top, the top decided at (3,7); its cost is paid and it stands among the map's lifts. Its details'
+		// 変更 then puts another lift found on the same stations for that lift's cost at each, after はい; with less money the
+		// game's dialog refuses it. Its 撤去 command takes it down, and the last lift's is refused.
 		[Fact]
 		public void ALiftIsBuiltStationByStationToItsTopAndChanged()
 		{
@@ -718,10 +719,10 @@ namespace Program.Tests
 			long money = ap.player_.GetMoney();
 			ap.frmGame_.BuildLiftMode(ap.liftModelList_[0]);
 			foreach (int[] at in new[] { new[] { 11, 11 }, new[] { 6, 10 }, new[] { 6, 7 } }) DecideOn(ap, map.mapchips_[at[1]][at[0]]);
-			for (int f = 0; f < 30; f++) Frame();	// the view on the next place, and the panel's commands
-			int touch = ap.frmGame_.buildCommand_.command_.Find(c => c.type_ == game.BuildCommand.TYPE_MODE_CHANGE).touch_;
-			TouchComponent change = Touches().Find(c => (c.value & 0xFFFF) == touch);	// 切替
-			Tap(change.x + change.width / 2, change.y + change.height / 2);
+			TapCommand(ap, game.BuildCommand.TYPE_BACK);	// 戻る takes the last station back
+			Assert.Equal(2, ap.frmGame_.editLift_.node_.Count);
+			DecideOn(ap, map.mapchips_[7][6]);
+			TapCommand(ap, game.BuildCommand.TYPE_MODE_CHANGE);	// 切替
 			DecideOn(ap, map.mapchips_[7][3]);
 			Assert.Equal(lifts + 1, map.liftSet_.Count);
 			Assert.Equal(4, map.liftSet_[lifts].node_.Count);
@@ -748,6 +749,16 @@ namespace Program.Tests
 			Assert.Equal(lift.node_.Select(n => n.parent_), changed.node_.Select(n => n.parent_));
 			Assert.Same(changed, ((LiftSet.Node)map.mapchips_[11][11].building_).liftSet_);
 			Assert.Equal(0, ap.player_.GetMoney());
+
+			// its 撤去 command takes it down; the last lift's is refused with the game's dialog
+			foreach (LiftSet down in new[] { changed, map.liftSet_[0] }) {
+				DecideOn(ap, down.node_[0].parent_);
+				Assert.True(PressUntil(() => ap.frmGame_.buildCommand_ != null && FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// after a talk the place began
+				TapCommand(ap, game.BuildCommand.TYPE_DESTRUCT);
+			}
+			Assert.True(TopIs(SubForm.TYPE_DIALOG));
+			Assert.Single(map.liftSet_);
+			Assert.DoesNotContain(changed, map.liftSet_);
 		}
 
 		// The view scrolled to the chip (as a drag does), under the cursor at its middle, and the select key pressed.
