@@ -93,10 +93,13 @@ namespace Program.Tests
 			return ap;
 		}
 
-		// A new game with its opening talks turned over, the map on top.
+		// A new game with its opening talks turned over, the map on top. The talks that come at random times (a guest with a
+		// booking, the night's opening) are marked seen: each takes the view to its place, closing a command panel a test opened.
 		static AppData StartOnTheMap()
 		{
-			return TalksTurnedOver(Start(null));
+			AppData ap = TalksTurnedOver(Start(null));
+			foreach (int id in new[] { EventData.EV_RESERVE_GUEST, EventData.EV_OPEN_NIGHT }) ap.eventList_[id].exeNum_ = 1;
+			return ap;
 		}
 
 		// The opening talks of a new game on the map turned over.
@@ -499,7 +502,8 @@ namespace Program.Tests
 		}
 
 		// 建築's modes on the map, each decided by the select key on the cursor's cell: a facility built there at its cost,
-		// then 移動 (the facility chosen, then its new place: moved with its figures), then 撤去 (removed).
+		// then 移動 (the facility chosen, then its new place: moved with its figures), then 撤去 (removed); the same by a
+		// facility's own commands.
 		[Fact]
 		public void AFacilityIsBuiltMovedAndRemovedWithTheSelectKey()
 		{
@@ -527,6 +531,21 @@ namespace Program.Tests
 
 			ap.frmGame_.DestructMode(0);
 			DecideOn(ap, to);
+			Assert.Null(to.building_);
+
+			// the same by its commands on the map: 移動, then the place decided; 撤去
+			ap.frmGame_.ChangeState(GameForm.STATE_NONE);
+			ap.frmGame_.BuildChip(at, bench, 1, false);
+			foreach (var (from, type) in new[] { (at, game.BuildCommand.TYPE_MOVE), (to, game.BuildCommand.TYPE_DESTRUCT) }) {
+				DecideOn(ap, from);
+				Assert.True(PressUntil(() => ap.frmGame_.buildCommand_ != null && FormManager.GetInstance().GetTopForm() == ap.frmGame_));	// after a talk the place began
+				TapCommand(ap, type);
+				if (type == game.BuildCommand.TYPE_MOVE) {
+					DecideOn(ap, to);
+					Assert.Null(at.building_);
+					Assert.Same(bench, to.building_.GetModel());
+				}
+			}
 			Assert.Null(to.building_);
 		}
 
