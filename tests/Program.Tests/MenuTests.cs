@@ -1783,7 +1783,8 @@ namespace Program.Tests
 			Assert.False(PressUntil(() => other.IsExe()));
 		}
 
-		// 開発 → 商品開発: a restaurant's dish not yet on its menu, its materials held, is developed on the decide key with them.
+		// 開発 → 商品開発: a restaurant's dish not yet on its menu, its materials held, is developed on the decide key with them
+		// and their price for the facility; without that money, it is not.
 		[Fact]
 		public void CreatingAFoodDevelopsItWithItsMaterials()
 		{
@@ -1798,9 +1799,20 @@ namespace Program.Tests
 			SubForm goods = (SubForm)FormManager.GetInstance().GetTopForm();	// its dishes
 			Frame();
 			goods.scrollList_.select_ = goods.scrollList_.list_.FindIndex(o => ((object[])o)[0] == food);
+			long price = food.script_.Sum(m => (long)m[1] * ap.harvestList_[m[0]].GetCost(model));	// the materials' price for the facility
+			Assert.True(0 < price);
+
+			// without their price in hand, nothing is developed
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, price - 1 - ap.player_.GetMoney());
+			for (int f = 0; f < 3; f++) Frame();
+			Press(KeyCode.Return);
+			Assert.False(model.CheckFoodFind(food));
+			Assert.Equal(had, Array.ConvertAll(food.script_, m => ap.harvestList_[m[0]].GetNum()));
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_DEBUG, 1);
 
 			Assert.True(PressUntil(() => model.CheckFoodFind(food)));
 			for (int i = 0; i < had.Length; i++) Assert.Equal(had[i] - food.script_[i][1], ap.harvestList_[food.script_[i][0]].GetNum());
+			Assert.Equal(0, ap.player_.GetMoney());
 		}
 
 		// 情報 → 施設一覧: a row for each kind of facility built on the map, with how many stand, and their running costs' total;
