@@ -1111,7 +1111,7 @@ namespace Program.Tests
 			Assert.Equal(rows - form.scrollList_.showMax_ / 2, form.scrollList_.scrollValue_ / 2);
 		}
 
-		// 資源一覧's rows all stand whole in its list, the last one shown too.
+		// 資源一覧's rows all stand whole in its list, the last one shown too; a row decided shows that resource.
 		[Fact]
 		public void TheResourceListsRowsAreAllWhole()
 		{
@@ -1122,6 +1122,19 @@ namespace Program.Tests
 			List<TouchComponent> rows = Touches().FindAll(c => (c.value & ~0xFFFF) == 1966080);
 			Assert.Equal(6, rows.Count);
 			Assert.All(rows, r => Assert.Equal(rows[0].height, r.height));
+
+			// a row decided shows that resource: its count of its most, its seasons, and what it is made from
+			Harvest made = Array.Find(ap.harvestList_, h => 0 < h.create_.Length);
+			SubForm list = (SubForm)FormManager.GetInstance().GetTopForm();
+			list.scrollList_.select_ = list.scrollList_.list_.IndexOf(made);
+			Press(KeyCode.Return);
+			Frame();
+			Assert.True(TopIs(SubForm.TYPE_HARVEST_INFO));
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == made.name_);
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == made.GetNum() + "/" + made.GetMaxNum());
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "×" + made.create_[0][1]);
+			Press(KeyCode.Return);
+			Assert.Same(list, FormManager.GetInstance().GetTopForm());
 		}
 
 		// A spot's information is sold once: bought, it leaves the list, and the next visit does not offer it.
