@@ -1826,6 +1826,10 @@ namespace Program.Tests
 			Assert.True(PressUntil(() => model.CheckFoodFind(food)));
 			for (int i = 0; i < had.Length; i++) Assert.Equal(had[i] - food.script_[i][1], ap.harvestList_[food.script_[i][0]].GetNum());
 			Assert.Equal(0, ap.player_.GetMoney());
+			Frame();
+			Assert.True(TopIs(SubForm.TYPE_NEW_MENU));	// 新メニュー: the dish, until the decide key
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == food.name_);
+			Assert.True(PressUntil(() => !TopIs(SubForm.TYPE_NEW_MENU)));
 		}
 
 		// 情報 → 施設一覧: a row for each kind of facility built on the map, with how many stand, and their running costs' total;
