@@ -1419,6 +1419,27 @@ namespace Program.Tests
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains("1/3"));
 		}
 
+		// 秘書Tips, the main menu's button (its key 1): the tip of an achievement not yet met, until the decide key.
+		[Fact]
+		public void TheSecretarysTipsShowAnAchievementNotYetMet()
+		{
+			AppData ap = StartOnTheMap();
+			ap.eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talk seen
+			foreach (Achieve a in ap.achieveList_) a.find_ = 1;
+			Achieve tip = Array.Find(ap.achieveList_, a => 0 < a.tips_.Length);
+			tip.find_ = 0;
+			tip.clear_ = 1;
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
+			for (int f = 0; f < 10; f++) Frame();
+
+			Press(KeyCode.Alpha1);
+			Frame();
+
+			Assert.True(TopIs(SubForm.TYPE_ACHIEVE));
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == tip.GetName());
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
+		}
+
 		// With every contract slot taken, the decide key on a sponsor signs nothing.
 		[Fact]
 		public void NoSponsorSignsWithNoContractSlotLeft()
