@@ -1419,7 +1419,8 @@ namespace Program.Tests
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains("1/3"));
 		}
 
-		// 秘書Tips, the main menu's button (its key 1): the tip of an achievement not yet met, until the decide key.
+		// 秘書Tips, the main menu's button (its key 1): the tip of an achievement not yet met, until the decide key; 大会 when a
+		// cup is lined up.
 		[Fact]
 		public void TheSecretarysTipsShowAnAchievementNotYetMet()
 		{
@@ -1438,6 +1439,16 @@ namespace Program.Tests
 			Assert.True(TopIs(SubForm.TYPE_ACHIEVE));
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == tip.GetName());
 			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
+
+			// in winter, with a cup lined up, the button is 大会 instead: the race list
+			Assert.True(ap.IsWinter());
+			ap.rallyDataList_[0].find_ = 0;
+			ap.rallyDataList_[0].entrantWait_ = 1;
+			ap.eventList_[EventData.EV_RALLY_ENTRY_GUIDE].exeNum_ = 1;	// its guide seen
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
+			for (int f = 0; f < 10; f++) Frame();
+			Press(KeyCode.Alpha1);
+			Assert.True(TopIs(SubForm.TYPE_RACE));
 		}
 
 		// With every contract slot taken, the decide key on a sponsor signs nothing.
