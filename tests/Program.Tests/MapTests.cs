@@ -272,6 +272,10 @@ namespace Program.Tests
 			Assert.Equal(money - cost, ap.player_.GetMoney());
 			Assert.Equal(cost, ap.player_.moneyTable_[Player.MONEY_TYPE_RUNNING][Player.MONEY_MONTH][1]);
 			Assert.Equal(0, map.liftRunningCost_);	// settled: the next month starts from nothing
+			for (int f = 0; f < 60; f++) ap.player_.ProMonthlyReport();	// 月間報告 come in and opened, as the map's frames bring it
+			UnityEngine.Frame.Begin();
+			ap.player_.DrawMonthlyReport(new bririlin.unity.ui.Graphics(), 240, 0);
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains(ext.util.Lib.CommaMoney(cost)));	// its 維持費
 		}
 
 		// The map's static layer, drawn once and moved as the view scrolls, holds the whole map, not only the chips in view.
