@@ -200,6 +200,33 @@ namespace Program.Tests
 			Assert.Equal(21000, Continue(ap));	// the save on leaving alone continues
 		}
 
+		// ｼｽﾃﾑ's ゲーム終了 asks first; はい saves the game on leaving and ends the application, and つづきから takes it up.
+		[Fact]
+		public void TheMenusGameEndAsksThenSavesAndEndsTheApplication()
+		{
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
+			MenuTests.TalksTurnedOver(ap);
+			ap.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + ap.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE]] = -1;	// none of the player's own
+			ap.eventList_[data.EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talk seen
+			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 1234);
+			long money = ap.player_.GetMoney();
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
+			for (int f = 0; f < 10; f++) MenuTests.Frame();
+			foreach (KeyCode key in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.UpArrow, KeyCode.Return }) {
+				MenuTests.Press(key);	// ｼｽﾃﾑ, its last entry
+				for (int f = 0; f < 3; f++) MenuTests.Frame();
+			}
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == MyFormBase.LT("ゲームを終了します"));
+
+			MenuTests.Press(KeyCode.LeftArrow);	// はい (いいえ is chosen first)
+			Assert.True(MenuTests.PressUntil(() => FormManager.GetInstance().GetFormsNum() == 0));
+
+			Assert.True(UnityEngine.Application.quitRequested);
+			Assert.Equal(money, Continue(ap));
+		}
+
 		// A month's end in play saves the game by itself (the map screen's next frame after the month closes): つづきから
 		// takes up the new month.
 		[Fact]
