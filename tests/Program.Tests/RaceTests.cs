@@ -382,7 +382,7 @@ namespace Program.Tests
 			Frame();	// its soft keys come the frame after
 			Frame(KeyCode.Escape);
 			Frame();
-			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "棄権しますか");
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == MyFormBase.LT("棄権しますか"));
 			for (int f = 0; f < 100 && FormManager.GetInstance().GetCurrentForm() == race; f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// はい
 
 			Assert.Same(ap.frmGame_, FormManager.GetInstance().GetCurrentForm());
