@@ -533,6 +533,8 @@ namespace Program.Tests
 			Assert.Equal(-1, guest.bag_);	// a skier's bag goes in a locker, as a day guest's does
 		}
 
+		// A guest of a group staying at the hotel takes the free bed of a room built; each sleep there pays the room's fee,
+		// and after the second they leave it for home.
 		[Fact]
 		public void AHotelGuestTakesTheFreeBedOfABuiltRoom()
 		{
@@ -552,6 +554,13 @@ namespace Program.Tests
 			HumanCustomer guest = room.visitHuman_[0];
 			Assert.True(guest.groupID_ == group && guest.lodging_);
 			Assert.Equal(0, guest.roomBedIndex_);
+
+			// each sleep pays the room's fee; after the second they leave for home, and the bed is free again
+			Frames(ap, 40000, () => room.visitHuman_[0] != guest);
+			Assert.Equal(2, guest.sleepCount_);
+			Assert.Equal(2 * room.GetVisitFee(), room.monthlyProfit_);
+			Assert.Null(room.visitHuman_[0]);
+			Assert.Equal(-1, guest.roomAx_);
 		}
 
 		// Each place's chance is its rate over the best one's (ChoiceBuild), so the liked shop is chosen most.
