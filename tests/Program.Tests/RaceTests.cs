@@ -310,6 +310,18 @@ namespace Program.Tests
 			Assert.Equal(wax.id_, ap.player_.rallyItem_[0]);
 		}
 
+		// The rally's race for its first entrant, on ski 0, run to its start.
+		static RaceForm RaceStarted(AppData ap, RallyData rally)
+		{
+			Customer c = (Customer)rally.GetEntrant(true)[0];
+			c.SetEquip(ap.skiList_[0]);
+			RaceForm race = new RaceForm(rally.id_, c);
+			FormManager.GetInstance().ChangeCurrentForm(race, false);
+			Frame();
+			for (int f = 0; f < 600 && !race.IsPlayState(); f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// its start
+			return race;
+		}
+
 		// A race item taken to the race (スピードワックス, a boost) is used on its key as the racer runs: spent, and the racer
 		// boosts.
 		[Fact]
@@ -321,12 +333,7 @@ namespace Program.Tests
 			wax.Add(1);
 			int had = wax.GetNum();
 			ap.player_.rallyItem_[0] = wax.id_;	// as the entry's アイテム row puts it
-			Customer c = (Customer)rally.GetEntrant(true)[0];
-			c.SetEquip(ap.skiList_[0]);
-			RaceForm race = new RaceForm(rally.id_, c);
-			FormManager.GetInstance().ChangeCurrentForm(race, false);
-			Frame();
-			for (int f = 0; f < 600 && !race.IsPlayState(); f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// its start
+			RaceForm race = RaceStarted(ap, rally);
 			Assert.False(race.GetPlayer().IsBoost());
 
 			Frame(KeyCode.Alpha3);	// the first item's key
@@ -342,15 +349,10 @@ namespace Program.Tests
 		{
 			AppData ap = NewGame();
 			RallyData rally = ap.rallyDataList_[0];
-			Customer c = (Customer)rally.GetEntrant(true)[0];
-			c.SetEquip(ap.skiList_[0]);
 			Harvest prize = ap.harvestList_[rally.prizeForParticipation_[0]];
 			int had = prize.GetNum();
 			long money = ap.player_.GetMoney();
-			RaceForm race = new RaceForm(rally.id_, c);
-			FormManager.GetInstance().ChangeCurrentForm(race, false);
-			Frame();
-			for (int f = 0; f < 600 && !race.IsPlayState(); f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// its start
+			RaceForm race = RaceStarted(ap, rally);
 			Racer player = race.GetPlayer();
 			List<Racer> racers = (List<Racer>)typeof(RaceForm).GetField("racer_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(race);
 
@@ -372,12 +374,7 @@ namespace Program.Tests
 			AppData ap = NewGame();
 			RallyData rally = ap.rallyDataList_[0];
 			long best = rally.clearTime_;
-			Customer c = (Customer)rally.GetEntrant(true)[0];
-			c.SetEquip(ap.skiList_[0]);
-			RaceForm race = new RaceForm(rally.id_, c);
-			FormManager.GetInstance().ChangeCurrentForm(race, false);
-			Frame();
-			for (int f = 0; f < 600 && !race.IsPlayState(); f++) Frame(f % 8 == 0 ? KeyCode.Return : KeyCode.None);	// its start
+			RaceForm race = RaceStarted(ap, rally);
 
 			Frame();	// its soft keys come the frame after
 			Frame(KeyCode.Escape);
