@@ -93,12 +93,14 @@ namespace Program.Tests
 			return ap;
 		}
 
-		// A new game with its opening talks turned over, the map on top. The talks that come at random times (a guest with a
-		// booking, the night's opening) are marked seen: each takes the view to its place, closing a command panel a test opened.
+		// A new game with its opening talks turned over, the map on top. The talks that come at times the frames' pace decides
+		// (the menu's opening and the cups' guide after it, a guest with a booking, the night's opening) are marked seen: each
+		// comes over the screen a test has open.
 		static AppData StartOnTheMap()
 		{
 			AppData ap = TalksTurnedOver(Start(null));
-			foreach (int id in new[] { EventData.EV_RESERVE_GUEST, EventData.EV_OPEN_NIGHT }) ap.eventList_[id].exeNum_ = 1;
+			foreach (int id in new[] { EventData.EV_MENU_OPEN, EventData.EV_RALLY_ENTRY_GUIDE, EventData.EV_RESERVE_GUEST, EventData.EV_OPEN_NIGHT })
+				ap.eventList_[id].exeNum_ = 1;
 			return ap;
 		}
 
@@ -127,7 +129,6 @@ namespace Program.Tests
 			AppData ap = StartOnTheMap();
 			ap.hisyoList_[1].purchased_ = 1;	// as the shop gives her
 			try {
-				ap.eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talk seen
 				FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
 				for (int f = 0; f < 10; f++) Frame();
 				foreach (KeyCode key in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Alpha7 }) {
@@ -1425,7 +1426,6 @@ namespace Program.Tests
 		public void TheSecretarysTipsShowAnAchievementNotYetMet()
 		{
 			AppData ap = StartOnTheMap();
-			ap.eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talk seen
 			foreach (Achieve a in ap.achieveList_) a.find_ = 1;
 			Achieve tip = Array.Find(ap.achieveList_, a => 0 < a.tips_.Length);
 			tip.find_ = 0;
@@ -1444,7 +1444,6 @@ namespace Program.Tests
 			Assert.True(ap.IsWinter());
 			ap.rallyDataList_[0].find_ = 0;
 			ap.rallyDataList_[0].entrantWait_ = 1;
-			ap.eventList_[EventData.EV_RALLY_ENTRY_GUIDE].exeNum_ = 1;	// its guide seen
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
 			for (int f = 0; f < 10; f++) Frame();
 			Press(KeyCode.Alpha1);
@@ -1575,7 +1574,6 @@ namespace Program.Tests
 		{
 			AppData ap = StartOnTheMap();
 			GameForm game = ap.frmGame_;
-			ap.eventList_[EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talk seen
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
 			for (int f = 0; f < 10; f++) Frame();
 			foreach (KeyCode key in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Alpha9 }) {

@@ -209,7 +209,7 @@ namespace Program.Tests
 			FormManager.GetInstance().ChangeCurrentForm(ap.frmGame_, false);
 			MenuTests.TalksTurnedOver(ap);
 			ap.sysSave_.ints[AppData.SYSSAVEI_SAVE1_DATE + ap.sysSave_.ints[AppData.SYSSAVEI_CURRENT_SAVE]] = -1;	// none of the player's own
-			ap.eventList_[data.EventData.EV_MENU_OPEN].exeNum_ = 1;	// its first talk seen
+			foreach (int id in new[] { data.EventData.EV_MENU_OPEN, data.EventData.EV_RALLY_ENTRY_GUIDE }) ap.eventList_[id].exeNum_ = 1;	// their talks seen
 			ap.player_.AddMoney(game.Player.MONEY_TYPE_OTHER, 1234);
 			long money = ap.player_.GetMoney();
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
