@@ -1656,6 +1656,7 @@ namespace Program.Tests
 		{
 			AppData ap = StartOnTheMap();
 			foreach (int id in new[] { EventData.EV_MENU_OPEN, EventData.EV_FIRST_OPEN_BUILD, EventData.EV_ADVERT_OPEN }) ap.eventList_[id].exeNum_ = 1;	// their first talks seen
+			foreach (RallyData cup in ap.rallyDataList_) cup.find_ = 1;	// none lined up: 運営's list begins with 広告
 			KeyCode down = KeyCode.DownArrow, decide = KeyCode.Return;
 			foreach (var (keys, type) in new[] { (new[] { decide }, SubForm.TYPE_BUILD_2), (new[] { down, down, decide, decide }, SubForm.TYPE_ADVERT),
 				(new[] { down, down, down, decide, down, decide }, SubForm.TYPE_CUSTOMER_LIST) }) {
