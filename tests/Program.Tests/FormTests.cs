@@ -13,8 +13,13 @@ using main;
 using surface;
 using Xunit;
 
-public class FormTests
+public class FormTests : System.IDisposable
 {
+	// These tests make managers of their own; the one a popped form's Push falls back to is put back after each.
+	static readonly FieldInfo current_ = typeof(FormManagerBase).GetField("current_", BindingFlags.NonPublic | BindingFlags.Static);
+	readonly object manager_ = current_.GetValue(null);
+	public void Dispose() { current_.SetValue(null, manager_); }
+
 	class Form : FormBase
 	{
 		public List<string> log_ = new List<string>();

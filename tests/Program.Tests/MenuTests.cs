@@ -1420,6 +1420,36 @@ namespace Program.Tests
 			Assert.Contains(UnityEngine.Frame.Texts, t => t.text.Contains("1/3"));
 		}
 
+		// 秘書Tips, the main menu's button (its key 1): the tip of an achievement not yet met, until the decide key; 大会 when a
+		// cup is lined up.
+		[Fact]
+		public void TheSecretarysTipsShowAnAchievementNotYetMet()
+		{
+			AppData ap = StartOnTheMap();
+			foreach (Achieve a in ap.achieveList_) a.find_ = 1;
+			Achieve tip = Array.Find(ap.achieveList_, a => 0 < a.tips_.Length);
+			tip.find_ = 0;
+			tip.clear_ = 1;
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
+			for (int f = 0; f < 10; f++) Frame();
+
+			Press(KeyCode.Alpha1);
+			Frame();
+
+			Assert.True(TopIs(SubForm.TYPE_ACHIEVE));
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == tip.GetName());
+			Assert.True(PressUntil(() => FormManager.GetInstance().GetTopForm() == ap.frmGame_));
+
+			// in winter, with a cup lined up, the button is 大会 instead: the race list
+			Assert.True(ap.IsWinter());
+			ap.rallyDataList_[0].find_ = 0;
+			ap.rallyDataList_[0].entrantWait_ = 1;
+			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_MAIN_MENU));
+			for (int f = 0; f < 10; f++) Frame();
+			Press(KeyCode.Alpha1);
+			Assert.True(TopIs(SubForm.TYPE_RACE));
+		}
+
 		// With every contract slot taken, the decide key on a sponsor signs nothing.
 		[Fact]
 		public void NoSponsorSignsWithNoContractSlotLeft()
@@ -1827,6 +1857,10 @@ namespace Program.Tests
 			Assert.True(PressUntil(() => model.CheckFoodFind(food)));
 			for (int i = 0; i < had.Length; i++) Assert.Equal(had[i] - food.script_[i][1], ap.harvestList_[food.script_[i][0]].GetNum());
 			Assert.Equal(0, ap.player_.GetMoney());
+			Frame();
+			Assert.True(TopIs(SubForm.TYPE_NEW_MENU));	// 新メニュー: the dish, until the decide key
+			Assert.Contains(UnityEngine.Frame.Texts, t => t.text == food.name_);
+			Assert.True(PressUntil(() => !TopIs(SubForm.TYPE_NEW_MENU)));
 		}
 
 		// 情報 → 施設一覧: a row for each kind of facility built on the map, with how many stand, and their running costs' total;
