@@ -89,7 +89,7 @@ public class FormTests : System.IDisposable
 	[Fact]
 	public void RecordsSurviveARestart()
 	{
-		UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "uires-rs-" + System.Guid.NewGuid());
+		UnityEngine.Application.persistentDataPath = Path.Combine(Program.Tests.StartTests.Temp, "uires-rs-" + System.Guid.NewGuid());
 		RecordStore.CreateRecordStore();
 		RecordStore rs = RecordStore.OpenRecordStore(0);
 		rs.AddRecord(16);

@@ -16,7 +16,7 @@ namespace Program.Tests
 	{
 		static readonly Lazy<AppData> game_ = new Lazy<AppData>(() =>
 		{
-			UnityEngine.Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "maptests-" + Guid.NewGuid());
+			UnityEngine.Application.persistentDataPath = System.IO.Path.Combine(StartTests.Temp, "maptests-" + Guid.NewGuid());
 			new UnityEngine.GameObject("Main").AddComponent(typeof(Main));
 			for (int f = 0; f < 2000 && !(IApplication.GetCurrentApp().GetFormManager().GetTopForm() is form.TitleForm); f++)
 			{

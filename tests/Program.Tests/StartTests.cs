@@ -19,14 +19,14 @@ namespace Program.Tests
 	{
 		public class Boot : IDisposable
 		{
-			public readonly string file_ = Path.Combine(Path.GetTempPath(), "start-server-" + Guid.NewGuid() + ".json");
+			public readonly string file_ = Path.Combine(Temp, "start-server-" + Guid.NewGuid() + ".json");
 			public GameServer.Server server_;
 			readonly GameObject main_;
 
 			public Boot()
 			{
 				StartServer();
-				Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid(), "Android", "data", "Program", "files");	// as on the device
+				Application.persistentDataPath = Path.Combine(Temp, "start-" + Guid.NewGuid(), "Android", "data", "Program", "files");	// as on the device
 				if (IApplication.GetCurrentApp() == null) {
 					ForgetService();
 					main_ = new GameObject("Main");
@@ -49,6 +49,14 @@ namespace Program.Tests
 				server_.Stop();
 				if (main_ != null) UnityEngine.Object.Destroy(main_);
 			}
+		}
+
+		// What the tests write goes under one folder of the system's temp, taken away when the run ends.
+		internal static readonly string Temp = Directory.CreateTempSubdirectory("program-tests-").FullName;
+
+		static StartTests()
+		{
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(Temp, true); } catch (IOException) { } };	// a game thread may still be writing
 		}
 
 		readonly Boot boot_;
