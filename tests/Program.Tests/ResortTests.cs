@@ -705,6 +705,15 @@ namespace Program.Tests
 			Assert.Same(a, c.GetLink()[0]);
 			Assert.Same(a, b.GetLink()[0]);
 			Assert.Same(a, c.GetLink()[0]);	// again, after the search from b
+
+			// a skier's rank that only the top of the lift right above reaches still finds the bottom lift
+			LiftSet low = lift(h - 2), high = lift(h - 7);
+			high.node_[1] = new LiftSet.Node(map.mapchips_[0][0], high);	// the map's top corner
+			low.node_[1] = new LiftSet.Node(row(h - 1), low);
+			low.riseLink_.Add(high);
+			int rank = high.node_[1].parent_.GetElevationRank();
+			Assert.True(1 < rank - low.node_[1].parent_.GetElevationRank());
+			Assert.True(low.CheckRank(rank));
 		}
 
 		// Removing a lift sends home everyone riding it, two to a chair as well.

@@ -158,7 +158,12 @@ namespace game.map
 			bool check = false;
 			for (int num = 0; num < this.riseLink_.Count; num++)
 			{
-				LiftSet._CheckRank(ref check, this.riseLink_[num], rank);
+				LiftSet liftSet = this.riseLink_[num];
+				if (LiftSet.ColRank(liftSet.node_[liftSet.node_.Count - 1].parent_.GetElevationRank(), rank))
+				{
+					return true;
+				}
+				LiftSet._CheckRank(ref check, liftSet, rank);
 			}
 			return check;
 		}
