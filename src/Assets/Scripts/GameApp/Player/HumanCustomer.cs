@@ -588,7 +588,7 @@ namespace game
 			if (hikingGetHarvest_
         != null && 0 < hikingGetHarvest_.Count) {
         var chk = GetUnderChip();
-        if (chk.baseType_ == 2 && chk.hideID_ == -1) {
+        if (chk != null && chk.baseType_ == 2 && chk.hideID_ == -1) {
           ClearScript();
           AddCommandGetCustomerHarvest();
           AddCommandGoSkiPreparationBuild(3, LOCKER_RUCK_OUT);
