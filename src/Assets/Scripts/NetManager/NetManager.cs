@@ -307,7 +307,7 @@ public abstract class NetManager : MonoBehaviour
     public bool Connect(string host,int port)
     {
         IPAddress hostIP = IPAddress.Parse(host);
-        IPEndPoint ie = new IPEndPoint(hostIP, serverPort);
+        IPEndPoint ie = new IPEndPoint(hostIP, port);
 
         m_socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         if (m_socket == null)
@@ -387,7 +387,7 @@ public abstract class NetManager : MonoBehaviour
                             if (p != null)
                             {
                                 OnPacket(p);
-                            foreach (int key in revCallBackDic.Keys)
+                            foreach (int key in new List<int>(revCallBackDic.Keys))
                             {
                                 if (key == (int)p.m_packetType)
                                 {
@@ -451,7 +451,7 @@ public abstract class NetManager : MonoBehaviour
                         if (p != null)
                         {
                             OnPacket(p);
-                            foreach (int key in revCallBackDic.Keys)
+                            foreach (int key in new List<int>(revCallBackDic.Keys))
                             {
                                 if (key == (int)p.m_packetType)
                                 {
@@ -538,6 +538,7 @@ public abstract class NetManager : MonoBehaviour
             {
                 Debug.Log("The Protobuf serializer is error!");
                 yield return 0;
+                continue;
             }
             int size = (int)ms.Length;
             size += 6;
