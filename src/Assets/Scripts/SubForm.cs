@@ -624,7 +624,7 @@ namespace form {
 					AddTouch(g, x, y, w, dy, Click(TYPE_INVENTION_COMPLETE, 1, 1));
 				}
 
-				if (this.processStep_ == 0) {
+				if (this.processStep_ == 0 && value1_ != 3) {
 					g.PopClip();
 				}
 			}
