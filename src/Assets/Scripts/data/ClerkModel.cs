@@ -176,10 +176,10 @@ namespace data
 			{
 				// 鍵だよー
 				img = apdat_.resGame_.img[keySp_[1]];
-				x1	= bagSp_[2];
-				y1	= bagSp_[3];
-				w	= bagSp_[4];
-				h	= bagSp_[5];
+				x1	= keySp_[2];
+				y1	= keySp_[3];
+				w	= keySp_[4];
+				h	= keySp_[5];
 			}
 			else if(imgNo == 3)
 			{
