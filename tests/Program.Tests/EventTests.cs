@@ -138,6 +138,22 @@ namespace Program.Tests
 			}
 		}
 
+		// A won cup or a found spot in an event's terms does not settle them: a later term that fails still holds the event back.
+		[Fact]
+		public void ATermAfterAWonCupOrAFoundSpotStillCounts()
+		{
+			Boot();
+			AppData ap = AppData.GetInstance();
+			ap.NewGame(0, string.Empty, false, 0, false, null, 0);
+			ap.rallyDataList_[0].clearNum_ = 1;
+			ap.spotList_[0].active_ = true;
+			int[] moreMoney = { EventData.TERM_MONEY, (int)ap.player_.GetMoney() + 1, 1 };
+
+			Assert.True(EventData.Term(new[] { new[] { EventData.TERM_RALLY_CLERA, 0 }, new[] { EventData.TERM_SPOT, 0 } }));
+			Assert.False(EventData.Term(new[] { new[] { EventData.TERM_RALLY_CLERA, 0 }, moreMoney }));
+			Assert.False(EventData.Term(new[] { new[] { EventData.TERM_SPOT, 0 }, moreMoney }));
+		}
+
 		static int EventImages(List<Customer> found)
 		{
 			SubForm ev = SubForm.CreateFindCustoemr(found, "");

@@ -1174,7 +1174,10 @@ namespace data
                     //指定レースのクリア
                     else if (tp == TERM_RALLY_CLERA)
                     {
-                        return apdat_.rallyDataList_[term[1]].IsWin();
+                        if (!apdat_.rallyDataList_[term[1]].IsWin())
+                        {
+                            return false;
+                        }
                     }
 
                     //条件を満たすスポンサー数
@@ -1450,7 +1453,10 @@ namespace data
                     //スポット発見
                     else if (tp == TERM_SPOT)
                     {
-                        return apdat_.spotList_[term[1]].active_;
+                        if (!apdat_.spotList_[term[1]].active_)
+                        {
+                            return false;
+                        }
                     }
                     //転倒カウント
                     else if (tp == TERM_FALL_DOWN_COUNT)
