@@ -26,7 +26,11 @@ namespace main
                     if (Config.PRINT) Log.Info("書き込み失敗:step-" + i);
                     ResourceManager res = (ResourceManager)resource[i][1];
                     int[] recordIDs = (int[])resource[i][0];
-                    if (res == null) continue;
+                    if (res == null)
+                    {
+                        if (i == resource.Length - 1) return false;
+                        continue;
+                    }
                     res.Dispose();
                     AppData.Gc();
 
