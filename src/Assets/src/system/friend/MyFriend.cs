@@ -29,7 +29,7 @@ namespace system.friend
 	            INTRODUCTION_SUBJECT = result;
 	            INTRODUCTION_APPLY_SUBJECT = result;
 	            INTRODUCTION_APPLY_TEXT = BririlinText.LT("I'd like to be friends in Dream House Days for Android. Please approve my request!");
-	            INTRODUCTION_TEXT = BririlinText.LT("Try Dream House Days for Android and search for the ID \"<0>\" to find me.<br><br>You can download the app here:<br>") + "http://friend-portal.example/friend/?gm=" + bririlin.common.cfg.Config.PID + "&dl=store";
+	            INTRODUCTION_TEXT = BririlinText.LT("Try Dream House Days for Android and search for the ID \"<0>\" to find me.<br><br>You can download the app here:<br>").Replace("<0>", "<1>") + "http://friend-portal.example/friend/?gm=" + bririlin.common.cfg.Config.PID + "&dl=store";
 			}
             PLAY_BONUS_INTERVAL_MINUTE = 0;
             PLAY_BONUS_MAX = 0;
