@@ -386,6 +386,34 @@ namespace Program.Tests
 			Assert.Equal(best, rally.clearTime_);
 		}
 
+		// A racer whose rally skill favours its style (スキー) gains that skill's value as a percentage of its own skill.
+		[Fact]
+		public void ARallySkillForTheRacersStyleRaisesItsSkillByItsPercentage()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			Customer c = (Customer)rally.GetEntrant(true)[0];
+			c.SetEquip(ap.skiList_[0]);
+			c.style_ = 0;
+			c.interest_ = c.maxInterest_;
+			RallySkill skill = ap.rallySkillList_[c.rallySkill_];
+			int type = skill.type_, value = skill.value_;
+			skill.type_ = RallySkill.TYPE_SKI;
+			skill.value_ = 50;
+			try {
+				RaceForm race = new RaceForm(rally.id_, c);
+				FormManager.GetInstance().ChangeCurrentForm(race, false);
+				Frame();
+				int plain = c.GetEquipParam(1);	// as the racer took it
+
+				Assert.NotEqual(50, plain * 50 / 100);
+				Assert.Equal(plain + plain * 50 / 100, race.GetPlayer().skill_);
+			} finally {
+				skill.type_ = type;
+				skill.value_ = value;
+			}
+		}
+
 		// The race's speed and distances are in km/h and m until the config turns them to mph and ft.
 		[Fact]
 		public void TheRacesUnitsAreTheConfigs()

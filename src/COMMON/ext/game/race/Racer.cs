@@ -147,7 +147,7 @@ namespace game.race
             if (0 < addSkill)
             {
                 int addVal = skill_ * addSkill / TENSION_MAX;
-                skill_ += addSkill;
+                skill_ += addVal;
             }
             charm_ = model.GetEquipParam(2);
         }
