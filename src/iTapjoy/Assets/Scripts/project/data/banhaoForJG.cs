@@ -78,7 +78,7 @@ namespace Assets.Scripts.data
 		{
 			string path = IApplication.GetCurrentApp().GetDataPath() + "/HighLevelPlayer";
 			PathKit.CreateDirIfNotExists(path);
-			FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
+			FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write);
 			BinaryWriter binaryWriter = new BinaryWriter(fileStream);
 			binaryWriter.Flush();
 			binaryWriter.BaseStream.Seek(0, SeekOrigin.Begin);																//写入指针方位
