@@ -17,14 +17,12 @@ namespace ext.util
 		private static System.Collections.Generic.List<object> list_;
 		private static System.Collections.Generic.List<System.Exception> exception_;
 		private static object queueLock_;
-		private static object removeLock_;
 
 		static ThreadPool() {
 			threadMax_ = 0;
 			list_ = new System.Collections.Generic.List<object>();
 			exception_ = new System.Collections.Generic.List<System.Exception>();
 			queueLock_ = new object();
-			removeLock_ = new object();
 
 			SetThreadMin();
 		}
@@ -63,7 +61,12 @@ namespace ext.util
 		public static bool IsWork()
 		{
 			if(list_.Count == 0 && 0 < exception_.Count){
-				throw exception_[0];
+				System.Exception e;
+				lock(queueLock_){
+					e = exception_[0];
+					exception_.Clear();
+				}
+				throw e;
 			}
 			return 0 < list_.Count;
 		}
@@ -86,10 +89,12 @@ namespace ext.util
 			try {
 				callback(obj2);
 			} catch(System.Exception e){
-				exception_.Add(e);
+				lock(queueLock_){
+					exception_.Add(e);
+				}
 				Log.Info(e);
 			}
-			lock(removeLock_){
+			lock(queueLock_){
 				list_.Remove(state);
 			}
 		}
