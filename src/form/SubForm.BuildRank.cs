@@ -38,7 +38,7 @@ namespace form
 			
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("アイテム購入"), focus_, list_.Count);
 
-			apdat_.DrawBox(g, TYPE_START_GAME, TYPE_BALANCE_TABLE, 203, 131, false);
+			apdat_.DrawBox(g, 10, 37, 203, 131, false);
 
 			string itemName = string.Empty;
 			string itemNameWithNum = string.Empty;
@@ -80,10 +80,10 @@ namespace form
 			g.DrawString2(itemName, 112, 23, Graphics.HCENTER);
 
 			// アイテム	
-			int x = TYPE_GET_EVENT_2; // 横
-			int y = TYPE_NEW_MENU; // 縦
+			int x = 68; // 横
+			int y = 40; // 縦
 			int w = 90;
-			int h = TYPE_ALL_INFO;
+			int h = 63;
 
 			int num = 0;
 
@@ -103,7 +103,7 @@ namespace form
 				g.PushBlendMode(Graphics.BlendMode_Color, num);
 			}
 
-			apdat_.resWindow_.DrawSeb(g, x, y, TYPE_EQUIP_LIST);
+			apdat_.resWindow_.DrawSeb(g, x, y, 22);
 
 			if (num != 0)
 			{
@@ -114,8 +114,8 @@ namespace form
 
 			if (itemType == 0 || itemType == 1)
 			{
-				int imgX = x + (w - TYPE_HARVEST_INFO) / 2;
-				int imgY = y + (h - TYPE_HARVEST_INFO) / 2;
+				int imgX = x + (w - 48) / 2;
+				int imgY = y + (h - 48) / 2;
 
 				g.PushMatrix(Matrix.Scale(3, 3, 0, 0));
 
@@ -186,9 +186,9 @@ namespace form
 
 			if (IsHalfDay())
 			{
-				apdat_.resCom_.DrawSeb(g, 19, y + offsetY - TYPE_ADVERT + 2, 85);
+				apdat_.resCom_.DrawSeb(g, 19, y + offsetY - 18 + 2, 85);
 			}
-			g.SetColor(TYPE_CONTRACT_EVENT, TYPE_HARVEST_INFO, 170);
+			g.SetColor(28, 48, 170);
 			g.DrawString(LF("10"), LT("値段"), 19, y + offsetY);
 			if (apdat_.player_.GetMoney() < drawCost)
 			{
@@ -198,16 +198,16 @@ namespace form
 			// 持っている数
 			if (0 <= thisNum)
 			{
-				g.SetColor(TYPE_CONTRACT_EVENT, TYPE_HARVEST_INFO, 170);
+				g.SetColor(28, 48, 170);
 				g.DrawString(LF("10,-10"), LT("所有"), 143, y + offsetY);
 				g.DrawString(LT("個"), 198, y + offsetY);
-				apdat_.DrawNumImage(g, TYPE_CHIP_ADD_RESOURCE, thisNum, 194, y + offsetY, 0, Graphics.RIGHT);
+				apdat_.DrawNumImage(g, 38, thisNum, 194, y + offsetY, 0, Graphics.RIGHT);
 			}
 
-			int[] textBoardPos = DrawBoard(g, TYPE_WEB, 117, 0, 199);
+			int[] textBoardPos = DrawBoard(g, 12, 117, 0, 199);
 
 			g.SetColor(255, 255, 255);
-			g.PushFont(TYPE_START_GAME);
+			g.PushFont(10);
 			g.DrawString2(text, textBoardPos[0] + textBoardPos[2] / 2, textBoardPos[1] + textBoardPos[3] / 2, Graphics.HCENTER | Graphics.VCENTER);
 			g.PopFont();
 
@@ -228,7 +228,7 @@ namespace form
 		private void InitFoodAddExp()
 		{
 			// ページ数で初期化
-			qary1_ = new java.util.Vector[Lib.GetPageMax(chipModel_.foodList_.Count, TYPE_START_GAME)];
+			qary1_ = new java.util.Vector[Lib.GetPageMax(chipModel_.foodList_.Count, 10)];
             // 全ての餌に与える経験値
 			int totalGiveExp = value1_;
             // 初期化
@@ -243,9 +243,9 @@ namespace form
 			value2_ = totalGiveExp;
 			for (int i = 0; i < chipModel_.foodList_.Count; i++)
 			{
-				int loopPage = i % TYPE_START_GAME;
+				int loopPage = i % 10;
 				int w = 86;
-				int h = TYPE_CHIP_INFO;
+				int h = 32;
 				int x = loopPage / 5 * w;
 				int y = loopPage % 5 * h;
 				int yAdd = loopPage * 2;
@@ -259,7 +259,7 @@ namespace form
 				}
 
 				// 移動データ,フード,現在のパラメータ配列
-				qary1_[i / TYPE_START_GAME].AddElement(new object[]{new int[]{x, y, -60, yAdd, 0, totalGiveExp, 0}, food, nowParams});
+				qary1_[i / 10].AddElement(new object[]{new int[]{x, y, -60, yAdd, 0, totalGiveExp, 0}, food, nowParams});
 			}
 		}
 
@@ -428,7 +428,7 @@ namespace form
 					else if (processStep_ == 5)
 					{
 						// 餌のパラメータが上昇した音
-						apdat_.PlaySe(TYPE_ADVERT);
+						apdat_.PlaySe(18);
 						processStep_ = 6;
 					}
 				}
@@ -538,50 +538,50 @@ namespace form
 					object[] itemAry = (object[]) scene.ElementAt(i);
 					int[] idData = (int[]) itemAry[0];
 					Food food = (Food) itemAry[1];
-					g.SetClip(idData[0] + TYPE_START_GAME, idData[1] + 20, 30, 30);
+					g.SetClip(idData[0] + 10, idData[1] + 20, 30, 30);
 					g.SetColor(Graphics.GetColorOfRGB(153, 172, 237));
-					g.FillRect(idData[0] + idData[2] + TYPE_START_GAME, idData[1] + 20, 30, 30);
-					food.DrawIcon(g, idData[0] + idData[2] + TYPE_INVENTION + TYPE_START_GAME - 8, idData[1] + 20 + TYPE_FIND_INVENTION - 2 - TYPE_INVENTION_COMPLETE);
+					g.FillRect(idData[0] + idData[2] + 10, idData[1] + 20, 30, 30);
+					food.DrawIcon(g, idData[0] + idData[2] + 15 + 10 - 8, idData[1] + 20 + 30 - 2 - 16);
 					g.ClearClip();
 
 					if (processStep_ == 7)
 					{
-						apdat_.resCom_.DrawSeb(g, idData[0] + TYPE_START_GAME + TYPE_CHIP_INFO, idData[1] + 20 + TYPE_START_GAME, TYPE_BUILD_LIST_PAGE_2);
-						apdat_.DrawNumImage(g, 0 >= idData[6] ? TYPE_INVENTION : TYPE_MOVE_CAMERA, food.lv_, idData[0] + TYPE_START_GAME + TYPE_HARVEST_INFO, idData[1] + 20 + 9, 0, Graphics.LEFT);
-						Lib.DrawMater(g, apdat_.resWindow_, 64, idData[0] + TYPE_START_GAME + TYPE_ADVERT_EFFECT, idData[1] + 20 + 20, food.lvo_.GetNextExpRatio(), null);
+						apdat_.resCom_.DrawSeb(g, idData[0] + 10 + 32, idData[1] + 20 + 10, 73);
+						apdat_.DrawNumImage(g, 0 >= idData[6] ? 15 : 14, food.lv_, idData[0] + 10 + 48, idData[1] + 20 + 9, 0, Graphics.LEFT);
+						Lib.DrawMater(g, apdat_.resWindow_, 64, idData[0] + 10 + 31, idData[1] + 20 + 20, food.lvo_.GetNextExpRatio(), null);
 					}
 					else
 					{
 						int preExpRanking = food.lvo_.GetNextExpRatio();
-                        g.SetClip(idData[0] + TYPE_START_GAME + TYPE_ADVERT_EFFECT, idData[1] + 20 + 8, 50, 20);
+                        g.SetClip(idData[0] + 10 + 31, idData[1] + 20 + 8, 50, 20);
 						int scrollMax = 50;
 						int scrollX = Graph.Easing(-scrollMax, 0, 8, idData[4], Graph.R_OUT);
 
 						if (food.lvo_.IsLvMax())
 						{
                             // LvMax時は残り経験値を表示しない
-                            apdat_.resCom_.DrawSeb(g, idData[0] + TYPE_START_GAME + TYPE_ADVERT_EFFECT + 9 + scrollX + 3, idData[1] + 20 + TYPE_START_GAME, 7);
+                            apdat_.resCom_.DrawSeb(g, idData[0] + 10 + 31 + 9 + scrollX + 3, idData[1] + 20 + 10, 7);
 						}
 						else if (processStep_ == 1)
 						{
-							int WW = TYPE_INVENTION;
-							int rX = idData[0] + TYPE_START_GAME + TYPE_ADVERT_EFFECT + scrollX + TYPE_FOOD_ADD_EXP;
-							int rY = idData[1] + 20 + TYPE_START_GAME;
+							int WW = 15;
+							int rX = idData[0] + 10 + 31 + scrollX + 50;
+							int rY = idData[1] + 20 + 10;
 							int w = Lib.GetNumWidth(idData[5]);
-							apdat_.resCom_.DrawSeb(g, rX - w * 8 - TYPE_START_GAME, rY + 1, WW, TYPE_MOVE_CAMERA);
+							apdat_.resCom_.DrawSeb(g, rX - w * 8 - 10, rY + 1, WW, 14);
 							apdat_.DrawNumImage(g, WW, idData[5], rX, rY, 0, Graphics.RIGHT);
 						}
 						else
 						{
-							apdat_.DrawNumImage(g, TYPE_INVENTION, food.lvo_.GetNextExp(), idData[0] + TYPE_START_GAME + TYPE_ADVERT_EFFECT + scrollX + TYPE_FOOD_ADD_EXP, idData[1] + 20 + TYPE_START_GAME, 0, Graphics.RIGHT);
+							apdat_.DrawNumImage(g, 15, food.lvo_.GetNextExp(), idData[0] + 10 + 31 + scrollX + 50, idData[1] + 20 + 10, 0, Graphics.RIGHT);
 						}
 						scrollX = Graph.Easing(-scrollMax, 0, 8, idData[4], Graph.R_OUT);
-						Lib.DrawMater(g, apdat_.resWindow_, 64, idData[0] + TYPE_START_GAME + TYPE_ADVERT_EFFECT + scrollX, idData[1] + 20 + 20, preExpRanking, null);
+						Lib.DrawMater(g, apdat_.resWindow_, 64, idData[0] + 10 + 31 + scrollX, idData[1] + 20 + 20, preExpRanking, null);
                         g.ClearClip();
 						
                         if (processStep_ == 2 && (value1_ / 8) % 2 == 0 && 0 < idData[6])
 						{
-							apdat_.resCom_.DrawSeb(g, idData[0] + TYPE_START_GAME + TYPE_CHIP_INFO + TYPE_RALLY_CEREMONY, idData[1] + 20, TYPE_RECEIVE_BILLING);
+							apdat_.resCom_.DrawSeb(g, idData[0] + 10 + 32 + 24, idData[1] + 20, 75);
 						}
 					}
 				}
@@ -590,7 +590,7 @@ namespace form
 				{
 					if (blink_ && (value1_ / 8) % 2 == 0)
 					{
-						apdat_.resCom_.DrawSeb(g, 178, 178, TYPE_LINK_GET, 3);
+						apdat_.resCom_.DrawSeb(g, 178, 178, 47, 3);
 					}
 				}
 
@@ -639,10 +639,10 @@ namespace form
 
 					for (int i = 0; i < Food.PARAM_LIST.Length; i++)
 					{
-						int xx = TYPE_NEW_MENU;
-						int yy = i * TYPE_INVENTION_END;
+						int xx = 40;
+						int yy = i * 17;
 						g.SetColor(255, 255, 255);
-						g.DrawString(Food.PARAM_LIST[i], TYPE_RALLY_ITEM_SELECT + xx, TYPE_LIFT_INFO + yy - 2);
+						g.DrawString(Food.PARAM_LIST[i], 23 + xx, 36 + yy - 2);
 						g.SetColor(170, 197, 255);
 
 						int preVal = 0;
@@ -660,14 +660,14 @@ namespace form
 							continue;
 						}
 
-						g.SetClip(TYPE_ALL_INFO + xx, TYPE_FIND_INVENTION + yy, 41, 20);
+						g.SetClip(63 + xx, 30 + yy, 41, 20);
 						int scrollY = Graph.Easing((i + 1) * 20, 0, 20, frame_, Graph.R_OUT);
-						Lib.DrawCommaNum(g, preVal, TYPE_BUILD_2 + xx, TYPE_LIFT_INFO + yy + scrollY - 1, 1, 0, 1);
+						Lib.DrawCommaNum(g, preVal, 65 + xx, 36 + yy + scrollY - 1, 1, 0, 1);
 						g.ClearClip();
                     }
 					if (blink_ && (value1_ / 8) % 2 == 0)
 					{
-						apdat_.resCom_.DrawSeb(g, 179, 80, TYPE_WEB);
+						apdat_.resCom_.DrawSeb(g, 179, 80, 12);
 					}
 				}
 			}
@@ -727,7 +727,7 @@ namespace form
 				}
 			});
 				
-			scrollList_ = new ScrollList(values, 7, TYPE_ADVERT, 1, 0);
+			scrollList_ = new ScrollList(values, 7, 18, 1, 0);
 
 			int ii = scrollList_.list_.IndexOf(build_);
 			if (0 <= ii)
@@ -766,7 +766,7 @@ namespace form
 				Building building = scrollList_.GetSelectItem<Building>();
 				int[] cp = building.parent_.GetCellCenter();
 				formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
-				apdat_.frmGame_.AddCommandCamera(cp[0], cp[1], TYPE_START_GAME, true);
+				apdat_.frmGame_.AddCommandCamera(cp[0], cp[1], 10, true);
 				return Pop();
 			}
 			if (apdat_.IsPushSoftLabel(3))
@@ -782,9 +782,9 @@ namespace form
 
 			int plusH = 5 - 1;
 
-			int[] boxPos = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_FIND_CUSTOMER + plusH - TYPE_INVENTION_COMPLETE, 203, 129, false);
+			int[] boxPos = apdat_.DrawBox(g, 10, 35 + plusH - 16, 203, 129, false);
 			scrollList_.DrawScrollBar(g, boxPos[0] + boxPos[2] + 2, boxPos[1], boxPos[3], true, false);
-			scrollList_.DrawList(g, TYPE_WEB, TYPE_BALANCE_TABLE + plusH - TYPE_ADVERT, 1, TYPE_BALANCE_TABLE + plusH - TYPE_ADVERT, 221, 129, DrawBuildRankBox, true, false, true);
+			scrollList_.DrawList(g, 12, 37 + plusH - 18, 1, 37 + plusH - 18, 221, 129, DrawBuildRankBox, true, false, true);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString(LT("タッチで施設へ移動"), 112, 156, Graphics.HCENTER);
 		}
@@ -816,8 +816,8 @@ namespace form
 
 			if (!model.IsInterestChip(false) && evType != 0 && evType != 1)
 			{
-				apdat_.resCom_.DrawSeb(g, infoX - TYPE_INVENTION_COMPLETE - 8, infoY, TYPE_INVENTION, TYPE_INVENTION);
-				apdat_.resCom_.DrawSeb(g, infoX - 8 - 8, infoY, TYPE_INVENTION, TYPE_INVENTION);
+				apdat_.resCom_.DrawSeb(g, infoX - 16 - 8, infoY, 15, 15);
+				apdat_.resCom_.DrawSeb(g, infoX - 8 - 8, infoY, 15, 15);
 			}
 			else
 			{
@@ -827,26 +827,26 @@ namespace form
 				}
 				else if (evType == 1)
 				{
-					apdat_.DrawNumImage(g, TYPE_MOVE_CAMERA, building.GetGuestNum(), infoX - 8, infoY, 0, Graphics.RIGHT);
-					apdat_.resCom_.DrawSeb(g, infoX - 8, infoY + 1, TYPE_MOVE_CAMERA, TYPE_STYLE_SELECT);
+					apdat_.DrawNumImage(g, 14, building.GetGuestNum(), infoX - 8, infoY, 0, Graphics.RIGHT);
+					apdat_.resCom_.DrawSeb(g, infoX - 8, infoY + 1, 14, 21);
 				}
 				else if (evType == 2)
 				{
-					apdat_.DrawNumImage(g, TYPE_MOVE_CAMERA, building.buildCombo_.Count + building.buildSpot_.Count, infoX - 8, infoY, 0, Graphics.RIGHT);
-					apdat_.resCom_.DrawSeb(g, infoX - 8, infoY + 1, TYPE_MOVE_CAMERA, TYPE_EQUIP_LIST);
+					apdat_.DrawNumImage(g, 14, building.buildCombo_.Count + building.buildSpot_.Count, infoX - 8, infoY, 0, Graphics.RIGHT);
+					apdat_.resCom_.DrawSeb(g, infoX - 8, infoY + 1, 14, 22);
 				}
 				else if (evType == 3)
 				{
-					apdat_.DrawNumImage(g, TYPE_MOVE_CAMERA, building.GetPopular(), infoX - 8, infoY, 0, Graphics.RIGHT);
+					apdat_.DrawNumImage(g, 14, building.GetPopular(), infoX - 8, infoY, 0, Graphics.RIGHT);
 				}
 				else if (evType == 4)
 				{
-					apdat_.DrawNumImage(g, TYPE_MOVE_CAMERA, building.GetEnvironment(), infoX - 8, infoY, 0, Graphics.RIGHT);
+					apdat_.DrawNumImage(g, 14, building.GetEnvironment(), infoX - 8, infoY, 0, Graphics.RIGHT);
 				}
 			}
-			g.SetColor(TYPE_HARVEST_PROCESS_EVENT, TYPE_CHIP_UPDATE_EVENT_2, TYPE_RECEIVE_BILLING);
-			g.FillRect(x, y + TYPE_INVENTION_COMPLETE + 1, 199, 1);
-			return new int[] {199, TYPE_INVENTION_COMPLETE};
+			g.SetColor(62, 67, 75);
+			g.FillRect(x, y + 16 + 1, 199, 1);
+			return new int[] {199, 16};
 		}
 
 		/// <summary>
@@ -887,24 +887,24 @@ namespace form
 			LiftModel lm = apdat_.liftModelList_[value1_];
 
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("施設情報"));
-			int[] boxPos = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 119, false);
+			int[] boxPos = apdat_.DrawBox(g, 10, 36, 203, 119, false);
 
 			g.SetColor(AppData.COLOR_FONT_BLACK);
-			g.DrawString(lm.name_, boxPos[0] + 4, boxPos[1] - TYPE_MOVE_CAMERA + 1);
+			g.DrawString(lm.name_, boxPos[0] + 4, boxPos[1] - 14 + 1);
 
 			g.SetColor(AppData.COLOR_FONT_BLUE);
-			g.DrawString(LT("維持費"), boxPos[0] + boxPos[2] - 4 - TYPE_SEASON_END, boxPos[1] - TYPE_MOVE_CAMERA + 1, Graphics.RIGHT);
-			Lib.DrawMoney(g, lm.buildRunningCost_, boxPos[0] + boxPos[2] - 4, boxPos[1] - TYPE_MOVE_CAMERA + 1, Graphics.RIGHT, 1);
+			g.DrawString(LT("維持費"), boxPos[0] + boxPos[2] - 4 - 56, boxPos[1] - 14 + 1, Graphics.RIGHT);
+			Lib.DrawMoney(g, lm.buildRunningCost_, boxPos[0] + boxPos[2] - 4, boxPos[1] - 14 + 1, Graphics.RIGHT, 1);
 
 			int CX = boxPos[0] + (boxPos[2] - 90) / 2;
 			int CY = boxPos[1] + 4;
-			apdat_.resWindow_.DrawSeb(g, CX, CY, TYPE_EQUIP_LIST);
+			apdat_.resWindow_.DrawSeb(g, CX, CY, 22);
 			lm.Draw(g, CX + 2, CY + 2);
 
-			int[] textBoard = DrawBoard(g, TYPE_WEB, 108, 0, 199);
+			int[] textBoard = DrawBoard(g, 12, 108, 0, 199);
 
 			g.SetColor(255, 255, 255);
-			g.PushFont(TYPE_AUTO_SAVE);
+			g.PushFont(11);
 			Lib.DrawString2(g, lm.explain_, textBoard[0] + textBoard[2] / 2, textBoard[1] + textBoard[3] / 2, Graphics.HCENTER | Graphics.VCENTER, 2);
 			g.PopFont();
 
