@@ -22,20 +22,20 @@ namespace form
 		{
 			ChipModel model = chip_.building_.GetModel ();
 			int page = ext.util.Lib.CheckLength(chipPage_, chipPageScroll_) ? chipPage_[chipPageScroll_] : -1;
-			int px = TYPE_START_GAME;
-			int py = TYPE_LIFT_INFO;
+			int px = 10;
+			int py = 36;
 			int pw = 203;
 			int ph = 131;
 			
 			if (page == 1) {
-				py = TYPE_RALLY_CEREMONY;
+				py = 24;
 			} else if (page == 2 || page == 5) {
-				py -= TYPE_WEB;
-				ph += TYPE_MOVE_CAMERA;
+				py -= 12;
+				ph += 14;
 			} else if (page == 0) {
 				ph += 2;
 			} else if (page == 4) {
-				py -= TYPE_WEB;
+				py -= 12;
 			}
 
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT ("施設情報"), chipPageScroll_, chipPage_.Count);
@@ -46,11 +46,11 @@ namespace form
 			
 			if (chipPageScroll_ == 0) {
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(model.name_, box[0] + 4, box[1] - TYPE_MOVE_CAMERA + 1);
+				g.DrawString(model.name_, box[0] + 4, box[1] - 14 + 1);
 
 				g.SetColor(AppData.COLOR_FONT_BLUE);
-				g.DrawString(LT("維持費"), box[0] + box[2] - 4 - TYPE_HARVEST_INFO - 2, box[1] - TYPE_MOVE_CAMERA + 1, Graphics.RIGHT);
-				Lib.DrawMoney (g, model.GetRunningCost(), box[0] + box[2] - 4, box[1] - TYPE_MOVE_CAMERA + 1, Graphics.RIGHT);
+				g.DrawString(LT("維持費"), box[0] + box[2] - 4 - 48 - 2, box[1] - 14 + 1, Graphics.RIGHT);
+				Lib.DrawMoney (g, model.GetRunningCost(), box[0] + box[2] - 4, box[1] - 14 + 1, Graphics.RIGHT);
 			}
 			
 			if (model.type_ == 7) {
@@ -64,11 +64,11 @@ namespace form
 							//アイコンと館内満足度
 							model.DrawThumbnail(g, cx, cy);
 							if (apdat_.player_.CheckEventFlag(9)) {
-								model.DrawBonusLv(g, cx + 4, cy + TYPE_ALL_INFO + 4, TYPE_RANK_UP);
+								model.DrawBonusLv(g, cx + 4, cy + 63 + 4, 45);
 							}
 
 							//数値表
-							apdat_.DrawBox(g, 108, TYPE_NEW_TALK, 104, TYPE_PUMPKIN, true);
+							apdat_.DrawBox(g, 108, 54, 104, 49, true);
 							object[][] list = new object[][] {
 								new object[] { LT("料金"), building.GetDefVisitFee(), -1 },
 								new object[] { AppData.MANAGE_LIST[0][1], building.GetPopular(), 0 },
@@ -78,8 +78,8 @@ namespace form
 							};
 
 							for (int i = 0; i < list.Length; i++) {
-								int fx = cx + 90 + TYPE_START_GAME - 4;
-								int fy = cy + i * TYPE_INVENTION_COMPLETE + 1;
+								int fx = cx + 90 + 10 - 4;
+								int fy = cy + i * 16 + 1;
 								int rx = box[0] + box[2] - 4;
 								
 								if (i == 4) {
@@ -91,13 +91,13 @@ namespace form
 								object obj = param[1];
 
 								g.SetColor(AppData.COLOR_FONT_BLUE);
-								g.DrawString (title, fx + (param.Length <= 2 ? 0 : TYPE_INVENTION_COMPLETE), fy);
+								g.DrawString (title, fx + (param.Length <= 2 ? 0 : 16), fy);
 								
 								//アイコンがあれば
 								if (2 < param.Length) {
 									int iconIndex = (int)param[2];
 									if (iconIndex == -1) {
-										apdat_.resCom_.DrawSeb(g, fx, fy, TYPE_NEW_MENU);
+										apdat_.resCom_.DrawSeb(g, fx, fy, 40);
 									} else {
 										apdat_.DrawManageIcon (g, fx, fy - 2, iconIndex);
 									}
@@ -106,13 +106,13 @@ namespace form
 								//値
 								if (i == 0) {
 									if (0 < model.foodList_.Count) {
-										Lib.DrawMoney (g, (int)obj, rx - TYPE_WEB, fy, Graphics.RIGHT);
-										apdat_.resCom_.DrawSeb (g, rx - 4 - 5, fy + 2, TYPE_BUILD_LIST_2);
+										Lib.DrawMoney (g, (int)obj, rx - 12, fy, Graphics.RIGHT);
+										apdat_.resCom_.DrawSeb (g, rx - 4 - 5, fy + 2, 72);
 									} else {
 										Lib.DrawMoney (g, (int)obj, rx, fy, Graphics.RIGHT);
 									}
 								} else if (i == 1 || i == 2) {
-									apdat_.DrawNumImage (g, TYPE_CHIP_ADD_RESOURCE, (int)obj, rx, fy, 0, Graphics.RIGHT);
+									apdat_.DrawNumImage (g, 38, (int)obj, rx, fy, 0, Graphics.RIGHT);
 								} else if (i == 3) {
 									Lib.DrawCommaNum (g, (int)obj, rx, fy, Graphics.RIGHT);
 								} else if (i == 4) {
@@ -121,43 +121,43 @@ namespace form
 								}
 							}
 
-							int[] cbox = DrawBoard(g, TYPE_WEB, 122, 0, 199);
+							int[] cbox = DrawBoard(g, 12, 122, 0, 199);
 							g.SetColor(255, 255, 255);
-							g.PushFont(TYPE_AUTO_SAVE);
-							Lib.DrawString2(g, model.explain_, cbox[0] + cbox[2] / 2, cbox[1] + cbox[3] / 2, TYPE_CUSTOMER_DETAIL, Graphics.HCENTER);
+							g.PushFont(11);
+							Lib.DrawString2(g, model.explain_, cbox[0] + cbox[2] / 2, cbox[1] + cbox[3] / 2, 34, Graphics.HCENTER);
 							g.PopFont();
 						}
 					} else if (page == 1) {//興味
-						scrollList_.DrawScrollBar (g, box[0] + box[2] + 2, box[1] + TYPE_INVENTION_COMPLETE + 2, box[3] - TYPE_ADVERT, true);
+						scrollList_.DrawScrollBar (g, box[0] + box[2] + 2, box[1] + 16 + 2, box[3] - 18, true);
 						
-						g.PushFont(TYPE_AUTO_SAVE);
+						g.PushFont(11);
 						g.DrawString (LT("興味が高いほどお客さんの満足度ｱｯﾌﾟ"), 112, 157, Graphics.HCENTER);
 						g.PopFont();
 						
 						if (scrollList_.scrollValue_ == 0) {
-							DrawFunBox (g, LT("<0>への興味", building.GetModel().name_), building.interest_, TYPE_FOOD_ADD_EXP);
+							DrawFunBox (g, LT("<0>への興味", building.GetModel().name_), building.interest_, 50);
 						} else {
-							apdat_.resWindow_.DrawSeb (g, 11, 25, TYPE_FIND_INVENTION);
+							apdat_.resWindow_.DrawSeb (g, 11, 25, 30);
 						
 							g.SetColor (AppData.COLOR_FONT_BLACK);
 							g.DrawString (LT("利用客詳細"), 111, 28, Graphics.HCENTER);
 
 							g.PushOrigin(g.GetOriginX(), g.GetOriginY());
 							int ox = -10;
-							int oy = TYPE_START_GAME;
+							int oy = 10;
 					
 							g.SetColor(214, 255, 237);
-							g.FillRect(95 + ox, TYPE_LIFT_DETAIL + oy, 52, 90);
-							g.FillRect(163 + ox, TYPE_LIFT_DETAIL + oy, 52, 90);
+							g.FillRect(95 + ox, 52 + oy, 52, 90);
+							g.FillRect(163 + ox, 52 + oy, 52, 90);
 							
-							g.SetColor(TYPE_INVENTION_END, 80, 255);
+							g.SetColor(17, 80, 255);
 							g.DrawString (Customer.GENDER_LIST[0], 106, 47);
 							g.SetColor(255, 2, 2);
 							g.DrawString (Customer.GENDER_LIST[1], 172, 47);
 							
 							for (int j = 0; j < building.interest_.Length; j++) {
 								g.SetColor(AppData.COLOR_FONT_BLACK);
-								g.DrawString (Customer.AGE_LIST[j], 26, TYPE_FIND_PROCESS_SKILL + TYPE_RALLY_CEREMONY * j);
+								g.DrawString (Customer.AGE_LIST[j], 26, 66 + 24 * j);
 							
 								for (int k = 0; k < building.interest_[j].Length; k++) {
 									int type = building.interest_[j][k];
@@ -166,16 +166,16 @@ namespace form
 									if (type <= 0)
 										continue;
 	
-									g.SetColor(k != 0 ? Graphics.GetColorOfRGB(230, 0, TYPE_ADVERT) : Graphics.GetColorOfRGB(3, 96, 175));
+									g.SetColor(k != 0 ? Graphics.GetColorOfRGB(230, 0, 18) : Graphics.GetColorOfRGB(3, 96, 175));
 	
-									int dx = 95 + k * TYPE_GET_EVENT_2 - TYPE_WEB;
-									int dy = TYPE_SEASON_END + j * TYPE_RALLY_CEREMONY;
-									int bottomType = k != 0 ? TYPE_CHECK_VERSION : TYPE_INVENTION;
-									apdat_.DrawNumImage (g, bottomType, building.guestNum_[j][k], dx + TYPE_LIFT_DETAIL - 8 - 8, dy + oy, 0, Graphics.RIGHT);
-									apdat_.resCom_.DrawSeb(g, dx + TYPE_LIFT_DETAIL - 8 - 8, dy + 1 + oy, bottomType, TYPE_STYLE_SELECT);
+									int dx = 95 + k * 68 - 12;
+									int dy = 56 + j * 24;
+									int bottomType = k != 0 ? 13 : 15;
+									apdat_.DrawNumImage (g, bottomType, building.guestNum_[j][k], dx + 52 - 8 - 8, dy + oy, 0, Graphics.RIGHT);
+									apdat_.resCom_.DrawSeb(g, dx + 52 - 8 - 8, dy + 1 + oy, bottomType, 21);
 									
-									g.PushClip(dx - 20 - TYPE_START_GAME, dy, 30, 22);
-									Lib.DrawSebUV(g, apdat_.resWindow_, TYPE_PUMPKIN, dx - 6 + (j != 3 ? 0 : -2), dy + TYPE_SPONSOR + 5, myIndex, apdat_.IsWinter() ? 0 : 1, 0, null);
+									g.PushClip(dx - 20 - 10, dy, 30, 22);
+									Lib.DrawSebUV(g, apdat_.resWindow_, 49, dx - 6 + (j != 3 ? 0 : -2), dy + 26 + 5, myIndex, apdat_.IsWinter() ? 0 : 1, 0, null);
 									g.PopClip();
 								}
 							}
@@ -183,15 +183,15 @@ namespace form
 							g.PopOrigin();
 						}
 					} else if (page == 2) {//影響を与えるアイテム
-						apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, TYPE_FIND_INVENTION);
+						apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, 30);
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString(StringUtil.Replace(LT("<0>に影響のある施設"), model.name_), 112, box[1] + 3, Graphics.HCENTER);
 					
 						if (0 < scrollList_.list_.Count) {
-							scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + TYPE_ADVERT, box[3] - TYPE_ADVERT, true);
-							scrollList_.DrawList(g, box[0] + 2, box[1] + 1 + TYPE_INVENTION_COMPLETE, box[0] - 20, box[1] + 1 + TYPE_INVENTION_COMPLETE, box[2] + TYPE_NEW_MENU, 83, DrawBuildComboBox, false, true, true);
+							scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + 18, box[3] - 18, true);
+							scrollList_.DrawList(g, box[0] + 2, box[1] + 1 + 16, box[0] - 20, box[1] + 1 + 16, box[2] + 40, 83, DrawBuildComboBox, false, true, true);
 						
-							int[] cbox = DrawBoard(g, TYPE_WEB, 122, 0, 199);
+							int[] cbox = DrawBoard(g, 12, 122, 0, 199);
 
 							object obj = scrollList_.GetSelectItem (scrollList_.select_);
 							if (obj is object[]) {
@@ -200,7 +200,7 @@ namespace form
 								if (param[0] is BuildCombo) {
 									BuildCombo combo = (BuildCombo)param[0];
 							
-									g.PushFont(TYPE_START_GAME);
+									g.PushFont(10);
 									g.SetColor(255, 255, 255);
 									g.DrawString(LT("興味への影響"), cbox[0] + 4, cbox[1] + 4);
 									g.PopFont();
@@ -211,13 +211,13 @@ namespace form
 											int myIndex = combo.interest_[age].Length * age + gender;
 											if (val == 0) continue;
 									
-											int dx = cbox[0] + TYPE_GAME_FORM_EVENT * age + TYPE_STYLE_SELECT * gender + 6 - 4 - 2 + 20;
+											int dx = cbox[0] + 46 * age + 21 * gender + 6 - 4 - 2 + 20;
 											int dy = cbox[1] + cbox[3] - 4;
 									
-											int color = val >= 0 ? TYPE_STYLE_SELECT : TYPE_EQUIP_LIST;
-											Lib.DrawSignNum(g, val, dx, dy - TYPE_SPONSOR + 2, 2, color, val >= 0 ? TYPE_AUTO_SAVE : TYPE_START_GAME);
-											g.PushClip(dx - TYPE_INVENTION, dy - TYPE_SPONSOR + 4, 30, 22);
-											Lib.DrawSebUV(g, apdat_.resWindow_, TYPE_PUMPKIN, dx, dy + 3 + 4 + 2, myIndex, apdat_.IsWinter() ? 0 : 1, 0, null);
+											int color = val >= 0 ? 21 : 22;
+											Lib.DrawSignNum(g, val, dx, dy - 26 + 2, 2, color, val >= 0 ? 11 : 10);
+											g.PushClip(dx - 15, dy - 26 + 4, 30, 22);
+											Lib.DrawSebUV(g, apdat_.resWindow_, 49, dx, dy + 3 + 4 + 2, myIndex, apdat_.IsWinter() ? 0 : 1, 0, null);
 											g.PopClip();
 										}
 									}
@@ -228,15 +228,15 @@ namespace form
 								g.PushFont(9);
 								g.SetColor(255, 255, 255);
 								g.DrawString(sname, cbox[0] + 4, cbox[1] + 4);
-								int sx = g.StringWidth(sname) + cbox[0] + TYPE_INVENTION_COMPLETE + 4;
-								int sy = cbox[1] + 4 + TYPE_WEB - 6;
+								int sx = g.StringWidth(sname) + cbox[0] + 16 + 4;
+								int sy = cbox[1] + 4 + 12 - 6;
 
 								int h = 0;
 								for (int chipIndex = 0; chipIndex < spot.chips_.Length; chipIndex++) {
 									for (int count = 0; count < spot.chips_[chipIndex][1]; count++) {
 										ChipModel smodel = apdat_.chipModelList_[spot.chips_[chipIndex][0]];
-										g.DrawString(smodel.name_, sx, sy + h * TYPE_START_GAME);
-										smodel.DrawBuildTypeIcon(g, sx - TYPE_INVENTION_COMPLETE, sy + h * TYPE_START_GAME - 2);
+										g.DrawString(smodel.name_, sx, sy + h * 10);
+										smodel.DrawBuildTypeIcon(g, sx - 16, sy + h * 10 - 2);
 										h++;
 									}
 								}
@@ -245,17 +245,17 @@ namespace form
 							}
 						} else {
 							g.SetColor(AppData.COLOR_FONT_BLACK);
-							g.DrawString(LT("影響のある施設はありません"), 112, box[1] + TYPE_INVENTION_COMPLETE + TYPE_WEB, Graphics.HCENTER);	
+							g.DrawString(LT("影響のある施設はありません"), 112, box[1] + 16 + 12, Graphics.HCENTER);	
 						}
 					} else if (page == 3) {//商品開発
 						DrawGoodsPage(g, 224, (Building)chip_.building_, chip_.building_.GetModel());
 					} else if (page == 4) {//貸出
-						apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, TYPE_FIND_INVENTION);
+						apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, 30);
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString(StringUtil.Replace(LT("レンタルしている装備品一覧"), model.name_), 112, box[1] + 3, Graphics.HCENTER);
 
-						scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + TYPE_INVENTION_COMPLETE + 2, box[3] - TYPE_ADVERT, true);
-						scrollList_.DrawList(g, box[0], box[1] + 1 + TYPE_INVENTION_COMPLETE, box[0] - 20, box[1] + 1 + TYPE_INVENTION_COMPLETE, box[2] + 20, box[3] - TYPE_ADVERT, DrawBuildComboBox, false, true, true);
+						scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + 16 + 2, box[3] - 18, true);
+						scrollList_.DrawList(g, box[0], box[1] + 1 + 16, box[0] - 20, box[1] + 1 + 16, box[2] + 20, box[3] - 18, DrawBuildComboBox, false, true, true);
 					
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString2(LT("<co=20,20,255><0></co>で装備を強化できます", apdat_.chipModelList_[ChipModel.TUNE_SHOP_ID].name_), 112, 158, Graphics.HCENTER);
@@ -265,7 +265,7 @@ namespace form
 					if (mode_ == 0 && apdat_.player_.CheckEventFlag(9) && model.IsInterestChip()) {
 						DrawDecideButton(g, !model.IsRestaurant() ? LT("資源で強化") : LT("強化・商品開発"), 112, 175, true);
 						if (model.IsRestaurant()) {
-							DrawCreateAndNewMark(g, TYPE_CONTRACT_END_SORT, 173, model.CheckCreateFood(), model.CheckNewFood ());
+							DrawCreateAndNewMark(g, 71, 173, model.CheckCreateFood(), model.CheckNewFood ());
 						}
 					}
 				} else {
@@ -278,18 +278,18 @@ namespace form
 						model.DrawThumbnail(g, cx, cy);
 						
 						//数値表
-						apdat_.DrawBox(g, 108, TYPE_NEW_TALK, 104, TYPE_PUMPKIN, true);
+						apdat_.DrawBox(g, 108, 54, 104, 49, true);
 						object[][] list = new object[][] {
 							new object[] { LT("料金"), building.GetDefVisitFee(), -1 },
 							new object[] { AppData.MANAGE_LIST[2][1], chip_.map_.mood_, 2 },
 							new object[] { LT("ﾎﾞｰﾅｽ"), building.GetVisitFeeBonus() },
 						};
 
-						int[] cbox = DrawBoard(g, TYPE_WEB, 122, 0, 199);
+						int[] cbox = DrawBoard(g, 12, 122, 0, 199);
 
 						for (int i = 0; i < list.Length; i++) {
-							int fx = cx + 90 + TYPE_START_GAME - 4;
-							int fy = cy + i * TYPE_RALLY_CEREMONY + 1;
+							int fx = cx + 90 + 10 - 4;
+							int fy = cy + i * 24 + 1;
 							int rx = box[0] + box[2] - 4;
 							
 							if (0 < i) {
@@ -301,13 +301,13 @@ namespace form
 							object obj = param[1];
 
 							g.SetColor(AppData.COLOR_FONT_BLUE);
-							g.DrawString (title, fx + (param.Length <= 2 ? 0 : TYPE_INVENTION_COMPLETE), fy);
+							g.DrawString (title, fx + (param.Length <= 2 ? 0 : 16), fy);
 							
 							//アイコンがあれば
 							if (2 < param.Length) {
 								int iconIndex = (int)param[2];
 								if (iconIndex == -1) {
-									apdat_.resCom_.DrawSeb(g, fx, fy, TYPE_NEW_MENU);
+									apdat_.resCom_.DrawSeb(g, fx, fy, 40);
 								} else {
 									apdat_.DrawManageIcon (g, fx, fy - 2, iconIndex);
 								}
@@ -317,15 +317,15 @@ namespace form
 							if (i == 0) {
 								Lib.DrawMoney (g, (int)obj, rx, fy, Graphics.RIGHT);
 							} else if (i == 1) {
-								apdat_.DrawNumImage (g, TYPE_CHIP_ADD_RESOURCE, (int)obj, rx, fy, 0, Graphics.RIGHT);
+								apdat_.DrawNumImage (g, 38, (int)obj, rx, fy, 0, Graphics.RIGHT);
 							} else if (i == 2) {
 								Lib.DrawCommaNum (g, (int)obj, rx, fy, Graphics.RIGHT);
 							}
 						}
 
 						g.SetColor(255, 255, 255);
-						g.PushFont(TYPE_AUTO_SAVE);
-						Lib.DrawString2(g, model.explain_, cbox[0] + cbox[2] / 2, cbox[1] + cbox[3] / 2, TYPE_CUSTOMER_DETAIL, Graphics.HCENTER);
+						g.PushFont(11);
+						Lib.DrawString2(g, model.explain_, cbox[0] + cbox[2] / 2, cbox[1] + cbox[3] / 2, 34, Graphics.HCENTER);
 						g.PopFont();
 					}
 					
@@ -365,22 +365,22 @@ namespace form
 			} else {
 				str = LT("アトラクションは<0>", str);
 			}
-			g.SetOrigin(view_.GetSideSoftWidth(false), view_.GetGameHeight() - TYPE_SPONSOR);
+			g.SetOrigin(view_.GetSideSoftWidth(false), view_.GetGameHeight() - 26);
 			int w = view_.GetGameWidth() - view_.GetSideSoftWidth(false) * 2;
-			Lib.DrawWide(g, apdat_.resGame_, TYPE_MOVE_CAMERA, 0, 0, w);
+			Lib.DrawWide(g, apdat_.resGame_, 14, 0, 0, w);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString2(str, view_.GetGameWidth() / 2, 7, Graphics.HCENTER);
 		}
 
 		private void DrawHarvestPage(Graphics g, int[] box)
 		{
-			apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, TYPE_FIND_INVENTION);
+			apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, 30);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
-			g.DrawString(LT("獲得できる資源"), box[0] + TYPE_START_GAME, box[1] + 3, Graphics.LEFT);
-			g.DrawString(LT("獲得時期"), box[0] + box[2] - TYPE_START_GAME, box[1] + 3, Graphics.RIGHT);
+			g.DrawString(LT("獲得できる資源"), box[0] + 10, box[1] + 3, Graphics.LEFT);
+			g.DrawString(LT("獲得時期"), box[0] + box[2] - 10, box[1] + 3, Graphics.RIGHT);
 			
-			scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + TYPE_INVENTION_COMPLETE + 2, box[3] - TYPE_ADVERT, true);
-			scrollList_.DrawList(g, box[0], box[1] + 1 + TYPE_INVENTION_COMPLETE, box[0] - 20, box[1] + 1, box[2] + TYPE_NEW_MENU, box[3] - 2, DrawBuildComboBox, false, true, true);
+			scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + 16 + 2, box[3] - 18, true);
+			scrollList_.DrawList(g, box[0], box[1] + 1 + 16, box[0] - 20, box[1] + 1, box[2] + 40, box[3] - 2, DrawBuildComboBox, false, true, true);
 		}
 
 		//買物リストの形式で
@@ -417,14 +417,14 @@ namespace form
 					if (cmodel.CheckFoodFind(food)) {
 						food.DrawIcon(g, x + 4 + move, y - 1);
 						if (food.lvo_.IsLvMax()) {
-							apdat_.resCom_.DrawSeb(g, x + 4 + TYPE_INVENTION_COMPLETE + move - TYPE_INVENTION_END, y + TYPE_INVENTION_COMPLETE - 7 + 2, TYPE_HISYO_SELECT);
+							apdat_.resCom_.DrawSeb(g, x + 4 + 16 + move - 17, y + 16 - 7 + 2, 74);
 						} else {
-							apdat_.resCom_.DrawSeb(g, x + 4 - 6 + move, y + TYPE_INVENTION_COMPLETE - 8 + 1, TYPE_BUILD_LIST_PAGE_2);
-							apdat_.DrawNumImage(g, TYPE_INVENTION_END, food.lv_, x + 4 + TYPE_INVENTION_COMPLETE + move, y + TYPE_INVENTION_COMPLETE - 7 + 1, 0, Graphics.RIGHT);
+							apdat_.resCom_.DrawSeb(g, x + 4 - 6 + move, y + 16 - 8 + 1, 73);
+							apdat_.DrawNumImage(g, 17, food.lv_, x + 4 + 16 + move, y + 16 - 7 + 1, 0, Graphics.RIGHT);
 						}
 						
 						g.SetColor(AppData.COLOR_FONT_BLACK);
-						g.DrawString(food.name_, x + TYPE_INVENTION_COMPLETE + 4 + move + 2, y + 3);
+						g.DrawString(food.name_, x + 16 + 4 + move + 2, y + 3);
 
 						if (building != null && building.foodStock_[food.id_] <= 0) {
 							g.SetColor(20, 20, 255);
@@ -437,7 +437,7 @@ namespace form
 						food.DrawIcon(g, x + 4 + move, y - 1);
 						g.SetRenderMode();
 						g.SetColor(AppData.COLOR_FONT_BLACK);
-						g.DrawString ("??????", x + TYPE_INVENTION_COMPLETE + 4 + 5, y + 3);
+						g.DrawString ("??????", x + 16 + 4 + 5, y + 3);
 					}
 				} else if (param[0] is BuildCombo) {
 					BuildCombo combo = (BuildCombo)param[0];
@@ -456,11 +456,11 @@ namespace form
 				}
 			} else if (obj is Ski) {
 				Ski ski = (Ski)obj;
-				int move = TYPE_START_GAME;
+				int move = 10;
 
 				ski.DrawIcon(g, x + 4 + move, y);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(ski.name_, x + 4 + TYPE_INVENTION_COMPLETE + 4 + move, y + 3);
+				g.DrawString(ski.name_, x + 4 + 16 + 4 + move, y + 3);
 				Lib.DrawMoney (g, ski.GetRentalPrice(), x + 193 - 2, y + 3 + 1, Graphics.RIGHT);
 			} else if (obj is int[]) {
 				int[] param = (int[])obj;
@@ -472,10 +472,10 @@ namespace form
 					apdat_.resCom_.DrawSeb(g, x - 6, y + 8 + 2, 3);
 				}
 				
-				int move = TYPE_START_GAME;
+				int move = 10;
 				harvest.DrawIcon(g, x + 4 + move, y + 1);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString (harvest.name_, x + 4 + TYPE_INVENTION_COMPLETE + 4 + move, y + 3);
+				g.DrawString (harvest.name_, x + 4 + 16 + 4 + move, y + 3);
 
 				string str = string.Empty;
 				for (int i = 0; i < AppData.SEASON_LIST.Length; i++) {
@@ -490,17 +490,17 @@ namespace form
 				g.DrawString2 (str, x + 193, y + 3, Graphics.RIGHT);
 			}
 
-			g.SetColor(TYPE_HARVEST_PROCESS_EVENT, TYPE_CHIP_UPDATE_EVENT_2, TYPE_RECEIVE_BILLING);
-			g.FillRect(x, y + TYPE_INVENTION_COMPLETE + 1, 193, 1);
-			return new int[]{193, TYPE_INVENTION_COMPLETE};
+			g.SetColor(62, 67, 75);
+			g.FillRect(x, y + 16 + 1, 193, 1);
+			return new int[]{193, 16};
 		}
 
 		private void DrawChipInfo(Graphics g, ChipModel model)
 		{
-			int mx = TYPE_FIND_PROCESS_SKILL;	//BOX内部のx座標
-			int my = TYPE_LINK_GET;				//BOX内部のy座標
+			int mx = 66;	//BOX内部のx座標
+			int my = 47;				//BOX内部のy座標
 			int mw = 90;
-			int mh = TYPE_ALL_INFO;
+			int mh = 63;
 
 			//アイコンと館内満足度
 			model.DrawThumbnail(g, mx, my);
@@ -517,16 +517,16 @@ namespace form
 			
 			if (0 < label.Length) {
 				g.SetColor(20, 20, 255);
-				g.PushFont(TYPE_START_GAME);
-				g.DrawStringBold(label, mx + 4, my + mh - 4 - TYPE_START_GAME, Graphics.GetColorOfRGB(255, 255, 255));
+				g.PushFont(10);
+				g.DrawStringBold(label, mx + 4, my + mh - 4 - 10, Graphics.GetColorOfRGB(255, 255, 255));
 				g.PopFont();
-				apdat_.DrawNumImage (g, TYPE_CHIP_ADD_RESOURCE, val, mx + mw - 4, my + mh - 4 - TYPE_START_GAME, 0, Graphics.RIGHT);
+				apdat_.DrawNumImage (g, 38, val, mx + mw - 4, my + mh - 4 - 10, 0, Graphics.RIGHT);
 			}
 			
-			int[] box = DrawBoard(g, TYPE_WEB, 120, 0, 199);
+			int[] box = DrawBoard(g, 12, 120, 0, 199);
 			g.SetColor(255, 255, 255);
-			g.PushFont(TYPE_AUTO_SAVE);
-			Lib.DrawString2(g, model.explain_, box[0] + box[2] / 2, box[1] + box[3] / 2, TYPE_CUSTOMER_DETAIL, Graphics.HCENTER);
+			g.PushFont(11);
+			Lib.DrawString2(g, model.explain_, box[0] + box[2] / 2, box[1] + box[3] / 2, 34, Graphics.HCENTER);
 			g.PopFont();
 		}
 		private void InitHotelExtension ()
