@@ -196,7 +196,7 @@ namespace form
             {
                 if (this.frame_ == 0)
                 {
-                    MyFormBase.apdat_.PlaySe(TYPE_SPONSOR);
+                    MyFormBase.apdat_.PlaySe(26);
                 }
 
                 this.frame_++;

@@ -19,7 +19,7 @@ namespace form
 	{
 		private int[] DrawAllInfoRaceRecordBox(Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
 		{
-			int heightOne = TYPE_INVENTION_COMPLETE;
+			int heightOne = 16;
 			
 			if(select)
 			{
@@ -35,22 +35,22 @@ namespace form
 			
 			if(data.IsWin())
 			{
-				apdat_.DrawStateIcon(g, x + 2, y + 1, TYPE_MOVE_CAMERA);
+				apdat_.DrawStateIcon(g, x + 2, y + 1, 14);
 			}
 			
-			g.DrawString(data.name_, x + 6 + TYPE_INVENTION_COMPLETE, y + 1 + 3);
+			g.DrawString(data.name_, x + 6 + 16, y + 1 + 3);
 		    
 			if(data.clearTime_ < 0)
 			{
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(LT("記録なし"), x + 199 - TYPE_WEB + 6, y + 4, Graphics.RIGHT|Graphics.TOP);
+				g.DrawString(LT("記録なし"), x + 199 - 12 + 6, y + 4, Graphics.RIGHT|Graphics.TOP);
 			}
 			else
 			{
-				RaceForm.DrawTime(g, data.clearTime_, x + 199 - TYPE_WEB + 6, y + 4);
+				RaceForm.DrawTime(g, data.clearTime_, x + 199 - 12 + 6, y + 4);
 			}
 				
-			g.SetColor(TYPE_HARVEST_PROCESS_EVENT, TYPE_CHIP_UPDATE_EVENT_2, TYPE_RECEIVE_BILLING);
+			g.SetColor(62, 67, 75);
 			g.FillRect(x, y + heightOne + 1, 199, 1);
 			
 			return new int[]{199, heightOne};
@@ -66,35 +66,35 @@ namespace form
 			int iconIndex = (int)pair[2];
 			
 			g.SetColor(AppData.COLOR_FONT_BLACK);
-			g.DrawString(name, x + TYPE_ADVERT, y + 4 - 1);
+			g.DrawString(name, x + 18, y + 4 - 1);
 			
 			int ofsx = -40;
 			
 			if(iconIndex == -2)
 			{
-				HumanCustomer.ExpMulObj.DrawCommaNum(g, num, x + 185 + ofsx, y + 6, 1, TYPE_INVENTION_END);
+				HumanCustomer.ExpMulObj.DrawCommaNum(g, num, x + 185 + ofsx, y + 6, 1, 17);
 			}
 			else if(0 <= iconIndex)
 			{
 				int iconY = 0;
 				
-				if(iconIndex == TYPE_STYLE_SELECT)
+				if(iconIndex == 21)
 				{
 					iconY = 1;
 				}
 				
-				apdat_.resCom_.DrawSeb(g, x + 185 - TYPE_INVENTION_COMPLETE, y + 4 + iconY, TYPE_INVENTION, iconIndex);
-				apdat_.DrawNumImage(g, TYPE_INVENTION, num, x + 185 + ofsx, y + 4);
+				apdat_.resCom_.DrawSeb(g, x + 185 - 16, y + 4 + iconY, 15, iconIndex);
+				apdat_.DrawNumImage(g, 15, num, x + 185 + ofsx, y + 4);
 			}
 			else
 			{
-				apdat_.DrawNumImage(g, TYPE_INVENTION, num, x + 185 + ofsx, y + 4);
+				apdat_.DrawNumImage(g, 15, num, x + 185 + ofsx, y + 4);
 			}
 			
 			g.SetColor(200, 200, 200);
-			g.FillRect(x + 2, y + TYPE_MOVE_CAMERA + 1, 207, 1);
+			g.FillRect(x + 2, y + 14 + 1, 207, 1);
 			
-			return new int[]{207, TYPE_MOVE_CAMERA};
+			return new int[]{207, 14};
 		}
 		
 		private void InitCustomerList()
@@ -117,7 +117,7 @@ namespace form
 				return ret;
 			};
 			
-			scrollList_ = new ScrollList(setList, 4, TYPE_CHIP_INFO, 1, 0);
+			scrollList_ = new ScrollList(setList, 4, 32, 1, 0);
 		}
 		
 		private bool ProCustomerList()
@@ -173,10 +173,10 @@ namespace form
 				g.SetColor(0, 84, 255);
 				g.DrawString(LT("◆<0>にやって来るお客様◆", apdat_.player_.saveName_), 112, 23, Graphics.HCENTER);
 				
-				apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131);
+				apdat_.DrawBox(g, 10, 36, 203, 131);
 				
-				scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
-				scrollList_.DrawList(g, TYPE_WEB, TYPE_BALANCE_TABLE, 1, TYPE_BALANCE_TABLE, 221, 129, DrawListBox);
+				scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
+				scrollList_.DrawList(g, 12, 37, 1, 37, 221, 129, DrawListBox);
 				
 				DrawDecideButton(g, LT("情報切替"), 112, 175, true, true, true, Click(17));	// 上: ProCustomerList switches on KEY_UP
 			}
@@ -265,7 +265,7 @@ namespace form
 			
 			int num = 5;
 			
-			if(!apdat_.eventList_[TYPE_HOTEL_EXTENSION].CheckEvent())
+			if(!apdat_.eventList_[33].CheckEvent())
 			{
 				num = 6;
 			}
@@ -308,7 +308,7 @@ namespace form
 		
 		private bool ProBuild2()
 		{
-			if(apdat_.eventList_[TYPE_HOTEL_EXTENSION].ExeEvent(-99))
+			if(apdat_.eventList_[33].ExeEvent(-99))
 			{
 				return true;
 			}
@@ -365,9 +365,9 @@ namespace form
 			
 			object obj = scrollList_.GetSelectItem<object>();
 			
-			SetSoftLabel(TYPE_CLEAR_POINT, 3);
+			SetSoftLabel(69, 3);
 			
-			if(apdat_.IsPushSoftLabel(TYPE_CLEAR_POINT)){
+			if(apdat_.IsPushSoftLabel(69)){
 				return Push(new SubForm(TYPE_SPOT_DICTIONARY));
 			}
 			
@@ -431,7 +431,7 @@ namespace form
 					apdat_.frmGame_.BuildLiftMode((LiftModel)obj);
 					formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 					
-					apdat_.eventList_[TYPE_TUNE_EVENT].ExeEvent(-99);
+					apdat_.eventList_[42].ExeEvent(-99);
 				}
 			}
 			else if(apdat_.IsPushSoftLabel(3))
@@ -465,15 +465,15 @@ namespace form
 			Lib.SetCenterOrigin(g, ofsx, ofsy);
 			g.SetOrigin(g.GetOriginX(), g.GetOriginY() - ofsy2);
 			
-			Lib.DrawRepeatBox(g, apdat_.resWindow_, TYPE_RECEIVE_BILLING, -2, -1, ofsx + 2, ofsy + 1, 0.5f);
+			Lib.DrawRepeatBox(g, apdat_.resWindow_, 75, -2, -1, ofsx + 2, ofsy + 1, 0.5f);
 			
 			for(int i=0; i<ary1_.Size(); i++)
 			{
 				BuildTab t = (BuildTab)ary1_.ElementAt(i);
-				int tx = (ofsx-199)/2 + i * TYPE_FOOD_ADD_EXP;
+				int tx = (ofsx-199)/2 + i * 50;
 				int ty = 2;
-				int tw = TYPE_RANK_UP;
-				int th = TYPE_RALLY_CEREMONY;
+				int tw = 45;
+				int th = 24;
 				
 				apdat_.resWindow_.DrawSeb(g, tx, ty, 6, tab_ != i ? 0 : 1);
 				
@@ -485,13 +485,13 @@ namespace form
 				}
 				
 				g.SetColor(i != tab_ ? Graphics.GetColorOfRGB(255, 255, 255) : AppData.COLOR_FONT_BLACK);
-				g.PushFont(TYPE_AUTO_SAVE);
-				g.DrawString2(t.GetName(), tx + tw/2, ty + th/2 - 1, TYPE_CUSTOMER_DETAIL);
+				g.PushFont(11);
+				g.DrawString2(t.GetName(), tx + tw/2, ty + th/2 - 1, 34);
 				g.PopFont();
 				
 				if(t.tab_ == 0 && apdat_.player_.IsBuildWarning())
 				{
-					apdat_.resWindow_.DrawSeb(g, tx + TYPE_FOOD_ADD_EXP - 2 - TYPE_WEB - 2, ty - 1 + 4 + 2, TYPE_GOODS_LIST);
+					apdat_.resWindow_.DrawSeb(g, tx + 50 - 2 - 12 - 2, ty - 1 + 4 + 2, 57);
 				}
 				
 				GameView.AddTouch(g, GameView.TOUCH_RIGHT, tx - 2, ty, tw + 4, th, 1703936 | i);
@@ -500,8 +500,8 @@ namespace form
 			int sx = 192;
 			int sy = 192 + (!returnMenu ? 0 : -64);
 			int ofsx2 = 2;
-			int listX = TYPE_WEB;
-			int listY = TYPE_SPONSOR;
+			int listX = 12;
+			int listY = 26;
 			
 			if(value4_ == 0)
 			{
@@ -509,7 +509,7 @@ namespace form
 				sx = 281;
 				sy = 128;
 				listX = 5;
-				listY = TYPE_HARVEST_LIST;
+				listY = 29;
 			}
 			
 			BuildTab tab = (BuildTab)ary1_.ElementAt(tab_);
@@ -540,10 +540,10 @@ namespace form
 				int x = listX + 1 + i % tab.div_ * ww;
 				int y = listY + 1 + i / tab.div_ * 64 - (int)scrollList_.camY_;
 				int w = 90;
-				int h = TYPE_HARVEST_PROCESS_EVENT;
+				int h = 62;
 				
 				g.PushMatrix(Matrix.Scale(0.5f, 0.5f, 0, 0));
-				apdat_.resWindow_.DrawSeb(g, x, y, TYPE_MENU_VIDEO, !cursor ? 0 : 1);
+				apdat_.resWindow_.DrawSeb(g, x, y, 76, !cursor ? 0 : 1);
 				g.PopMatrix();
 				
 				scrollList_.AddTouchSlipClick(g, x, y, w, h, 1966080 | i, true);
@@ -593,21 +593,21 @@ namespace form
 					
 					if(0 < hp)
 					{
-						apdat_.resWindow_.DrawSeb(g, x + 3, y + 4, TYPE_GOODS_LIST);
+						apdat_.resWindow_.DrawSeb(g, x + 3, y + 4, 57);
 						
-						int xx = x + TYPE_RALLY_CEREMONY;
-						int yy = y + h - TYPE_AUTO_SAVE - 2 + (!cursor ? -1 : -4);
+						int xx = x + 24;
+						int yy = y + h - 11 - 2 + (!cursor ? -1 : -4);
 						
 						apdat_.player_.DrawWaitInfo(g, hp, xx, yy);
 					}
 					else
 					{
-						data.DrawBuildTypeIcon(g, x + 3, y + TYPE_PUMPKIN + (!cursor ? 0 : -3));
+						data.DrawBuildTypeIcon(g, x + 3, y + 49 + (!cursor ? 0 : -3));
 					}
 					
 					if(data.noNumLimit_ == 1)
 					{
-						apdat_.DrawNumImage(g, TYPE_GOODS_LIST, ":" + data.GetNum(), x + w - 5, y + 5, 0, 4);
+						apdat_.DrawNumImage(g, 57, ":" + data.GetNum(), x + w - 5, y + 5, 0, 4);
 					}
 				}
 				else if(obj is int[])
@@ -620,11 +620,11 @@ namespace form
 					}
 					else if(v == -2)
 					{
-						apdat_.resCom_.DrawSeb(g, x + 8, y - TYPE_WEB + TYPE_INVENTION_COMPLETE, TYPE_ADVERT);
+						apdat_.resCom_.DrawSeb(g, x + 8, y - 12 + 16, 18);
 					}
 					else if(v == -3)
 					{
-						apdat_.resGame_.DrawSeb(g, x + (w - Map.CHIP_W)/2, y + (h - Map.CHIP_H)/2, TYPE_CHIP_ADD_RESOURCE);
+						apdat_.resGame_.DrawSeb(g, x + (w - Map.CHIP_W)/2, y + (h - Map.CHIP_H)/2, 38);
 					}
 					else if(v == -4)
 					{
@@ -686,15 +686,15 @@ namespace form
 								{
 									apdat_.resWindow_.DrawSeb(g, x, y, 101, max2/2-1 - 1);
 									
-									apdat_.resWindow_.DrawSeb(g, x + TYPE_START_GAME, y + TYPE_STYLE_SELECT, 102);
+									apdat_.resWindow_.DrawSeb(g, x + 10, y + 21, 102);
 									int[] offset = apdat_.resWindow_.seb[102].GetSprite(0, 1);
 									
 									g.SetColor(0, 94, 226);
-									BalloonData.DrawString(g, "Welcome!!", TYPE_START_GAME + x + offset[6] + offset[4], TYPE_STYLE_SELECT + y + offset[7], TYPE_CUSTOMER_DETAIL, 9);
+									BalloonData.DrawString(g, "Welcome!!", 10 + x + offset[6] + offset[4], 21 + y + offset[7], 34, 9);
 									
 									if(newM)
 									{
-										DrawNewMark(g, x + 2, y + h - TYPE_WEB - 2, true);
+										DrawNewMark(g, x + 2, y + h - 12 - 2, true);
 									}
 								}
 							}
@@ -749,12 +749,12 @@ namespace form
 					int seb = list[0].type_ != 1 ? 6 : 4;
 					WallDoor data = list[ind];
 					int[][] s = apdat_.resWall_.seb[0].GetSprites(seb);
-					int xx = x + (w - TYPE_HARVEST_PROCESS)/2;
-					int yy = y + TYPE_FIND_INVENTION;
+					int xx = x + (w - 60)/2;
+					int yy = y + 30;
 					
 					if(data.type_ == 1)
 					{
-						yy += TYPE_INVENTION;
+						yy += 15;
 					}
 					
 					for(int k=0; k<s.Length; k++)
@@ -815,7 +815,7 @@ namespace form
 			
 			bool flag6 = (0 < view_.GetGameHeight() - MapFormBase.VIEW_Y - 295);
 			
-			if(flag6 || (!flag6 && loopCounter_ < TYPE_NEW_MENU))
+			if(flag6 || (!flag6 && loopCounter_ < 40))
 			{
 				int spCnt = 0;
 				
@@ -871,11 +871,11 @@ namespace form
 						s = LT("ゲレンデを開拓し、<co=20,20,255>資源</co>を獲得します");
 						
 						g.SetColor(AppData.COLOR_FONT_BLACK);
-						g.PushFont(TYPE_START_GAME);
-						g.DrawString(LT("開拓"), x + TYPE_BALANCE_TABLE - 6, y + 2 + 1);
+						g.PushFont(10);
+						g.DrawString(LT("開拓"), x + 37 - 6, y + 2 + 1);
 						g.PopFont();
 						
-						apdat_.resWindow_.DrawSeb(g, x + TYPE_MOVE_CAMERA, y + 1, TYPE_CHECK_VERSION, TYPE_INVENTION);
+						apdat_.resWindow_.DrawSeb(g, x + 14, y + 1, 13, 15);
 					}
 					
 					if(s.Length <= 0)
@@ -884,8 +884,8 @@ namespace form
 					}
 					
 					g.SetColor(AppData.COLOR_FONT_BLACK);
-					g.PushFont(TYPE_START_GAME);
-					g.DrawString2(s, x + w/2, y + TYPE_STYLE_SELECT, TYPE_CUSTOMER_DETAIL);
+					g.PushFont(10);
+					g.DrawString2(s, x + w/2, y + 21, 34);
 					g.PopFont();
 				}
 				else if(o is ChipModel || o is LiftModel)
@@ -914,7 +914,7 @@ namespace form
 						subType = 1;
 						ss = l.explain_;
 						
-						if(loopCounter_ / TYPE_NEW_MENU % 2 == 0)
+						if(loopCounter_ / 40 % 2 == 0)
 						{
 							name = StringUtil.Replace(LT("ｹﾞﾚﾝﾃﾞ全体であと <0>台"), "" + apdat_.player_.GetBuildLiftNum());
 						}
@@ -922,15 +922,15 @@ namespace form
 					
 					if(0 <= subType)
 					{
-						apdat_.resWindow_.DrawSeb(g, x + TYPE_MOVE_CAMERA, y + 1, TYPE_CHECK_VERSION, subType);
+						apdat_.resWindow_.DrawSeb(g, x + 14, y + 1, 13, subType);
 					}
 					
 					g.SetColor(AppData.COLOR_FONT_BLACK);
-					g.PushFont(TYPE_START_GAME);
-					g.DrawString(name, x + TYPE_BALANCE_TABLE - 6, y + 2 + 1);
+					g.PushFont(10);
+					g.DrawString(name, x + 37 - 6, y + 2 + 1);
 					g.PopFont();
 					
-					if(o is LiftModel && loopCounter_ / TYPE_NEW_MENU % 2 == 0)
+					if(o is LiftModel && loopCounter_ / 40 % 2 == 0)
 					{
 						
 					}
@@ -943,18 +943,18 @@ namespace form
 						{
 							view_.AddDelayPaintBuffer(g, delegate(Graphics render, float posX, float posY) {
 								BalloonData.DrawFukidashi(render, 0, posX, posY, false);
-							}, x + 178 - k/2, y + loopCounter_ / TYPE_WEB % 2);
+							}, x + 178 - k/2, y + loopCounter_ / 12 % 2);
 							
 							num = -num;
 						}
 						
-						apdat_.resCom_.DrawSeb(g, x + 178 - k - TYPE_INVENTION_COMPLETE - 2, y + 3, TYPE_NEW_MENU);
+						apdat_.resCom_.DrawSeb(g, x + 178 - k - 16 - 2, y + 3, 40);
 						Lib.DrawCommaNum(g, num, x + 178, y + 3, Graphics.RIGHT|Graphics.TOP, 1);
 					}
 					
-					g.PushFont(TYPE_START_GAME);
+					g.PushFont(10);
 					g.SetColor(AppData.COLOR_FONT_BLACK);
-					g.DrawString2(ss, x + TYPE_MOVE_CAMERA, y + TYPE_INVENTION_COMPLETE + 1);
+					g.DrawString2(ss, x + 14, y + 16 + 1);
 					g.PopFont();
 				}
 			}
