@@ -67,7 +67,7 @@ namespace form
 
 		private bool ProLinkGet()
 		{
-			if (frame_++ == 0) apdat_.PlaySe(TYPE_MOVE_CAMERA);
+			if (frame_++ == 0) apdat_.PlaySe(14);
 			scrollList_.Update();
 			if (20 < frame_ && (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3))) {
 				foreach (object o in list_) Get.Add((int[])o);
@@ -175,7 +175,7 @@ namespace form
 		{
 			Player player = apdat_.player_;
 			if (processStep_ == 1) {
-				if (frame_++ == 0) apdat_.PlaySe(TYPE_RALLY_CEREMONY);
+				if (frame_++ == 0) apdat_.PlaySe(24);
 				if (20 < frame_ && canvas_.CheckKeyPulse(1048576)) return Pop();
 				return true;
 			}
@@ -263,7 +263,7 @@ namespace form
 				if (apdat_.player_.GetMoney() < cost) return Push(Player.CreateLowMoneyDialog(0));
 				apdat_.player_.AddMoney(Player.MONEY_TYPE_OTHER, -cost);
 				Get.Add(PumpkinGet(item));
-				apdat_.PlaySe(TYPE_MOVE_CAMERA);
+				apdat_.PlaySe(14);
 				PushEvent(EventData.EV_PUMPKIN_BUY);
 				if (PumpkinHad(item)) {	// had once for all: off the list
 					list_.RemoveAt(focus_);

@@ -21,7 +21,7 @@ namespace form
 		// 枠外で回復と技発見
 		private void InitFindProcessSkill()
 		{
-            EvMessage evMes = apdat_.evMessageList_[TYPE_STYLE_SELECT];
+            EvMessage evMes = apdat_.evMessageList_[21];
             evMessage_ = evMes;
             eventText_ = apdat_.Replace(evMessage_.text_, apdat_.harvestList_[value1_].name_);
 
@@ -55,8 +55,8 @@ namespace form
 
             DrawWindow(g, w, h, 0, WINDOW_OFFSET_Y, LT("イベント"));
 
-            int boardX = TYPE_EQUIP_LIST;
-            int boardY = TYPE_RALLY_ITEM_SELECT;
+            int boardX = 22;
+            int boardY = 23;
             int[] sp = resEvent_.seb[0].GetSprite(0, 0);
 
             g.PushOrigin(g.GetOriginX() + boardX, g.GetOriginY() + boardY);
@@ -68,12 +68,12 @@ namespace form
                 int imgPart = sp[1];
                 if (imgPart == -2)
                 {
-                    int alpha = (int)((sp[TYPE_AUTO_SAVE] & 0xFF000000L) >> TYPE_RALLY_CEREMONY);
-                    int color = sp[TYPE_AUTO_SAVE] & 0xFFFFFF;
-                    int r = (color & 0xFF0000) >> TYPE_INVENTION_COMPLETE;
+                    int alpha = (int)((sp[11] & 0xFF000000L) >> 24);
+                    int color = sp[11] & 0xFFFFFF;
+                    int r = (color & 0xFF0000) >> 16;
                     int gr = (color & 0x00FF00) >> 8;
                     int b = (color & 0x0000FF);
-                    if (sp[TYPE_START_GAME] == 1)
+                    if (sp[10] == 1)
                     {
                         g.SetRenderMode(1, alpha, 255 - alpha);
                     }
@@ -83,7 +83,7 @@ namespace form
                     g.FillRect(0f, 0f, (float)view_.GetGameWidth(), (float)view_.GetGameHeight());
                     g.PopClip();
                     g.PopOrigin();
-                    if (sp[TYPE_START_GAME] == 1)
+                    if (sp[10] == 1)
                     {
                         g.SetRenderMode();
                     }
@@ -108,11 +108,11 @@ namespace form
             g.ClearClip();
             g.PopOrigin();
 
-            apdat_.DrawBox(g, 7, 106, 209, TYPE_ALL_INFO);
+            apdat_.DrawBox(g, 7, 106, 209, 63);
             // 文字表示
             {
                 int textH = frame_ * 3;
-                if (TYPE_ALL_INFO < textH) { textH = TYPE_ALL_INFO; GameView.AddTouch(4); }
+                if (63 < textH) { textH = 63; GameView.AddTouch(4); }
                 g.SetClip(7f, 106f, 209f, (float)textH);
 
                 bririlin.unity.ui.TextLayout.Draw(
@@ -120,10 +120,10 @@ namespace form
                     , 7, 106
                     , 209, 63
                     , AppData.COLOR_FONT_BLACK
-                    , 5, TYPE_CUSTOMER_DETAIL
+                    , 5, 34
                 );
 
-                apdat_.resCom_.DrawSeb(g, 206, 161, TYPE_WEB);
+                apdat_.resCom_.DrawSeb(g, 206, 161, 12);
                 g.ClearClip();
             }
         }
@@ -186,8 +186,8 @@ namespace form
 
                 if (eff[0] == 2)
                 {
-                    int old = Graph.Easing(0, eff[3], TYPE_START_GAME, eff[1] - 1, 0);
-                    int now = Graph.Easing(0, eff[3], TYPE_START_GAME, eff[1], 0);
+                    int old = Graph.Easing(0, eff[3], 10, eff[1] - 1, 0);
+                    int now = Graph.Easing(0, eff[3], 10, eff[1], 0);
                     int add = now - old;
                     if (0 < add && 0 < lvo.AddExp(add))
                     {
@@ -229,7 +229,7 @@ namespace form
 			if (processStep_ == 0)
 			{
                 // 背景カウンタ
-                value1_ = (value1_ + 1) % apdat_.resGame_.seb[TYPE_ADVERT].GetMaxFrame();
+                value1_ = (value1_ + 1) % apdat_.resGame_.seb[18].GetMaxFrame();
 
                 if (value1_ == 0 && list_.Count <= 0 
                     && chipUpdateEffect_[0].Count <= 0 && chipUpdateEffect_[1].Count <= 0)
@@ -283,12 +283,12 @@ namespace form
 							// エフェクト設定
 							if (0 < popular || 0 < fee)
 							{
-								if (comp == 1) { n[4] = TYPE_START_GAME; n[5] = TYPE_MOVE_CAMERA; }
-								else { n[4] = 5; n[5] = TYPE_ADVERT; }
+								if (comp == 1) { n[4] = 10; n[5] = 14; }
+								else { n[4] = 5; n[5] = 18; }
 							}
 							else
 							{
-								n[4] = 6; n[5] = TYPE_EQUIP_LIST;
+								n[4] = 6; n[5] = 22;
 							}
 						}
 					}
@@ -333,18 +333,18 @@ namespace form
 			
 			//******************************
 			// 外枠
-			int[] bd = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131);
+			int[] bd = apdat_.DrawBox(g, 10, 36, 203, 131);
 
 			// チップ
 			ChipModel model = chipModel_;
-			int bx = TYPE_FIND_PROCESS_SKILL;
-			int by = TYPE_LINK_GET;
+			int bx = 66;
+			int by = 47;
 			int bw = 90;
-			int bh = TYPE_ALL_INFO;
+			int bh = 63;
             model.DrawThumbnail(g, bx, by);
 
 			// データ
-			apdat_.resGame_.DrawSeb(g, bx+TYPE_START_GAME, by+bh-4, TYPE_ADVERT, value1_);
+			apdat_.resGame_.DrawSeb(g, bx+10, by+bh-4, 18, value1_);
 
 			g.SetClip(bx, by, bw, bh);
 
@@ -359,20 +359,20 @@ namespace form
 				if (n[1] == 0)
 				{
 					int gx = bx + bw/2;
-					int gy = by - TYPE_INVENTION_COMPLETE + Graph.Easing(-40, TYPE_HOTEL_EXTENSION, TYPE_INVENTION, n[2], 80);
+					int gy = by - 16 + Graph.Easing(-40, 33, 15, n[2], 80);
 					game.Get.Draw(g, gx, gy, 2, game.Get.Harvest(h.id_, n[0]), false);
 				}
 				else if (n[1] == 1)
 				{
-					int gx = bx + (bw - TYPE_INVENTION_COMPLETE)/2;
-					int gy = by -TYPE_INVENTION_COMPLETE + TYPE_FIND_INVENTION;
-					apdat_.DrawEffect(g, gx + 8, gy + TYPE_INVENTION_COMPLETE, n[4], n[2]);
+					int gx = bx + (bw - 16)/2;
+					int gy = by -16 + 30;
+					apdat_.DrawEffect(g, gx + 8, gy + 16, n[4], n[2]);
 				}
             }
 
 			g.ClearClip();
 			
-			int[] kbd = DrawBoard(g, TYPE_WEB, 120, 0, 199);
+			int[] kbd = DrawBoard(g, 12, 120, 0, 199);
 
 			g.SetColor(255, 255, 255);
 			object[][] infoTable = new object[][]{
@@ -380,19 +380,19 @@ namespace form
                     , new object[] { LT("人気"), model.bonusPopularLv_, model.GetPopular(false) }
                     , new object[] { LT("維持費"), null, model.GetRunningCost() }
                 };
-            g.PushFont(TYPE_AUTO_SAVE);
+            g.PushFont(11);
 			for (int i = 0; i < infoTable.Length; i++)
 			{
 				string title = (string)infoTable[i][0];
 				LvupObject value = (LvupObject)infoTable[i][1];
 				int v = (int)infoTable[i][2];
-				int oy = kbd[1] + 6 + i*TYPE_CHECK_VERSION-2;
+				int oy = kbd[1] + 6 + i*13-2;
 				int ox = kbd[0] + 4+4;
 				int oy2 = oy;
 
 				if (i == 0)
 				{
-					apdat_.resCom_.DrawSeb(g, ox, oy2, TYPE_NEW_MENU);
+					apdat_.resCom_.DrawSeb(g, ox, oy2, 40);
 				}
 				else if (i == 1)
 				{
@@ -417,27 +417,27 @@ namespace form
                     if (eff[0] == 2)
                     {
 						int alpha = 255;
-						if (0 < eff[1]-TYPE_START_GAME)
+						if (0 < eff[1]-10)
 						{
-							alpha = Graph.Easing(255, 0, TYPE_START_GAME, eff[1]-TYPE_START_GAME, 80);
+							alpha = Graph.Easing(255, 0, 10, eff[1]-10, 80);
 						}
 						Lib.SetAlpha(g, alpha);
 
-                        int ny = kbd[1] + 6 + z * TYPE_CHECK_VERSION-2 - (int)Graph.Easing(0, TYPE_START_GAME, 20, eff[1], 80);
-						int col = ((eff[4] != 1)?(TYPE_INVENTION):(TYPE_CHIP_ADD_RESOURCE));
+                        int ny = kbd[1] + 6 + z * 13-2 - (int)Graph.Easing(0, 10, 20, eff[1], 80);
+						int col = ((eff[4] != 1)?(15):(38));
                         Lib.DrawSignNum(g, eff[3],
-                            bx + (bw-TYPE_SPONSOR)/2-4,
-                            ny, 2, col, TYPE_MOVE_CAMERA
+                            bx + (bw-26)/2-4,
+                            ny, 2, col, 14
                         );
 						Lib.ClearAlpha(g);
                     }
                     else if (eff[0] == 0)
                     {
-						int mx = bx+2+bw-4-TYPE_FIND_INVENTION-4+4;
-						int my = kbd[1] + 6 + z * TYPE_CHECK_VERSION-2-1+2;
+						int mx = bx+2+bw-4-30-4+4;
+						int my = kbd[1] + 6 + z * 13-2-1+2;
                         g.SetClip(mx, my - 1, 50f, 26f);
-						int mox = Graph.Easing(-34, 0, TYPE_START_GAME, eff[1], 80);
-                        apdat_.resCom_.DrawSeb(g, mx+mox, my - 1, TYPE_MENU_VIDEO);
+						int mox = Graph.Easing(-34, 0, 10, eff[1], 80);
+                        apdat_.resCom_.DrawSeb(g, mx+mox, my - 1, 76);
 						g.ClearClip();
                     }
                 }
@@ -446,7 +446,7 @@ namespace form
 			if (processStep_ == 1)
 			{
                 // 完了ボタン
-                apdat_.resCom_.DrawSeb(g, kbd[0]+kbd[2]-TYPE_START_GAME, kbd[1]+kbd[3]-TYPE_START_GAME, TYPE_WEB);
+                apdat_.resCom_.DrawSeb(g, kbd[0]+kbd[2]-10, kbd[1]+kbd[3]-10, 12);
 
 				GameView.AddTouch(4);
 			}
@@ -454,7 +454,7 @@ namespace form
 
         private void DrawExpBar(Graphics g, int boxX, int boxY, int boxW, LvupObject lvo)
         {
-            int barW = boxW - TYPE_FIND_INVENTION - 4;
+            int barW = boxW - 30 - 4;
             g.SetColor(AppData.COLOR_FONT_BLACK);
             g.FillRect(boxX, boxY, barW, 6f);
             barW = (barW-2) * lvo.GetNextExpRatio() / 100;
@@ -463,16 +463,16 @@ namespace form
                 g.SetColor(0, 255, 0);
                 g.FillRect(boxX + 1, boxY + 1, barW, 4f);
             }
-            int px = boxX + boxW - TYPE_FIND_INVENTION;
+            int px = boxX + boxW - 30;
             int py = boxY - 1;
-            apdat_.resCom_.DrawSeb(g, px, py, TYPE_BUILD_LIST_PAGE_2);
+            apdat_.resCom_.DrawSeb(g, px, py, 73);
             if (lvo.IsLvMax())
             {
-                apdat_.resCom_.DrawSeb(g, px + TYPE_WEB + 2, py + 1, TYPE_HISYO_SELECT);
+                apdat_.resCom_.DrawSeb(g, px + 12 + 2, py + 1, 74);
             }
             else
             {
-                apdat_.DrawNumImage(g, TYPE_INVENTION_END, (long)lvo.lv_, (float)(px+TYPE_FIND_INVENTION), (float)(py+1), 0, 4);
+                apdat_.DrawNumImage(g, 17, (long)lvo.lv_, (float)(px+30), (float)(py+1), 0, 4);
             }
         }
 
@@ -533,7 +533,7 @@ namespace form
                 if (resEvent_.seb[0].GetSprite(value1_, 0)[1] == -99)
                 {
                     value2_ = 0;
-                    apdat_.PlaySe(TYPE_MOVE_CAMERA);
+                    apdat_.PlaySe(14);
                 }
             }
             else
@@ -590,9 +590,9 @@ namespace form
                 DrawGetBox(g, list1_, px, py, pw, ph);
                 g.PushMatrix(Matrix.Scale(2f, 2f));
                 {
-                    apdat_.DrawEffect(g, px + pw/2, py -TYPE_FIND_INVENTION, 5
+                    apdat_.DrawEffect(g, px + pw/2, py -30, 5
                         , frame_);
-                    apdat_.resCom_.DrawSeb(g, px + (pw-TYPE_MULTI_FIND_INVENTION)/2, py -TYPE_FIND_INVENTION
+                    apdat_.resCom_.DrawSeb(g, px + (pw-58)/2, py -30
                         , 6);
                     
                 }
@@ -611,10 +611,10 @@ namespace form
                         , bd[0], bd[1]
                         , 199, 44
                         , bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255)
-                        , 5, TYPE_CUSTOMER_DETAIL
+                        , 5, 34
                     );
 
-                    apdat_.resCom_.DrawSeb(g, bd[0]+bd[2]-TYPE_START_GAME, bd[1]+bd[3]-TYPE_START_GAME+2, TYPE_WEB);
+                    apdat_.resCom_.DrawSeb(g, bd[0]+bd[2]-10, bd[1]+bd[3]-10+2, 12);
                     
                     g.ClearClip();
 
@@ -628,7 +628,7 @@ namespace form
 			// 獲得物
 			if (list1_[0] == 0)
 			{
-				boxY += (boxH-TYPE_START_GAME)/2;
+				boxY += (boxH-10)/2;
 				game.Get.Draw(g, boxX + boxW/2, boxY, 2, list1_, true);
 			} 
 			else if (list1_[0] == 1 || list1_[0] == 2)
@@ -638,8 +638,8 @@ namespace form
 				int ox = 0;
 				int oxWidth = Lib.GetNumWidth(value2_);
 				if (1 < oxWidth) { ox -= oxWidth*2; }
-				int dx = boxX + (boxW - TYPE_CHIP_INFO)/2;
-				int dy = boxY + (boxH - TYPE_CHIP_INFO)/2;
+				int dx = boxX + (boxW - 32)/2;
+				int dy = boxY + (boxH - 32)/2;
                 int[] dInfo = (list1_[0] == 1) ? (game.Get.Harvest(list1_[1], list1_[2])) : (game.Get.RallyItem(list1_[1], list1_[2]));
 				game.Get.Draw(g, dx + ox, dy, 2, dInfo, false, false, true, scaOrg);
 				g.PopMatrix();
@@ -652,11 +652,11 @@ namespace form
                 if (1 < list1_[2])
                 {
                     int mlw = Lib.GetNumWidth(list1_[2]) * 8;
-                    int mx = boxX + boxW - 4 - (TYPE_CHECK_VERSION+mlw);
-                    int my = boxY + boxH - TYPE_MOVE_CAMERA;
-                    apdat_.resCom_.DrawSeb(g, mx, my, TYPE_MOVE_CAMERA, TYPE_CHECK_VERSION);
-                    mx += TYPE_CHECK_VERSION;
-                    apdat_.DrawNumImage(g, TYPE_MOVE_CAMERA, list1_[2], mx, my - 1, 0, 1);
+                    int mx = boxX + boxW - 4 - (13+mlw);
+                    int my = boxY + boxH - 14;
+                    apdat_.resCom_.DrawSeb(g, mx, my, 14, 13);
+                    mx += 13;
+                    apdat_.DrawNumImage(g, 14, list1_[2], mx, my - 1, 0, 1);
                 }
 				g.ClearClip();
             }
@@ -664,7 +664,7 @@ namespace form
             {
                 Ski ski = apdat_.skiList_[list1_[1]];
                 int[] skiSp = apdat_.resSki_.seb[0].GetSprite(ski.type_, 1);
-                Lib.DrawScaleCenter(g, boxX, boxY-TYPE_START_GAME, boxW, boxH, skiSp[4], skiSp[5], 2f, (float drawX, float drawY) =>
+                Lib.DrawScaleCenter(g, boxX, boxY-10, boxW, boxH, skiSp[4], skiSp[5], 2f, (float drawX, float drawY) =>
                 {
                     ski.DrawIcon(g, drawX-skiSp[6], drawY-skiSp[7]);
                 });
@@ -710,7 +710,7 @@ namespace form
 				totalPoint_ += n[0];
 			}
 
-            scrollList_ = new ScrollList(list_, 4, TYPE_CHIP_INFO, 1, 0);
+            scrollList_ = new ScrollList(list_, 4, 32, 1, 0);
 		}
 		
 		private void AddClearCommand(string title, int point, string text)
@@ -723,7 +723,7 @@ namespace form
             if (processStep_ == 0)
             {
                 processStep_ = 1;
-				apdat_.eventList_[TYPE_FOOD_ADD_EXP].ExeEvent(-99, 0, string.Empty);
+				apdat_.eventList_[50].ExeEvent(-99, 0, string.Empty);
             }
             else if (processStep_ == 1)
             {
@@ -742,7 +742,7 @@ namespace form
 						if (n[1] == 0)
 						{
 							n[2]++;
-							if (TYPE_START_GAME < n[2]) { n[1] = 1; }
+							if (10 < n[2]) { n[1] = 1; }
 						}
 						else
 						{
@@ -763,11 +763,11 @@ namespace form
                     {
                         apdat_.sysSave_.lngs[0] = totalPoint_;
                         apdat_.sysSave_.strs[0] = apdat_.player_.saveName_;
-                        apdat_.eventList_[TYPE_BUILD_RANK].ExeEvent(-99, 0, AppData.CommaSeparate(totalPoint_) + "P");
+                        apdat_.eventList_[51].ExeEvent(-99, 0, AppData.CommaSeparate(totalPoint_) + "P");
                     }
                     else
                     {
-                        apdat_.eventList_[TYPE_LIFT_DETAIL].ExeEvent(-99, 0, AppData.CommaSeparate(totalPoint_) + "P");
+                        apdat_.eventList_[52].ExeEvent(-99, 0, AppData.CommaSeparate(totalPoint_) + "P");
                     }
                     apdat_.player_.EventFlagOn(3);
 
@@ -786,7 +786,7 @@ namespace form
             DrawWindow(g, 229, 182, 0, WINDOW_OFFSET_Y, LT("クリアポイント"));
 			apdat_.resWindow_.DrawSeb(g, 114, 2, 97);
             
-			int[] bd = apdat_.DrawBox(g, TYPE_AUTO_SAVE, TYPE_EQUIP_LIST, 207, 139);
+			int[] bd = apdat_.DrawBox(g, 11, 22, 207, 139);
 			
 			bool showAll = processStep_ == 2;
 			if (showAll)
@@ -799,10 +799,10 @@ namespace form
 			
 			if (!showAll) { return; }
 			
-			apdat_.resWindow_.DrawSeb(g, 46, 214, 99, (value1_<TYPE_START_GAME)?(0):(1));
-			apdat_.resWindow_.DrawSeb(g, 183, 214, 98, (value1_<TYPE_START_GAME)?(0):(1));
+			apdat_.resWindow_.DrawSeb(g, 46, 214, 99, (value1_<10)?(0):(1));
+			apdat_.resWindow_.DrawSeb(g, 183, 214, 98, (value1_<10)?(0):(1));
 			g.SetColor(AppData.COLOR_FONT_BLUE);
-			g.DrawString(LT("合計"), bd[0]+2+TYPE_HARVEST_LIST+6, 166);
+			g.DrawString(LT("合計"), bd[0]+2+29+6, 166);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString(AppData.CommaSeparate(totalPoint_) + "P", 163, 166, 4);
 			
@@ -826,7 +826,7 @@ namespace form
 			
 			// 次の行へのボーダー
 			g.SetColor(128, 128, 128);
-			g.FillRect(x, y+TYPE_FIND_INVENTION-1, 187f, 1f);
+			g.FillRect(x, y+30-1, 187f, 1f);
 			
 			object[] oary = (object[])obj;
 			string objName = (string)oary[0];
@@ -835,15 +835,15 @@ namespace form
 			if (objNum[1] != 0 || objNum[2] != 0)
 			{
 				g.SetColor(AppData.COLOR_FONT_BLUE);
-				g.DrawString(objName, x+TYPE_HARVEST_LIST, y);
+				g.DrawString(objName, x+29, y);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(objText + " =>", 112, y+TYPE_INVENTION_COMPLETE, 4);
+				g.DrawString(objText + " =>", 112, y+16, 4);
 				int showValue = objNum[0];
 				if (objNum[1] == 0)
 				{
-					showValue = Graph.Easing(0, objNum[0], TYPE_START_GAME, objNum[2], 100);
+					showValue = Graph.Easing(0, objNum[0], 10, objNum[2], 100);
 				}
-				g.DrawString(AppData.CommaSeparate(showValue) + "P", 163, y+TYPE_INVENTION_COMPLETE, 4);
+				g.DrawString(AppData.CommaSeparate(showValue) + "P", 163, y+16, 4);
 			}
 
             return null;
