@@ -16,9 +16,9 @@ using game.map;
 using surface;
 	public partial class SubForm : MyFormBase , JRunnable {
 		private int[] DrawListBox( Graphics g , int x , int y , System.Object obj , bool select , int index , int touchType = -1 , int touchValue = -1 ){
-			int height = TYPE_FIND_INVENTION ;
+			int height = 30 ;
 			if( obj is Building ){
-				height = TYPE_INVENTION_COMPLETE ;
+				height = 16 ;
 			}
 			if( select && !( obj is Achieve ) ){
 				g.SetColor( main.AppData.COLOR_COMMAND_BG ) ;
@@ -34,17 +34,17 @@ using surface;
 				Invention inv = ( Invention )obj ;
 				inv.DrawBox( g , x + 5 , y + 1 ) ;
 				if( inv.new_ == 0 ){
-					DrawNewMark( g , x + TYPE_LIFT_INFO , y + 1 , true ) ;
+					DrawNewMark( g , x + 36 , y + 1 , true ) ;
 				}
 				g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
-				g.DrawString( inv.name_ , x + TYPE_BUILD_LIST , y + TYPE_START_GAME + ( !inv.IsExe() ? 0 : -6 ) ) ;
+				g.DrawString( inv.name_ , x + 44 , y + 10 + ( !inv.IsExe() ? 0 : -6 ) ) ;
 				if( inv.IsExe() ){
-					Lib.DrawMater( g , TYPE_PUMPKIN , x + TYPE_BUILD_LIST , y + TYPE_ADVERT , inv.GetExeRatio() ) ;
+					Lib.DrawMater( g , 49 , x + 44 , y + 18 , inv.GetExeRatio() ) ;
 				}else {
 					if( !inv.CheckRank() ){
 						g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
 						g.PushFont( 8 ) ;
-						g.DrawString( inv.GetRankText() , x + 199 - 8 , y + height / 2 , TYPE_LIFT_INFO ) ;
+						g.DrawString( inv.GetRankText() , x + 199 - 8 , y + height / 2 , 36 ) ;
 						g.PopFont() ;
 					}
 				}
@@ -53,96 +53,96 @@ using surface;
 				Advert adv = ( Advert )obj ;
 				adv.Draw( g , x + 5 , y + 1 ) ;
 				if( adv.new_ == 0 ){
-					DrawNewMark( g , x + TYPE_LIFT_INFO , y + 1 , true ) ;
+					DrawNewMark( g , x + 36 , y + 1 , true ) ;
 				}
 				g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
-				g.DrawString( adv.name_ , x + TYPE_TUNE_EVENT + ( adv.new_ != 0 ? 0 : TYPE_ADVERT ) , y + 14 - 11 ) ;
-				g.PushFont( TYPE_START_GAME ) ;
+				g.DrawString( adv.name_ , x + 42 + ( adv.new_ != 0 ? 0 : 18 ) , y + 14 - 11 ) ;
+				g.PushFont( 10 ) ;
 				g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
 				g.DrawString( LT( "/効果UP" ) , x + 199 - 20 , y + 3 + 1 , 4 ) ;
 				g.PopFont() ;
 				g.PushMatrix( Matrix.Scale( 0.5f , 0.5f , 0.0f , 0.0f ) ) ;
-				apdat_.resCom_.DrawSeb( g , x + 199 - TYPE_INVENTION_COMPLETE , y + 2 , 93 , adv.weather_ ) ;
+				apdat_.resCom_.DrawSeb( g , x + 199 - 16 , y + 2 , 93 , adv.weather_ ) ;
 				g.PopMatrix() ;
-				if( apdat_.sysSave_.strs[TYPE_WEB] == adv.name_ ){
-					adv.cost_ = ( int )( apdat_.sysSave_.ints[TYPE_GOODS_LIST] * 0.7f ) ;
+				if( apdat_.sysSave_.strs[12] == adv.name_ ){
+					adv.cost_ = ( int )( apdat_.sysSave_.ints[57] * 0.7f ) ;
 				}
 				g.SetColor( apdat_.player_.GetMoney() >= adv.cost_ ? main.AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB( 255,0,0 ) ) ;
-				g.DrawString( LT( "費用" ) , x + 124 - TYPE_START_GAME - TYPE_START_GAME , y + 29 - 11 ) ;
+				g.DrawString( LT( "費用" ) , x + 124 - 10 - 10 , y + 29 - 11 ) ;
 				g.DrawString( Lib.CommaMoney( adv.cost_ ) , x + 194 , y + 29 - 11 , 4 ) ;
 			}else 
 			if( obj is RallyData ){
 				RallyData rd = ( RallyData )obj ;
-				apdat_.resWindow_.DrawSeb( g , x + TYPE_AUTO_SAVE , y + 6 , TYPE_HARVEST_LIST , rd.GetDifficult( ) / 5 ) ;
+				apdat_.resWindow_.DrawSeb( g , x + 11 , y + 6 , 29 , rd.GetDifficult( ) / 5 ) ;
 				if( rd.new_ == 0 ){
 					DrawNewMark( g , x + 1 , y + 1 , true ) ;
 				}
 				if( rd.infinite_ == 0 ){
-					apdat_.resCom_.DrawSeb( g , x + 1 + ( rd.new_ != 0 ? 0 : 20 ) , y + 1 , TYPE_HARVEST_PROCESS_EVENT ) ;
+					apdat_.resCom_.DrawSeb( g , x + 1 + ( rd.new_ != 0 ? 0 : 20 ) , y + 1 , 62 ) ;
 				}
 				g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
-				g.DrawString( rd.name_ , x + TYPE_BUILD_LIST , y + TYPE_START_GAME ) ;
+				g.DrawString( rd.name_ , x + 44 , y + 10 ) ;
 			}else 
 			if( obj is Customer ){
 				Customer item = ( Customer )obj ;
-				apdat_.resWindow_.DrawSeb( g , x , y , TYPE_HOTEL_EXTENSION , item.gender_ ) ;
+				apdat_.resWindow_.DrawSeb( g , x , y , 33 , item.gender_ ) ;
 				if( type_ == 20 ){
 					if( ( System.Object )customer_ == ( System.Object )item ){
-						DrawMark( g , x + 199 - TYPE_HARVEST_PROCESS + TYPE_START_GAME , y + 2 , LT( "選択中" ) , true ) ;
+						DrawMark( g , x + 199 - 60 + 10 , y + 2 , LT( "選択中" ) , true ) ;
 					}
 				}
-				item.DrawBody( g , x + TYPE_RALLY_ITEM_SELECT , y + TYPE_CONTRACT_END , TYPE_AUTO_SAVE , 0 , 1 , -1 , null , null , -1 , 0 , null ) ;
-				int tx = x + TYPE_BUILD_LIST ;
+				item.DrawBody( g , x + 23 , y + 27 , 11 , 0 , 1 , -1 , null , null , -1 , 0 , null ) ;
+				int tx = x + 44 ;
 				int ty = y ;
 				g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
 				g.DrawString( item.name_ , tx + 4 , ty + 3 ) ;
 				if( customerPage_ == 0 ){
-					apdat_.resWindow_.DrawSeb( g , tx + 5 - 2 , ty + TYPE_RACE - 3 , TYPE_CUSTOMER_DETAIL ) ;
-					apdat_.DrawNumImage( g , TYPE_CHIP_ADD_RESOURCE , item.GetBoostPoint( ) , tx + TYPE_INVENTION_END , ty + TYPE_ADVERT , 0 , 1 , null ) ;
+					apdat_.resWindow_.DrawSeb( g , tx + 5 - 2 , ty + 19 - 3 , 34 ) ;
+					apdat_.DrawNumImage( g , 38 , item.GetBoostPoint( ) , tx + 17 , ty + 18 , 0 , 1 , null ) ;
 					for( int i = 0 ; i < Ski.PARAM_LIST.Length ; i++ ){
-						Customer.DrawParamIcon( g , i , tx + TYPE_SPONSOR + i * TYPE_TUNE_EVENT , ty + TYPE_INVENTION_COMPLETE ) ;
-						apdat_.DrawNumImage( g , TYPE_INVENTION , item.GetParam( i ) , tx + TYPE_TUNE_EVENT + ( i * TYPE_TUNE_EVENT ) , ty + TYPE_ADVERT , 0 , 1 , null ) ;
+						Customer.DrawParamIcon( g , i , tx + 26 + i * 42 , ty + 16 ) ;
+						apdat_.DrawNumImage( g , 15 , item.GetParam( i ) , tx + 42 + ( i * 42 ) , ty + 18 , 0 , 1 , null ) ;
 					}
 				}else 
 				if( customerPage_ == 1 ){
 					g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
-					g.DrawString( item.GetSkillName( ) , tx + 4 , ty + 3 + TYPE_INVENTION_COMPLETE - 2 ) ;
+					g.DrawString( item.GetSkillName( ) , tx + 4 , ty + 3 + 16 - 2 ) ;
 				}else 
 				if( customerPage_ == 2 ){
 					for( int i = 0 ; i < Ski.PARAM_LIST.Length ; i++ ){
-						int iconX = tx + 3 + i * TYPE_FOOD_ADD_EXP ;
-						int iconY = ty + TYPE_INVENTION_COMPLETE ;
+						int iconX = tx + 3 + i * 50 ;
+						int iconY = ty + 16 ;
 						Customer.DrawParamIcon( g , i , iconX , iconY ) ;
-						apdat_.resCom_.DrawSeb( g , iconX + TYPE_INVENTION_COMPLETE , iconY + 4 , TYPE_BUILD_LIST_PAGE_2 ) ;
+						apdat_.resCom_.DrawSeb( g , iconX + 16 , iconY + 4 , 73 ) ;
 						if( item.lvo_[i].IsLvMax( ) ){
-							apdat_.resCom_.DrawSeb( g , iconX + TYPE_INVENTION_COMPLETE + TYPE_INVENTION_COMPLETE , iconY + 2 + 4 , TYPE_HISYO_SELECT ) ;
+							apdat_.resCom_.DrawSeb( g , iconX + 16 + 16 , iconY + 2 + 4 , 74 ) ;
 						}else {
-							apdat_.DrawNumImage( g , TYPE_INVENTION_END , item.lvo_[i].lv_ , iconX + TYPE_INVENTION_COMPLETE + TYPE_INVENTION_COMPLETE + TYPE_WEB , iconY + 5 , 0 , 4 , null ) ;
+							apdat_.DrawNumImage( g , 17 , item.lvo_[i].lv_ , iconX + 16 + 16 + 12 , iconY + 5 , 0 , 4 , null ) ;
 						}
 					}
 				}
 			}else 
 			if( obj is Sponsor ){
 				Sponsor item = ( Sponsor )obj ;
-				item.DrawIconChar( g , x + TYPE_RACE , y + TYPE_CONTRACT_EVENT ) ;
+				item.DrawIconChar( g , x + 19 , y + 28 ) ;
 				if( item.new_ == 0 ){
-					DrawNewMark( g , x + TYPE_LIFT_INFO , y + 1 , true ) ;
+					DrawNewMark( g , x + 36 , y + 1 , true ) ;
 				}
 				g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
-				g.DrawString( item.name_ , x + TYPE_TUNE_EVENT + ( item.new_ != 0 ? 0 : TYPE_ADVERT ) , y + 3 ) ;
+				g.DrawString( item.name_ , x + 42 + ( item.new_ != 0 ? 0 : 18 ) , y + 3 ) ;
 				if( item.IsContract( ) ){
-					apdat_.resWindow_.DrawSeb( g , x + TYPE_RACE , y + TYPE_INVENTION_COMPLETE , 78 , ( Jp( ) ? 0 : 1 ) ) ;
-					g.PushFont( TYPE_START_GAME ) ;
+					apdat_.resWindow_.DrawSeb( g , x + 19 , y + 16 , 78 , ( Jp( ) ? 0 : 1 ) ) ;
+					g.PushFont( 10 ) ;
 					g.SetColor( !Jp() ? main.AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB( 255, 255, 255 ) ) ;
-					g.DrawString( LT( "契" ) , x + TYPE_RACE + 5 , y + TYPE_INVENTION_COMPLETE + 1 ) ;
+					g.DrawString( LT( "契" ) , x + 19 + 5 , y + 16 + 1 ) ;
 					g.PopFont( ) ;
 					g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
-					g.PushFont( TYPE_START_GAME ) ;
-					g.DrawString( LF( "9,+4,-1" ) , LT( "残り <0>" , item.GetRemainingPeriod( true ) ) , x + 131 , y + TYPE_RACE , 4 ) ;
+					g.PushFont( 10 ) ;
+					g.DrawString( LF( "9,+4,-1" ) , LT( "残り <0>" , item.GetRemainingPeriod( true ) ) , x + 131 , y + 19 , 4 ) ;
 					g.PopFont( ) ;
 				}
-				apdat_.DrawManageIcon( g , x + 137 - 2 , y + TYPE_ADVERT - 2 , 1 , false ) ;
-				item.DrawMater( g , x + 150 , y + TYPE_RACE ) ;
+				apdat_.DrawManageIcon( g , x + 137 - 2 , y + 18 - 2 , 1 , false ) ;
+				item.DrawMater( g , x + 150 , y + 19 ) ;
 			}else 
 			if( obj is Achieve ){
 				Achieve item = ( Achieve )obj ;
@@ -154,16 +154,16 @@ using surface;
 				apdat_.resCom_.DrawSeb( g , x + 199 , y + height / 2 , 2 ) ;
 				item.DrawIcon( g , x + 5 , y + 1 ) ;
 				if( item.clear_ == 0 ){
-					apdat_.resWindow_.DrawSeb( g , x + 5 , y + 1 , TYPE_LIFT_DETAIL , 0 ) ;
+					apdat_.resWindow_.DrawSeb( g , x + 5 , y + 1 , 52 , 0 ) ;
 				}
 				if( item.new_ == 0 ){
-					DrawNewMark( g , x + TYPE_LIFT_INFO , y + 1 , true ) ;
+					DrawNewMark( g , x + 36 , y + 1 , true ) ;
 				}
 				g.SetColor( item.clear_ != 1 ? main.AppData.COLOR_FONT_BLACK : main.AppData.COLOR_FONT_GRAY ) ;
-				g.DrawString( item.GetName( ) , x + TYPE_BUILD_LIST , y + TYPE_START_GAME ) ;
+				g.DrawString( item.GetName( ) , x + 44 , y + 10 ) ;
 				if( item.clear_ == 0 ){
 					g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
-					g.DrawString( LT( "達成済" ) , x + 199 - TYPE_WEB , y + TYPE_START_GAME , 4 ) ;
+					g.DrawString( LT( "達成済" ) , x + 199 - 12 , y + 10 , 4 ) ;
 				}
 			}else 
 			if( obj is Building ){
@@ -174,13 +174,13 @@ using surface;
 				if( model.IsInterestChip( false ) ){
 					int dx = x + 199 - 8 ;
 					int dy = y + 1 + 3 ;
-					apdat_.DrawNumImage( g , TYPE_CHIP_ADD_RESOURCE , building.GetPopular( ) , dx - TYPE_HARVEST_PROCESS - TYPE_START_GAME , dy , 0 , 4 , null ) ;
-					apdat_.DrawNumImage( g , TYPE_CHIP_ADD_RESOURCE , building.GetEnvironment( ) , dx - TYPE_FIND_INVENTION - TYPE_START_GAME , dy , 0 , 4 , null ) ;
-					apdat_.DrawNumImage( g , TYPE_MOVE_CAMERA , building.GetGuestNum( ) , dx - 8 , dy , 0 , 4 , null ) ;
-					apdat_.resCom_.DrawSeb( g , dx - 8 , dy + 1 , TYPE_MOVE_CAMERA , TYPE_STYLE_SELECT ) ;
+					apdat_.DrawNumImage( g , 38 , building.GetPopular( ) , dx - 60 - 10 , dy , 0 , 4 , null ) ;
+					apdat_.DrawNumImage( g , 38 , building.GetEnvironment( ) , dx - 30 - 10 , dy , 0 , 4 , null ) ;
+					apdat_.DrawNumImage( g , 14 , building.GetGuestNum( ) , dx - 8 , dy , 0 , 4 , null ) ;
+					apdat_.resCom_.DrawSeb( g , dx - 8 , dy + 1 , 14 , 21 ) ;
 				}
 			}
-			g.SetColor( TYPE_HARVEST_PROCESS_EVENT , TYPE_CHIP_UPDATE_EVENT_2 , TYPE_RECEIVE_BILLING ) ;
+			g.SetColor( 62 , 67 , 75 ) ;
 			g.FillRect( x , y + height + 1 , 199 , 1 ) ;
 			return new int[]{ 199 , height } ;
 		}
@@ -204,28 +204,28 @@ using surface;
 			for( int i = 0 ; i < inv_.get_.Length ; i++ ){
 				int[] par = inv_.get_[i] ;
 				int evType = par[0] ;
-				if( evType == TYPE_START_GAME ){
+				if( evType == 10 ){
 					( ( ChipModel )apdat_.chipModelList_[par[1]] ).Add( 2 < par.Length ? par[2] : 1 ) ;
 					type = game.Get.single ;
 					if( i == 0 ){
 						name = apdat_.chipModelList_[par[1]].name_ ;
 					}
 				}else 
-				if( evType == TYPE_RALLY_CEREMONY ){
+				if( evType == 24 ){
 					apdat_.harvestList_[par[1]].Add( par[2] ) ;
 					type = game.Get.multiple ;
 					if( i == 0 ){
 						name = apdat_.harvestList_[par[1]].name_ + "\t" + par[2] ;
 					}
 				}else 
-				if( evType == TYPE_BUILD_LIST ){
+				if( evType == 44 ){
 					apdat_.rallyItemList_[par[1]].Add( par[2] ) ;
 					type = game.Get.multiple ;
 					if( i == 0 ){
 						name = apdat_.rallyItemList_[par[1]].name_ + "\t" + par[2] ;
 					}
 				}else 
-				if( evType == TYPE_LIFT_INFO ){
+				if( evType == 36 ){
 					apdat_.liftModelList_[par[1]].find_ = 0 ;
 					type = game.Get.single ;
 					if( i == 0 ){
@@ -247,19 +247,19 @@ using surface;
 					apdat_.player_.EventFlagOn(1) ;
 					type = LT( "岩の撤去が早くなり<br>開拓が早くなりました" ) ;
 				}else 
-				if( evType == TYPE_CUSTOMER_DETAIL ){
+				if( evType == 34 ){
 					type = LT( "開拓員が増え<br>一度に開拓できる場所が増えました" ) ;
 					++apdat_.player_.state_[TYPE_AUTO_DONE] ;
 				}
 			}
 			eventText_ = StringUtil.Replace( type , name ) ;
-			resEvent_ = EvMessage.GetResource( TYPE_WEB ) ;
+			resEvent_ = EvMessage.GetResource( 12 ) ;
 			value1_ = 0 ;
 			value2_ = 1 ;
 		}
 		private bool ProInventionComplete( ){
 			if( frame_ == 0 ){
-				apdat_.PlaySe( TYPE_MOVE_CAMERA ) ;
+				apdat_.PlaySe( 14 ) ;
 			}
 			frame_++ ;
 			if( 20 < frame_ ){
@@ -274,19 +274,19 @@ using surface;
 		}
 		private void DrawInventionComplete( Graphics g ){
 			DrawWindow( g , 224 , 173 , 0 , WINDOW_OFFSET_Y , LT( "研究結果" ) ) ;
-			int[] size = apdat_.DrawBox( g , TYPE_START_GAME , TYPE_LIFT_INFO , 203 , 131 , false ) ;
-			inv_.DrawThumbnail( g , TYPE_FIND_PROCESS_SKILL , TYPE_BALANCE_TABLE ) ;
+			int[] size = apdat_.DrawBox( g , 10 , 36 , 203 , 131 , false ) ;
+			inv_.DrawThumbnail( g , 66 , 37 ) ;
 			Hisyo.DrawJump( g , 185 , 97 ) ;
-			apdat_.resWindow_.DrawSeb( g , 11 , 100 , TYPE_STYLE_SELECT ) ;
+			apdat_.resWindow_.DrawSeb( g , 11 , 100 , 21 ) ;
             g.SetColor(main.AppData.COLOR_FONT_BLACK);
             g.DrawString(inv_.name_, 112, 102, 2);
-			DrawBoard( g , TYPE_WEB , 117 , 1 , 199 ) ;
+			DrawBoard( g , 12 , 117 , 1 , 199 ) ;
 			int count = frame_ * 3 ;
-			if( TYPE_BUILD_LIST < count ){
-				count = TYPE_BUILD_LIST ;
+			if( 44 < count ){
+				count = 44 ;
 			}
 			g.SetClip( 12 , 117 , 199 , count ) ;
-			TextLayout.Draw( g , eventText_ , 12 , 117 , 199 , 44 , Graphics.GetColorOfRGB( 255, 255, 255 ) , 5 , TYPE_CUSTOMER_DETAIL ) ;
+			TextLayout.Draw( g , eventText_ , 12 , 117 , 199 , 44 , Graphics.GetColorOfRGB( 255, 255, 255 ) , 5 , 34 ) ;
 			g.ClearClip( ) ;
 			GameView.AddTouch( 4 ) ;
 		}
@@ -302,9 +302,9 @@ using surface;
 		private bool ProInventionEnd( ){
 			if( processStep_ == 0 ){
 				if( frame_ == 0 ){
-					apdat_.PlaySe( TYPE_RALLY_CEREMONY ) ;
+					apdat_.PlaySe( 24 ) ;
 				}
-				if( ++frame_ > TYPE_START_GAME ){
+				if( ++frame_ > 10 ){
 					frame_ = 0 ;
 					processStep_ = 1 ;
 				}
@@ -334,14 +334,14 @@ using surface;
 			int HEIGHT = 124 - 12 ;
 			int offset = 0 ;
 			if( processStep_ == 0 ){
-				offset = Graph.Easing( view_.GetGameWidth( ) , 0 , TYPE_START_GAME , frame_ , 100 ) ;
+				offset = Graph.Easing( view_.GetGameWidth( ) , 0 , 10 , frame_ , 100 ) ;
 			}else {
 				GameView.AddTouch( 4 ) ;
 			}
 			string name = LT( "研究" ) ;
             DrawWindow(g, WIDTH, HEIGHT, offset, WINDOW_OFFSET_Y / 2, name);
-			int[] size = apdat_.DrawBox( g , 8 , TYPE_RALLY_CEREMONY , 198 , 82 , false ) ;
-			Lib.DrawWide( g , apdat_.resWindow_ , 25 , TYPE_MOVE_CAMERA , TYPE_HARVEST_LIST , TYPE_BUILD_LIST_2 ) ;
+			int[] size = apdat_.DrawBox( g , 8 , 24 , 198 , 82 , false ) ;
+			Lib.DrawWide( g , apdat_.resWindow_ , 25 , 14 , 29 , 72 ) ;
 			inv_.DrawClient( g , 50 , 94 , false , false ) ;
 			BalloonData.DrawFukidashi( g , 79 , 49 , 60 , false ) ;
 			g.SetColor( main.AppData.COLOR_FONT_BLUE ) ;
@@ -364,10 +364,10 @@ using surface;
 				}
 				list.Add( art ) ;
 			}
-			scrollList_ = new ext.ui.ScrollList( list , 4 , TYPE_CHIP_INFO , 1 , 0 ) ;
+			scrollList_ = new ext.ui.ScrollList( list , 4 , 32 , 1 , 0 ) ;
 		}
 		private bool ProAdvert( ){
-			if( apdat_.eventList_[TYPE_MOVE_CAMERA].ExeEvent( -99 , 0 , "" ) ){
+			if( apdat_.eventList_[14].ExeEvent( -99 , 0 , "" ) ){
 				return true ;
 			}else {
 				scrollList_.Update( ) ;
@@ -392,13 +392,13 @@ using surface;
 			g.SetColor(0 , 84 , 255 ) ;
 			g.DrawString( LT( "◆ﾌﾟﾛﾓｰｼｮﾝをしてお客を呼びます◆" ) , 112 , 23 , 2 ) ;
 			isAD = true;
-			apdat_.DrawBox( g , TYPE_START_GAME , TYPE_LIFT_INFO , 203 , 131 , false ) ;
-			scrollList_.DrawScrollBar( g , 215 , TYPE_BALANCE_TABLE , 130 , true , true ) ;
-			scrollList_.DrawList( g , TYPE_WEB , TYPE_BALANCE_TABLE , 1 , TYPE_BALANCE_TABLE , 211 , 129 , DrawListBox , true , false , true ) ;
+			apdat_.DrawBox( g , 10 , 36 , 203 , 131 , false ) ;
+			scrollList_.DrawScrollBar( g , 215 , 37 , 130 , true , true ) ;
+			scrollList_.DrawList( g , 12 , 37 , 1 , 37 , 211 , 129 , DrawListBox , true , false , true ) ;
 			g.SetOrigin( 0 , 0 ) ;
 			int x = 0 + 4 ;
-			int y = MapFormBase.VIEW_Y + TYPE_START_GAME - 6 ;
-			apdat_.resCom_.DrawSeb( g , x , y , TYPE_CONTRACT_END_SORT , apdat_.player_.weather_ ) ;
+			int y = MapFormBase.VIEW_Y + 10 - 6 ;
+			apdat_.resCom_.DrawSeb( g , x , y , 71 , apdat_.player_.weather_ ) ;
 			Advert art = scrollList_.GetSelectItem<Advert>() ;
 			ext.ui.LvupObject fv = apdat_.player_.feverExp_ ;
 			DrawUnderBarText( g , StringUtil.Replace( LT( "広告回数 <0>回" ) , "" + art.exeNum_ ) , LT( "フィーバーまで <0>" , !fv.IsLvMax( ) ? "" + fv.GetNextExp( ) : "--" ) ) ;
@@ -410,7 +410,7 @@ using surface;
 		        if (!rd.IsLineup()) continue;
 				list.Add( rd ) ;
 			}
-			scrollList_ = new ext.ui.ScrollList( list , 4 , TYPE_CHIP_INFO , 1 , 0 ) ;
+			scrollList_ = new ext.ui.ScrollList( list , 4 , 32 , 1 , 0 ) ;
 			processStep_ = 1 ;
 		}
 		private bool ProRace( ){
@@ -449,15 +449,15 @@ using surface;
 			if( processStep_ == 0 ){
 				DrawWindow( g , 224 , 173 , 0 , WINDOW_OFFSET_Y , LT( "大会出場" ) ) ;
 				g.SetColor(0 , 84 , 255 ) ;
-				apdat_.DrawBox( g , TYPE_START_GAME , TYPE_LIFT_INFO , 203 , 131 , false ) ;
-				scrollList_.DrawScrollBar( g , 215 , TYPE_BALANCE_TABLE , 130 , true , true ) ;
-				scrollList_.DrawList( g , TYPE_WEB , TYPE_BALANCE_TABLE , 1 , TYPE_BALANCE_TABLE , 221 , 129 , DrawListBox , false , false , true  ) ;
+				apdat_.DrawBox( g , 10 , 36 , 203 , 131 , false ) ;
+				scrollList_.DrawScrollBar( g , 215 , 37 , 130 , true , true ) ;
+				scrollList_.DrawList( g , 12 , 37 , 1 , 37 , 221 , 129 , DrawListBox , false , false , true  ) ;
 			}else 
 			if( processStep_ == 1 ){
 				DrawWindow( g , 224 , 173 , 0 , WINDOW_OFFSET_Y , LT( "大会出場" ) , select_ , scrollList_.list_.Count ) ;
 				RallyData rallyData = ( RallyData )scrollList_.list_[select_] ;
-				int[] size = apdat_.DrawBox( g , TYPE_START_GAME , TYPE_EQUIP_LIST , 203 , 131 , false ) ;
-				apdat_.resWindow_.DrawSeb( g , 10 , 23 , TYPE_FIND_INVENTION , 0 ) ;
+				int[] size = apdat_.DrawBox( g , 10 , 22 , 203 , 131 , false ) ;
+				apdat_.resWindow_.DrawSeb( g , 10 , 23 , 30 , 0 ) ;
 				rallyData.newDelete_ = 0 ;
 				if( rallyData.new_ == 0 ){
 					DrawNewMark( g , 12 , 27 , true ) ;
@@ -465,12 +465,12 @@ using surface;
 				g.SetColor( main.AppData.COLOR_FONT_BLACK ) ;
 				g.DrawString( rallyData.name_ , 112 , 25 , 2 ) ;
 				int width = g.StringWidth( rallyData.name_ ) ;
-				apdat_.DrawStateIcon( g , ( 224 - width ) / 2 - TYPE_ADVERT , 23 , TYPE_MOVE_CAMERA ) ;
-				apdat_.DrawStateIcon( g , 224 - ( 224 - width ) / 2 + 1 , 23 , TYPE_MOVE_CAMERA ) ;
+				apdat_.DrawStateIcon( g , ( 224 - width ) / 2 - 18 , 23 , 14 ) ;
+				apdat_.DrawStateIcon( g , 224 - ( 224 - width ) / 2 + 1 , 23 , 14 ) ;
 				if( rallyData.infinite_ == 0 ){
-					apdat_.resCom_.DrawSeb( g , 13 , 34 , TYPE_HARVEST_PROCESS_EVENT ) ;
+					apdat_.resCom_.DrawSeb( g , 13 , 34 , 62 ) ;
 				}
-				g.PushFont( TYPE_AUTO_SAVE ) ;
+				g.PushFont( 11 ) ;
 				g.SetColor( 235 , 97 , 0 ) ;
 				g.DrawString2( StringUtil.Replace( EnglishReplace( LT( "主催者 <co=30,30,30><0></co>" ) ) , rallyData.sponsorName_ ) , size[0] + 6 , 43 , 1 ) ;
 				string rank = LT( "--位" ) ;
@@ -483,11 +483,11 @@ using surface;
 				g.DrawString2( StringUtil.Replace( EnglishReplace( LT( "難易度:<co=30,30,30><0></co> コースの長さ:<co=30,30,30><1></co>" ) ) , rallyData.GetDifficultText() + "\t" +rallyData.GetMeter() ) , 112 , 57 , 2 ) ;
 				g.DrawString( LT( "天候" ) , 84 , 73 , 4 ) ;
 				g.PopFont( ) ;
-				apdat_.resWindow_.DrawSeb( g , 88 , 74 , TYPE_CHIP_INFO , rallyData.GetWeatherLv( ) ) ;
-				DrawBoard( g , TYPE_WEB , 108 , 0 , 199 ) ;
+				apdat_.resWindow_.DrawSeb( g , 88 , 74 , 32 , rallyData.GetWeatherLv( ) ) ;
+				DrawBoard( g , 12 , 108 , 0 , 199 ) ;
 				g.SetColor( 255 , 255 , 255 ) ;
-				g.PushFont( TYPE_START_GAME ) ;
-				Lib.DrawString2( g , LT( "●主催者コメント<br><0>" , rallyData.comment_ ) , TYPE_INVENTION_END , 112 , 1 , 3 ) ;
+				g.PushFont( 10 ) ;
+				Lib.DrawString2( g , LT( "●主催者コメント<br><0>" , rallyData.comment_ ) , 17 , 112 , 1 , 3 ) ;
 				g.PopFont( ) ;
 				DrawBottomText( g , rallyData.GetLimit( ) , 224 , 173 ) ;
 				string text = LT( "参加する" ) ;
@@ -526,7 +526,7 @@ using surface;
 			jdg.mode = mode;
 		    list = rally_.GetEntrant( false );
 			ext.util.Lib.Sort( jdg.mode == 0 || jdg.mode == 2 , list , jdg.avu ) ;
-			scrollList_ = new ext.ui.ScrollList( list , 4 , TYPE_CHIP_INFO , 1 , 0 ) ;
+			scrollList_ = new ext.ui.ScrollList( list , 4 , 32 , 1 , 0 ) ;
 			scrollList_.select_ = scrollList_.list_.IndexOf( customer_ ) ;
 			scrollList_.ResetCamera( ) ;
 			scrollList_.Update( ) ;
