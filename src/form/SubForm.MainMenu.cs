@@ -27,13 +27,13 @@ namespace form {
 			if (!Jp()) {
 				dialogW += 20;
 				dy = -14 + 6;
-				wy = TYPE_LIFT_INFO;
+				wy = 36;
 			}
 
 
 			this.DrawWindow(g, dialogW, dialogH, 0, WINDOW_OFFSET_Y, LT("メッセージ")); 
 
-			int[] area = apdat_.DrawBox(g, TYPE_CHECK_VERSION + dy, TYPE_CONTRACT_EVENT, 184 + wy, TYPE_HI_SCORE, false);
+			int[] area = apdat_.DrawBox(g, 13 + dy, 28, 184 + wy, 70, false);
 
 
 
@@ -47,7 +47,7 @@ namespace form {
 				lineSpace += 2;
 			}
 
-			TextLayout.Draw(g, this.text_, (float)area[0], (float)area[1], (float)area[2], (float)area[3], Graphics.GetColorOfRGB(6, 6, 6), lineSpace, TYPE_CUSTOMER_DETAIL);
+			TextLayout.Draw(g, this.text_, (float)area[0], (float)area[1], (float)area[2], (float)area[3], Graphics.GetColorOfRGB(6, 6, 6), lineSpace, 34);
 
 			Font font = g.GetFont(null);
 			if (this.type_ != 6 || this.saveState_ == 2) {
@@ -65,7 +65,7 @@ namespace form {
 				int bw = 84;
 
 				if (bw < maxw) {
-					bw = maxw * TYPE_INVENTION / TYPE_START_GAME;
+					bw = maxw * 15 / 10;
 				}
 
 				if (2 < this.selectButtons_.Length) {
@@ -74,7 +74,7 @@ namespace form {
 
 				for (i = 0; i < this.selectButtons_.Length; i++) {
 					int bx = dialogW / 2 - (this.selectButtons_.Length - 1) * bw / 2 + (i) * bw;
-					DrawSelectBox(g, selectButtons_[i], bx, dialogH - TYPE_EQUIP_LIST, maxw + TYPE_START_GAME + TYPE_START_GAME, 2, true, i == select_, selectButtons_.Length == 1 ? null : Drug(131072 | i, 1, 0));
+					DrawSelectBox(g, selectButtons_[i], bx, dialogH - 22, maxw + 10 + 10, 2, true, i == select_, selectButtons_.Length == 1 ? null : Drug(131072 | i, 1, 0));
 				}
 			}
 
@@ -136,10 +136,10 @@ namespace form {
 				// 大会
 				button_ = new Button(this, null);
 				button_.SetArea((object obj) => {
-					return apdat_.resWindow_.seb[TYPE_CONTRACT_EVENT].GetBoundingRect();
+					return apdat_.resWindow_.seb[28].GetBoundingRect();
 				});
 				button_.SetRender((Graphics g, float x, float y, object obj) => {
-					apdat_.resWindow_.DrawSeb(g, x, y, TYPE_CONTRACT_EVENT);
+					apdat_.resWindow_.DrawSeb(g, x, y, 28);
 					DrawTipsTitle(g, LT("大会"), x + 15, y + 23);
 
 					// 赤数字
@@ -199,7 +199,7 @@ namespace form {
 				}else if(sysId == 3){
 					//カメラマン
 					SetSystemButtonArea_ = apdat_.resWindow_.seb[91].GetBoundingRect();
-					SetSystemButtonArea_[3] += TYPE_CONTRACT_EVENT;
+					SetSystemButtonArea_[3] += 28;
 				}
 				return SetSystemButtonArea_ ;
 			} );
@@ -224,13 +224,13 @@ namespace form {
 					int dy = sebArea[5];
 
 					// カメラマンモード
-					int[] res = apdat_.resWindow_.seb[TYPE_INVENTION].GetSprite(0, 0);
+					int[] res = apdat_.resWindow_.seb[15].GetSprite(0, 0);
 					int sw = res[4];
 					int sh = res[5];
-					apdat_.resWindow_.DrawSeb(g, x - sw / 2, y + dy, TYPE_INVENTION, 1);
+					apdat_.resWindow_.DrawSeb(g, x - sw / 2, y + dy, 15, 1);
 
 					g.SetColor(20, 20, 255);
-					g.DrawString(LT("撮影モード"), x, y + dy + sh / 2, TYPE_CUSTOMER_DETAIL);
+					g.DrawString(LT("撮影モード"), x, y + dy + sh / 2, 34);
 				}
 			});
 		}
@@ -262,10 +262,10 @@ namespace form {
 				}
 			}
 
-			if (!apdat_.eventList_[TYPE_WEB].CheckEvent()) {
+			if (!apdat_.eventList_[12].CheckEvent()) {
 				this.value1_++;
-				if (TYPE_START_GAME < this.value1_) {
-					apdat_.eventList_[TYPE_WEB].ExeEvent(-99, 0, string.Empty);
+				if (10 < this.value1_) {
+					apdat_.eventList_[12].ExeEvent(-99, 0, string.Empty);
 				}
 
 				return true;
@@ -276,7 +276,7 @@ namespace form {
 				Pop();
 				return this.Push(new SubForm(6));
 			}
-			if (apdat_.IsPushSoftLabel(TYPE_AUTO_SAVE)) {
+			if (apdat_.IsPushSoftLabel(11)) {
 				this.dialog_ = MakeDialog(LT("<0>カイロパークへ接続します",
 					(Config.APPLI_TYPE != 0)? " ": LT("ゲームを終了して\n")), BUTTONSTR_HAI_IIE);
 				this.dialog_.dialogId_ = 0;
@@ -433,7 +433,7 @@ namespace form {
 			isAD = false;
 			AddTouchFullBack();
 
-			int[] sebArea = apdat_.resWindow_.seb[TYPE_MOVE_CAMERA].GetSprite(0, 0);
+			int[] sebArea = apdat_.resWindow_.seb[14].GetSprite(0, 0);
 			int w = sebArea[4];
 			int dy = sebArea[5];
 
@@ -455,16 +455,16 @@ namespace form {
 
 				if (ts.TotalSeconds >= 300) {  //5分
 					g.DrawScaledImage(apdat_.resShop_.img[204], -2 ,150 ,108 ,60 , 0,0 ,216 ,120);
-					AddTouch(g, -2,150 ,108 ,TYPE_HARVEST_PROCESS ,Drug(2359297, 1, 0));
+					AddTouch(g, -2,150 ,108 ,60 ,Drug(2359297, 1, 0));
 				} 
 				else
 				{
 					g.DrawScaledImage(apdat_.resShop_.img[203], -2 ,150 ,108 ,60 , 0,0 ,216 ,120);
-					AddTouch(g, -2,150 ,108 ,TYPE_HARVEST_PROCESS ,Drug(2359298, 1, 0));
+					AddTouch(g, -2,150 ,108 ,60 ,Drug(2359298, 1, 0));
 				}
 			}else{
 				g.DrawScaledImage(apdat_.resShop_.img[204], -2 ,150 ,108 ,60 , 0,0 ,216 ,120);
-				AddTouch(g, -2,150 ,108 ,TYPE_HARVEST_PROCESS ,Drug(2359297, 1, 0));
+				AddTouch(g, -2,150 ,108 ,60 ,Drug(2359297, 1, 0));
 			}
 
 			// メインメニュー
@@ -484,9 +484,9 @@ namespace form {
 					g.PushClip(x, y, clipW, clipH);
 				}
 
-				apdat_.resWindow_.DrawSeb(g, x, y, TYPE_MOVE_CAMERA, (focus) ? 1 : 0);
+				apdat_.resWindow_.DrawSeb(g, x, y, 14, (focus) ? 1 : 0);
 
-				apdat_.resWindow_.DrawSeb(g, x, y, TYPE_INVENTION_COMPLETE, id);
+				apdat_.resWindow_.DrawSeb(g, x, y, 16, id);
 
 				// 開発 or 運営
 				bool create = false;
@@ -507,19 +507,19 @@ namespace form {
 				}
 
 				if (id == 0 && apdat_.player_.IsBuildWarning()) {
-					apdat_.resWindow_.DrawSeb(g, x + 106 - TYPE_MOVE_CAMERA, y + TYPE_START_GAME, TYPE_GOODS_LIST);
+					apdat_.resWindow_.DrawSeb(g, x + 106 - 14, y + 10, 57);
 				}
 				DrawCreateAndNewMark(g, x, y - 1, create, @new, ok);
 
-				int strX = x + TYPE_CONTRACT_END + (w - TYPE_CONTRACT_END) / 2;
+				int strX = x + 27 + (w - 27) / 2;
 				int strY = y + dy / 2;
-				DrawMenuFont(g, name, strX, strY, focus, TYPE_CUSTOMER_DETAIL);
+				DrawMenuFont(g, name, strX, strY, focus, 34);
 
 				if (processStep_ == 0 && 3 < value1_) {
 					g.PushClip(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
 
 					if (id == 1 && 0 < apdat_.player_.createInvention_.Count) {
-						int[] res = apdat_.resWindow_.seb[TYPE_INVENTION].GetSprite(0, 0);
+						int[] res = apdat_.resWindow_.seb[15].GetSprite(0, 0);
 						Image img = apdat_.resWindow_.img[res[1]];
 						int mx = x + w + 2;
 						int my = y;
@@ -527,23 +527,23 @@ namespace form {
 						int h = res[5];
 
 						for (int j = 0; j < apdat_.player_.createInvention_.Count && j < 4; j++) {  // 4件まで
-							int px = mx + 3 + j * TYPE_FIND_INVENTION;
+							int px = mx + 3 + j * 30;
 							int py = my;
 
 							Invention invention = apdat_.player_.createInvention_[j];
 
 							invention.DrawIcon(g, px, py);
 
-							int barW = TYPE_CONTRACT_EVENT;
+							int barW = 28;
 							int barH = 2;
 							int barX = px;
-							int barY = py + TYPE_CONTRACT_EVENT - barH;
+							int barY = py + 28 - barH;
 
 							g.SetColor(0, 0, 0);
 							g.FillRect(barX, barY, barW, barH);
 							barW = barW * invention.GetExeRatio() / 100;
 							if(0 < barW){
-							g.SetColor(TYPE_CONTRACT_END, 234, TYPE_INVENTION_COMPLETE);
+							g.SetColor(27, 234, 16);
 							g.FillRect(barX, barY, barW, barH);
 							}
 
@@ -551,31 +551,31 @@ namespace form {
 						}
 
 						string msg = LT("作成中 <0>件", apdat_.player_.createInvention_.Count);
-						g.PushFont(TYPE_START_GAME);
+						g.PushFont(10);
 						int bx = mx + 3;
-						int by = my - TYPE_ADVERT + 4;
+						int by = my - 18 + 4;
 						apdat_.resWindow_.DrawSeb(g, bx, by, 20,0);
 						g.SetColor(255, 255, 255);
-						g.DrawString(msg, bx + TYPE_CHIP_INFO, by + 7, TYPE_CUSTOMER_DETAIL);
+						g.DrawString(msg, bx + 32, by + 7, 34);
 						g.PopFont();
 					} else if (id == 2 && 0 < apdat_.player_.contractSponsor_.Count) {
 						int mx = x + w + 2;
 						int my = y;
 						int mw = 0 + 240 - mx;
-						int h = (((int) apdat_.player_.state_[0]) >= (3)) ? TYPE_HARVEST_PROCESS : TYPE_HELP_2;
+						int h = (((int) apdat_.player_.state_[0]) >= (3)) ? 60 : 59;
 
 						ext.util.Lib.DrawWide(g, apdat_.resWindow_, h, mx, my, mw);
 
-						g.PushFont(TYPE_START_GAME);
+						g.PushFont(10);
 						for (int j = 0; j < (int) apdat_.player_.state_[0]; j++) {
 							int px = mx + 4;
-							int py = my + j * TYPE_INVENTION_COMPLETE + TYPE_WEB + 4;
+							int py = my + j * 16 + 12 + 4;
 
 							if ((int) apdat_.player_.state_[0] == 1) {
 								py += 8;
 							}
 
-							g.SetColor(100, TYPE_CUSTOMER_DETAIL, TYPE_CUSTOMER_DETAIL);
+							g.SetColor(100, 34, 34);
 							if (j < apdat_.player_.contractSponsor_.Count) {
 								Sponsor sp = apdat_.player_.contractSponsor_[j];
 								g.DrawString(sp.shortNameA_, px, py);
@@ -588,10 +588,10 @@ namespace form {
 						}
 
 						int bx = mx + 3;
-						int by = my - TYPE_ADVERT + TYPE_INVENTION_COMPLETE;
+						int by = my - 18 + 16;
 						apdat_.resWindow_.DrawSeb(g, bx, by, 20, 2);
 						g.SetColor(255, 255, 255);
-						g.DrawString(LT("契約中"), bx + TYPE_CHIP_INFO, by + 7, TYPE_CUSTOMER_DETAIL);
+						g.DrawString(LT("契約中"), bx + 32, by + 7, 34);
 						g.PopFont();
 					}
 
@@ -621,7 +621,7 @@ namespace form {
 					g.SetColor(0, 0, 0, 96);
 					g.FillRect(x, y, w, dy);
 
-					AddTouch(g, x, y, w, dy, Click(TYPE_INVENTION_COMPLETE, 1, 1));
+					AddTouch(g, x, y, w, dy, Click(16, 1, 1));
 				}
 
 				if (this.processStep_ == 0 && value1_ != 3) {
@@ -631,12 +631,12 @@ namespace form {
 
 			if (processStep_ == 0 && button_ != null) {
 				g.PushOrigin(0, 0, false);
-				int bx = view_.GetGameWidth() - TYPE_BUILD_RANK + 6 - view_.GetSideSoftWidth(false);
-				int by = view_.GetGameHeight() - TYPE_BUILD_RANK;
+				int bx = view_.GetGameWidth() - 51 + 6 - view_.GetSideSoftWidth(false);
+				int by = view_.GetGameHeight() - 51;
 				button_.Draw(g, bx, by, Click(1, 1, 1), null);
 
 				// 吹き出し
-				apdat_.resWindow_.DrawSeb(g, bx - 4, by + TYPE_WEB, TYPE_NEW_TALK);
+				apdat_.resWindow_.DrawSeb(g, bx - 4, by + 12, 54);
 
 				// Tips
 				string text = LT("大会開催中です。<br>是非参加しましょう!!");
@@ -646,8 +646,8 @@ namespace form {
 				}
 
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.PushFont(TYPE_START_GAME);
-				g.DrawString2(text, bx - TYPE_START_GAME - 93, by + TYPE_WEB + TYPE_INVENTION_END - TYPE_CHECK_VERSION, TYPE_CUSTOMER_DETAIL);
+				g.PushFont(10);
+				g.DrawString2(text, bx - 10 - 93, by + 12 + 17 - 13, 34);
 
 				g.PopFont();
 				g.PopOrigin();
@@ -665,7 +665,7 @@ namespace form {
 
 			if (this.processStep_ == 1) {
 				// サブメニュー選択
-				int[] sebArea2 = apdat_.resWindow_.seb[TYPE_INVENTION].GetSprite(0, 0);
+				int[] sebArea2 = apdat_.resWindow_.seb[15].GetSprite(0, 0);
 				int w2 = sebArea2[4];
 				int dy2 = sebArea2[5];
 				int subMenuY = selY + dy2 * this.ary2_.Size() + g.GetOriginY();
@@ -687,8 +687,8 @@ namespace form {
 					int clipH = Graph.Easing(0, dy2, 3, value1_, 100);
 					g.SetClip(x, y, clipW, clipH);
 
-					apdat_.resWindow_.DrawSeb(g, x, y, TYPE_INVENTION, (focus2) ? 1 : 0);
-					this.DrawMenuFont(g, name, x + w2 / 2, y + dy2 / 2, focus2, TYPE_CUSTOMER_DETAIL);
+					apdat_.resWindow_.DrawSeb(g, x, y, 15, (focus2) ? 1 : 0);
+					this.DrawMenuFont(g, name, x + w2 / 2, y + dy2 / 2, focus2, 34);
 
 					// 開発 or 運営
 					bool @new = false;
@@ -738,14 +738,14 @@ namespace form {
 							if (selId != 4) {
 								Lib.SetAlpha(g, 178);
 							}
-							this.sysButton_.Draw(g, 3, gameH - TYPE_GAME_FORM_EVENT, Click(ev, 1, 1), i);
+							this.sysButton_.Draw(g, 3, gameH - 46, Click(ev, 1, 1), i);
 							if (selId != 4) {
 								Lib.ClearAlpha(g);
 							}
 						} else if (i == 1 && Hisyo.IsChangeOk()) {
-							this.sysButton_.Draw(g, 67, gameH - TYPE_LINK_GET, Click(ev, 1, 1), i);
+							this.sysButton_.Draw(g, 67, gameH - 47, Click(ev, 1, 1), i);
 						} else if (i == 2) {
-							this.sysButton_.Draw(g, gameW - TYPE_RANK_UP, 27, Click(ev, 1, 1), i);
+							this.sysButton_.Draw(g, gameW - 45, 27, Click(ev, 1, 1), i);
 						} else if (i == 3) {
 							float sideOffsetY = 105f;
 							float apsectRatio  = view_.GetGameWidth()*1.0f/view_.GetGameHeight();
@@ -772,7 +772,7 @@ namespace form {
 						}
 
 						if (i == 0) {
-							this.sysButton_.Draw(g, gameW - TYPE_GET_EVENT_2, 28, Click(ev, 1, 1), i);
+							this.sysButton_.Draw(g, gameW - 68, 28, Click(ev, 1, 1), i);
 						} else if (i == 1 && Hisyo.IsChangeOk()) {
 							this.sysButton_.Draw(g, gameW -82-71, 28, Click(ev, 1, 1), i);
 						} else if (i == 2) {
@@ -784,7 +784,7 @@ namespace form {
 								sideAspect*=aspectRatio;
 							}
 
-							this.sysButton_.Draw(g, gameW - view_.GetSideSoftWidth(false) - TYPE_NEW_MENU +sideAspect, 144, Click(ev, 1, 1), i);
+							this.sysButton_.Draw(g, gameW - view_.GetSideSoftWidth(false) - 40 +sideAspect, 144, Click(ev, 1, 1), i);
 						}
 					}}
 			}
@@ -794,11 +794,11 @@ namespace form {
 			bool createMark = create || ok;
 			ok = true;
 			if (createMark && newMark) {
-				if (this.loopCounter_ / TYPE_WEB % 2 == 0) {
+				if (this.loopCounter_ / 12 % 2 == 0) {
 					if (ok) {
 						apdat_.resCom_.DrawSeb(g, px + 1, py, 91);
 					} else {
-						apdat_.resWindow_.DrawSeb(g, px, py - 2, TYPE_ADVERT);
+						apdat_.resWindow_.DrawSeb(g, px, py - 2, 18);
 					}
 				} else {
 					this.DrawNewMark(g, px + 1, py, true);
@@ -807,7 +807,7 @@ namespace form {
 				if (ok) {
 					apdat_.resCom_.DrawSeb(g, px + 1, py, 91);
 				} else {
-					apdat_.resWindow_.DrawSeb(g, px, py - 2, TYPE_ADVERT);
+					apdat_.resWindow_.DrawSeb(g, px, py - 2, 18);
 				}
 			} else if (newMark) {
 				this.DrawNewMark(g, px + 1, py, true);
@@ -833,14 +833,14 @@ namespace form {
 			next.y_ = 0;
 			next.select_ = 0;
 			next.text_ = text2;
-			next.textLay_ = CreateTextLayout(textW - TYPE_LIFT_INFO
-				+ ((!Jp()) ? TYPE_START_GAME : 0)
+			next.textLay_ = CreateTextLayout(textW - 36
+				+ ((!Jp()) ? 10 : 0)
 				, 103
                 , 3000
-                , Graphics.GetColorOfRGB(TYPE_BALANCE_TABLE, TYPE_FIND_CUSTOMER, TYPE_NEW_TALK), 6, text2, false);
+                , Graphics.GetColorOfRGB(37, 35, 54), 6, text2, false);
 			next.textLay_.Flush();
 			next.page_ = 0;
-			next.pagesNum_ = ((next.textLay_.GetHeight() + 6) / TYPE_ADVERT + (NEWS_LINES - 1)) / NEWS_LINES;
+			next.pagesNum_ = ((next.textLay_.GetHeight() + 6) / 18 + (NEWS_LINES - 1)) / NEWS_LINES;
 			next.newsHeadLine_ = news.headLine_;
 			next.resEvent_ = EvMessage.GetResource(EvMessage.NEWS_LIST[news.effect_]);
             return next;
