@@ -347,7 +347,7 @@ namespace form
 
 		    public bool IsManageNew()
 		    {
-		        return (this.adNew_ || this.sponsorNew_ || MyFormBase.apdat_.player_.CheckEventFlag(2) && MyFormBase.apdat_.player_.CheckEventFlag(TYPE_START_GAME) == false);
+		        return (this.adNew_ || this.sponsorNew_ || MyFormBase.apdat_.player_.CheckEventFlag(2) && MyFormBase.apdat_.player_.CheckEventFlag(10) == false);
 		    }
 		    
 		    public bool IsManageOk()
@@ -378,7 +378,7 @@ namespace form
                     return true;
                 }
 
-		        if (type == TYPE_RANK_UP && MyFormBase.apdat_.player_.CheckEventFlag(TYPE_START_GAME) == false)
+		        if (type == TYPE_RANK_UP && MyFormBase.apdat_.player_.CheckEventFlag(10) == false)
 		        {
 		            return true;
 		        }
