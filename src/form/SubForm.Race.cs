@@ -62,7 +62,7 @@ namespace form
 				if (select_ == STYLE_EQUIP) return Push(CreateEquipList(customer_, rally_));
 				if (select_ == STYLE_ITEM) return Push(new SubForm(TYPE_RALLY_ITEM_SELECT));
 				if (customer_.GetStyle() == null || (rally_.genre_ != -1 && customer_.style_ != rally_.genre_)) return Push(MakeDialog(LT("装備がありません")));
-				apdat_.PlaySe(TYPE_RALLY_CEREMONY);
+				apdat_.PlaySe(24);
 				rally_.entrantWait_ = 0;	// entered: off the list until the month's end
 				return formMan_.ChangeCurrentForm(new RaceForm(rally_.id_, customer_), false);
 			}
@@ -271,7 +271,7 @@ namespace form
 
 		private bool ProRallyCeremony()
 		{
-			if (frame_++ == 0) apdat_.PlaySe(TYPE_RALLY_CEREMONY);
+			if (frame_++ == 0) apdat_.PlaySe(24);
 			if (20 < frame_ && canvas_.CheckKeyPulse(1048576)) {
 				formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 				rally_.ExeResultEvent(value1_);

@@ -101,7 +101,7 @@ namespace form
 
 		private bool ProContractEvent()
 		{
-			if (frame_++ == 0) apdat_.PlaySe(TYPE_RALLY_CEREMONY);
+			if (frame_++ == 0) apdat_.PlaySe(24);
 			if (20 < frame_ && canvas_.CheckKeyPulse(1048576)) {
 				Pop();
 				return Push(MakeTalkForm(sponsor_.contractTalk_, data.Talk.TYPE_EVENT_CHAR, sponsor_.eventChar_));
@@ -131,7 +131,7 @@ namespace form
 
 		private bool ProContractEnd()
 		{
-			if (frame_++ == 0) apdat_.PlaySe(TYPE_MOVE_CAMERA);
+			if (frame_++ == 0) apdat_.PlaySe(14);
 			if (20 < frame_ && (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3))) {
 				apdat_.player_.contractSponsor_.Remove(sponsor_);
 				return Pop();

@@ -139,7 +139,7 @@ namespace form
 
 		private bool ProTuneEvent()
 		{
-			if (frame_++ == 0) apdat_.PlaySe(equip_.lvo_.lv_ > value1_ ? TYPE_RALLY_CEREMONY : TYPE_MOVE_CAMERA);
+			if (frame_++ == 0) apdat_.PlaySe(equip_.lvo_.lv_ > value1_ ? 24 : 14);
 			if (20 < frame_ && (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3))) {
 				bririlin.unity.form.FormBase under = formMan_.GetForm(formMan_.GetFormsNum() - 2);
 				if (equip_.lvo_.IsLvMax() && under is SubForm && ((SubForm)under).object_ == equip_) formMan_.Pop(under);	// no more tuning, as the list says
@@ -183,7 +183,7 @@ namespace form
 
 		private bool ProNewMenu()
 		{
-			if (frame_++ == 0) apdat_.PlaySe(TYPE_MOVE_CAMERA);
+			if (frame_++ == 0) apdat_.PlaySe(14);
 			if (20 < frame_ && canvas_.CheckKeyPulse(1048576)) return Pop();
 			if (canvas_.CheckKeyPulse(1048576)) frame_ = 20;
 			return true;
@@ -237,7 +237,7 @@ namespace form
 				for (int i = 0; i < fan.Length; i++) {
 					for (int j = 0; j < fan[i].Length; j++) fan[i][j] += qlist1_[i][j];
 				}
-				apdat_.PlaySe(TYPE_MOVE_CAMERA);
+				apdat_.PlaySe(14);
 				processStep_ = 2;
 			} else if (processStep_ == 2 && canvas_.CheckKeyPulse(1048576)) {
 				return Pop();
