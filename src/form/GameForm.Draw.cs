@@ -29,7 +29,7 @@ namespace form
 			int[] sprite = MyFormBase.apdat_.resGame_.seb[50].GetSprite();
 			x += sprite[6];
 			g.SetColor(AppData.COLOR_FONT_BLACK);
-			g.PushFont(STATE_DEVELOP_RESERVE);
+			g.PushFont(10);
 			System.String msg = MyFormBase.LT("下の施設と置き換え");
 			int width = 16 + g.StringWidth(msg);
 			int drawX = x + (sprite[4] - width) / 2;
@@ -53,7 +53,7 @@ namespace form
 			game.map.Map curMap = (game.map.Map) MyFormBase.apdat_.player_.GetCurrentMap();
 			x += MyFormBase.apdat_.resGame_.seb[seIdx].GetSprite()[6];
 			g.SetColor(AppData.COLOR_FONT_BLACK);
-			g.PushFont(STATE_DEVELOP_RESERVE);
+			g.PushFont(10);
 			
 			int[] keys = new int[]{2, 0, 3};
 			if (!MyFormBase.Jp())
@@ -118,7 +118,7 @@ namespace form
 					{
 						System.String str = System.String.Concat(pt >= 0?"+":System.String.Empty, pt);
 						g.SetColor(pt >= 0?Graphics.GetColorOfRGB(20, 20, 255):Graphics.GetColorOfRGB(255, 0, 0));
-						int scrollX = Graph.Easing(- 25, 0, STATE_DEVELOP_RESERVE, effect[1], 80);
+						int scrollX = Graph.Easing(- 25, 0, 10, effect[1], 80);
 						g.PushClip(x + 83, y + i * 15, 25, 15);
 						g.DrawString(str, x + 108 + scrollX, y + 4 + i * 15, 4);
 						g.PopClip();
@@ -471,7 +471,7 @@ namespace form
 							}
 							else
 							{
-								ext.util.Lib.DrawSignNum(g, exp[i], rx + 28 + 8, y, 2, 17, GameForm.STATE_CAPTURE);
+								ext.util.Lib.DrawSignNum(g, exp[i], rx + 28 + 8, y, 2, 17, 11);
 							}
 						}
 						else
