@@ -430,18 +430,18 @@ namespace form
 
 			// エキノコイン
 			apdat_.DrawNumImage(g, 59, apdat_.save_.ints[1], 34 + addX, 5, 0, 4);
-			apdat_.resCom_.DrawSeb(g, 36 + addX, 7, 59, STATE_DEVELOP_RESERVE);
+			apdat_.resCom_.DrawSeb(g, 36 + addX, 7, 59, 10);
 			// 冒険家ポイント
 			apdat_.DrawNumImage(g, 59, apdat_.save_.ints[2], 34 + addX + 34, 5, 0, 4);
-			apdat_.resCom_.DrawSeb(g, 36 + addX + 34, 7, 59, STATE_CAPTURE);
+			apdat_.resCom_.DrawSeb(g, 36 + addX + 34, 7, 59, 11);
 			
 			int timeHour = apdat_.save_.ints[3] / 3600;
 			int timeMin = apdat_.save_.ints[3] % 3600 / 60;
-			timeMin = timeMin / STATE_DEVELOP_RESERVE * STATE_DEVELOP_RESERVE;
+			timeMin = timeMin / 10 * 10;
 			int add = 2;
 			add--;
 			apdat_.DrawNumImage(g, 58, timeHour, 104 + add + 1, 8, - 1, 4);
-			apdat_.resCom_.DrawSeb(g, 104 + add + 2, 9, 58, STATE_DEVELOP_RESERVE);
+			apdat_.resCom_.DrawSeb(g, 104 + add + 2, 9, 58, 10);
 			apdat_.DrawNumImage(g, 58, bririlin.unity.util.StringUtil.FormatString(string.Empty + timeMin, 2, '0'), 124 + add + 2, 8, - 1, 4);
 			
 			int addM = 240;
@@ -604,9 +604,9 @@ namespace form
 						int w = apdat_.resCom_.seb[79].GetBoundingRect()[2];
 						int x = view_.GetGameWidth() - w;
 						int h = view_.GetGameHeight() - 40 - 13;
-						int addY = - bririlin.unity.graph.Graph.Easing(18 * data[1], 18 * (data[1] + 1), STATE_DEVELOP_RESERVE, data[2], 80);
+						int addY = - bririlin.unity.graph.Graph.Easing(18 * data[1], 18 * (data[1] + 1), 10, data[2], 80);
 						g.PushClip(x, h - 36 - 2 + add, w, (18 * 2));
-						g.PushFont(STATE_DEVELOP_RESERVE);
+						g.PushFont(10);
 						for (int s = 0; s < 2; s++)
 						{
 							int xBase = x;
@@ -664,7 +664,7 @@ namespace form
 								int xIcon = x;
 								int yIcon = yLocal;
 								apdat_.resGame_.DrawSeb(g, xIcon, yIcon, 49, i);
-								g.PushFont(STATE_DEVELOP_RESERVE);
+								g.PushFont(10);
 								g.SetColor(AppData.COLOR_FONT_BLACK);
 								g.DrawString(str, xIcon + 15 - alertW + 8, yIcon + 3);
 								g.PopFont();
@@ -726,7 +726,7 @@ namespace form
 										apdat_.DrawNumImage(g, 14, getChip, x2 + 20, y2, 0, 4);
 										apdat_.resCom_.DrawSeb(g, x2 + 20, y2, 14, 16);
 										apdat_.DrawNumImage(g, 14, needChip, x2 + 20 + 7 + 7 + 2, y2, 0, 4);
-										g.PushFont(STATE_DEVELOP_RESERVE);
+										g.PushFont(10);
 										if (MyFormBase.Jp())
 										{
 											g.SetColor(AppData.COLOR_FONT_BLACK);
