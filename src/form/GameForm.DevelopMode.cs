@@ -104,7 +104,7 @@ namespace form {
             liftEdit_ = ls;
 
             int[] pos = map.GetCellCenter( lastNode.ax_, lastNode.ay_ );
-            Push(SubForm.CreateMoveCamera(pos[0], pos[1], STATE_DEVELOP_RESERVE));
+            Push(SubForm.CreateMoveCamera(pos[0], pos[1], 10));
             apdat_.player_.UpdataMapInfo( new Player.BuildLiftInfo( editLift_, liftReverse_, liftEnd_ ), false );
         }
 
