@@ -112,8 +112,8 @@ namespace form
         apdat_.resCom_.DrawSeb(g, x, y, 87);
         apdat_.harvestList_[harvest[0]].DrawIcon(g, x - 8, y - 16 - 4 - 4);
         apdat_.DrawNumImage(g, 17, harvest[2], x + 18 - 4, y
-          - STATE_DEVELOP_RESERVE - 2 - 2, 0, 4, null,1);
-        apdat_.resCom_.DrawSeb(g, x + 18 - 4 - 12 - 3, y - STATE_CAPTURE - 2, 17,
+          - 10 - 2 - 2, 0, 4, null,1);
+        apdat_.resCom_.DrawSeb(g, x + 18 - 4 - 12 - 3, y - 11 - 2, 17,
           13);
       }
       int shopIdx;
@@ -380,7 +380,7 @@ namespace form
                   ChipModel frameModel = apdat_.chipModelList_[buildNo_];
                   if (frameModel.noNumLimit_ == 1) {
                     apdat_.DrawNumImage(g, 57, ":", frameModel.GetNum(), string.Empty,
-                      curChip.x_ + Map.CHIP_W + STATE_CAPTURE + ofsX,
+                      curChip.x_ + Map.CHIP_W + 11 + ofsX,
                       curChip.y_ - 14 + ofsY, 2, 4, null,1);
                   }
                 } else if (state_ == 2) {
