@@ -702,7 +702,7 @@ namespace form {
 				else if (i == 0)
 				{
 					int[] n = ext.util.Lib.DrawNumAnime(g, (long)h, k + l - 4 - 20 + 2 + 4 - 2, e + 1, 4, j, -1, game.BuildCommand.NUM_ANIME_TABLE, d[1], 1);
-					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(n[0] + n[2] + 2), (float)n[1], j, STATE_DEVELOP_RESERVE);
+					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(n[0] + n[2] + 2), (float)n[1], j, 10);
 				}
 			}
 			g.PopOrigin();
