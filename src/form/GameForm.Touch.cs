@@ -30,7 +30,7 @@ namespace form
 			AppData ad = apdat_;
 			Map nowMap = (Map)ad.player_.GetCurrentMap();
 
-			errFunc_ = GameForm.STATE_DEVELOP_RESERVE;
+			errFunc_ = 10;
 			errLine_ = 0;
 
 			int befHour = ad.save_.ints[3];
