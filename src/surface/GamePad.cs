@@ -176,14 +176,14 @@ namespace surface
 			//  image x   y  u   v   w   h
 			new int[] {  0, 0,  0,   0,   0, 320, 160 },	// TEX_BG_SHOW
 			new int[] {  1, 0,  0,   0,   0, 320,  65 },	// TEX_BG_HIDE1
-			new int[] {  1, 0,  0,   0,  67, 320,  TEX_BATTERY_CHARGE },	// TEX_BG_HIDE2_TOP
+			new int[] {  1, 0,  0,   0,  67, 320,  50 },	// TEX_BG_HIDE2_TOP
 			new int[] {  1, 0,  0,   0, 118, 320,  90 },	// TEX_BG_HIDE2_BOTTOM
 			new int[] {  0, 0,  0,   1, 161, 73, 		37},	// TEX_BUTTON
 			new int[] {  0,-5, -7,  75, 161, 81, 		47},	// TEX_BUTTON_L
 			new int[] {  0,-1,  1, 237, 161, 73, 		34},	// TEX_BUTTON_H
-			new int[] {  0, 0,  0,   0, 198, (!Config.DEBUG) ? 75 :   TEX_BATTERY2, 20},	// TEX_SBUTTON
-			new int[] {  0,-5, -2, 320, 230, (!Config.DEBUG) ?   SOFT_W : TEX_BATTERY5, 22},	// TEX_SBUTTON_L
-			new int[] {  0,-1,  0, 237, 196, (!Config.DEBUG) ?   73 : TEX_BATTERY1, 17},	// TEX_SBUTTON_H
+			new int[] {  0, 0,  0,   0, 198, (!Config.DEBUG) ? 75 :   38, 20},	// TEX_SBUTTON
+			new int[] {  0,-5, -2, 320, 230, (!Config.DEBUG) ?   82 : 41, 22},	// TEX_SBUTTON_L
+			new int[] {  0,-1,  0, 237, 196, (!Config.DEBUG) ?   73 : 37, 17},	// TEX_SBUTTON_H
 			new int[] {  0, 0,  0, 322,   1, 109, 57},	// TEX_UP_L
 			new int[] {  0, 0,  0, 322,  59, 109, 57},	// TEX_DOWN_L
 			new int[] {  0, 0,  0, 322, 117, 56, 109},	// TEX_LEFT_L
@@ -195,36 +195,36 @@ namespace surface
 			new int[] {  0, 0,  0, 432,  53, 52, 12},	// TEX_COPYLIGHT_EN
 			new int[] {  0, 0,  0, 432,  65, 22, 12},	// TEX_PAD_ON
 			new int[] {  0, 0,  0, 453,  65, 22, 12},	// TEX_PAD_OFF
-			new int[] {  1,-1,  0, 320,   0, 85, 	TEX_BATTERY10},	// TEX_SOFT1_FRAME
-			new int[] {  1, 1,  0, 320,  TEX_BATTERY10, 85, 	TEX_BATTERY10},	// TEX_SOFT2_FRAME
+			new int[] {  1,-1,  0, 320,   0, 85, 	46},	// TEX_SOFT1_FRAME
+			new int[] {  1, 1,  0, 320,  46, 85, 	46},	// TEX_SOFT2_FRAME
 			new int[] {  2, 0,  0, 106,  1, 10,  5},	// TEX_AM
 			new int[] {  2, 0,  0, 106,  7, 10,  5},	// TEX_PM
 			new int[] {  2, 0,  0,   2,  1,  8, 10},	// TEX_0
 			new int[] {  2, 0,  0,  12,  1,  8, 10},	// TEX_1
 			new int[] {  2, 0,  0,  22,  1,  8, 10},	// TEX_2
-			new int[] {  2, 0,  0,  TEX_7,  1,  8, 10},	// TEX_3
-			new int[] {  2, 0,  0,  TEX_BATTERY6,  1,  8, 10},	// TEX_4
+			new int[] {  2, 0,  0,  32,  1,  8, 10},	// TEX_3
+			new int[] {  2, 0,  0,  42,  1,  8, 10},	// TEX_4
 			new int[] {  2, 0,  0,  52,  1,  8, 10},	// TEX_5
 			new int[] {  2, 0,  0,  62,  1,  8, 10},	// TEX_6
 			new int[] {  2, 0,  0,  72,  1,  8, 10},	// TEX_7
-			new int[] {  2, 0,  0, SOFT_W,  1,  8, 10},	// TEX_8                                                       
+			new int[] {  2, 0,  0, 82,  1,  8, 10},	// TEX_8                                                       
 			new int[] {  2, 0,  0,  92,  1,  8, 10},	// TEX_9
 			new int[] {  2, 0,  0, 102,  1,  3, 10},	// TEX_COLON
 			new int[] {  2, 0,  0,   0, 15, 21, 11},	// TEX_BATTERY0
 			new int[] {  2, 0,  0,  21, 15, 21, 11},	// TEX_BATTERY1
-			new int[] {  2, 0,  0,  TEX_BATTERY6, 15, 21, 11},	// TEX_BATTERY2
+			new int[] {  2, 0,  0,  42, 15, 21, 11},	// TEX_BATTERY2
 			new int[] {  2, 0,  0,  63, 15, 21, 11},	// TEX_BATTERY3
 			new int[] {  2, 0,  0,  84, 15, 21, 11},	// TEX_BATTERY4
-			new int[] {  2, 0,  0,   0, TEX_2, 21, 11},	// TEX_BATTERY5
-			new int[] {  2, 0,  0,  21, TEX_2, 21, 11},	// TEX_BATTERY6 
-			new int[] {  2, 0,  0,  TEX_BATTERY6, TEX_2, 21, 11},	// TEX_BATTERY7
-			new int[] {  2, 0,  0,  63, TEX_2, 21, 11},	// TEX_BATTERY8
-			new int[] {  2, 0,  0,  84, TEX_2, 21, 11},	// TEX_BATTERY9
-			new int[] {  2, 0,  0,   0, TEX_BATTERY3, 21, 11},	// TEX_BATTERY10
-			new int[] {  2, 0,  0,  21, TEX_BATTERY3, 21, 11},	// TEX_BATTERY11
-			new int[] {  2, 0,  0,  TEX_BATTERY6, TEX_BATTERY3, 21, 11},	// TEX_BATTERY12
-			new int[] {  2, 0,  0,  63, TEX_BATTERY3, 21, 11},	// TEX_BATTERY13
-			new int[] {  2, 0,  0,  84, TEX_BATTERY3, 21, 11},	// TEX_BATTERY_CHARGE
+			new int[] {  2, 0,  0,   0, 27, 21, 11},	// TEX_BATTERY5
+			new int[] {  2, 0,  0,  21, 27, 21, 11},	// TEX_BATTERY6 
+			new int[] {  2, 0,  0,  42, 27, 21, 11},	// TEX_BATTERY7
+			new int[] {  2, 0,  0,  63, 27, 21, 11},	// TEX_BATTERY8
+			new int[] {  2, 0,  0,  84, 27, 21, 11},	// TEX_BATTERY9
+			new int[] {  2, 0,  0,   0, 39, 21, 11},	// TEX_BATTERY10
+			new int[] {  2, 0,  0,  21, 39, 21, 11},	// TEX_BATTERY11
+			new int[] {  2, 0,  0,  42, 39, 21, 11},	// TEX_BATTERY12
+			new int[] {  2, 0,  0,  63, 39, 21, 11},	// TEX_BATTERY13
+			new int[] {  2, 0,  0,  84, 39, 21, 11},	// TEX_BATTERY_CHARGE
 		};
 		
 		internal static readonly int[][] COMPONENTS = {
@@ -235,10 +235,10 @@ namespace surface
 			new int[] {  -6, 10,  10,  10, TEX_BUTTON,  TEX_BUTTON_L,  TEX_BUTTON_H},	// ID_SOFT4
 			new int[] {  10, 10,  10,  10, TEX_BUTTON,  TEX_BUTTON_L,  TEX_BUTTON_H},	// ID_SOFTM
 			new int[] {  10, -7,  10,  10, TEX_BUTTON,  TEX_BUTTON_L,  TEX_BUTTON_H},	// ID_WEB
-			new int[] {   TEX_0,  TEX_4,   0,  -9,  TEX_UP_L,  TEX_UP_L,  -1},	// ID_UP
-			new int[] {   TEX_2,   TEX_2,  -5,  20,  TEX_DOWN_L,  TEX_DOWN_L,  -1},	// ID_DOWN
-			new int[] {   TEX_5,  -8,  TEX_2,   TEX_2,  TEX_LEFT_L,  TEX_LEFT_L,  -1},	// ID_LEFT
-			new int[] {  -7,   TEX_5,  TEX_0,   TEX_1,  TEX_RIGHT_L,  TEX_RIGHT_L,  -1},	// ID_RIGHT
+			new int[] {   25,  29,   0,  -9,  TEX_UP_L,  TEX_UP_L,  -1},	// ID_UP
+			new int[] {   27,   27,  -5,  20,  TEX_DOWN_L,  TEX_DOWN_L,  -1},	// ID_DOWN
+			new int[] {   30,  -8,  27,   27,  TEX_LEFT_L,  TEX_LEFT_L,  -1},	// ID_LEFT
+			new int[] {  -7,   30,  25,   26,  TEX_RIGHT_L,  TEX_RIGHT_L,  -1},	// ID_RIGHT
 			new int[] { -16, -15, -16, -15,  TEX_SELECT_L,  14,  -1},	// ID_SELECT 
 			new int[] {  1,  1,  0,  0,  TEX_SBUTTON,  TEX_SBUTTON_L,  TEX_SBUTTON_H},	// ID_DEBUG
 			new int[] {  1,  1,  0,  0,  TEX_SBUTTON,  TEX_SBUTTON_L,  TEX_SBUTTON_H},	// ID_SKIP
@@ -478,7 +478,7 @@ namespace surface
 									g.PushFont(smallFont);
 								}
 								g.SetColor(0, 0, 0);
-								g.DrawText(Language.TranslateSoftLabel(label), lx - 30, ly, 60, TEX_9);
+								g.DrawText(Language.TranslateSoftLabel(label), lx - 30, ly, 60, 34);
 								if (comp[C_TEX] == TEX_SBUTTON) {
 									g.PopFont();
 								}
@@ -828,7 +828,7 @@ namespace surface
 					DrawBattery(g, 292, 142);
 					
 					if (visibleWeb) {
-						AddTouch(g, 5, (bh-TEX_3), ID_PAD_OFF);
+						AddTouch(g, 5, (bh-28), ID_PAD_OFF);
 					}
 					
 					DrawVersion(g);
@@ -880,16 +880,16 @@ namespace surface
 						}
 					}
 					
-					int cy = (bh-TEX_5);
+					int cy = (bh-30);
 					if (hide_) {
-						AddTouchComponent(ID_HIDE, 0, g.GetOriginY()+cy, GetWidth(), TEX_COLON, 0,null);
+						AddTouchComponent(ID_HIDE, 0, g.GetOriginY()+cy, GetWidth(), 35, 0,null);
 					} else if (visibleWeb && !Config.DEBUG) {
 						float scH = Canvas.GetInstance().GetHeight() 
 							- 240f * view.GetScaleRatio()/100f
 							- (!Config.ADMOB_ENABLE ? 0 : AdMobView.GetAdHeight())
 							;
 						if (scH >= SIZE_FULL*GetScaleRatio()/100f) {
-							AddTouch(g, 122, (bh-TEX_3), ID_PAD_ON);
+							AddTouch(g, 122, (bh-28), ID_PAD_ON);
 						}
 					} else {
 						if (Config.DEBUG) {
@@ -964,7 +964,7 @@ namespace surface
 				else if (mode_ == MODE_OVERLAP) {
 					int lx = 0;
 					int rx = w - 85;
-					int ty = h - TEX_BATTERY10;
+					int ty = h - 46;
 					float spRatio = GetSideViewRatio();
 					
 					if ( spRatio <= 0 ) {
@@ -993,13 +993,13 @@ namespace surface
 					}
 					
 					if (Config.DEBUG) {
-						AddTouch(g, rx, ty- TEX_5, ID_SKIP, 16);
+						AddTouch(g, rx, ty- 30, ID_SKIP, 16);
 					}
 					
 					bririlin.unity.form.FormBase form1 = fm.GetTopForm();
 					if (form1.GetId()==4 && ((form.SubForm)form1).IsMenu()) {
 						DrawWatch(g, w+2, ty-20+1);
-						DrawBattery(g, w+2-TEX_3, ty-20);
+						DrawBattery(g, w+2-28, ty-20);
 					}
 				}
 				
@@ -1124,7 +1124,7 @@ namespace surface
 				// 小画面でもソフトキーラベルは同じ大きさなので倍率考慮.
 				g.PushFont((int)(g.GetFont(null).GetSize()*sprto));
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawText(Language.TranslateSoftLabel(label), lx - 30, ly, 60, TEX_9);
+				g.DrawText(Language.TranslateSoftLabel(label), lx - 30, ly, 60, 34);
 				g.PopFont();
 				
 				if (enable && comp[C_TEX_ON] != -1) {
@@ -1203,7 +1203,7 @@ namespace surface
 			bririlin.unity.ui.Font font1 = g.GetFont(null);
 			g.SetFont(font1);
 			g.SetColor(255, 255, 255);
-			g.DrawString(ver, 277, y + TEX_BATTERY2 + 2, 2);
+			g.DrawString(ver, 277, y + 38 + 2, 2);
 			
 			font1.SetSize(0, true);
 			g.SetFont(font1);
