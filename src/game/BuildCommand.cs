@@ -108,7 +108,7 @@ namespace game
 				Map map = (Map)parent_.GetCurrentMap();
 				if (t == TYPE_DEVELOP || t == TYPE_RESERVE)
 				{
-					if (parent_.state_ == TYPE_EDIT)
+					if (parent_.state_ == 10)
 					{
 						if (apdat_.player_.GetMoney() < parent_.GetDevelopReserveCost())
 						{
@@ -312,7 +312,7 @@ namespace game
 						if (0 < list.Count && 0 < parent_.editLift_.node_.Count)
 						{
 							int[] pos = list[0].GetCellCenter();
-							parent_.Push(SubForm.CreateMoveCamera(pos[0], pos[1], TYPE_EDIT));
+							parent_.Push(SubForm.CreateMoveCamera(pos[0], pos[1], 10));
 						}
 					});
 				}
@@ -334,7 +334,7 @@ namespace game
 							{
 								int[] pos = list[0].GetCellCenter();
 								
-								parent_.Push(SubForm.CreateMoveCamera(pos[0], pos[1], TYPE_EDIT));
+								parent_.Push(SubForm.CreateMoveCamera(pos[0], pos[1], 10));
 							}
 						});
 					}
@@ -356,7 +356,7 @@ namespace game
 						}
 						int[] pos = apdat_.player_.GetCurrentMap()
 							.GetCellCenter(node.ax_, node.ay_);
-						parent_.Push(SubForm.CreateMoveCamera(pos[0], pos[1], TYPE_EDIT));
+						parent_.Push(SubForm.CreateMoveCamera(pos[0], pos[1], 10));
 					});
 				}
 			}
