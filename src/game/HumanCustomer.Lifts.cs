@@ -543,7 +543,7 @@ namespace game
           game.map.MapChip meetingChip = (chips.Count <= 0 ? null : chips[Lib.Random(chips.Count)]);
           if (meetingChip != null) {
             var meetingPos = map_.GetCellCenter(meetingChip.ax_, meetingChip.ay_);
-            startPos = new int[] { meetingPos[0], meetingPos[1], (Lib.Random(SCR_LIFT_STATE) < 50) ? 2 : 1 };
+            startPos = new int[] { meetingPos[0], meetingPos[1], (Lib.Random(101) < 50) ? 2 : 1 };
           }
 
           if (startPos != null) {
