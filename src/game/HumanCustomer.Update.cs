@@ -53,13 +53,13 @@ namespace game
 					data.Customer.DrawWearBody(
 						g, px, py, path[0], path[1],
 						clerk.instructorHeadImg_, equip_, cus.age_, cus.gender_, -1,
-						equipFrame_ / CONGESTION_COUNT % 2, false, apdat_.IsWinter(), -1, -1);
+						equipFrame_ / 1000 % 2, false, apdat_.IsWinter(), -1, -1);
 				}
 				else
 				{
 					model.DrawWear(
 						g, px, py, path[0], path[1], equip_,
-						-1, equipFrame_ / CONGESTION_COUNT % 2,
+						-1, equipFrame_ / 1000 % 2,
 						IsStudent(), apdat_.IsWinter());
 				}
 			}
@@ -364,7 +364,7 @@ namespace game
 					if (this.bag_ != -1)
 					{
 						var mdl = GetModel();
-						return (mdl.age_ != 3) ? LOCKER_RUCK_EQUIP : 79;
+						return (mdl.age_ != 3) ? 16 : 79;
 					}
 					else
 					{
@@ -605,7 +605,7 @@ namespace game
 					{
 						int speedRatio = Code.GetRatio(skiSpeed_, this.GetSpeedMax());
 						int div = 20 - 20 * speedRatio / 100 + 1;
-						this.AddEquipFrame(CONGESTION_COUNT / div);
+						this.AddEquipFrame(1000 / div);
 					}
 
 					switch (scr)
@@ -812,7 +812,7 @@ namespace game
 
 		bool IsFewMoney()
 		{
-			if (money_ <= CONGESTION_COUNT)
+			if (money_ <= 1000)
 			{
 				{
 					if (map_.hotelBuildTypes_[8].Count <= 0)
