@@ -99,7 +99,7 @@ namespace game.race
             stamina_ = staminaMax_ = 1000000f;
             tension_ = 0;
             skill_ = Graph.Easing(10, SKILL_MAX, 75, rally.GetDifficult(), -60);
-            skill_ = skill_ * ext.util.Lib.GetRand(80, 120) / TENSION_MAX;
+            skill_ = skill_ * ext.util.Lib.GetRand(80, 120) / 100;
             int num = Graph.Easing(3, 10, 75, rally.GetDifficult(), 0);
             enemyDashRatio_ = new int[num];
             for (int i = 0; i < enemyDashRatio_.Length; i++)
@@ -146,7 +146,7 @@ namespace game.race
             int addSkill = GetSkillValue(addType);
             if (0 < addSkill)
             {
-                int addVal = skill_ * addSkill / TENSION_MAX;
+                int addVal = skill_ * addSkill / 100;
                 skill_ += addVal;
             }
             charm_ = model.GetEquipParam(2);
@@ -768,12 +768,12 @@ namespace game.race
                     int subDamage = GetSkillValue(2);
                     if (0 < subDamage)
                     {
-                        int subVal = jumpDamage_ * subDamage / TENSION_MAX;
+                        int subVal = jumpDamage_ * subDamage / 100;
                         jumpDamage_ -= subVal;
                     }
                     if (IsAura())
                     {
-                        jumpDamage_ = jumpDamage_ * 70 / TENSION_MAX;
+                        jumpDamage_ = jumpDamage_ * 70 / 100;
                     }
                     if (aerialID_ == -1)
                     {
@@ -1026,7 +1026,7 @@ namespace game.race
 
         public void HealTension(int ratio)
         {
-            int heal = TENSION_MAX * ratio / TENSION_MAX;
+            int heal = TENSION_MAX * ratio / 100;
             tension_ += heal;
             if (100 < tension_)
             {
