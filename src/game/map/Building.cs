@@ -299,7 +299,7 @@ namespace game.map
 						if(type == SCR_ACT) {
 							int newact = script[1];
 							if(newact == ACT_WAIT) {
-								AddCommandAnime(0, ext.util.Lib.GetRand(INTEREST_MAX, 100));
+								AddCommandAnime(0, ext.util.Lib.GetRand(50, 100));
 							}
 							else if(newact == ACT_WALK) { 
 								AddCommandMove(ext.util.Lib.GetRand(100, 400));
