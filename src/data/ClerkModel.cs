@@ -194,8 +194,8 @@ namespace data
 
 			if(img == null) return;
 
-			int alpha = (int)((sp2[ID_TAKO] & 0xff000000) >> 24);
-			if(sp2[ID_MASSAGE] == 1)
+			int alpha = (int)((sp2[11] & 0xff000000) >> 24);
+			if(sp2[10] == 1)
 			{
 				// マッサージビームの時は描画をいじる
 				g.SetRenderMode(1, alpha, (0xff - alpha));
@@ -217,7 +217,7 @@ namespace data
 			{
 				g.SetFlipMode(0);
 			}
-			if(sp2[ID_MASSAGE] == 1)
+			if(sp2[10] == 1)
 			{
 				// 描画モードを戻しまっさー
 				g.SetRenderMode();
