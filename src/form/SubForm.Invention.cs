@@ -232,24 +232,24 @@ using surface;
 						name = apdat_.liftModelList_[par[1]].name_ ;
 					}
 				}else 
-				if( evType == TYPE_SKI_LIST ){
+				if( evType == 9 ){
 					apdat_.skiList_[par[1]].find_ = 0 ;
 					type = game.Get.single ;
 					if( i == 0 ){
 						name = apdat_.skiList_[par[1]].name_ ;
 					}
 				}else 
-				if( evType == TYPE_COMMAND_HARVEST ){
+				if( evType == 25 ){
 					apdat_.player_.EventFlagOn(0) ;
 					type = LT( "木の伐採が早くなり<br>開拓が早くなりました" ) ;
 				}else 
-				if( evType == TYPE_LIFT_COMMUTE_ANIM ){
+				if( evType == 39 ){
 					apdat_.player_.EventFlagOn(1) ;
 					type = LT( "岩の撤去が早くなり<br>開拓が早くなりました" ) ;
 				}else 
 				if( evType == 34 ){
 					type = LT( "開拓員が増え<br>一度に開拓できる場所が増えました" ) ;
-					++apdat_.player_.state_[TYPE_AUTO_DONE] ;
+					++apdat_.player_.state_[7] ;
 				}
 			}
 			eventText_ = StringUtil.Replace( type , name ) ;
