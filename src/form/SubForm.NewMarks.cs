@@ -7,8 +7,6 @@ using ext.util;
 using data;
 using surface;
 using bririlin.unity;
-using float2 = System.Single;
-using doublef = System.Double;
 using System.Linq;
 
 using ext;
