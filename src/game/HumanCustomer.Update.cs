@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Code = ext.util.Lib;
+using Lib = ext.util.Lib;
 
 namespace game
 {
@@ -89,7 +89,7 @@ namespace game
 				if (kiramekiGetFrame_ <= 10)
 				{
 					int r = 4096 / 10 * kiramekiGetFrame_;
-					cy = Code.Bezier(cy, cy - 30, cy, r);
+					cy = Lib.Bezier(cy, cy - 30, cy, r);
 					Get.Draw(g, cx, cy, 2, Get.Point(1), false, false, true);
 				}
 				else
@@ -138,7 +138,7 @@ namespace game
 						add = bririlin.unity.graph.Graph.Easing(lastScr[6], 0, 20, frm, 0);
 					}
 
-					Code.DrawCommaNum(g, add, x + 30, ya);
+					Lib.DrawCommaNum(g, add, x + 30, ya);
 				}
 
 				else if (lastScr[0] == SCR_GET_EXP)
@@ -155,7 +155,7 @@ namespace game
           apdat_.DrawNumImage(
             g, 17, lvo.lv_, ex + ICON_SIZE, ya - 8, 0, 4, null);
 
-          Code.DrawMater(
+          Lib.DrawMater(
             g, 81, ex, ya, lvo.GetNextExpRatio(), null);
 
           int add;
@@ -166,7 +166,7 @@ namespace game
             add = bririlin.unity.graph.Graph.Easing(lastScr[3], 0, 20, frm, 0);
           }
 
-          Code.DrawCommaNum(g, (long)add, (ex + ICON_SIZE), ya - 2);
+          Lib.DrawCommaNum(g, (long)add, (ex + ICON_SIZE), ya - 2);
         }
 				else if (lastScr[0] == SCR_LETS_HIKING
 					&& lastScr[1] == 1 && lastScr[4] == 1)
@@ -176,7 +176,7 @@ namespace game
 
 					if (lastScr[2] < 20)
 					{
-						ya += Code.Bezier(
+						ya += Lib.Bezier(
 							0, -40, 0, 4096 / 20 * lastScr[2]);
 					}
 					else
@@ -603,7 +603,7 @@ namespace game
 					const int NORMAL = 10;
 					if (0 < (int)skiSpeed_)
 					{
-						int speedRatio = Code.GetRatio(skiSpeed_, this.GetSpeedMax());
+						int speedRatio = Lib.GetRatio(skiSpeed_, this.GetSpeedMax());
 						int div = 20 - 20 * speedRatio / 100 + 1;
 						this.AddEquipFrame(1000 / div);
 					}
@@ -623,8 +623,8 @@ namespace game
 								float curSpeed = skiSpeed_;
 
 								// 指定の傾きにおける向きベクトルを求める
-								vx_ = curSpeed * Code.Cos(skiAngle_);
-								vy_ = -curSpeed * Code.Sin(skiAngle_);
+								vx_ = curSpeed * Lib.Cos(skiAngle_);
+								vy_ = -curSpeed * Lib.Sin(skiAngle_);
 
 								var under = this.GetUnderChip();
 								if (under == null)
@@ -677,7 +677,7 @@ namespace game
 						// たまに登山の言葉
 						if (under != null && equipRuck_ == 0 && under.baseType_ == 3)
 						{
-							int rnd = (apdat_.frmGame_.loopCounter_ + Code.Random(40)) % 100;
+							int rnd = (apdat_.frmGame_.loopCounter_ + Lib.Random(40)) % 100;
 							if (rnd == 0) { SetFukidashiRnd(data.BalloonData.HIKING_WALK, 50); }
 						}
 
@@ -826,7 +826,7 @@ namespace game
 
 		void SelectBuild()
 		{
-			if (!ScriptObjectBase.apdat_.IsWinter() && (Code.Random(101) < 25) && this.hikingCount_ == 0)
+			if (!ScriptObjectBase.apdat_.IsWinter() && (Lib.Random(101) < 25) && this.hikingCount_ == 0)
 			{
 				this.hikingCount_ = 1;
 				this.AddCommandHikingPreparation();
@@ -841,12 +841,12 @@ namespace game
 
 			if (CheckPlaySki() && this.hikingCount_ == 0)
 			{
-				if (Code.Random(101) < 50)
+				if (Lib.Random(101) < 50)
 				{
 					int[] lst = new int[] {
 						123, 124
 					};
-					SetFukidashi(lst[Code.Random(lst.Length)], 20);
+					SetFukidashi(lst[Lib.Random(lst.Length)], 20);
 				}
 
 				this.AddCommandPlaySkiPreparation();
@@ -858,7 +858,7 @@ namespace game
 				var bank = map_.hotelBuildTypes_[8];
 				if (0 < bank.Count)
 				{
-					GoBuild(bank[Code.Random(bank.Count)].parent_, -1, 0);
+					GoBuild(bank[Lib.Random(bank.Count)].parent_, -1, 0);
 					return;
 				}
 				else
@@ -883,9 +883,9 @@ namespace game
 			{
 				100 - GetPhysicalRatio(), 100 - GetHungryRatio(), 100 - GetWaterRatio()
 			};
-			foreach (int i in Code.GetRandTable(rate.Length))
+			foreach (int i in Lib.GetRandTable(rate.Length))
 			{
-				if (Code.Random(101) < rate[i] && ChoiceBuild(map_.hotelHealTypes_[i]))
+				if (Lib.Random(101) < rate[i] && ChoiceBuild(map_.hotelHealTypes_[i]))
 				{
 					return;
 				}
@@ -1037,7 +1037,7 @@ namespace game
 				return false;
 			}
 
-			list = Code.Sort(true, list, (a, b) => { return ((float)b[1]) < ((float)a[1]) ? -1 : 1; });
+			list = Lib.Sort(true, list, (a, b) => { return ((float)b[1]) < ((float)a[1]) ? -1 : 1; });
 
 			float max = (float)list[0][1];
 			for (int i = 0; i < list.Count; ++i)
@@ -1050,7 +1050,7 @@ namespace game
 				if (plus[0] < 10) plus[0] = 10;
 			}
 
-			int[] rand = Code.GetRandTable(list.Count);
+			int[] rand = Lib.GetRandTable(list.Count);
 			for (int i = 0; i < rand.Length; ++i)
 			{
 				var o = list[rand[i % rand.Length]];
@@ -1058,7 +1058,7 @@ namespace game
 				float rate = (float)o[1];
 				var plus = (int[])o[2];
 
-				if (Code.Random(101) < plus[0])
+				if (Lib.Random(101) < plus[0])
 				{
 					GoBuild(bld.parent_, -1, 0);
 					return true;
