@@ -8,11 +8,6 @@ namespace form
 		public const int TYPE_EVENT_SELECT = TYPE_EVENT;
 		public const int TYPE_SAVE_LOAD = TYPE_SAVE;
 		public const int TYPE_NEWS_INFO = TYPE_NEWS;
-		public const int TYPE_SKI_LIST = 9;
-		public const int TYPE_RACE_ENTRANT = 20;
-		public const int TYPE_COMMAND_HARVEST = 25;
-		public const int TYPE_LIFT_COMMUTE_ANIM = 39;
-		public const int TYPE_AUTO_DONE = 7;	// an index of Player.state_: the developers (Player.ST_DEVELOP_LIMIT_MAX)
 		public const int TYPE_HOTEL_GOLF_TOUR = TYPE_TUNE_LIST;	// the tune command of a tune-up shop (Building.HOTEL_TYPE_GOLF)
 		public const int BUILD_MENU = TYPE_BUILD_2;
 
