@@ -209,8 +209,8 @@ namespace data
 			}
 			g.DrawImage(
 					img,
-					(float)sp2[6] * spScale + x,
-					(float)sp2[7] * spScale + y,
+					sp2[6] * spScale + x,
+					sp2[7] * spScale + y,
 					x1, y1, w, h);
 			// フリップを戻して
 			if(flipMode != 0)

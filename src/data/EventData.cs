@@ -289,8 +289,8 @@ namespace data
                 apdat_ = main.AppData.GetInstance();
             }
 
-            id_ = (int)sa.GetInt();
-            oneLimit_ = (sbyte)sa.GetByte();
+            id_ = sa.GetInt();
+            oneLimit_ = sa.GetByte();
             termScript_ = sa.GetDoubleArray();
             moveScript_ = sa.GetDoubleArray();
 
@@ -346,7 +346,7 @@ namespace data
             exeNum_++;
 
             //ディレイイベントを作成する
-            DelayEvent de = new DelayEvent((int)id_);
+            DelayEvent de = new DelayEvent(id_);
             return de;
         }
 
@@ -369,7 +369,7 @@ namespace data
             exeNum_++;
 
             //ディレイイベントを作成し、ストックに入れる
-            DelayEvent de = new DelayEvent((int)id_, charType, charIndex, rep);
+            DelayEvent de = new DelayEvent(id_, charType, charIndex, rep);
             apdat_.player_.delayEventStock_.InsertElementAt(de, 0);
 
             return true;
@@ -398,7 +398,7 @@ namespace data
             //実行回数＋＋
             exeNum_++;
 
-            DelayEvent de = new DelayEvent((int)id_, charType, charIndex, rep);
+            DelayEvent de = new DelayEvent(id_, charType, charIndex, rep);
             while (true)
             {
                 SubForm sf = ExeEvent(de, false);

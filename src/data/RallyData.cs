@@ -81,7 +81,7 @@ namespace data
 		
 		public static int GetMaterLength(long len)
 		{
-			return (int)((float)len * 0.694444478f);
+			return (int)(len * 0.694444478f);
 		}
 		
 		public int GetResultPrize(int rank)

@@ -49,7 +49,7 @@ namespace data
 		{
 			get
 			{
-				long num = (long)this.requestCostDef_;
+				long num = this.requestCostDef_;
 				if (BaseData.apdat_.IsHardMode())
 				{
 					num *= 3L;

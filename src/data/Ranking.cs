@@ -47,16 +47,16 @@ namespace data
 			else if (type == 1)
 			{
 				num = 15;
-				num2 = (long)this.popular_;
+				num2 = this.popular_;
 			}
 			else if (type == 2)
 			{
 				num = 12;
-				num2 = (long)this.mood_;
+				num2 = this.mood_;
 			}
 			if (BaseData.apdat_.IsHardMode())
 			{
-				num2 = num2 * (long)num / 10L;
+				num2 = num2 * num / 10L;
 			}
 			return num2;
 		}
@@ -65,7 +65,7 @@ namespace data
 		{
 			if (type == 0)
 			{
-				BaseData.apdat_.resCom_.DrawSeb(g, (float)(x - 7), (float)(y + 3), 40);
+				BaseData.apdat_.resCom_.DrawSeb(g, x - 7, y + 3, 40);
 			}
 			else if (type == 1)
 			{
@@ -97,14 +97,14 @@ namespace data
 		public void Update()
 		{
 			this.money_ = this.UpdateValue(this.money_, this.moneyDef_ / 2L, this.moneyDef_ * 2L);
-			this.popular_ = (int)this.UpdateValue((long)this.popular_, (long)this.popularDef_ / 2L, (long)this.popularDef_ * 2L);
-			this.mood_ = (int)this.UpdateValue((long)this.mood_, (long)this.moodDef_ / 2L, (long)this.moodDef_ * 2L);
+			this.popular_ = (int)this.UpdateValue(this.popular_, this.popularDef_ / 2L, this.popularDef_ * 2L);
+			this.mood_ = (int)this.UpdateValue(this.mood_, this.moodDef_ / 2L, this.moodDef_ * 2L);
 		}
 		
 		private long UpdateValue(long value, long min, long max)
 		{
 			int num = ext.util.Lib.GetRand(-5, 5);
-			long num2 = value * (long)num / 100L;
+			long num2 = value * num / 100L;
 			value += num2;
 			if (value < min)
 			{
