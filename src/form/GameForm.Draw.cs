@@ -371,7 +371,7 @@ namespace form
 										price = - price;
 									}
 									MyFormBase.apdat_.resCom_.DrawSeb(g, 10, 223, 40);
-									Lib.DrawCommaNum(g, (long) price, 28, 224, 1, (sbyte) 1, (sbyte) 0, (sbyte) 1);
+									Lib.DrawCommaNum(g, price, 28, 224, 1, 1, 0, 1);
 								}
 							}
 							finally
@@ -467,7 +467,7 @@ namespace form
 							MyFormBase.apdat_.resGame_.DrawSeb(g, rx, y + 6, 51);
 							if (exp[i] < 1000)
 							{
-								ext.util.Lib.DrawCommaNum(g, exp[i], rx + 28 + 8, y - 2, 2, (sbyte) 0, (sbyte) 1);
+								ext.util.Lib.DrawCommaNum(g, exp[i], rx + 28 + 8, y - 2, 2, 0, 1);
 							}
 							else
 							{
@@ -625,7 +625,7 @@ namespace form
 						price = - price;
 					}
 					MyFormBase.apdat_.resCom_.DrawSeb(g, 10, 223 + y, 40);
-					Lib.DrawCommaNum(g, (long) price, 28, 224 + y, 1, (sbyte) 1, (sbyte) 0, (sbyte) 1);
+					Lib.DrawCommaNum(g, price, 28, 224 + y, 1, 1, 0, 1);
 					int w = Lib.GetNumWidth(price) * 8;
 					for (int i = 0; cost != null && i < cost.Length; i++)
 					{

@@ -73,17 +73,17 @@ namespace form {
 					int l = (!MyFormBase.apdat_.resLift_.seb[k].IsFlipHorizontal()) ? 0 : 60;
 					if (liftModel_.type_ != 1)
 					{
-						MyFormBase.apdat_.resLift_.DrawSeb(g, (float)(a + l), (float)b, k, loopCounter_ / 4 % MyFormBase.apdat_.resLift_.seb[k].GetMaxFrame());
+						MyFormBase.apdat_.resLift_.DrawSeb(g, a + l, b, k, loopCounter_ / 4 % MyFormBase.apdat_.resLift_.seb[k].GetMaxFrame());
 					}
 					k = ((!liftReverse_) ? liftModel_.landingCoverSeb_ : liftModel_.landingCoverSebU_);
 					if (0 <= k)
 					{
-						MyFormBase.apdat_.resLift_.DrawSeb(g, (float)(a + l), (float)b, k, 0);
+						MyFormBase.apdat_.resLift_.DrawSeb(g, a + l, b, k, 0);
 					}
 					if (0 < j.Count)
 					{
 						ext.util.Lib.SetAlpha(g, 128);
-						MyFormBase.apdat_.resLift_.DrawSeb(g, (float)(j[0].x_ + ofsX), (float)(j[0].y_ + ofsY), 0);
+						MyFormBase.apdat_.resLift_.DrawSeb(g, j[0].x_ + ofsX, j[0].y_ + ofsY, 0);
 						game.map.LiftSet.Node.DrawShaftHead(g, j[0].x_ + ofsX, j[0].y_ + ofsY, (!liftReverse_) ? 2 : 4);
 						ext.util.Lib.ClearAlpha(g);
 					}
@@ -102,17 +102,17 @@ namespace form {
 					int n = (!MyFormBase.apdat_.resLift_.seb[m].IsFlipHorizontal()) ? 0 : 60;
 					if (liftModel_.type_ != 1)
 					{
-						MyFormBase.apdat_.resLift_.DrawSeb(g, (float)(a + n), (float)b, m, loopCounter_ / 4 % MyFormBase.apdat_.resLift_.seb[m].GetMaxFrame());
+						MyFormBase.apdat_.resLift_.DrawSeb(g, a + n, b, m, loopCounter_ / 4 % MyFormBase.apdat_.resLift_.seb[m].GetMaxFrame());
 					}
 					m = ((!liftReverse_) ? liftModel_.getOffCoverSeb_ : liftModel_.getOffCoverSebU_);
 					if (0 <= m)
 					{
-						MyFormBase.apdat_.resLift_.DrawSeb(g, (float)(a + n), (float)b, m, 0);
+						MyFormBase.apdat_.resLift_.DrawSeb(g, a + n, b, m, 0);
 					}
 				}
 				else
 				{
-					MyFormBase.apdat_.resLift_.DrawSeb(g, (float)a, (float)b, 0);
+					MyFormBase.apdat_.resLift_.DrawSeb(g, a, b, 0);
 					game.map.LiftSet.Node.DrawShaftHead(g, a, b, 0);
 				}
 			}
@@ -230,7 +230,7 @@ namespace form {
 				{
 					o = j[3] + p * 1;
 				}
-				g.DrawImage(c[j[1]], (float)m, (float)n, j[2], o, j[4], j[5]);
+				g.DrawImage(c[j[1]], m, n, j[2], o, j[4], j[5]);
 				if (buildMode)
 				{
 					g.SetRenderMode(1, f);
@@ -305,7 +305,7 @@ namespace form {
 				}
 				int m = game.map.MapBase.GetIsometricX(k, l, game.map.Map.STEP_X) + ofsX + j[6];
 				int n = game.map.MapBase.GetIsometricY(k, l, game.map.Map.STEP_Y) + ofsY + j[7];
-				g.DrawImage(h[j[1]], (float)m, (float)n, j[2], j[3], j[4], j[5]);
+				g.DrawImage(h[j[1]], m, n, j[2], j[3], j[4], j[5]);
 				g.SetRenderMode(1, e);
 				int o = (int)(j[4] * d);
 				int p = (int)(j[5] * d);
@@ -488,13 +488,13 @@ namespace form {
 					{
 						g.PushBlendMode(2, 200, 200, 200, 255);
 					}
-					MyFormBase.apdat_.resMiniMap_.DrawSeb(g, (float)n, (float)o, 0, p);
+					MyFormBase.apdat_.resMiniMap_.DrawSeb(g, n, o, 0, p);
 					if (m != null && m.building_ != null && m.building_ is game.map.Building && m.IsBuildParent())
 					{
 						data.ChipModel s = m.building_.GetModel();
 						if (s.type_ == 8 && s.buildPisteType_ == 8)
 						{
-							MyFormBase.apdat_.resMiniMap_.DrawSeb(g, (float)n, (float)o, 0, 7);
+							MyFormBase.apdat_.resMiniMap_.DrawSeb(g, n, o, 0, 7);
 						}
 					}
 					if (!q)
@@ -528,8 +528,8 @@ namespace form {
 			}
 			f.SetDepth(e + 200, false);
 			g.SetColor(0, 0, 255);
-			int h = (int)(GetDrugPos()[0] * MINI_SCALE + (float)c);
-			int i = (int)(GetDrugPos()[1] * MINI_SCALE + (float)d);
+			int h = (int)(GetDrugPos()[0] * MINI_SCALE + c);
+			int i = (int)(GetDrugPos()[1] * MINI_SCALE + d);
 			int j = (int)(MyFormBase.view_.GetGameWidth() * MINI_SCALE);
 			int k = (int)(MyFormBase.view_.GetGameHeight() * MINI_SCALE);
 			miniTouchArea_[0] = h - j / 2;
@@ -542,7 +542,7 @@ namespace form {
 			{
 				game.WorkerManager m = MyFormBase.apdat_.player_.workers_[l];
 				game.map.MapChip n = m.GetChip();
-				MyFormBase.apdat_.DrawManageIcon(g, (float)((n.x_ + game.map.Map.STEP_X) * MINI_SCALE + (float)c) - 8f, (float)((n.y_ + game.map.Map.STEP_Y) * MINI_SCALE + (float)d) - 16f, 3, true);
+				MyFormBase.apdat_.DrawManageIcon(g, (float)((n.x_ + game.map.Map.STEP_X) * MINI_SCALE + c) - 8f, (float)((n.y_ + game.map.Map.STEP_Y) * MINI_SCALE + d) - 16f, 3, true);
 			}
 			g.SetColor(0, 0, 0);
 			for (int o = 0; o < MyFormBase.apdat_.humans_.Length; o++)
@@ -550,8 +550,8 @@ namespace form {
 				for (int p = 0; p < MyFormBase.apdat_.humans_[o].Size(); p++)
 				{
 					game.HumanBase q = MyFormBase.apdat_.humans_[o].ElementAt(p);
-					float r = q.x_ * MINI_SCALE + (float)c - 1f;
-					float s = q.y_ * MINI_SCALE + (float)d - 1f;
+					float r = q.x_ * MINI_SCALE + c - 1f;
+					float s = q.y_ * MINI_SCALE + d - 1f;
 					g.FillRect(r, s, 2f, 2f);
 					bool t = false;
 					if (q is game.HumanCustomer && ((game.HumanCustomer)q).IsFallDown())
@@ -571,8 +571,8 @@ namespace form {
 			for (int u = 0; u < a.buildAll_.Count; u++)
 			{
 				game.map.Building v = a.buildAll_[u];
-				float w = (v.x_ + game.map.Map.STEP_X) * MINI_SCALE + (float)c;
-				float x = (v.y_ + game.map.Map.STEP_Y) * MINI_SCALE + (float)d;
+				float w = (v.x_ + game.map.Map.STEP_X) * MINI_SCALE + c;
+				float x = (v.y_ + game.map.Map.STEP_Y) * MINI_SCALE + d;
 				if (v.GetFirstHarvest() != null)
 				{
 					MyFormBase.apdat_.resCom_.DrawSeb(g, w, x - 2f, 89);
@@ -590,8 +590,8 @@ namespace form {
 				}
 				game.map.LiftSet.Node z = a.liftSet_[y].node_[0];
 				game.map.MapChip ad = z.areaChips_[0][0];
-				float ar = (ad.x_ + game.map.Map.STEP_X) * MINI_SCALE + (float)c;
-				float @as = (ad.y_ + game.map.Map.STEP_Y) * MINI_SCALE + (float)d;
+				float ar = (ad.x_ + game.map.Map.STEP_X) * MINI_SCALE + c;
+				float @as = (ad.y_ + game.map.Map.STEP_Y) * MINI_SCALE + d;
 				MyFormBase.apdat_.resWindow_.DrawSeb(g, ar - 4f, @as - 14f, 52, 2);
 			}
 			return true;
@@ -691,18 +691,18 @@ namespace form {
 					j = 13;
 				}
 				g.SetColor(255, 255, 255);
-				g.DrawString(f, (float)(b + 16), (float)e);
+				g.DrawString(f, b + 16, e);
 				int k = b;
 				int l = 240;
 				if (i == 1)
 				{
-					int[] m = ext.util.Lib.DrawNumAnime(g, (long)h, k + l - 4 - 20 + 4, e + 1, 4, j, -1, game.BuildCommand.NUM_ANIME_TABLE, d[1], 1);
-					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(m[0] + m[2] + 2), (float)(m[1] + 1), j, 21);
+					int[] m = ext.util.Lib.DrawNumAnime(g, h, k + l - 4 - 20 + 4, e + 1, 4, j, -1, game.BuildCommand.NUM_ANIME_TABLE, d[1], 1);
+					MyFormBase.apdat_.resCom_.DrawSeb(g, m[0] + m[2] + 2, m[1] + 1, j, 21);
 				}
 				else if (i == 0)
 				{
-					int[] n = ext.util.Lib.DrawNumAnime(g, (long)h, k + l - 4 - 20 + 2 + 4 - 2, e + 1, 4, j, -1, game.BuildCommand.NUM_ANIME_TABLE, d[1], 1);
-					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(n[0] + n[2] + 2), (float)n[1], j, 10);
+					int[] n = ext.util.Lib.DrawNumAnime(g, h, k + l - 4 - 20 + 2 + 4 - 2, e + 1, 4, j, -1, game.BuildCommand.NUM_ANIME_TABLE, d[1], 1);
+					MyFormBase.apdat_.resCom_.DrawSeb(g, n[0] + n[2] + 2, n[1], j, 10);
 				}
 			}
 			g.PopOrigin();
@@ -731,7 +731,7 @@ namespace form {
 			{
 				return MyFormBase.LT("圏外");
 			}
-			return MyFormBase.LT("<0>位", (long)(a.IndexOf(c) + 1));
+			return MyFormBase.LT("<0>位", a.IndexOf(c) + 1);
 		}
 
 		private void CreateMiniMapInfo()

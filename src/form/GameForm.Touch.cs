@@ -645,7 +645,7 @@ namespace form
 		/// <param name="value">VALUE</param>
 		public override void SetTouchValue(int type, int value)
 		{
-			type = (int)( (uint)type & (uint)0xffff0000 );
+			type = (int)( (uint)type & 0xffff0000 );
 			if (type == 0)
 			{
 				return;

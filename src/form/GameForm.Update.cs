@@ -720,7 +720,7 @@ namespace form
 										// 開拓中
 										int x2 = view_.GetGameWidth() - 40;
 										int y2 = VIEW_Y + 34 + w * 20 + (0 >= restNext?0:20) + 2;
-										ext.util.Lib.DrawMater(g, 95, x2 - 2, y2 - 4, 100 - ext.util.Lib.GetRatio((long) so.life_, (long) so.GetChipModel().GetLife()), null);
+										ext.util.Lib.DrawMater(g, 95, x2 - 2, y2 - 4, 100 - ext.util.Lib.GetRatio(so.life_, so.GetChipModel().GetLife()), null);
 										x2 += 3;
 										y2 -= 15;
 										apdat_.DrawNumImage(g, 14, getChip, x2 + 20, y2, 0, 4);

@@ -69,7 +69,7 @@ namespace form
 					g.SetColor(0, 0, 0);
 				}
 				
-				g.FillRect(0.0f, (float) pos_[1], (float) 240, (float) 20);
+				g.FillRect(0.0f, pos_[1], 240, 20);
 			}
 			
 			// 何も表示しない場合はここまで
@@ -89,7 +89,7 @@ namespace form
 			}
 		
 			if (informationPanel_) {
-				DrawInfo(g, (long) drawImageCount, pos_, 28, Graphics.GetColorOfRGB(0, 0, 255), false, "icnt");					// 描画したイメージの数
+				DrawInfo(g, drawImageCount, pos_, 28, Graphics.GetColorOfRGB(0, 0, 255), false, "icnt");					// 描画したイメージの数
 				DrawInfo(g, Config.createImageArea_ * 100 / (240 * 240), pos_, 49, Graphics.GetColorOfRGB(255, 0, 0), true, "imake");	// 作成したイメージの面積
 			}
 		

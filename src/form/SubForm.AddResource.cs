@@ -23,23 +23,23 @@ namespace form
                 this.DrawWindow(g, 0xe0, 0xad, 0, WINDOW_OFFSET_Y, LT("施設情報"), 0, 0);
                 int[] numArray = MyFormBase.apdat_.DrawBox(g, 10, 0x24, 0xcb, 0x77, false, 0, 0, 0, 0);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
-                g.DrawString(model.name_, (float) (numArray[0] + 4), (float) ((numArray[1] - 14) + 1));
+                g.DrawString(model.name_, numArray[0] + 4, (numArray[1] - 14) + 1);
                 g.SetColor(AppData.COLOR_FONT_BLUE);
-                g.DrawString(LT("維持費"), (float) (((numArray[0] + numArray[2]) - 4) - 0x38), (float) ((numArray[1] - 14) + 1), 4);
+                g.DrawString(LT("維持費"), ((numArray[0] + numArray[2]) - 4) - 0x38, (numArray[1] - 14) + 1, 4);
                 ext.util.Lib.DrawMoney(g, set2.GetRunningCost(), (numArray[0] + numArray[2]) - 4, (numArray[1] - 14) + 1, 4, 1);
                 int x = numArray[0] + 4;
                 int y = numArray[1] + 4;
-                MyFormBase.apdat_.resWindow_.DrawSeb(g, (float) x, (float) y, 0x16, 0);
+                MyFormBase.apdat_.resWindow_.DrawSeb(g, x, y, 0x16, 0);
                 model.Draw(g, x + 2, y + 2);
                 int num3 = 4;
                 g.SetColor(AppData.COLOR_FONT_BLUE);
-                g.DrawString(LT("ｼｬﾌﾄ数"), (float) ((((numArray[0] + numArray[2]) - 4) - 0x38) - 0x24), (float) (((numArray[1] + 4) + 6) + num3));
+                g.DrawString(LT("ｼｬﾌﾄ数"), (((numArray[0] + numArray[2]) - 4) - 0x38) - 0x24, ((numArray[1] + 4) + 6) + num3);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
-                g.DrawString(LT("<0>本", (long) (set2.node_.Count - 2)), (float) ((numArray[0] + numArray[2]) - 4), (float) ((((numArray[1] + 4) + 6) + num3) + 0x10), 4);
+                g.DrawString(LT("<0>本", set2.node_.Count - 2), (numArray[0] + numArray[2]) - 4, (((numArray[1] + 4) + 6) + num3) + 0x10, 4);
                 g.SetColor(AppData.COLOR_FONT_BLUE);
-                g.DrawString(LT("速さ"), (float) ((((numArray[0] + numArray[2]) - 4) - 0x38) - 0x24), (float) (((numArray[1] + 4) + 6) + 30 + num3));
+                g.DrawString(LT("速さ"), (((numArray[0] + numArray[2]) - 4) - 0x38) - 0x24, ((numArray[1] + 4) + 6) + 30 + num3);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
-                g.DrawString(set2.GetSpeedStr(), (float) (((((numArray[0] + numArray[2]) - 4) - 0x23) - 0x10) + 4), (float) ((((numArray[1] + 4) + 6) + 30 + num3) + 0x10), 2);
+                g.DrawString(set2.GetSpeedStr(), ((((numArray[0] + numArray[2]) - 4) - 0x23) - 0x10) + 4, (((numArray[1] + 4) + 6) + 30 + num3) + 0x10, 2);
                 this.DrawLRArrow(g, ((((((numArray[0] + numArray[2]) - 4) - 40) - 15) - 20) - 0x10) + 4, (((((numArray[1] + 4) + 6) + 30) + 5) + num3) + 0x10, 0x4e);
                 int[] numArray2 = this.DrawBoard(g, 12, 0x6c, 0, 0xc7);
                 g.SetColor(0xff, 0xff, 0xff);
@@ -62,13 +62,13 @@ namespace form
                 int y = 0x2f;
                 int num6 = 90;
                 int num7 = 0x3f;
-                MyFormBase.apdat_.resWindow_.DrawSeb(g, (float) x, (float) y, 0x16, 0);
+                MyFormBase.apdat_.resWindow_.DrawSeb(g, x, y, 0x16, 0);
                 model2.Draw(g, x + 2, y + 2);
                 if (1 < this.list_.Count)
                 {
                     this.DrawLRArrow(g, (x + (num6 / 2)) - 60, y + (num7 / 2), 120);
                     g.SetColor(20, 20, 0xff);
-                    g.DrawStringBold(string.Concat(new object[] { this.value1_ + 1, "/", this.list_.Count }), (float) ((x + num6) - 4), (float) ((y + num7) - 16), Graphics.GetColorOfRGB(0xff, 0xff, 0xff), 4);
+                    g.DrawStringBold(string.Concat(new object[] { this.value1_ + 1, "/", this.list_.Count }), (x + num6) - 4, (y + num7) - 16, Graphics.GetColorOfRGB(0xff, 0xff, 0xff), 4);
                 }
                 int[] numArray4 = this.DrawBoard(g, 12, 120, 0, 0xc7);
                 string text = model2.name_ + "<br>" + model2.explain_;
@@ -123,14 +123,14 @@ namespace form
             else
             {
                 g.DrawString(MyFormBase.LT("収入"), 128f, 23f, 4);
-                g.DrawString(MyFormBase.LT("支出"), (float) numArray[2], 23f, 4);
+                g.DrawString(MyFormBase.LT("支出"), numArray[2], 23f, 4);
             }
             long num = 0L;
             long num2 = 0L;
             g.SetColor(0xdf, 0xef, 0xff);
             for (int i = 0; i < (MyFormBase.apdat_.player_.moneyTable_.Length + 1); i++)
             {
-                g.FillRect(26f, (float) ((0x40 + (i * 0x10)) - 6 - 12), 169f, 6f);
+                g.FillRect(26f, (0x40 + (i * 0x10)) - 6 - 12, 169f, 6f);
             }
             long[][][] numArray2 = MyFormBase.apdat_.player_.moneyTable_;
             for (int j = 0; j < MyFormBase.apdat_.player_.moneyTable_.Length; j++)
@@ -139,29 +139,29 @@ namespace form
                 string str = (string) Player.MONEY_TYPE_LIST[j][0];
                 int num6 = (int) Player.MONEY_TYPE_LIST[j][1];
                 g.SetColor(AppData.COLOR_FONT_GRAY);
-                g.DrawString(str, 30f, (float) num5);
+                g.DrawString(str, 30f, num5);
                 long num7 = numArray2[j][(this.value1_ == 0) ? 1 : 0][0];
                 long num8 = numArray2[j][(this.value1_ == 0) ? 1 : 0][1];
                 if ((num6 == 0) || (num6 == 1))
                 {
                     g.SetColor(AppData.COLOR_FONT_BLUE);
-                    g.DrawString(ext.util.Lib.CommaMoney(num7), 128f, (float) num5, 4);
+                    g.DrawString(ext.util.Lib.CommaMoney(num7), 128f, num5, 4);
                 }
                 num += num7;
                 if ((num6 == 0) || (num6 == 2))
                 {
                     g.SetColor(0xff, 0, 0);
-                    g.DrawString(ext.util.Lib.CommaMoney(num8), 196f, (float) num5, 4);
+                    g.DrawString(ext.util.Lib.CommaMoney(num8), 196f, num5, 4);
                 }
                 num2 += num8;
             }
             int y = 0x34 + (Player.MONEY_TYPE_LIST.Length * 0x10) - 12;
             g.SetColor(AppData.COLOR_FONT_GRAY);
-            g.DrawString(MyFormBase.LT("合計"), 34f, (float) y);
+            g.DrawString(MyFormBase.LT("合計"), 34f, y);
             g.SetColor(AppData.COLOR_FONT_BLUE);
-            g.DrawString(ext.util.Lib.CommaMoney(num), 128f, (float) y, 4);
+            g.DrawString(ext.util.Lib.CommaMoney(num), 128f, y, 4);
             g.SetColor(0xff, 0, 0);
-            g.DrawString(ext.util.Lib.CommaMoney(num2), 196f, (float) y, 4);
+            g.DrawString(ext.util.Lib.CommaMoney(num2), 196f, y, 4);
             g.PopFont();
         }
 
@@ -378,9 +378,9 @@ namespace form
                 {
                     g.PushFont(11);
                 }
-                g.DrawString(MyFormBase.LT("名前"), (float) ((numArray[0] + 20) + 4), (float) (numArray[1] - 13));
-                g.DrawString(MyFormBase.LT("投入個数"), (float) ((((((numArray[0] + numArray[2]) - 20) + 12) - 6) - 30) + (!MyFormBase.Jp() ? -10 : 0)), (float) (numArray[1] - 13), 4);
-                g.DrawString(MyFormBase.LT("相性"), (float) ((((numArray[0] + numArray[2]) - 20) + 12) + (!MyFormBase.Jp() ? 4 : 0)), (float) (numArray[1] - 13), 4);
+                g.DrawString(MyFormBase.LT("名前"), (numArray[0] + 20) + 4, numArray[1] - 13);
+                g.DrawString(MyFormBase.LT("投入個数"), (((((numArray[0] + numArray[2]) - 20) + 12) - 6) - 30) + (!MyFormBase.Jp() ? -10 : 0), numArray[1] - 13, 4);
+                g.DrawString(MyFormBase.LT("相性"), (((numArray[0] + numArray[2]) - 20) + 12) + (!MyFormBase.Jp() ? 4 : 0), numArray[1] - 13, 4);
                 if (!MyFormBase.Jp())
                 {
                     g.PopFont();
@@ -388,7 +388,7 @@ namespace form
                 if (this.scrollList_.list_.Count <= 0)
                 {
                     g.SetColor(AppData.COLOR_FONT_BLACK);
-                    g.DrawString(MyFormBase.LT("資源がありません"), 112f, (float) (numArray[1] + 10), 2);
+                    g.DrawString(MyFormBase.LT("資源がありません"), 112f, numArray[1] + 10, 2);
                 }
                 else
                 {
@@ -417,21 +417,21 @@ namespace form
                             int x = numArray[0] + 4;
                             int y = 0x9b;
                             g.SetColor(0xff, 0x7e, 0);
-                            g.DrawStringBold(LF("10,-2"), MyFormBase.LT("効果"), (float) x, (float) y, Graphics.GetColorOfRGB(0xff, 0xff, 0xff), 0);
+                            g.DrawStringBold(LF("10,-2"), MyFormBase.LT("効果"), x, y, Graphics.GetColorOfRGB(0xff, 0xff, 0xff), 0);
                             x += 0x1c;
                             for (int j = 0; j < 2; j++)
                             {
                                 if ((j == 0) && (0 < harvest2.buildFee_))
                                 {
-                                    MyFormBase.apdat_.resCom_.DrawSeb(g, (float) x, (float) y, 40, 0);
-                                    MyFormBase.apdat_.resCom_.DrawSeb(g, (float) (x + 14), (float) (y + 4), 15, 14);
+                                    MyFormBase.apdat_.resCom_.DrawSeb(g, x, y, 40, 0);
+                                    MyFormBase.apdat_.resCom_.DrawSeb(g, x + 14, y + 4, 15, 14);
                                     x += 0x18;
                                     continue;
                                 }
                                 if ((j == 1) && (0 < harvest2.buildPopular_))
                                 {
                                     MyFormBase.apdat_.DrawManageIcon(g, x, y - 2, 0, false);
-                                    MyFormBase.apdat_.resCom_.DrawSeb(g, (float) (x + 14 - 2), (float) (y + 4), 15, 14);
+                                    MyFormBase.apdat_.resCom_.DrawSeb(g, x + 14 - 2, y + 4, 15, 14);
                                     x += 0x18;
                                     continue;
                                 }
@@ -443,7 +443,7 @@ namespace form
                         {
                             str = "<co=255,0,0>" + str + "</co>";
                         }
-                        g.DrawString2(MyFormBase.LT("", str), (float) (((numArray[0] + numArray[2]) - 20) + 12), 155f, 4);
+                        g.DrawString2(MyFormBase.LT("", str), ((numArray[0] + numArray[2]) - 20) + 12, 155f, 4);
                     }
                     else if (objArray3[0] is Player)
                     {
@@ -470,7 +470,7 @@ namespace form
         private void DrawGoodsPage(Graphics g, int width, Building build, ChipModel model)
         {
             int[] numArray = MyFormBase.apdat_.DrawBox(g, 10, 0x18, 0xcb, 0x91, false, 0, 0, 0, 0);
-            MyFormBase.apdat_.resWindow_.DrawSeb(g, (float) (numArray[0] + 1), (float) (numArray[1] + 1), 0x1e, 0);
+            MyFormBase.apdat_.resWindow_.DrawSeb(g, numArray[0] + 1, numArray[1] + 1, 0x1e, 0);
             g.SetColor(AppData.COLOR_FONT_BLACK);
             string str = (model.buildHotelType_ == 12) ? MyFormBase.LT("メニュー") : MyFormBase.LT("商品");
             int num = 0;
@@ -482,7 +482,7 @@ namespace form
                     num++;
                 }
             }
-            g.DrawString(MyFormBase.LT("<0>一覧 <1>/<2>種", string.Concat(new object[] { str, "\t", num, "\t", this.scrollList_.list_.Count })), (float) (width / 2), (float) (numArray[1] + 3), 2);
+            g.DrawString(MyFormBase.LT("<0>一覧 <1>/<2>種", string.Concat(new object[] { str, "\t", num, "\t", this.scrollList_.list_.Count })), width / 2, numArray[1] + 3, 2);
             this.scrollList_.DrawScrollBar(g, (numArray[0] + numArray[2]) + 2, numArray[1] + 0x12, numArray[3] - 0x12, true, true);
             ScrollList.DrawItem dlg = new ScrollList.DrawItem(this.DrawBuildComboBox);
             this.scrollList_.DrawList(g, numArray[0] + 2, (numArray[1] + 1) + 0x10, numArray[0] - 20, (numArray[1] + 1) + 0x10, numArray[2] + 14, 0x43, dlg, false, true, true);
@@ -500,7 +500,7 @@ namespace form
             g.SetColor(mode ? AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB(0xff, 0xff, 0xff));
             if (f.lvo_.IsLvMax())
             {
-                g.DrawString(MyFormBase.LT("Lvは最大です"), (float) (width / 2), (float) y, 2);
+                g.DrawString(MyFormBase.LT("Lvは最大です"), width / 2, y, 2);
             }
             else
             {
@@ -509,7 +509,7 @@ namespace form
                 {
                     str = ext.util.Lib.GetEraseTagStr(str, "");
                 }
-                g.DrawString2(str, (float) (width / 2), (float) y, 2);
+                g.DrawString2(str, width / 2, y, 2);
             }
         }
 
@@ -530,22 +530,22 @@ namespace form
                         int num2 = numArray[0] + 20;
                         int num3 = (numArray[1] + 4) + (j * 12);
                         g.SetColor(0xff, 0xff, 0xff);
-                        g.DrawString(strArray[j], (float) num2, (float) num3);
+                        g.DrawString(strArray[j], num2, num3);
                         num3++;
                         if (j == 0)
                         {
-                            ext.util.Lib.DrawCommaNum(g, (long) build.foodProfit_[f.id_], (float) ((numArray[0] + numArray[2]) - 20), (float) num3, 4, 1, 0, 1);
+                            ext.util.Lib.DrawCommaNum(g, build.foodProfit_[f.id_], (numArray[0] + numArray[2]) - 20, num3, 4, 1, 0, 1);
                         }
                         else if (j == 1)
                         {
-                            ext.util.Lib.DrawCommaNum(g, (long) -build.foodCost_[f.id_], (float) ((numArray[0] + numArray[2]) - 20), (float) num3, 4, 1, 0, 0);
+                            ext.util.Lib.DrawCommaNum(g, -build.foodCost_[f.id_], (numArray[0] + numArray[2]) - 20, num3, 4, 1, 0, 0);
                         }
                         else if (j == 2)
                         {
                             int num4 = 4;
-                            MyFormBase.apdat_.DrawNumImage(g, 15, (long) f.GetStock(), (float) ((((numArray[0] + numArray[2]) - 20) - 20) + num4), (float) num3, 0, 1, null, 1f);
-                            MyFormBase.apdat_.resCom_.DrawSeb(g, (float) ((((((numArray[0] + numArray[2]) - 20) - 20) - 7) - 3) + num4), (float) num3, 15, 0x10);
-                            MyFormBase.apdat_.DrawNumImage(g, 15, (long) build.foodStock_[f.id_], (float) (((((((numArray[0] + numArray[2]) - 20) - 20) - 7) - 3) - 3) + num4), (float) num3, 0, 4, null, 1f);
+                            MyFormBase.apdat_.DrawNumImage(g, 15, f.GetStock(), (((numArray[0] + numArray[2]) - 20) - 20) + num4, num3, 0, 1, null, 1f);
+                            MyFormBase.apdat_.resCom_.DrawSeb(g, (((((numArray[0] + numArray[2]) - 20) - 20) - 7) - 3) + num4, num3, 15, 0x10);
+                            MyFormBase.apdat_.DrawNumImage(g, 15, build.foodStock_[f.id_], ((((((numArray[0] + numArray[2]) - 20) - 20) - 7) - 3) - 3) + num4, num3, 0, 4, null, 1f);
                         }
                     }
                 }
@@ -559,9 +559,9 @@ namespace form
                     Harvest harvest = MyFormBase.apdat_.harvestList_[f.script_[i][0]];
                     int num8 = f.script_[i][1];
                     g.SetColor((harvest.find_ == 1) ? Graphics.GetColorOfRGB(200, 200, 200) : Graphics.GetColorOfRGB(0xff, 0xff, 0xff));
-                    g.DrawString(MyFormBase.LT("資源<0>: <1>", (i + 1) + "\t" + harvest.name_), 22f, (float) num7);
-                    g.DrawString2("(\u3000   × " + model.GetUseHarvestNum(harvest) + "/" + num8 + " )", 128f, (float) num7);
-                    harvest.DrawIcon(g, 135f, (float) (num7 - 4), 1f, false);
+                    g.DrawString(MyFormBase.LT("資源<0>: <1>", (i + 1) + "\t" + harvest.name_), 22f, num7);
+                    g.DrawString2("(\u3000   × " + model.GetUseHarvestNum(harvest) + "/" + num8 + " )", 128f, num7);
+                    harvest.DrawIcon(g, 135f, num7 - 4, 1f, false);
                     if (0 < harvest.create_.Length)
                     {
                         Harvest.DrawProcessIcon(g, 0x75, num7 - 1);

@@ -31,7 +31,7 @@ namespace form
             g.SetColor(0x5b, 0x8a, 0xcc);
             g.DrawRect(12f, 41f, 198f, 111f);
             int num = 4;
-            MyFormBase.apdat_.resWindow_.DrawSeb(g, 18f, (float) (0x3f + num), 0x30);
+            MyFormBase.apdat_.resWindow_.DrawSeb(g, 18f, 0x3f + num, 0x30);
             for (int i = 0; i < MyFormBase.apdat_.player_.fan_.Length; i++)
             {
                 for (int j = 0; j < MyFormBase.apdat_.player_.fan_[i].Length; j++)
@@ -43,15 +43,15 @@ namespace form
                         num4 += Graph.Easing(0, this.qlist1_[i][j], 20, this.frame_, 0);
                     }
                     int num7 = 14;
-                    int num8 = (0x3c * Lib.GetRatio((long) num4, (long) 0x270fL)) / 100;
+                    int num8 = (0x3c * Lib.GetRatio(num4, 0x270fL)) / 100;
                     int num9 = ((((0x22 + (0x2e * i)) + (0x15 * j)) + 6) - 4) - 2;
                     int num10 = ((0x84 - num8) + 1) + num;
                     if (0 < num8)
                     {
                         g.SetColor((j == 0) ? Graphics.GetColorOfRGB(3, 0x60, 0xaf) : Graphics.GetColorOfRGB(230, 0, 0x12));
-                        g.FillRect((float) num9, (float) num10, (float) num7, (float) num8);
+                        g.FillRect(num9, num10, num7, num8);
                     }
-                    Lib.DrawSebUV(g, MyFormBase.apdat_.resWindow_, 0x31, (float) (num9 + (num7 / 2)), (float) num10, modelID, MyFormBase.apdat_.IsWinter() ? 0 : 1, 0, null);
+                    Lib.DrawSebUV(g, MyFormBase.apdat_.resWindow_, 0x31, num9 + (num7 / 2), num10, modelID, MyFormBase.apdat_.IsWinter() ? 0 : 1, 0, null);
                     if (this.qlist1_ != null)
                     {
                         int ctr_x = num9 + (num7 / 2);
@@ -90,7 +90,7 @@ namespace form
                         }
                         else
                         {
-                            MyFormBase.apdat_.DrawNumImage(g, 0x11, (long) MyFormBase.apdat_.player_.fan_[i][j], (float) ctr_x, (float) y, 0, 2, null, 1f);
+                            MyFormBase.apdat_.DrawNumImage(g, 0x11, MyFormBase.apdat_.player_.fan_[i][j], ctr_x, y, 0, 2, null, 1f);
                         }
                     }
                 }
@@ -109,10 +109,10 @@ namespace form
             for (int k = 0; k < 2; k++)
             {
                 g.SetColor((k == 0) ? Graphics.GetColorOfRGB(3, 0x60, 0xaf) : Graphics.GetColorOfRGB(230, 0, 0x12));
-                g.FillRect((float) ((0x62 + (k * 0x26)) + 0x26), 145f, 3f, 3f);
+                g.FillRect((0x62 + (k * 0x26)) + 0x26, 145f, 3f, 3f);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
                 g.PushFont(9);
-                g.DrawString((k == 0) ? MyFormBase.LT("男性客") : MyFormBase.LT("女性客"), (float) ((0x68 + (k * 0x26)) + 0x26), 141f);
+                g.DrawString((k == 0) ? MyFormBase.LT("男性客") : MyFormBase.LT("女性客"), (0x68 + (k * 0x26)) + 0x26, 141f);
                 g.PopFont();
             }
             if ((this.qlist1_ != null) && (this.processStep_ == 2))
@@ -146,7 +146,7 @@ namespace form
             g.SetColor(AppData.COLOR_FONT_BLACK);
             g.DrawString(title, 111f, 28f, 2);
             int num = 4;
-            MyFormBase.apdat_.resWindow_.DrawSeb(g, 18f, (float) (0x3f + num), 0x30);
+            MyFormBase.apdat_.resWindow_.DrawSeb(g, 18f, 0x3f + num, 0x30);
             for (int i = 0; i < fan.Length; i++)
             {
                 for (int j = 0; j < fan[i].Length; j++)
@@ -156,25 +156,25 @@ namespace form
                     if (0 < num5)
                     {
                         int num7 = 14;
-                        int num8 = (70 * Lib.GetRatio((long) num5, (long) FAN_MAX)) / 100;
+                        int num8 = (70 * Lib.GetRatio(num5, FAN_MAX)) / 100;
                         int num9 = ((((0x22 + (0x2e * i)) + (0x15 * j)) + 6) - 4) - 2;
                         int num10 = ((0x84 - num8) + 1) + num;
                         if (0 < num8)
                         {
                             g.SetColor((j == 0) ? Graphics.GetColorOfRGB(3, 0x60, 0xaf) : Graphics.GetColorOfRGB(230, 0, 0x12));
-                            g.FillRect((float) num9, (float) num10, (float) num7, (float) num8);
+                            g.FillRect(num9, num10, num7, num8);
                         }
-                        Lib.DrawSebUV(g, MyFormBase.apdat_.resWindow_, 0x31, (float) (num9 + (num7 / 2)), (float) num10, modelID, MyFormBase.apdat_.IsWinter() ? 0 : 1, 0, null);
+                        Lib.DrawSebUV(g, MyFormBase.apdat_.resWindow_, 0x31, num9 + (num7 / 2), num10, modelID, MyFormBase.apdat_.IsWinter() ? 0 : 1, 0, null);
                     }
                 }
             }
             for (int k = 0; k < 2; k++)
             {
                 g.SetColor((k == 0) ? Graphics.GetColorOfRGB(3, 0x60, 0xaf) : Graphics.GetColorOfRGB(230, 0, 0x12));
-                g.FillRect((float) ((0x62 + (k * 0x26)) + 0x26), 145f, 3f, 3f);
+                g.FillRect((0x62 + (k * 0x26)) + 0x26, 145f, 3f, 3f);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
                 g.PushFont(9);
-                g.DrawString((k == 0) ? MyFormBase.LT("男性客") : MyFormBase.LT("女性客"), (float) ((0x68 + (k * 0x26)) + 0x26), 141f);
+                g.DrawString((k == 0) ? MyFormBase.LT("男性客") : MyFormBase.LT("女性客"), (0x68 + (k * 0x26)) + 0x26, 141f);
                 g.PopFont();
             }
         }

@@ -157,7 +157,7 @@ namespace form
                         MyFormBase.apdat_.frmGame_.DestructChip(entrance.parent_, false, true, false);
                         if (target != null)
                         {
-                            List<MapChip> area = currentMap.BuildArea(entrance.GetModel(), (int) target.ax_, (int) target.ay_, (sbyte) dir);
+                            List<MapChip> area = currentMap.BuildArea(entrance.GetModel(), target.ax_, target.ay_, (sbyte) dir);
                             for (int j = 0; j < area.Count; j++)
                             {
                                 MapChip areaChip = area[j];
@@ -231,7 +231,7 @@ namespace form
                 for (int i = 0; i < this.mapchips_.Count; i++)
                 {
                     int[] cellCenter = this.mapchips_[i].GetCellCenter();
-                    MyFormBase.apdat_.DrawEffect(g, (float) (cellCenter[0] + x), (float) (cellCenter[1] + y), 0, this.frame_);
+                    MyFormBase.apdat_.DrawEffect(g, cellCenter[0] + x, cellCenter[1] + y, 0, this.frame_);
                 }
             }
         }
@@ -268,8 +268,8 @@ namespace form
             g.SetColor(AppData.COLOR_FONT_BLACK);
             if (this.select_ == 0)
             {
-                g.DrawString(model.name_, (float) (info[0] + 12), 28f, 1);
-                g.DrawString2(Map.ELEVATION_LIST[this.human_.GetClassLevel()], (float) ((info[0] + info[2]) - 12), 28f, 4);
+                g.DrawString(model.name_, info[0] + 12, 28f, 1);
+                g.DrawString2(Map.ELEVATION_LIST[this.human_.GetClassLevel()], (info[0] + info[2]) - 12, 28f, 4);
             }
             else
             {
@@ -282,7 +282,7 @@ namespace form
             if (this.select_ == 0)
             {
                 MyFormBase.apdat_.resWindow_.DrawSeb(g, 18f, 43f, 0x24, model.gender_);
-                model.DrawBody(g, 58f, 72f, 11, 0, (sbyte) 1, -1, null, null, -1, 0, null);
+                model.DrawBody(g, 58f, 72f, 11, 0, 1, -1, null, null, -1, 0, null);
                 this.AddTouch(g, 0x12, 0x2b, 80, 30, MyFormBase.Drug(0xe0008, (sbyte) ((this.value1_ != 8) ? 1 : 0), 1));
                 if (this.value1_ == 8)
                 {
@@ -298,13 +298,13 @@ namespace form
                     data.Customer.DrawParamIcon(g, param, (px - 3) + 6, py - 1);
                     g.SetColor(AppData.COLOR_FONT_BLACK);
                     g.PushFont(10);
-                    g.DrawString(str, (float) ((px + 0x10) + 6), (float) py);
+                    g.DrawString(str, (px + 0x10) + 6, py);
                     g.PopFont();
-                    MyFormBase.apdat_.DrawNumImage(g, 15, (long) this.human_.GetParam(param), 98f, (float) py, 0, 4, null, 1f);
+                    MyFormBase.apdat_.DrawNumImage(g, 15, this.human_.GetParam(param), 98f, py, 0, 4, null, 1f);
                     this.AddTouch(g, (px + 4) - 2, py - 2, 0x54, 0x10, MyFormBase.Drug(0xe0000 | paramSelect[i], (sbyte) ((this.value1_ != paramSelect[i]) ? 1 : 0), 1));
                     if (this.value1_ == paramSelect[i])
                     {
-                        MyFormBase.apdat_.resWindow_.DrawSeb(g, (float) (px - 12), (float) py, 0x43);
+                        MyFormBase.apdat_.resWindow_.DrawSeb(g, px - 12, py, 0x43);
                     }
                 }
                 int[] stateSelect = new int[] { 2, 3, 4, 5 };
@@ -337,7 +337,7 @@ namespace form
                     MyFormBase.apdat_.DrawStateIcon(g, sx - 3, sy - 1, icon);
                     g.SetColor(AppData.COLOR_FONT_BLACK);
                     g.PushFont(10);
-                    g.DrawString(text, (float) ((sx + 0x10) - 2), (float) ((sy + 2) - 1));
+                    g.DrawString(text, (sx + 0x10) - 2, (sy + 2) - 1);
                     g.PopFont();
                     if (icon == 3)
                     {
@@ -349,22 +349,22 @@ namespace form
                         int physicalMax = this.human_.GetPhysicalMax() / 250;
                         int nx = ((sx + 50) + 0x17) - 6;
                         int ny = sy + 1;
-                        MyFormBase.apdat_.resCom_.DrawSeb(g, (float) nx, (float) ny, 15, 0x10);
-                        MyFormBase.apdat_.DrawNumImage(g, 15, (long) (physical + 100), (float) nx, (float) ny, 0, 4, null, 1f);
-                        MyFormBase.apdat_.DrawNumImage(g, 15, (long) (physicalMax + 100), (float) (nx + 6), (float) ny, 0, 1, null, 1f);
+                        MyFormBase.apdat_.resCom_.DrawSeb(g, nx, ny, 15, 0x10);
+                        MyFormBase.apdat_.DrawNumImage(g, 15, physical + 100, nx, ny, 0, 4, null, 1f);
+                        MyFormBase.apdat_.DrawNumImage(g, 15, physicalMax + 100, nx + 6, ny, 0, 1, null, 1f);
                     }
                     else if (icon == 11)
                     {
-                        ext.util.Lib.DrawMater(g, 0x2c, (float) (((sx + 0x10) + 2) + 4 + 0x16 + 6), (float) (sy + 1), this.human_.GetHungryRatio(), null);
+                        ext.util.Lib.DrawMater(g, 0x2c, ((sx + 0x10) + 2) + 4 + 0x16 + 6, sy + 1, this.human_.GetHungryRatio(), null);
                     }
                     else if (icon == 12)
                     {
-                        ext.util.Lib.DrawMater(g, 0x2c, (float) (((sx + 0x10) + 2) + 4 + 0x16 + 6), (float) (sy + 1), this.human_.GetWaterRatio(), null);
+                        ext.util.Lib.DrawMater(g, 0x2c, ((sx + 0x10) + 2) + 4 + 0x16 + 6, sy + 1, this.human_.GetWaterRatio(), null);
                     }
                     this.AddTouch(g, sx - 1, sy - 2, 0x66, 0x10, MyFormBase.Drug(0xe0000 | stateSelect[j], (sbyte) ((this.value1_ != stateSelect[j]) ? 1 : 0), 1));
                     if (this.value1_ == stateSelect[j])
                     {
-                        MyFormBase.apdat_.resWindow_.DrawSeb(g, (float) ((sx - 12) - 1), (float) sy, 0x43);
+                        MyFormBase.apdat_.resWindow_.DrawSeb(g, (sx - 12) - 1, sy, 0x43);
                     }
                 }
                 int[] ratioSelect = new int[] { 6, 7 };
@@ -374,7 +374,7 @@ namespace form
                     int ry = 0x70 + (k * 0x15) + 4;
                     g.PushFont(10);
                     g.SetColor(AppData.COLOR_FONT_BLACK);
-                    g.DrawString((k != 0) ? LT("満足") : LT("ｽｷｰ興味"), (float) rx, (float) ry);
+                    g.DrawString((k != 0) ? LT("満足") : LT("ｽｷｰ興味"), rx, ry);
                     g.PopFont();
                     int ratio = (k != 0) ? model.GetSatisfactionRatio() : model.GetInterestRatio();
                     int color = (k != 0) ? Graphics.GetColorOfRGB(0xff, 0x7e, 0) : Graphics.GetColorOfRGB(0, 0x7e, 0xff);
@@ -382,7 +382,7 @@ namespace form
                     this.AddTouch(g, rx - 1 - 2, ry - 2, 0xc4, 0x10, MyFormBase.Drug(0xe0000 | ratioSelect[k], (sbyte) ((this.value1_ != ratioSelect[k]) ? 1 : 0), 1));
                     if (this.value1_ == ratioSelect[k])
                     {
-                        MyFormBase.apdat_.resWindow_.DrawSeb(g, (float) (((rx - 12) - 1) - 2), (float) ry, 0x43);
+                        MyFormBase.apdat_.resWindow_.DrawSeb(g, ((rx - 12) - 1) - 2, ry, 0x43);
                     }
                 }
                 g.SetColor(AppData.COLOR_FONT_BLACK);
@@ -427,15 +427,15 @@ namespace form
                     int x = 0x1c;
                     int y = 0x2b + (i * 0x16) + 4;
                     g.SetColor(AppData.COLOR_FONT_BLACK);
-                    g.DrawString(data.Customer.EQUIP_LIST[i], (float) (x + 12), (float) y, 2);
+                    g.DrawString(data.Customer.EQUIP_LIST[i], x + 12, y, 2);
                     if (ski != null)
                     {
                         ski.DrawIcon(g, (x + 30) + 2, y - 4);
-                        g.DrawString(ski.name_, (float) ((x + 30) + 30), (float) y);
+                        g.DrawString(ski.name_, (x + 30) + 30, y);
                     }
                     else
                     {
-                        g.DrawString("------", (float) ((x + 30) + 30), (float) y);
+                        g.DrawString("------", (x + 30) + 30, y);
                     }
                 }
                 g.SetColor(AppData.COLOR_FONT_BLACK);
@@ -451,14 +451,14 @@ namespace form
                 int bx = startX + (l * 60);
                 int by = (baseY + 2) + 4;
                 data.Customer.DrawParamIcon(g, l, bx, by);
-                MyFormBase.apdat_.resCom_.DrawSeb(g, (float) (bx + 0x10), (float) (by + 4), 0x49);
+                MyFormBase.apdat_.resCom_.DrawSeb(g, bx + 0x10, by + 4, 0x49);
                 if (model.lvo_[l].IsLvMax())
                 {
-                    MyFormBase.apdat_.resCom_.DrawSeb(g, (float) ((bx + 0x10) + 0x10), (float) ((by + 2) + 4), 0x4a);
+                    MyFormBase.apdat_.resCom_.DrawSeb(g, (bx + 0x10) + 0x10, (by + 2) + 4, 0x4a);
                 }
                 else
                 {
-                    MyFormBase.apdat_.DrawNumImage(g, 15, (long) model.lvo_[l].lv_, (float) ((((bx + 0x10) + 0x10) + 12) + 4), (float) (by + 2), 0, 4, null, 1f);
+                    MyFormBase.apdat_.DrawNumImage(g, 15, model.lvo_[l].lv_, (((bx + 0x10) + 0x10) + 12) + 4, by + 2, 0, 4, null, 1f);
                 }
                 int barX = bx + 2;
                 int barY = (by + 0x10) - 2;
@@ -484,12 +484,12 @@ namespace form
             g.SetColor(AppData.COLOR_FONT_BLACK);
             if (text2 == null)
             {
-                g.DrawString(text, (float) (w / 2), 13f, 0x22);
+                g.DrawString(text, w / 2, 13f, 0x22);
             }
             else
             {
                 g.DrawString(text, 12f, 13f, 0x21);
-                g.DrawString(text2, (float) (w - 12), 13f, 0x24);
+                g.DrawString(text2, w - 12, 13f, 0x24);
             }
             g.PopOrigin();
         }
@@ -567,7 +567,7 @@ namespace form
                             int headX = 0;
                             int headY = 0;
                             customer.GetHeadOffset(ref headX, ref headY, sprite[2], sprite[4], sprite[8]);
-                            ext.util.Lib.DrawSprite(g, MyFormBase.apdat_.resHead_.img[customer.imgHead_], sprite, (float) ((0x16 - offset) + (20 * i) + headX), (float) (0x17 + headY), 1f);
+                            ext.util.Lib.DrawSprite(g, MyFormBase.apdat_.resHead_.img[customer.imgHead_], sprite, (0x16 - offset) + (20 * i) + headX, 0x17 + headY, 1f);
                         }
                         continue;
                     }
@@ -577,7 +577,7 @@ namespace form
                         for (int i = 0; i < this.findCustomer_.Count; i++)
                         {
                             Customer customer = this.findCustomer_[i];
-                            ext.util.Lib.DrawSprite(g, MyFormBase.apdat_.resBody_.img[customer.GetBodyImgID()], sprite, (float) ((0x16 - offset) + (20 * i)), 23f, 1f);
+                            ext.util.Lib.DrawSprite(g, MyFormBase.apdat_.resBody_.img[customer.GetBodyImgID()], sprite, (0x16 - offset) + (20 * i), 23f, 1f);
                         }
                         continue;
                     }
@@ -588,7 +588,7 @@ namespace form
                             continue;
                         }
                         g.SetColor(20, 20, 0xff);
-                        BalloonData.DrawFukidashi(g, 0x77, (float) ((0x16 + sprite[6]) + (sprite[4] / 2)), (float) (0x17 + (sprite[7] + sprite[5])), false);
+                        BalloonData.DrawFukidashi(g, 0x77, (0x16 + sprite[6]) + (sprite[4] / 2), 0x17 + (sprite[7] + sprite[5]), false);
                         continue;
                     }
                     if (kind == 5)

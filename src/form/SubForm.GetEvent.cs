@@ -78,9 +78,9 @@ namespace form
                         g.SetRenderMode(1, alpha, 255 - alpha);
                     }
                     g.PushOrigin(0, 0);
-                    g.PushClip(0f, 0f, (float)view_.GetGameWidth(), (float)view_.GetGameHeight());
+                    g.PushClip(0f, 0f, view_.GetGameWidth(), view_.GetGameHeight());
                     g.SetColor(r, gr, b);
-                    g.FillRect(0f, 0f, (float)view_.GetGameWidth(), (float)view_.GetGameHeight());
+                    g.FillRect(0f, 0f, view_.GetGameWidth(), view_.GetGameHeight());
                     g.PopClip();
                     g.PopOrigin();
                     if (sp[10] == 1)
@@ -93,7 +93,7 @@ namespace form
                     int sx = sp[6];
                     int sy = sp[7];
                     g.PushMatrix(Matrix.Scale(2f, 2f));
-                    apdat_.harvestList_[value1_].DrawIcon(g, (float)sx, (float)sy);
+                    apdat_.harvestList_[value1_].DrawIcon(g, sx, sy);
                     g.PopMatrix();
                     continue;
                 }
@@ -113,7 +113,7 @@ namespace form
             {
                 int textH = frame_ * 3;
                 if (63 < textH) { textH = 63; GameView.AddTouch(4); }
-                g.SetClip(7f, 106f, 209f, (float)textH);
+                g.SetClip(7f, 106f, 209f, textH);
 
                 bririlin.unity.ui.TextLayout.Draw(
                     g, eventText_
@@ -423,7 +423,7 @@ namespace form
 						}
 						Lib.SetAlpha(g, alpha);
 
-                        int ny = kbd[1] + 6 + z * 13-2 - (int)Graph.Easing(0, 10, 20, eff[1], 80);
+                        int ny = kbd[1] + 6 + z * 13-2 - Graph.Easing(0, 10, 20, eff[1], 80);
 						int col = ((eff[4] != 1)?(15):(38));
                         Lib.DrawSignNum(g, eff[3],
                             bx + (bw-26)/2-4,
@@ -472,7 +472,7 @@ namespace form
             }
             else
             {
-                apdat_.DrawNumImage(g, 17, (long)lvo.lv_, (float)(px+30), (float)(py+1), 0, 4);
+                apdat_.DrawNumImage(g, 17, lvo.lv_, px+30, py+1, 0, 4);
             }
         }
 
@@ -685,11 +685,11 @@ namespace form
 			list_ = new List<object>();
 			
 			AddClearCommand(LT("ランク"), apdat_.player_.rankNum_ * 10000, string.Empty + apdat_.player_.rankNum_);
-			AddClearCommand(LT("総来客数"), apdat_.player_.count_[3] * 1, LT("<0>人", (long)apdat_.player_.count_[3]));
-			AddClearCommand(LT("研究数"), EventData.alreadyInventionNum_ * 100, LT("<0>回", (long)EventData.alreadyInventionNum_));
-			AddClearCommand(LT("商品開発数"), EventData.alreadyFoodFindNum_ * 100, LT("<0>回", (long)EventData.alreadyFoodFindNum_));
-			AddClearCommand(LT("客発見数"), EventData.alreadyCustomerFindNum_ * 100, LT("<0>人", (long)EventData.alreadyCustomerFindNum_));
-			AddClearCommand(LT("大会優勝数"), EventData.alreadyRallyClearNum_ * 2000, LT("<0>回", (long)EventData.alreadyRallyClearNum_));
+			AddClearCommand(LT("総来客数"), apdat_.player_.count_[3] * 1, LT("<0>人", apdat_.player_.count_[3]));
+			AddClearCommand(LT("研究数"), EventData.alreadyInventionNum_ * 100, LT("<0>回", EventData.alreadyInventionNum_));
+			AddClearCommand(LT("商品開発数"), EventData.alreadyFoodFindNum_ * 100, LT("<0>回", EventData.alreadyFoodFindNum_));
+			AddClearCommand(LT("客発見数"), EventData.alreadyCustomerFindNum_ * 100, LT("<0>人", EventData.alreadyCustomerFindNum_));
+			AddClearCommand(LT("大会優勝数"), EventData.alreadyRallyClearNum_ * 2000, LT("<0>回", EventData.alreadyRallyClearNum_));
 			int achievePoint = 0;
 			for (int i = 0; i < apdat_.achieveList_.Length; i++)
 			{

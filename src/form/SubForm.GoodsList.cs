@@ -39,7 +39,7 @@ namespace form
 
             g.PushFont(11);
 
-            int color = !(obj is long[]) ? (int)AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB(130, 40, 0);
+            int color = !(obj is long[]) ? AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB(130, 40, 0);
             g.SetColor(color);
             if (Jp())
             {
@@ -473,7 +473,7 @@ namespace form
                 else
                 {
                     apdat_.resCom_.DrawSeb(g, x + 4 - 6 + ICON_UP, y + 16 - 8 + 1, 73);
-                    apdat_.DrawNumImage(g, 17, (long)food.lv_, x + 4 + 16 + ICON_UP, y + 16 - 7 + 1, 0, 4);
+                    apdat_.DrawNumImage(g, 17, food.lv_, x + 4 + 16 + ICON_UP, y + 16 - 7 + 1, 0, 4);
                 }
 
                 g.SetColor(AppData.COLOR_FONT_BLACK);

@@ -595,9 +595,9 @@ namespace form
 
 					int wait = (int)((spr[11] & 0xff000000L) >> 24);
 					int col = spr[11] & 0xffffff;
-					int r = (int)((col & 0xff0000) >> 16);
-					int gg = (int)((col & 0xff00) >> 8);
-					int b = (int)(col & 0xff);
+					int r = (col & 0xff0000) >> 16;
+					int gg = (col & 0xff00) >> 8;
+					int b = col & 0xff;
 
 					if (spr[10] == 1) {
 						g.SetRenderMode(1, wait, 255 - wait);

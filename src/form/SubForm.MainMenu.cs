@@ -47,7 +47,7 @@ namespace form {
 				lineSpace += 2;
 			}
 
-			TextLayout.Draw(g, this.text_, (float)area[0], (float)area[1], (float)area[2], (float)area[3], Graphics.GetColorOfRGB(6, 6, 6), lineSpace, 34);
+			TextLayout.Draw(g, this.text_, area[0], area[1], area[2], area[3], Graphics.GetColorOfRGB(6, 6, 6), lineSpace, 34);
 
 			Font font = g.GetFont(null);
 			if (this.type_ != 6 || this.saveState_ == 2) {
@@ -611,7 +611,7 @@ namespace form {
 					if (focus) {
 						// カーソル
 						if (topForm) {
-							apdat_.resCom_.DrawSeb(g, (float) (x + w), (float) (y + dy / 2), 2);
+							apdat_.resCom_.DrawSeb(g, x + w, y + dy / 2, 2);
 						}
 					}
 
@@ -701,7 +701,7 @@ namespace form {
 					if (focus2) {
 						// カーソル
 						if (topForm) {
-							apdat_.resCom_.DrawSeb(g, (float) (x + w2), (float) (y + dy2 / 2), 2);
+							apdat_.resCom_.DrawSeb(g, x + w2, y + dy2 / 2, 2);
 						}
 					}					
 
