@@ -117,7 +117,7 @@ namespace game {
 				}
 				rtn = apdat.chipModelList_[scr[1]].name_;
 				if (draw && apdat.chipModelList_[scr[1]].noNumLimit_ == 1) {
-					rtn += Language.LT( "<br><0>個", (long)scr[2] );
+					rtn += Language.LT( "<br><0>個", scr[2] );
 				}
 			}
 			else if (type == TYPE_EQUIP) {// 装備

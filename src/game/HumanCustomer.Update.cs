@@ -166,7 +166,7 @@ namespace game
             add = bririlin.unity.graph.Graph.Easing(lastScr[3], 0, 20, frm, 0);
           }
 
-          Lib.DrawCommaNum(g, (long)add, (ex + ICON_SIZE), ya - 2);
+          Lib.DrawCommaNum(g, add, (ex + ICON_SIZE), ya - 2);
         }
 				else if (lastScr[0] == SCR_LETS_HIKING
 					&& lastScr[1] == 1 && lastScr[4] == 1)
@@ -485,7 +485,7 @@ namespace game
 				}
 
 				apdat_.InsertGameObject(
-					0, 11, (int)(this.depth_ - 2),
+					0, 11, this.depth_ - 2,
 					fp.x_ + ofX, fp.y_ + ofY, fp, chipUnder
 				);
 			}
@@ -929,7 +929,7 @@ namespace game
 			}
 			else
 			{
-				SetFukidashiRnd((int)SCR_SKI_END, 50);
+				SetFukidashiRnd(SCR_SKI_END, 50);
 				GoHome();
 			}
 

@@ -1066,8 +1066,8 @@ namespace game.map
 
 		public void RegistZSortObject(Map map, int defPosX, int defPosY, int drawX, int drawY, int defDepth)
 		{
-			int ofsX = (int)drawX - defPosX;
-			int ofsY = (int)drawY - defPosY;
+			int ofsX = drawX - defPosX;
+			int ofsY = drawY - defPosY;
 			int chipX = ax_;
 			int chipY = ay_;
 			int tmpy = defDepth + Map.GetBuildInDepth(width_, height_);
@@ -1094,8 +1094,8 @@ namespace game.map
 						continue;
 					}
 					if(count < showMenu.Count) {
-						int posX    = (int)(drawX + sp[6] + ofs);
-						int posY    = (int)(drawY + sp[7]);
+						int posX    = drawX + sp[6] + ofs;
+						int posY    = drawY + sp[7];
 						int depth   = sp[7] + defPosY + defDepth;
 						if(i+1 < sprites.Length) {
 							int[] nextSP = sprites[i+1];

@@ -75,7 +75,7 @@ namespace game.map
 
 		public float GetSpeed()
 		{
-			return 2.7875f + (float)this.speedLevel_ * 0.696875f;
+			return 2.7875f + this.speedLevel_ * 0.696875f;
 		}
 
 		public int ax_
@@ -338,7 +338,7 @@ namespace game.map
 
 		public void UpdateRunningCost(Map map)
 		{
-			float num = (float)this.GetRunningCost() / 24f + 0.5f;
+			float num = this.GetRunningCost() / 24f + 0.5f;
 			map.liftRunningCost_ += (int)num;
 		}
 
@@ -395,14 +395,14 @@ namespace game.map
 						}
 						if (i == 8)
 						{
-							this.lift_.Add(new Lift(this, (float)num6, (float)num7, this.liftRoot_.Count - 1));
+							this.lift_.Add(new Lift(this, num6, num7, this.liftRoot_.Count - 1));
 						}
 					}
 					continue;
 				}
 				if (this.node_[num].type_ != 0)
 				{
-					this.lift_.Add(new Lift(this, (float)num2, (float)num3, this.liftRoot_.Count - 1));
+					this.lift_.Add(new Lift(this, num2, num3, this.liftRoot_.Count - 1));
 					wirePos = node.GetWirePos(true, 0, 0);
 					int num8 = wirePos[0][0];
 					int num9 = wirePos[0][1];
@@ -457,7 +457,7 @@ namespace game.map
 							}
 							if (k == 8)
 							{
-								this.lift_.Add(new Lift(this, (float)num14, (float)num15, this.liftRoot_.Count - 1));
+								this.lift_.Add(new Lift(this, num14, num15, this.liftRoot_.Count - 1));
 							}
 						}
 					}
@@ -480,7 +480,7 @@ namespace game.map
 						wirePos2 = this.node_[j].GetWirePos(false, 0, 0);
 						int num18 = wirePos2[3][0];
 						int num19 = wirePos2[3][1];
-						this.lift_.Add(new Lift(this, (float)num18, (float)num19, this.liftRoot_.Count - 1));
+						this.lift_.Add(new Lift(this, num18, num19, this.liftRoot_.Count - 1));
 					}
 				}
 			}
@@ -585,7 +585,7 @@ namespace game.map
 							flag = true;
 						}
 						int num5 = (!LiftSet.apdat_.resLift_.seb[num2].IsFlipHorizontal()) ? 0 : 60;
-						LiftSet.apdat_.resLift_.DrawSeb(g, (float)(node.x_ + ofsX + num5), (float)(node.y_ + ofsY + num3), num2, 0, LiftSet.apdat_.resLift_.seb[num2].GetLayersNum() - 2);
+						LiftSet.apdat_.resLift_.DrawSeb(g, node.x_ + ofsX + num5, node.y_ + ofsY + num3, num2, 0, LiftSet.apdat_.resLift_.seb[num2].GetLayersNum() - 2);
 						if (flag)
 						{
 							g.PopBlendMode();
@@ -653,8 +653,8 @@ namespace game.map
 
 		private static int[] GetShaftHeadPow(Node node, Node target)
 		{
-			float num = (float)(node.x_ - target.x_);
-			float num2 = (float)(node.y_ - target.y_);
+			float num = node.x_ - target.x_;
+			float num2 = node.y_ - target.y_;
 			float num3 = (float)Math.Sqrt((double)(num * num + num2 * num2));
 			num /= num3;
 			num2 /= num3;
@@ -938,7 +938,7 @@ namespace game.map
 				LiftModel model = this.parent_.GetModel();
 				int num = Lift.apdat_.resLift_.seb[this.GetSebID()].GetSprite(this.dir_, 0)[7] - model.height_;
 				float heightRatio = this.GetHeightRatio(0.4f);
-				int num2 = (int)((float)(Lift.HEIGHT + num) * heightRatio);
+				int num2 = (int)((Lift.HEIGHT + num) * heightRatio);
 				if (!shadow)
 				{
 					int[] array = this.parent_.liftRoot_[this.index_];
@@ -949,13 +949,13 @@ namespace game.map
 						num2 += (int)(30f * num3);
 					}
 				}
-				return (int)(this.y_ + (float)num2);
+				return (int)(this.y_ + num2);
 			}
 
 			public bool UpdateCheck()
 			{
 				int[] nextRoot = this.GetNextRoot();
-				if (this.MoveBase((float)nextRoot[0], (float)nextRoot[1], this.parent_.GetSpeed()))
+				if (this.MoveBase(nextRoot[0], nextRoot[1], this.parent_.GetSpeed()))
 				{
 					if (nextRoot[3] != 2)
 					{
@@ -983,7 +983,7 @@ namespace game.map
 					this.vy_ = 0f;
 					int num = this.GetNextIndex();
 					int[] nextRoot = this.GetNextRoot();
-					if (!this.MoveBase((float)nextRoot[0], (float)nextRoot[1], this.parent_.GetSpeed()))
+					if (!this.MoveBase(nextRoot[0], nextRoot[1], this.parent_.GetSpeed()))
 					{
 						break;
 					}
@@ -1048,11 +1048,11 @@ namespace game.map
 			{
 				int[] array = this.parent_.liftRoot_[this.index_];
 				int[] nextRoot = this.GetNextRoot();
-				float num = (float)(nextRoot[0] - array[0]);
-				float num2 = (float)(nextRoot[1] - array[1]);
+				float num = nextRoot[0] - array[0];
+				float num2 = nextRoot[1] - array[1];
 				float num3 = (float)Math.Sqrt((double)(num * num + num2 * num2));
-				float num4 = this.x_ - (float)array[0];
-				float num5 = this.y_ - (float)array[1];
+				float num4 = this.x_ - array[0];
+				float num5 = this.y_ - array[1];
 				float num6 = (float)Math.Sqrt((double)(num4 * num4 + num5 * num5));
 				return num6 / num3;
 			}
@@ -1223,8 +1223,8 @@ namespace game.map
 			public void SetDir()
 			{
 				int[] nextRoot = this.GetNextRoot();
-				float num = (float)nextRoot[0] - this.x_;
-				float num2 = (float)nextRoot[1] - this.y_;
+				float num = nextRoot[0] - this.x_;
+				float num2 = nextRoot[1] - this.y_;
 				float num3 = (float)Math.Sqrt((double)(num * num + num2 * num2));
 				num /= num3;
 				num2 /= num3;
@@ -1314,8 +1314,8 @@ namespace game.map
 
 			public void Draw(Graphics g, int ofx, int ofy)
 			{
-				int num = (int)(this.x_ + (float)ofx);
-				int num2 = (int)(this.y_ + (float)ofy);
+				int num = (int)(this.x_ + ofx);
+				int num2 = (int)(this.y_ + ofy);
 				int type_ = this.parent_.GetModel().type_;
 				bool flag = this.parent_.liftRoot_[this.index_][4] != 1;
 				if (this.GetNextRoot()[4] == 1)
@@ -1342,7 +1342,7 @@ namespace game.map
 								HumanCustomer humanCustomer = this.humans_[array[2]];
 								if (humanCustomer.liftState_ == 3)
 								{
-									humanCustomer.DrawLiftRide(g, (float)array[6] + this.x_ + (float)ofx, (float)array[7] + this.y_ + (float)ofy, this);
+									humanCustomer.DrawLiftRide(g, array[6] + this.x_ + ofx, array[7] + this.y_ + ofy, this);
 									num3++;
 								}
 							}
@@ -1353,7 +1353,7 @@ namespace game.map
 							{
 								if (!flag)
 								{
-									Lib.DrawSprite(g, Lift.apdat_.resLift_, array, this.x_ + (float)ofx, this.y_ + (float)ofy, 1f);
+									Lib.DrawSprite(g, Lift.apdat_.resLift_, array, this.x_ + ofx, this.y_ + ofy, 1f);
 								}
 								num4++;
 							}
@@ -1362,11 +1362,11 @@ namespace game.map
 				}
 				else if (!flag)
 				{
-					Lift.apdat_.resLift_.DrawSeb(g, (float)num, (float)num2, this.GetSebID(), this.dir_);
+					Lift.apdat_.resLift_.DrawSeb(g, num, num2, this.GetSebID(), this.dir_);
 				}
 				float num6 = this.GetHeightRatio(0.4f);
 				int num7 = Lift.apdat_.resLift_.seb[this.GetSebID()].GetBoundingRect()[2] / 2;
-				num7 = (int)((float)num7 * num6);
+				num7 = (int)(num7 * num6);
 				int num8 = (int)(60f * num6);
 				if (num8 < 40)
 				{
@@ -1564,7 +1564,7 @@ namespace game.map
 				}
 				else if (this.type_ == 2)
 				{
-					result = resource.seb[model.GetSebID((int)this.standDir_)];
+					result = resource.seb[model.GetSebID(this.standDir_)];
 				}
 				else if (this.type_ == 1)
 				{
@@ -1699,7 +1699,7 @@ namespace game.map
 						int sw = array[4];
 						int sh = array[5];
 						Image image = img[array[1]];
-						g.DrawImage(image, (float)(px + array[6]), (float)(py + array[7]), sx, sy, sw, sh);
+						g.DrawImage(image, px + array[6], py + array[7], sx, sy, sw, sh);
 					}
 				}
 			}
@@ -1721,7 +1721,7 @@ namespace game.map
 						int sw = array[4];
 						int sh = array[5];
 						Image image = img[array[1]];
-						g.DrawImage(image, (float)(px + array[6]), (float)(py + array[7]), sx, sy, sw, sh);
+						g.DrawImage(image, px + array[6], py + array[7], sx, sy, sw, sh);
 					}
 				}
 			}
