@@ -697,10 +697,10 @@ namespace surface
 			// ボタンName.pngを用いた演出.
 			if (type == 5 && comp.paintX != int.MaxValue && COMPONENTS[id][C_TEX_ON] != -1 && id != ID_PAD_ON && id != ID_PAD_OFF) {
 				int[] tex = TEXTURES[COMPONENTS[id][C_TEX_ON]];
-				Image ti = images_[(int)tex[0]];
+				Image ti = images_[tex[0]];
 				float r= ((float)ti.GetWidth()/IMAGE_WIDTH[tex[0]]);
 				object[] args = { 
-					images_[(int)tex[0]], 
+					images_[tex[0]], 
 					new float[]{
 						tex[T_W],    tex[T_H],
 						tex[T_U] * r, tex[T_V] * r, 

@@ -363,7 +363,7 @@ namespace ext.util
 			int n = StreamUtil.ReadInt(ism);
 			if (n < 0) return null;
 			sbyte[] a = new sbyte[n];
-			for (int i = 0; i < n; i++) a[i] = (sbyte)StreamUtil.ReadByte(ism);
+			for (int i = 0; i < n; i++) a[i] = StreamUtil.ReadByte(ism);
 			return a;
 		}
 

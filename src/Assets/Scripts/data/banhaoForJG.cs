@@ -145,7 +145,7 @@ namespace Assets.Scripts.data
 							property.Load(readBytes);
 							bool normal = (i == 3 || i == 4);
 							int id = (i == 3 || i == 1) ? 0 : 1;
-							app.sysSave_.ints[(normal ? 8 : 6) + id] = (int)(property.ints[1] * 100 * 100 + property.ints[2] * 100 + property.ints[3]);
+							app.sysSave_.ints[(normal ? 8 : 6) + id] = property.ints[1] * 100 * 100 + property.ints[2] * 100 + property.ints[3];
 							app.sysSave_.strs[(normal ? 8 : 4) + id] = JString.ValueOf(property.lngs[0]);
 							app.sysSave_.strs[(normal ? 6 : 2) + id] = property.strs[0];
 						}

@@ -131,7 +131,7 @@ namespace system.install.ui
 			StreamUtil.WriteString( baos, app_.GetPackageName() );
 			int[][] rateTable = GetBonusItemRateTable();
 			if ( rateTable != null ) {
-				StreamUtil.WriteByte( baos, (sbyte)0 );
+				StreamUtil.WriteByte( baos, 0 );
 				StreamUtil.WriteInt( baos, rateTable.Length );
 				
 				for ( int i = 0; i < rateTable.Length; i++ ) {
@@ -142,7 +142,7 @@ namespace system.install.ui
 					}
 				}
 			} else { 
-				StreamUtil.WriteByte( baos, (sbyte)1 ); // 現行方式
+				StreamUtil.WriteByte( baos, 1 ); // 現行方式
 			}
 			StreamUtil.WriteString( baos, BONUS_NAME );
 			StreamUtil.WriteByte( baos, hasReceivedToday_ );
