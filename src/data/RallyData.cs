@@ -204,7 +204,7 @@ namespace data
 			{
 				return 0;
 			}
-			return this.weather_ * 10;
+			return num * 10;
 		}
 		
 		public bool IsNight()

@@ -742,10 +742,10 @@ namespace form
 				if (state == 1)
 				{
 				}
-				else if (state == 0 || state_ == 4)
+				else if (state == 0 || state == 4)
 				{
 				}
-				else if (state_ == 7)
+				else if (state == 7)
 				{
 					softLeft = 0;
 				}

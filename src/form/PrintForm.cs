@@ -31,6 +31,8 @@ namespace form
 			MyFormBase.apdat_ = AppData.GetInstance();
 			canvas_ = Canvas.GetInstance();
 			runtime_ = java.lang.JRuntime.GetRuntime();
+			screenWidth_ = view_.GetGameWidth();
+			screenHeight_ = view_.GetGameHeight();
 			
 			mode_ = 1;	// 簡易表示
 			

@@ -187,7 +187,7 @@ namespace form
                 for (int i = 0; i < MyFormBase.apdat_.harvestList_.Length; i++)
                 {
                     Harvest harvest = MyFormBase.apdat_.harvestList_[i];
-                    if ((harvest.find_ != 1) && (harvest.noUse_ != 0))
+                    if ((harvest.find_ != 1) && (harvest.noUse_ == 0))
                     {
                         if (harvest.GetNum() <= 0)
                         {

@@ -701,7 +701,7 @@ namespace Program.Tests
 			}
 			ap.frmGame_.BuildChip(at, model, 1);
 			Building building = map.buildAll_.Find(b => b.GetModel() == model);
-			Harvest h = Array.Find(ap.harvestList_, x => x.find_ != 1 && x.noUse_ != 0 && 0 < x.GetCost(model));
+			Harvest h = Array.Find(ap.harvestList_, x => x.find_ != 1 && x.noUse_ == 0 && 0 < x.GetCost(model));
 			h.Add(2);
 			int had = h.GetNum();
 			DecideOn(ap, building.areaChips_[0][0]);
@@ -1055,6 +1055,20 @@ namespace Program.Tests
 			Assert.Equal("", Canvas.GetInstance().GetSoftLabelL());
 		}
 
+		// The map's soft keys follow the state it turns to: the mini map opened from building a lift shows its ｾｰﾌﾞ.
+		[Fact]
+		public void TheMapsSoftKeysAreTheNewStates()
+		{
+			AppData ap = StartOnTheMap();
+			ap.frmGame_.ChangeState(GameForm.STATE_BUILD_LIFT);
+			Frame();
+			Assert.Equal("", Canvas.GetInstance().GetSoftLabelL());
+
+			ap.frmGame_.ChangeState(GameForm.STATE_MINI_MAP);
+			Frame();
+			Assert.Equal(AppData.softLabels_[7], Canvas.GetInstance().GetSoftLabelL());
+		}
+
 		// The mini map, opened and closed by its button, leaves no camera of its picture behind.
 		[Fact]
 		public void TheMiniMapClosedLeavesNoCameraBehind()
@@ -1288,6 +1302,19 @@ namespace Program.Tests
 			Assert.Equal(47 - 28, men.y - heading.y);
 		}
 
+		// A facility's info names as 一番人気 the group most interested in it, or 全ての層 while every group is alike.
+		[Fact]
+		public void AFacilitysMostPopularIsTheGroupMostInterested()
+		{
+			AppData ap = Start(null);
+			Building shop = ap.player_.map_.buildAll_.Find(b => b.GetModel().type_ == ChipModel.TYPE_HOTEL_BUILD && b.GetModel().IsInterestChip(false));
+			foreach (int[] ages in shop.interest_) for (int j = 0; j < ages.Length; j++) ages[j] = 1;
+			Assert.Equal(Language.LT("全ての層"), shop.GetMostPopular());
+
+			shop.interest_[0][0] = 5;	// the first entry above the rest
+			Assert.StartsWith(Customer.AGE_LIST[0], shop.GetMostPopular());
+		}
+
 		[Fact]
 		public void TheArrowsOfAPagedWindowTurnItsPages()
 		{
@@ -1379,7 +1406,7 @@ namespace Program.Tests
 		public void TuningAnEquipmentWithAResourceGivesItsExperienceAndBonuses()
 		{
 			AppData ap = Start(null);
-			data.Harvest h = System.Array.Find(ap.harvestList_, x => x.find_ != 1 && x.noUse_ != 0 && 0 < x.equipExp_);	// one found, for equipment
+			data.Harvest h = System.Array.Find(ap.harvestList_, x => x.find_ != 1 && x.noUse_ == 0 && 0 < x.equipExp_);	// one found, for equipment
 			h.Add(1);
 			FormManager.GetInstance().Push(new SubForm(SubForm.TYPE_TUNE_LIST));
 			Assert.True(PressUntil(() => TopIs(0x26)));	// the resources to put into the equipment

@@ -414,6 +414,36 @@ namespace Program.Tests
 			}
 		}
 
+		// A cold rally wears the player's stamina by its weather less the racer's cold skill (type 5), and less its guard.
+		[Fact]
+		public void AColdRallysDamageIsLessenedByTheRacersColdSkill()
+		{
+			AppData ap = NewGame();
+			RallyData rally = ap.rallyDataList_[0];
+			Customer c = (Customer)rally.GetEntrant(true)[0];
+			c.SetEquip(ap.skiList_[0]);
+			c.interest_ = c.maxInterest_;
+			RallySkill skill = ap.rallySkillList_[c.rallySkill_];
+			int type = skill.type_, value = skill.value_, weather = rally.weather_;
+			skill.type_ = 5;
+			skill.value_ = 3;
+			rally.weather_ = 8;
+			try {
+				RaceForm race = new RaceForm(rally.id_, c);
+				FormManager.GetInstance().ChangeCurrentForm(race, false);
+				Frame();
+				Racer player = race.GetPlayer();
+				float stamina = player.stamina_;
+				player.Play();
+
+				Assert.Equal(stamina - ((8 - 3) * 10 - c.GetColdGuard()) / 10f, player.stamina_);
+			} finally {
+				skill.type_ = type;
+				skill.value_ = value;
+				rally.weather_ = weather;
+			}
+		}
+
 		// The race's speed and distances are in km/h and m until the config turns them to mph and ft.
 		[Fact]
 		public void TheRacesUnitsAreTheConfigs()

@@ -98,7 +98,8 @@ namespace Program.Tests
 			Assert.Single(boot_.server_.state_.Users);
 		}
 
-		// The boot screen's key 1 (BootForm) turns on the debug information (PrintForm), drawn over every form from then on.
+		// The boot screen's key 1 (BootForm) turns on the debug information (PrintForm), drawn over every form from then on,
+		// with its panel (the heap and images) on a screen over 240 high.
 		[Fact]
 		public void KeyOneOnTheBootScreenShowsTheDebugInformation()
 		{
@@ -108,6 +109,7 @@ namespace Program.Tests
 				RunUntil(() => ++frames > 3);	// the boot form's keys wait two frames after it opens
 				MenuTests.Press(KeyCode.Alpha1);
 				Assert.True(RunUntil(() => UnityEngine.Frame.Texts.Exists(t => t.text == "FPS")));
+				Assert.Contains(UnityEngine.Frame.Texts, t => t.text == "HEAP");	// the information panel of a screen over 240 high
 			} finally {
 				Config.SHOW_DEBUG = false;
 			}

@@ -1738,6 +1738,9 @@ namespace game.map
 							popular += "<co=255,0,0>" + Customer.GENDER_LIST[j] + "</co>";
 						}
 					}
+					else if(val < max) {
+						isFlag = false;
+					}
 				}
 			}
 			return isFlag ? Language.LT("全ての層") : popular;
